@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// Loads canned JSON responses from Resources under dummyapi/.
+/// </summary>
+[System.Serializable]
+public class DummyAPI : MonoBehaviour {
+
+	public DummyAPI()
+	{
+		// Default
+	}
+	
+	public static string GetDummyAPIString( string resourcePath )
+	{
+		// A missing resource makes the cast yield null and the next line throw.
+		TextAsset tes = (TextAsset)Resources.Load("dummyapi/" + resourcePath );
+		return tes.text;
+	}
+
+	public static object GetDummyAPIJSonData( string resourcePath )
+	{
+		string jsonStr = GetDummyAPIString( resourcePath );
+		return JSON.JsonDecode( jsonStr );
+	}
+	
+
+}

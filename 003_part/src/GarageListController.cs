@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+using VehicleModel;
+
+[System.Serializable]
+public class GarageListController : BaseList {
+	private UIListItemContainer item;
+	private GarageItemController garageItemController;
+	
+	public GarageListController () {}
+	
+	/// <summary>
+	/// Available trucks are listed first and in-use trucks after them. Input stays locked until
+	/// both calls have returned.
+	/// </summary>
+	public override void ListSet () {
+		base.ListSet();
+		UIManager.instance.LockInput();
+		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+			this.ItemSet( data, false );
+			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+				this.ItemSet( dataUsing, true );
+				UIManager.instance.UnlockInput();
+			});
+		});
+	}
+	
+	/// <summary>
+	/// The sold vehicle is not used. The whole list is rebuilt from the server.
+	/// </summary>
+	public virtual void ListSetFromSell ( Vehicle vehicle ) {
+		base.ListSet();
+		UIManager.instance.LockInput();
+		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+			this.ItemSet( data, false );
+			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+				this.ItemSet( dataUsing, true );
+				UIManager.instance.UnlockInput();
+			});
+		});
+	}
+	
+	/// <summary>
+	/// The bought master vehicle is not used. The list is rebuilt the same way as after a sale.
+	/// </summary>
+	public virtual void ListSetFromBuy ( MasterVehicle masterVehicle ) {
+		base.ListSet();
+		UIManager.instance.LockInput();
+		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+			this.ItemSet( data, false );
+			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+				this.ItemSet( dataUsing, true );
+				UIManager.instance.UnlockInput();
+			});
+		});
+	}
+	
+	/// <summary>
+	/// Only the "road" entry of the response is listed. A missing key throws.
+	/// </summary>
+	public virtual void ItemSet ( Dictionary<string, List<Vehicle>> data, bool useingFlag ) {
+		Dictionary<string, List<Vehicle>> roadData = data as Dictionary<string, List<Vehicle>>;
+		List<Vehicle> vehicleList = roadData["road"] as List<Vehicle>;
+		for ( int i = 0 ; i < vehicleList.Count ; i ++ ) {
+			item = list.CreateItem( this.listItem ) as UIListItemContainer;
+			garageItemController = item.transform.Find("GarageItemController").GetComponent("GarageItemController") as GarageItemController;
+			garageItemController.ItemSet( vehicleList[i], useingFlag );
+		}
+	}
+	
+	public override void Main () {}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HelpTicketController : MonoBehaviour
+{
+	
+	// Use this for initialization
+	public virtual void Start()
+	{
+		
+	}
+}

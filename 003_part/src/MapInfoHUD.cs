@@ -1,0 +1,7 @@
+#pragma warning disable 219
+/// <summary>
+/// Holds no logic.
+/// </summary>
+public class MapInfoHUD : UnityEngine.MonoBehaviour {
+    public override void Main() {}
+}

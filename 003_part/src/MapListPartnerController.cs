@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityScript.Lang;
+using QuestModel;
+using PartnerModel;
+
+[Serializable]
+public class MapListPartnerController : BaseList
+{
+    public Transform emptyListObject = null;
+    private UIListItemContainer item = null;
+    private MapListPartnerItemController mapListPartnerItemController = null;
+
+    public override void Awake()
+    {
+        emptyListObject.gameObject.SetActiveRecursively(false);
+    }
+
+    public virtual IEnumerator ListSet(
+        Quest quest,
+        List<HelpablePartner> partners
+    )
+    {
+        // Rows are added one per frame, so a long partner list does not stall a single frame;
+        // quest is not used here.
+        base.ListSet();
+
+        foreach (HelpablePartner partner in partners)
+        {
+            this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
+            Transform item = this.item.transform.Find("MapListPartnerItemController");
+            mapListPartnerItemController = (MapListPartnerItemController)item.GetComponent("MapListPartnerItemController");
+            mapListPartnerItemController.ItemSet(partner);
+            yield return new WaitForEndOfFrame();
+        }
+    }
+
+    // オーバーライドしてエラー回避
+    public override void Main()
+    {
+
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+#pragma warning disable 219
+using System.Collections;
+/// <summary>
+/// Shows result-screen alerts for a broken vehicle and for server errors.
+/// </summary>
+public class MapResultsAlertController : UnityEngine.MonoBehaviour {
+    VehicleModel.Vehicle vehicle;
+    VehicleModel.MasterVehicle masterVehicle;
+    Hashtable vehicleBrokenErrorData;
+    Hashtable serverErrorData;
+    public override void VehicleBroken() {
+        var data = new Boo.Lang.Hash
+            {
+                {"message", WordManager.W97[GameModels.user.Language()]}
+            };
+        this.vehicleBrokenErrorData = AlertController.GetInstance().OpenAlert("VehicleBrokenError", this, data);
+    }
+    public override void ServerError(Hashtable hash) {
+        // A request timeout gets no alert here.
+        if (object.Equals(hash["error"], "RequestTimeout")) {
+            return;
+        }
+        var data = new Boo.Lang.Hash
+            {
+                {"message", hash["message"]}
+            };
+        this.serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, data);
+    }
+    public override void AlertNo(Hashtable alert) {}
+    public override void AlertYes(Hashtable alert) {}
+    public override void AlertOk(Hashtable alert) {
+        if (this.vehicleBrokenErrorData != null && object.Equals(this.vehicleBrokenErrorData["id"], alert["id"])) {
+            AlertController.GetInstance().CloseAlert();
+            // The broken-vehicle event fires only after its alert is closed.
+            EventDispatcher.dispatchEvent("VehicleBrokenOkEvent", true);
+        }
+        if (this.serverErrorData != null && object.Equals(this.serverErrorData["id"], alert["id"])) {
+            AlertController.GetInstance().CloseAlert();
+        }
+    }
+    public override void Main() {}
+}

@@ -1,0 +1,872 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+/// <summary>
+/// Drives the shipping screen as a small state machine over the string field state, moving between
+/// partner detail, vehicle choice, route choice, the help-ticket partner list and the delivery
+/// animation.
+/// </summary>
+[Serializable]
+public class MapShippingController : global::UnityEngine.MonoBehaviour
+{
+	public global::UnityEngine.Transform shield;
+
+	public global::UIPanelManager headerPanels;
+
+	public global::UIPanelManager panels;
+
+	public global::UIPanelManager naviPanels;
+
+	public global::MapListPartnerController mapListPartnerController;
+
+	public global::MapMachineListShippingController mapMachineListShippingController;
+
+	public global::MapPartnerDetailController mapPartnerDetailController;
+
+	public global::UnityEngine.GameObject questBackButton;
+
+	public global::UnityEngine.GameObject questNextButton;
+
+	public global::UnityEngine.GameObject machineBackButton;
+
+	public global::UnityEngine.GameObject machineNextButton;
+
+	public global::UnityEngine.GameObject machineBuyButton;
+
+	public global::UnityEngine.GameObject branchBackButton;
+
+	public global::UnityEngine.GameObject branchNextButton;
+
+	public global::UnityEngine.GameObject routeBackButton;
+
+	public global::UnityEngine.GameObject routeOkButton;
+
+	public global::UnityEngine.GameObject listBackButton;
+
+	public global::TargetQuestController targetQuestController;
+
+	public global::PackedSprite mapQuestWindow;
+
+	public global::SpriteText helpTicketNoText;
+
+	public global::SpriteText helpTicketText;
+
+	public global::ShippingAnimationController shippingAnimationController;
+
+	public global::MapShippingAlertController mapShippingAlertController;
+
+	public global::MapPartnerDetailAlertController mapPartnerDetailAlertController;
+
+	public global::MapMachineAlertController mapMachineAlertController;
+
+	public global::ObjectClone truckStoreClone;
+
+	private global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> masterVehicleDict;
+
+	private global::UnityEngine.GameObject mapScene;
+
+	/// <summary>
+	/// One of "PartnerDetail", "Machine", "Route", "ShippingStartCheck", "End", "Finish" or
+	/// "SendTicket"; CancelButtonTap and GoToEvents branch on these exact strings.
+	/// </summary>
+	private string state;
+
+	private global::VehicleModel.Vehicle vehicleItem;
+
+	/// <summary>
+	/// Set by CancelButtonTap just before a Back method runs, so that Back method skips
+	/// BackToEvents and restores the header panel instead; each Back method clears it once it has
+	/// been read.
+	/// </summary>
+	private bool helpTicketFlag;
+
+	private int routeCount;
+
+	private int routeGas;
+
+	private int routeTime;
+
+	private global::QuestModel.Quest quest;
+
+	/// <summary>
+	/// Holds the ids of partners ticked in the help-ticket list; it is rebuilt empty every time the
+	/// list opens, and SendTicketEvent does nothing while it is empty.
+	/// </summary>
+	private global::System.Collections.ArrayList partnerIDList;
+
+	private global::UIInteractivePanel routeInfoPanel;
+
+	/// <summary>
+	/// Tracks whether routeInfoPanel is currently shown, so that Dismiss and the dismiss animation
+	/// run only when the panel is actually up.
+	/// </summary>
+	private bool routeInfoFlag;
+
+	private bool vehicleAlluseingFlag;
+
+	private bool selectAllFlag;
+
+	public MapShippingController()
+	{
+		partnerIDList = new global::System.Collections.ArrayList();
+	}
+
+	public virtual void Awake()
+	{
+	}
+
+	/// <summary>
+	/// Listeners are registered by method name, so each handler must keep the name of its event;
+	/// OnDestroy removes the same sixteen pairs.
+	/// </summary>
+	public virtual void Start()
+	{
+		EventDispatcher.addEventListener("ShieldEvent", (object)this, "ShieldEvent");
+		EventDispatcher.addEventListener("AddPartnerEvent", (object)this, "AddPartnerEvent");
+		EventDispatcher.addEventListener("QuestMapSelectEvent", (object)this, "QuestMapSelectEvent");
+		EventDispatcher.addEventListener("HelpTicketSelectedEvent", (object)this, "HelpTicketSelectedEvent");
+		EventDispatcher.addEventListener("PartnerQuestFinishSelectedEvent", (object)this, "PartnerQuestFinishSelectedEvent");
+		EventDispatcher.addEventListener("MapPartnerSelectedEvent", (object)this, "MapPartnerSelectedEvent");
+		EventDispatcher.addEventListener("MapMachineListSelectedEvent", (object)this, "MapMachineListSelectedEvent");
+		EventDispatcher.addEventListener("SendTicketEvent", (object)this, "SendTicketEvent");
+		EventDispatcher.addEventListener("MapPartnerDetailAlertEvent", (object)this, "MapPartnerDetailAlertEvent");
+		EventDispatcher.addEventListener("VehicleNothingEvent", (object)this, "VehicleNothingEvent");
+		EventDispatcher.addEventListener("VehicleAllUseingEvent", (object)this, "VehicleAllUseingEvent");
+		EventDispatcher.addEventListener("MapShippingFormatEvent", (object)this, "MapShippingFormatEvent");
+		EventDispatcher.addEventListener("TruckStoreOpenEvent", (object)this, "TruckStoreOpenEvent");
+		EventDispatcher.addEventListener("GarageUpdate", (object)this, "GarageUpdate");
+		EventDispatcher.addEventListener("TruckStoreFormatEvent", (object)this, "TruckStoreFormatEvent");
+		EventDispatcher.addEventListener("SelectAllEvent", (object)this, "SelectAllEvent");
+		// May be null, in which case MapShieldActive, GoToEvents and BackToEvents quietly do
+		// nothing.
+		mapScene = global::UnityEngine.GameObject.Find("/TempScenes/MapScene");
+		global::UnityEngine.Transform transform = headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel");
+		routeInfoPanel = transform.GetComponent<global::UIInteractivePanel>();
+		// The ready event is sent only after routeInfoPanel is cached, because a select event
+		// arriving earlier would dereference it.
+		EventDispatcher.dispatchEvent("MapShippingReadyEvent", true);
+		EventDispatcher.dispatchEvent("ShieldEvent", false);
+	}
+
+	public virtual void OnDestroy()
+	{
+		EventDispatcher.removeEventListener("ShieldEvent", (object)this, "ShieldEvent");
+		EventDispatcher.removeEventListener("AddPartnerEvent", (object)this, "AddPartnerEvent");
+		EventDispatcher.removeEventListener("QuestMapSelectEvent", (object)this, "QuestMapSelectEvent");
+		EventDispatcher.removeEventListener("HelpTicketSelectedEvent", (object)this, "HelpTicketSelectedEvent");
+		EventDispatcher.removeEventListener("PartnerQuestFinishSelectedEvent", (object)this, "PartnerQuestFinishSelectedEvent");
+		EventDispatcher.removeEventListener("MapPartnerSelectedEvent", (object)this, "MapPartnerSelectedEvent");
+		EventDispatcher.removeEventListener("MapMachineListSelectedEvent", (object)this, "MapMachineListSelectedEvent");
+		EventDispatcher.removeEventListener("SendTicketEvent", (object)this, "SendTicketEvent");
+		EventDispatcher.removeEventListener("MapPartnerDetailAlertEvent", (object)this, "MapPartnerDetailAlertEvent");
+		EventDispatcher.removeEventListener("VehicleNothingEvent", (object)this, "VehicleNothingEvent");
+		EventDispatcher.removeEventListener("VehicleAllUseingEvent", (object)this, "VehicleAllUseingEvent");
+		EventDispatcher.removeEventListener("MapShippingFormatEvent", (object)this, "MapShippingFormatEvent");
+		EventDispatcher.removeEventListener("TruckStoreOpenEvent", (object)this, "TruckStoreOpenEvent");
+		EventDispatcher.removeEventListener("GarageUpdate", (object)this, "GarageUpdate");
+		EventDispatcher.removeEventListener("TruckStoreFormatEvent", (object)this, "TruckStoreFormatEvent");
+		EventDispatcher.removeEventListener("SelectAllEvent", (object)this, "SelectAllEvent");
+	}
+
+	public virtual void ShieldEvent(bool flag)
+	{
+		shield.gameObject.active = flag;
+	}
+
+	public virtual void AddPartnerEvent(bool flag)
+	{
+		global::CommonGUIController.AddPartner(flag);
+	}
+
+	public virtual void MapShippingFormatEvent(bool flag)
+	{
+		mapListPartnerController.ListFormat();
+		mapMachineListShippingController.ListFormat();
+		mapListPartnerController.ListFormat();
+	}
+
+	public virtual void MapShieldActive(bool activeFlag)
+	{
+		if (mapScene != null)
+		{
+			EventDispatcher.dispatchEvent("MapShieldActiveEvent", activeFlag);
+		}
+	}
+
+	/// <summary>
+	/// Takes a Hashtable with "type" (QuestSelect, RouteSelect or RequestGet) and "value"; the
+	/// value's meaning depends on the type.
+	/// </summary>
+	public virtual void QuestMapSelectEvent(global::System.Collections.Hashtable data)
+	{
+		object typeValue = data["type"];
+		if (!(typeValue is string))
+		{
+			typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
+		}
+		string text = (string)typeValue;
+		object value = data["value"];
+		string text2 = text;
+		if (!(text2 == "QuestSelect"))
+		{
+			if (!(text2 == "RouteSelect"))
+			{
+				if (text2 == "RequestGet")
+				{
+					// For RequestGet, a status of "ok" starts the animation, a RequestTimeout is
+					// ignored here, and any other failure shows the server error.
+					global::System.Collections.Hashtable response = value as global::System.Collections.Hashtable;
+					if (RuntimeServices.EqualityOperator(response["status"], "ok"))
+					{
+						GoToAnime();
+					}
+					else
+					{
+						if (RuntimeServices.EqualityOperator(response["error"], "RequestTimeout"))
+						{
+							return;
+						}
+						mapShippingAlertController.ServerError(routeInfoFlag);
+					}
+				}
+				return;
+			}
+			// A falsy value means the route was cleared, so the cargo display is reset and the
+			// info panel is hidden.
+			if (RuntimeServices.ToBool(value))
+			{
+				global::System.Collections.Hashtable hashtable = value as global::System.Collections.Hashtable;
+				routeCount = RuntimeServices.UnboxInt32(hashtable["count"]);
+				routeGas = RuntimeServices.UnboxInt32(hashtable["gas"]);
+				routeTime = RuntimeServices.UnboxInt32(hashtable["time"]);
+				object cargoesValue = hashtable["cargoes"];
+				if (!(cargoesValue is int[]))
+				{
+					cargoesValue = RuntimeServices.Coerce(cargoesValue, typeof(int[]));
+				}
+				int[] array = (int[])cargoesValue;
+				targetQuestController.SetCargoes(quest, array);
+				global::UnityEngine.Transform transform = routeInfoPanel.transform.Find("GameObject");
+				global::UnityEngine.Transform transform2 = transform.transform.Find("GasBar");
+				global::UnityEngine.Transform transform3 = transform.transform.Find("GasUseBar");
+				global::SpriteText spriteText = (global::SpriteText)(object)transform.transform.Find("Text/TimeText").GetComponent("SpriteText");
+				global::SpriteText spriteText2 = (global::SpriteText)(object)transform.transform.Find("Text/CargoText").GetComponent("SpriteText");
+				// Current gas is capped at the maximum before the bar fractions are taken, and a
+				// maximum of zero leaves both bars empty. Example: gas 80, max 100, route 30 gives
+				// a full-bar scale of 0.8 and a use-bar scale of 0.5.
+				float num = GameModels.user.Gas();
+				float num2 = GameModels.user.MaxGas();
+				float num3 = 0f;
+				float num4 = 0f;
+				if (!(num2 <= 0f))
+				{
+					float num5 = num;
+					if (!(num5 <= num2))
+					{
+						num5 = num2;
+					}
+					num3 = num5 / num2;
+					num4 = (num5 - (float)routeGas) / num2;
+				}
+				// A route costing more than the current gas would make this negative, so it is
+				// floored at an empty bar.
+				if (!(num4 >= 0f))
+				{
+					num4 = 0f;
+				}
+				transform2.transform.localScale = new global::UnityEngine.Vector3(num3, 1f, 1f);
+				global::UnityEngine.GameObject gameObject = transform3.gameObject;
+				global::Boo.Lang.Hash hash = new global::Boo.Lang.Hash();
+				hash.Add("x", num4);
+				hash.Add("time", 1);
+				global::iTween.ScaleTo(gameObject, (global::System.Collections.Hashtable)hash);
+				spriteText.Text = TimeUtil.SecondsToString((long)routeTime);
+				spriteText2.Text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(FormatterUtil.comma(routeCount), "/"), FormatterUtil.comma(vehicleItem.capacity));
+				TutorialController.ShippingState("5");
+				UnityEngine.Debug.Log(routeInfoFlag);
+				UnityEngine.Debug.Log(array.get_length());
+				// The info panel stays up only while the route carries at least one cargo.
+				if (array.get_length() > 0)
+				{
+					routeInfoPanel.BringIn();
+					routeInfoFlag = true;
+					AnimeUtil.Play(routeOkButton, "NextButtonAnime");
+				}
+				else if (routeInfoFlag)
+				{
+					routeInfoPanel.Dismiss();
+					routeInfoFlag = false;
+					AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
+				}
+			}
+			else
+			{
+				targetQuestController.SetCargoes(quest, null);
+				if (routeInfoFlag)
+				{
+					AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
+					routeInfoPanel.Dismiss();
+					routeInfoFlag = false;
+				}
+			}
+			return;
+		}
+		global::QuestModel.ActiveQuest activeQuest;
+		global::System.Collections.Generic.Dictionary<int, int> remainingCargoes;
+		// An ActiveQuest with no remaining cargo cannot be shipped, so only an alert is shown and
+		// the quest field keeps its previous value.
+		if (RuntimeServices.EqualityOperator(value.GetType(), typeof(global::QuestModel.ActiveQuest)))
+		{
+			activeQuest = value as global::QuestModel.ActiveQuest;
+			remainingCargoes = activeQuest.remaining_cargoes;
+			if (RuntimeServices.EqualityOperator(remainingCargoes, null) || remainingCargoes.Count <= 0)
+			{
+				mapShippingAlertController.LastShippingNow();
+				return;
+			}
+			quest = activeQuest as global::QuestModel.Quest;
+		}
+		else
+		{
+			quest = value as global::QuestModel.Quest;
+		}
+		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		int num6 = GameModels.user.HelpTickets();
+		helpTicketNoText.Text = FormatterUtil.comma(num6);
+		global::SpriteText spriteText3 = helpTicketText;
+		object obj = WordManager.W88[GameModels.user.Language()];
+		if (!(obj is string))
+		{
+			obj = RuntimeServices.Coerce(obj, typeof(string));
+		}
+		spriteText3.Text = (string)obj;
+		// Partner quests go to the detail panel; every other type goes to vehicle selection.
+		if (quest.type != global::QuestModel.QuestType.PARTNER)
+		{
+			targetQuestController.SetQuest(quest);
+			targetQuestController.SetCargoes(quest, null);
+			switch (quest.type)
+			{
+			case global::QuestModel.QuestType.NORMAL:
+				mapQuestWindow.PlayAnim("Normal", 0);
+				break;
+			case global::QuestModel.QuestType.EXPANSION:
+				mapQuestWindow.PlayAnim("Expansion", 0);
+				break;
+			}
+			headerPanels.BringIn("MapQuestPanel");
+			GoToMachine();
+		}
+		else
+		{
+			mapPartnerDetailController.SetQuest(quest);
+			GoToPartnerDetail();
+		}
+	}
+
+	public virtual void GoToPartnerDetail()
+	{
+		SoundManager.SE("select");
+		state = "PartnerDetail";
+		panels.BringIn("MapPartnerDetailPanel");
+		naviPanels.BringIn("NaviQuestPanel");
+		AnimeUtil.Play(questBackButton, "BackButtonAnime");
+		MapShieldActive(true);
+	}
+
+	public virtual void GoToMachine()
+	{
+		SoundManager.SE("select");
+		TutorialController.ShippingState("3");
+		state = "Machine";
+		panels.BringIn("MapMachinePanel");
+		naviPanels.BringIn("NaviMachinePanel");
+		AnimeUtil.Play(machineBackButton, "BackButtonAnime");
+		MapShieldActive(true);
+		GoToEvents(state);
+		// The delay lets the panel transition start before the list is filled.
+		mapMachineListShippingController.Invoke("ListSet", 0.5f);
+	}
+
+	public virtual void GoToRoute()
+	{
+		SoundManager.SE("select");
+		TutorialController.ShippingState("4");
+		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("Format");
+		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("DismissWindow");
+		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("ListFormat");
+		state = "Route";
+		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		naviPanels.BringIn("NaviRoutePanel");
+		AnimeUtil.Play(routeBackButton, "BackButtonAnime");
+		GoToEvents(state);
+		MapShieldActive(false);
+	}
+
+	public virtual void GoToList()
+	{
+		SoundManager.SE("select");
+		TutorialController.OnceState("TutorialHelpTicket");
+		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("Format");
+		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("DismissWindow");
+		panels.BringIn("MapPartnerListPanel");
+		naviPanels.BringIn("NaviListPanel");
+		AnimeUtil.Play(listBackButton, "BackButtonAnime");
+		MapShieldActive(true);
+	}
+
+	public virtual void GoToAnime()
+	{
+		SoundManager.SE("select");
+		TutorialController.EmptyState();
+		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.BringIn("MapAnimePanel");
+		naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
+		// Instantiates a new copy from the prefab on each call; GoToEnd is passed in and runs when
+		// the animation finishes.
+		global::ShippingAnimationController shippingAnimationController = (global::ShippingAnimationController)global::UnityEngine.Object.Instantiate(this.shippingAnimationController, global::UnityEngine.Vector3.zero, global::UnityEngine.Quaternion.identity);
+		shippingAnimationController.SetDelegate(new global::CompilerGenerated.qd(this.GoToEnd), vehicleItem.master_id);
+	}
+
+	public virtual void GoToEnd()
+	{
+		SoundManager.SE("select");
+		// The first completed delivery closes the shipping tutorial and hands over to its
+		// continuation step.
+		if (!TutorialController.FinishCheck("TutorialShipping"))
+		{
+			TutorialController.Finish("TutorialShipping");
+			TutorialController.SetContinue(true);
+			TutorialController.ShippingContinueState("6");
+		}
+		state = "End";
+		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		GoToEvents(state);
+	}
+
+	public virtual void GoToFinish()
+	{
+		SoundManager.SE("select");
+		state = "Finish";
+		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		GoToEvents(state);
+	}
+
+	public virtual void BackToPartnerDetail()
+	{
+		SoundManager.SE("cancel_back");
+		state = "PartnerDetail";
+		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.BringIn("MapPartnerDetailPanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviQuestPanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		if (helpTicketFlag)
+		{
+			helpTicketFlag = false;
+		}
+		else
+		{
+			BackToEvents(state);
+		}
+		AnimeUtil.Play(questBackButton, "BackButtonAnime");
+	}
+
+	public virtual void BackToMachine()
+	{
+		SoundManager.SE("cancel_back");
+		MapShieldActive(true);
+		targetQuestController.SetCargoes(quest, null);
+		state = "Machine";
+		panels.BringIn("MapMachinePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviMachinePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		if (helpTicketFlag)
+		{
+			headerPanels.BringIn("MapQuestPanel");
+			helpTicketFlag = false;
+		}
+		else
+		{
+			AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
+			BackToEvents(state);
+		}
+		AnimeUtil.Play(machineBackButton, "BackButtonAnime");
+		if (routeInfoFlag)
+		{
+			routeInfoPanel.Dismiss();
+			routeInfoFlag = false;
+		}
+		mapMachineListShippingController.Invoke("ListSet", 0.5f);
+	}
+
+	public virtual void BackToRoute()
+	{
+		SoundManager.SE("cancel_back");
+		state = "Route";
+		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviRoutePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		if (helpTicketFlag)
+		{
+			headerPanels.BringIn("MapQuestPanel");
+			helpTicketFlag = false;
+			if (routeInfoFlag)
+			{
+				AnimeUtil.Play(routeOkButton, "NextButtonAnime");
+			}
+		}
+		else
+		{
+			BackToEvents(state);
+		}
+		AnimeUtil.Play(routeBackButton, "BackButtonAnime");
+		MapShieldActive(false);
+	}
+
+	public virtual void BackToTop()
+	{
+		SoundManager.SE("cancel_back");
+		state = "End";
+		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
+		BackToEvents(state);
+	}
+
+	/// <summary>
+	/// Tells the map scene what the new state is; states with no case, and "Machine", send nothing.
+	/// </summary>
+	public virtual void GoToEvents(string state)
+	{
+		if (!(mapScene != null))
+		{
+			return;
+		}
+		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
+		switch (state)
+		{
+		case "Machine":
+			break;
+		case "Route":
+		{
+			global::System.Collections.Hashtable hashtable2 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			hashtable2.Add("type", "VehicleSelect");
+			hashtable2.Add("value", vehicleItem);
+			hashtable = hashtable2;
+			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
+			break;
+		}
+		case "ShippingStartCheck":
+		{
+			global::System.Collections.Hashtable hashtable3 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			hashtable3.Add("type", "RouteSelect");
+			hashtable3.Add("value", true);
+			hashtable = hashtable3;
+			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
+			break;
+		}
+		case "End":
+			EventDispatcher.dispatchEvent("MapShippingFormatEvent", true);
+			EventDispatcher.dispatchEvent("MapTopEvent", "SHIPPING");
+			break;
+		case "Finish":
+			EventDispatcher.dispatchEvent("MapResultsPartnerEvent", quest);
+			break;
+		case "SendTicket":
+			EventDispatcher.dispatchEvent("MapShippingFormatEvent", true);
+			EventDispatcher.dispatchEvent("MapTopEvent", "SHIPPING");
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Both Machine and Route send RouteSelect false, which clears any route chosen on the map.
+	/// </summary>
+	public virtual void BackToEvents(string state)
+	{
+		if (!(mapScene != null))
+		{
+			return;
+		}
+		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
+		string obj = state;
+		if (!(obj == "Machine"))
+		{
+			if (!(obj == "Route"))
+			{
+				if (obj == "End")
+				{
+					EventDispatcher.dispatchEvent("MapShippingFormatEvent", true);
+					EventDispatcher.dispatchEvent("MapTopEvent", "SHIPPING");
+				}
+			}
+			else
+			{
+				global::System.Collections.Hashtable hashtable2 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+				hashtable2.Add("type", "RouteSelect");
+				hashtable2.Add("value", false);
+				hashtable = hashtable2;
+				EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
+			}
+		}
+		else
+		{
+			global::System.Collections.Hashtable hashtable3 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			hashtable3.Add("type", "RouteSelect");
+			hashtable3.Add("value", false);
+			hashtable = hashtable3;
+			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
+		}
+	}
+
+	public virtual void HelpTicketSelectedEvent(bool flag)
+	{
+		SoundManager.SE("select");
+		int num = GameModels.user.HelpTickets();
+		// With no tickets left, an error is shown and the partner list never opens.
+		if (num <= 0)
+		{
+			mapShippingAlertController.PartnerError();
+		}
+		else
+		{
+			((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("ListFormat");
+			headerPanels.BringIn("HelpTicketPanel");
+			partnerIDList = new global::System.Collections.ArrayList();
+			((global::UnityEngine.Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(false);
+			global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner> partnerList = new global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner>();
+			// The result arrives in a callback, so the list shows empty until partners load, and
+			// stays empty if the count is zero.
+			GameModels.partner.CallAllListByQuest(quest.id, 0, 1, partnerList, new global::CompilerGenerated.qs(delegate(int count, global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner> partners)
+			{
+				if (count > 0)
+				{
+					MapGlobalController.CheckOnline((global::System.Collections.Generic.List<global::PartnerModel.Partner>)(object)partners);
+					partners.Sort(global::CompilerGenerated.ra.Adapt(new global::CompilerGenerated.qz(global::MapGlobalController.alphabetical)));
+					mapListPartnerController.StartCoroutine_Auto(mapListPartnerController.ListSet(quest, partners));
+				}
+				else
+				{
+					((global::UnityEngine.Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(true);
+				}
+			}));
+			GoToList();
+		}
+		if (vehicleAlluseingFlag)
+		{
+			AnimeUtil.Play(machineBuyButton, "NextButtonAnimeDismiss");
+		}
+	}
+
+	public virtual void PartnerQuestFinishSelectedEvent(global::QuestModel.Quest quest)
+	{
+		SoundManager.SE("select");
+		mapPartnerDetailAlertController.Finish(quest);
+	}
+
+	public virtual void MapPartnerSelectedEvent(global::System.Collections.Hashtable obj)
+	{
+		object partnerValue = obj["partner"];
+		if (!(partnerValue is global::PartnerModel.Partner))
+		{
+			partnerValue = RuntimeServices.Coerce(partnerValue, typeof(global::PartnerModel.Partner));
+		}
+		global::PartnerModel.Partner partner = (global::PartnerModel.Partner)partnerValue;
+		object stateNameValue = obj["stateName"];
+		if (!(stateNameValue is string))
+		{
+			stateNameValue = RuntimeServices.Coerce(stateNameValue, typeof(string));
+		}
+		string text = (string)stateNameValue;
+		string id = partner.id;
+		// Acts as a toggle: an id is added only once, when it is "On" and absent, and removed only
+		// when it is "Off" and present.
+		int partnerIndex = GetPartnerIndex(id);
+		if (partnerIndex == -1)
+		{
+			if (text == "On")
+			{
+				partnerIDList.Add(id);
+			}
+		}
+		else if (text == "Off")
+		{
+			partnerIDList.Remove(id);
+		}
+	}
+
+	public virtual int GetPartnerIndex(object checkid)
+	{
+		int num = 0;
+		while (true)
+		{
+			if (num < partnerIDList.Count)
+			{
+				if (RuntimeServices.EqualityOperator(partnerIDList[num], checkid))
+				{
+					return num;
+				}
+				num = checked(num + 1);
+				continue;
+			}
+			return -1;
+		}
+	}
+
+	public virtual void MapMachineListSelectedEvent(global::VehicleModel.Vehicle vehicle)
+	{
+		vehicleItem = vehicle;
+		GoToRoute();
+	}
+
+	/// <summary>
+	/// The Back methods read helpTicketFlag, so it has to be set before they are called.
+	/// </summary>
+	public virtual void CancelButtonTap()
+	{
+		helpTicketFlag = true;
+		string text = state;
+		if (!(text == "PartnerDetail"))
+		{
+			if (!(text == "Machine"))
+			{
+				if (text == "Route")
+				{
+					BackToRoute();
+				}
+			}
+			else
+			{
+				BackToMachine();
+			}
+		}
+		else
+		{
+			BackToPartnerDetail();
+		}
+	}
+
+	public virtual void SendTicketEvent(bool flag)
+	{
+		if (partnerIDList.Count == 0)
+		{
+			return;
+		}
+		SoundManager.SE("decide");
+		GameModels.relay.CallOffer(quest.id, partnerIDList, new global::CompilerGenerated.qa(delegate(global::System.Collections.Hashtable data)
+		{
+			state = "SendTicket";
+			// Refreshes the ticket count from the server reply instead of decrementing it locally.
+			int num = RuntimeServices.UnboxInt32(data["help_tickets"]);
+			helpTicketNoText.Text = FormatterUtil.comma(num);
+			panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+			naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+			GoToEvents(state);
+		}));
+	}
+
+	public virtual void SelectAllEvent(bool flag)
+	{
+		LogUtil.LogA("Event", "Select All");
+		for (int i = 0; i < mapListPartnerController.list.Count; i = checked(i + 1))
+		{
+			global::UIListItemContainer uIListItemContainer = (global::UIListItemContainer)(object)mapListPartnerController.list.GetItem(i);
+			global::MapListPartnerItemController mapListPartnerItemController = (global::MapListPartnerItemController)(object)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
+			// Every item follows the same direction, and then the flag flips, so repeated taps
+			// alternate between selecting all and clearing all.
+			if (!selectAllFlag)
+			{
+				mapListPartnerItemController.Select();
+			}
+			else
+			{
+				mapListPartnerItemController.UnSelect();
+			}
+		}
+		if (!selectAllFlag)
+		{
+			selectAllFlag = true;
+		}
+		else
+		{
+			selectAllFlag = false;
+		}
+	}
+
+	public virtual void MapPartnerDetailAlertEvent(string type)
+	{
+		if (type == "Finish")
+		{
+			GoToFinish();
+		}
+	}
+
+	public virtual void ShippingStartCheck()
+	{
+		SoundManager.SE("decide");
+		MapShieldActive(true);
+		// Shipping starts only when the route's gas fits; otherwise a gas alert is shown instead.
+		if (GameModels.user.CheckGas(routeGas))
+		{
+			state = "ShippingStartCheck";
+			GoToEvents(state);
+		}
+		else
+		{
+			mapShippingAlertController.GasError();
+		}
+	}
+
+	public virtual void VehicleNothingEvent(bool flag)
+	{
+		mapMachineAlertController.VehicleError();
+	}
+
+	public virtual void VehicleAllUseingEvent(bool flag)
+	{
+		vehicleAlluseingFlag = true;
+		AnimeUtil.Play(machineBuyButton, "NextButtonAnime");
+	}
+
+	public virtual void TruckStoreOpenEvent(bool flag)
+	{
+		BuyTruckButtonTap();
+	}
+
+	public virtual void BuyTruckButtonTap()
+	{
+		// The store clone has to exist before TruckStore looks up TruckStoreController by name.
+		truckStoreClone.Add();
+		TruckStore();
+		global::CommonGUIController.GasCashSwitch(true);
+	}
+
+	public virtual void TruckStore()
+	{
+		global::UnityEngine.GameObject gameObject = global::UnityEngine.GameObject.Find("TruckStoreController");
+		global::TruckStoreController truckStoreController = gameObject.GetComponent<global::TruckStoreController>();
+		GameModels.vehicle.CallList(new global::CompilerGenerated.qp((global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> data) =>
+		{
+			masterVehicleDict = data as global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle>;
+			truckStoreController.masterVehicleDict = masterVehicleDict;
+			truckStoreController.StartCoroutine_Auto(truckStoreController.Slide());
+		}));
+	}
+
+	public virtual void TruckStoreFormatEvent(bool flag)
+	{
+		global::CommonGUIController.GasCashSwitch(false);
+	}
+
+	public virtual void GarageUpdate(object vehicle)
+	{
+		mapMachineListShippingController.ListFormat();
+		mapMachineListShippingController.Invoke("ListSet", 0f);
+		global::CommonGUIController.GasCashSwitch(false);
+	}
+
+	public virtual void Main()
+	{
+	}
+}

@@ -1,0 +1,689 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityScript.Lang;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+[Serializable]
+public class NewsListController : BaseList
+{
+	private UIListItemContainer item;
+
+	private NewsItemController newsItemController;
+
+	private int startIndex;
+
+	private int notifyCount;
+
+	private int bugDelta;
+
+	private List<UpdateModel.BaseUpdate> notifications;
+
+	private Dictionary<string, Hashtable> giftDict;
+
+	private ArrayList arrGas;
+
+	private List<NewsItemController> newsItemControllerList;
+
+	private UIListItemContainer moreButton;
+
+	private Hashtable itemData;
+
+	public NewsListController()
+	{
+	}
+
+	/**
+	 * Getting Gift Dict and Arr Gas From Server
+	 */
+	public override void ListSet()
+	{
+		UIManager.instance.LockInput();
+		if (RuntimeServices.EqualityOperator(this.arrGas, null) || RuntimeServices.EqualityOperator(this.giftDict, null))
+		{
+			GameModels.company.CallListGas(new Callback<Hashtable>(delegate(Hashtable gasData)
+			{
+				arrGas = gasData["items"] as ArrayList;
+				GameModels.gift.CallInbox(new Callback<Dictionary<string, Hashtable>>(delegate(Dictionary<string, Hashtable> _giftDict)
+				{
+					giftDict = _giftDict;
+					SetItems();
+				}));
+			}));
+			return;
+		}
+		SetItems();
+	}
+
+	public override void SetItems()
+	{
+		LogUtil.LogA("Start Index", startIndex);
+		int num;
+		// Index one past the last notification shown in this page: at most ten rows per call.
+		// Example: startIndex 10, notifyCount 25 gives 20; startIndex 20 gives 25.
+		num = default(int);
+		if (checked(startIndex + 10) <= notifyCount)
+		{
+			num = checked(startIndex + 10);
+		}
+		else
+		{
+			num = notifyCount;
+		}
+		LogUtil.LogA("GameModels.user.Notifications count", GameModels.user.Notifications().Count);
+		LogUtil.LogA("notifications", notifications.Count);
+		int num2 = startIndex;
+		for (; num2 < num; num2 = checked(num2 + 1))
+		{
+			int index = 0;
+			// On the first page rows are appended at the end; on later pages the "more" row is
+			// already last, so new rows go in just before it.
+			if (startIndex == 0)
+			{
+				index = this.ListCount();
+			}
+			else
+			{
+				index = checked(this.ListCount() - 1);
+			}
+			UpdateModel.BaseUpdate baseUpdate = notifications[num2];
+			UpdateModel.Type type = baseUpdate.type;
+			Hashtable raw = baseUpdate.raw;
+			Hashtable hashtable = null;
+			string value = null;
+			int num3;
+			num3 = default(int);
+			LogUtil.LogA("type", type);
+			UpdateModel.Type type2 = type;
+			if (type2 != UpdateModel.Type.GAS_ADDED)
+			{
+				switch (type2)
+				{
+				case UpdateModel.Type.ARRIVE:
+					break;
+				case UpdateModel.Type.CHEER:
+					break;
+				case UpdateModel.Type.OWN_CHEER:
+					break;
+				default:
+					switch (type2)
+					{
+					case UpdateModel.Type.RELAY_OFFER:
+					{
+						LogUtil.LogA("RELAY_OFFER", string.Empty);
+						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+						object obj3 = raw["offer_id"];
+						if (!(obj3 is string))
+						{
+							obj3 = RuntimeServices.Coerce(obj3, typeof(string));
+						}
+						value = (string)obj3;
+						object obj4 = raw["user"];
+						if (!(obj4 is Hashtable))
+						{
+							obj4 = RuntimeServices.Coerce(obj4, typeof(Hashtable));
+						}
+						hashtable = (Hashtable)obj4;
+						this.itemData = new Hashtable
+						{
+							{ "id", value },
+							{ "type", type },
+							{ "giftBackActiveFlag", false },
+							{ "iconIndex", 5 },
+							{
+								"title",
+								RuntimeServices.op_Addition("[#333333]", WordManager.W76[GameModels.user.Language()])
+							},
+							{ "userId", hashtable["id"] },
+							{ "name", hashtable["name"] },
+							{ "image", hashtable["image"] },
+							{ "rejectButtonActiveFlag", false }
+						};
+						this.newsItemController.ItemSet(itemData, baseUpdate);
+						break;
+					}
+					case UpdateModel.Type.RELAY_ACCEPTED:
+					{
+						LogUtil.LogA("RELAY_ACCEPTED", string.Empty);
+						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+						object obj5 = raw["offer_id"];
+						if (!(obj5 is string))
+						{
+							obj5 = RuntimeServices.Coerce(obj5, typeof(string));
+						}
+						value = (string)obj5;
+						object obj6 = raw["user"];
+						if (!(obj6 is Hashtable))
+						{
+							obj6 = RuntimeServices.Coerce(obj6, typeof(Hashtable));
+						}
+						hashtable = (Hashtable)obj6;
+						this.itemData = new Hashtable
+						{
+							{ "id", value },
+							{ "type", type },
+							{ "giftBackActiveFlag", false },
+							{ "iconIndex", 8 },
+							{
+								"title",
+								RuntimeServices.op_Addition("[#333333]", WordManager.W77[GameModels.user.Language()])
+							},
+							{ "userId", hashtable["id"] },
+							{ "name", hashtable["name"] },
+							{ "image", hashtable["image"] },
+							{ "rejectButtonActiveFlag", false }
+						};
+						this.newsItemController.ItemSet(itemData, baseUpdate);
+						break;
+					}
+					default:
+						if (type2 == UpdateModel.Type.CASH_ABOUT_TO_EXPIRE)
+						{
+							break;
+						}
+						if (type2 == UpdateModel.Type.GIFT_OFFER)
+						{
+							LogUtil.LogA("GIFT_OFFER", string.Empty);
+							object obj7 = raw["offer_id"];
+							if (!(obj7 is string))
+							{
+								obj7 = RuntimeServices.Coerce(obj7, typeof(string));
+							}
+							value = (string)obj7;
+							object obj8 = raw["user"];
+							if (!(obj8 is Hashtable))
+							{
+								obj8 = RuntimeServices.Coerce(obj8, typeof(Hashtable));
+							}
+							hashtable = (Hashtable)obj8;
+							// A gift notice whose offer is no longer in the inbox gets no row; it
+							// is dropped from the user's notifications and the visible count
+							// shrinks by one.
+							if (!this.giftDict.ContainsKey(value))
+							{
+								GameModels.user.RemoveNotification(baseUpdate);
+								this.notifyCount = checked(this.notifyCount - 1);
+								// bugDelta counts rows skipped in this pass, because the loop
+								// bound was fixed before notifyCount was lowered; the "more" and
+								// scroll checks add it back to compare against the original list
+								// positions.
+								this.bugDelta = checked(this.bugDelta + 1);
+								LogUtil.LogA("GIFT_OFFER Missing key", value);
+								NewsController.Instance().countText.Text = this.notifyCount.ToString();
+								// Skipping to the next notification also skips the controller
+								// wiring below, which would otherwise act on the previous row's
+								// controller and itemData.
+								continue;
+							}
+							else
+							{
+								Hashtable hashtable2 = this.giftDict[value];
+								object obj9 = hashtable2["user"];
+								if (!(obj9 is Hashtable))
+								{
+									obj9 = RuntimeServices.Coerce(obj9, typeof(Hashtable));
+								}
+								hashtable = (Hashtable)obj9;
+								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", value));
+								UnityEngine.Debug.Log(hashtable2["type"]);
+								UnityEngine.Debug.Log(hashtable2["decoration_id"]);
+								UnityEngine.Debug.Log(hashtable2["id"]);
+								UnityEngine.Debug.Log(hashtable2["gift_id"]);
+								UnityEngine.Debug.Log(hashtable2["offered_at"]);
+								UnityEngine.Debug.Log(hashtable2["name"]);
+								UnityEngine.Debug.Log(hashtable["id"]);
+								UnityEngine.Debug.Log(hashtable["name"]);
+								UnityEngine.Debug.Log(hashtable["image"]);
+								object obj10 = hashtable2["type"];
+								if (RuntimeServices.EqualityOperator(obj10, "decoration"))
+								{
+									LogUtil.LogA("decoration", string.Empty);
+									this.itemData = new Hashtable
+									{
+										{ "id", value },
+										{ "type", type },
+										{ "giftBackActiveFlag", true },
+										{ "iconIndex", -1 },
+										{
+											"title",
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+										},
+										{ "userId", hashtable["id"] },
+										{ "name", hashtable["name"] },
+										{ "image", hashtable["image"] },
+										{ "rejectButtonActiveFlag", true },
+										{ "decoration_id", hashtable2["decoration_id"] }
+									};
+									this.newsItemController.ItemSet(itemData, baseUpdate);
+								}
+								else if (RuntimeServices.EqualityOperator(obj10, "gas"))
+								{
+									LogUtil.LogA("gas", string.Empty);
+									// The gas icon is the 1-based position of the matching gas
+									// amount in arrGas; if no entry matches it stays 1. Example:
+									// amount equal to the third entry gives icon 3.
+									int num4 = 1;
+									int num5 = RuntimeServices.UnboxInt32(hashtable2["gas"]);
+									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
+									{
+										object obj11 = arrGas[i];
+										if (!(obj11 is Hashtable))
+										{
+											obj11 = RuntimeServices.Coerce(obj11, typeof(Hashtable));
+										}
+										Hashtable hashtable3 = (Hashtable)obj11;
+										if (RuntimeServices.EqualityOperator(num5, hashtable3["gas"]))
+										{
+											num4 = checked(i + 1);
+											break;
+										}
+									}
+									this.itemData = new Hashtable
+									{
+										{ "id", value },
+										{ "type", type },
+										{ "giftBackActiveFlag", true },
+										{ "iconIndex", num4 },
+										{
+											"title",
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+										},
+										{ "userId", hashtable["id"] },
+										{ "name", hashtable["name"] },
+										{ "image", hashtable["image"] },
+										{ "rejectButtonActiveFlag", true }
+									};
+									this.newsItemController.ItemSet(itemData, baseUpdate);
+								}
+								else if (RuntimeServices.EqualityOperator(obj10, "help_ticket"))
+								{
+									LogUtil.LogA("help_ticket", string.Empty);
+									this.itemData = new Hashtable
+									{
+										{ "id", value },
+										{ "type", type },
+										{ "giftBackActiveFlag", true },
+										{ "iconIndex", 0 },
+										{
+											"title",
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+										},
+										{ "userId", hashtable["id"] },
+										{ "name", hashtable["name"] },
+										{ "image", hashtable["image"] },
+										{ "rejectButtonActiveFlag", true }
+									};
+									this.newsItemController.ItemSet(itemData, baseUpdate);
+								}
+							}
+						}
+						else
+						{
+							if (type2 == UpdateModel.Type.GIFT_REFUNDED)
+							{
+								// Refunded coins are credited to the user right here and the
+								// notice is removed, so it never shows as a row.
+								int num6 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+								LogUtil.LogA("refunded_coin", num6);
+								int num7 = GameModels.user.Coin();
+								GameModels.user.Coin(checked(num7 + num6));
+								GameModels.user.RemoveNotification(baseUpdate);
+								this.notifyCount = checked(this.notifyCount - 1);
+								this.bugDelta = checked(this.bugDelta + 1);
+								NewsController.Instance().countText.Text = this.notifyCount.ToString();
+								continue;
+							}
+							if (type2 == UpdateModel.Type.PARTNER_OFFER)
+							{
+								LogUtil.LogA("PARTNER_OFFER", string.Empty);
+								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+								object obj12 = raw["offer_id"];
+								if (!(obj12 is string))
+								{
+									obj12 = RuntimeServices.Coerce(obj12, typeof(string));
+								}
+								value = (string)obj12;
+								object obj13 = raw["user"];
+								if (!(obj13 is Hashtable))
+								{
+									obj13 = RuntimeServices.Coerce(obj13, typeof(Hashtable));
+								}
+								hashtable = (Hashtable)obj13;
+								this.itemData = new Hashtable
+								{
+									{ "id", value },
+									{ "type", type },
+									{ "giftBackActiveFlag", false },
+									{ "iconIndex", 4 },
+									{
+										"title",
+										RuntimeServices.op_Addition("[#333333]", WordManager.W80[GameModels.user.Language()])
+									},
+									{ "userId", hashtable["id"] },
+									{ "name", hashtable["name"] },
+									{ "image", hashtable["image"] },
+									{ "rejectButtonActiveFlag", true }
+								};
+								this.newsItemController.ItemSet(itemData, baseUpdate);
+							}
+							else if (type2 == UpdateModel.Type.PARTNER_ACCEPTED)
+							{
+								LogUtil.LogA("PARTNER_ACCEPTED", string.Empty);
+								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+								object obj14 = raw["offer_id"];
+								if (!(obj14 is string))
+								{
+									obj14 = RuntimeServices.Coerce(obj14, typeof(string));
+								}
+								value = (string)obj14;
+								object obj15 = raw["user"];
+								if (!(obj15 is Hashtable))
+								{
+									obj15 = RuntimeServices.Coerce(obj15, typeof(Hashtable));
+								}
+								hashtable = (Hashtable)obj15;
+								this.itemData = new Hashtable
+								{
+									{ "id", value },
+									{ "type", type },
+									{ "giftBackActiveFlag", false },
+									{ "iconIndex", 7 },
+									{
+										"title",
+										RuntimeServices.op_Addition("[#333333]", WordManager.W81[GameModels.user.Language()])
+									},
+									{ "userId", hashtable["id"] },
+									{ "name", hashtable["name"] },
+									{ "image", hashtable["image"] },
+									{ "rejectButtonActiveFlag", false }
+								};
+								this.newsItemController.ItemSet(itemData, baseUpdate);
+							}
+							else
+							{
+								if (type2 == UpdateModel.Type.TITLE)
+								{
+									break;
+								}
+								if (type2 == UpdateModel.Type.NATIVE_PURCHASE_COMPLETED)
+								{
+									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									UnityEngine.Debug.Log(type);
+									UnityEngine.Debug.Log(num3);
+									this.itemData = new Hashtable
+									{
+										{ "id", string.Empty },
+										{ "type", type },
+										{ "giftBackActiveFlag", false },
+										{ "iconIndex", 10 },
+										{
+											"title",
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processing '", FormatterUtil.comma(num3)), " Cash' purchase.")
+										},
+										{ "name", string.Empty },
+										{ "image", string.Empty },
+										{ "rejectButtonActiveFlag", false }
+									};
+									this.newsItemController.ItemSet(itemData, baseUpdate);
+								}
+								else if (type2 == UpdateModel.Type.NATIVE_CASH_ADDED)
+								{
+									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
+									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
+									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									UnityEngine.Debug.Log(type);
+									UnityEngine.Debug.Log(num3);
+									this.itemData = new Hashtable
+									{
+										{ "id", string.Empty },
+										{ "type", type },
+										{ "giftBackActiveFlag", false },
+										{ "iconIndex", 10 },
+										{
+											"title",
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("'", FormatterUtil.comma(num3)), " Cash' purchase completed successfully.")
+										},
+										{ "name", string.Empty },
+										{ "image", string.Empty },
+										{ "rejectButtonActiveFlag", false }
+									};
+									this.newsItemController.ItemSet(itemData, baseUpdate);
+								}
+							}
+						}
+						break;
+					}
+					break;
+				}
+			}
+			// Runs for every processed notification, including types with no case, which reuse the
+			// controller and itemData of the last row built.
+			this.newsItemController.SetNewsListController(this);
+			// Only rows without a reject button join the accept-all list, so OkAll never confirms
+			// an offer that could be declined.
+			if (!RuntimeServices.UnboxBoolean(this.itemData["rejectButtonActiveFlag"]))
+			{
+				newsItemControllerList.Add(newsItemController);
+			}
+		}
+		LogUtil.LogA("news list ok button count", newsItemControllerList.Count);
+		NewsController.Instance().ShowOkAllButton();
+		// The "more" row is created once, on the first page only, and only when more than ten
+		// notifications exist.
+		if (notifyCount > 10 && this.moreButton == null && startIndex == 0)
+		{
+			this.moreButton = (UIListItemContainer)this.list.CreateItem(listItem);
+			this.newsItemController = (NewsItemController)this.moreButton.transform.Find("NewsItemController").GetComponent("NewsItemController");
+			this.newsItemController.SetMoreButton(this);
+		}
+		// Once the loop has reached the end of the original list (current count plus skipped
+		// rows), the "more" row is removed.
+		if (num2 >= checked(notifyCount + bugDelta))
+		{
+			LogUtil.LogA("Remove More Button", string.Empty);
+			if ((bool)this.moreButton)
+			{
+				this.ListRemoveItem(this.moreButton);
+				this.moreButton = null;
+			}
+		}
+		// On later pages the list scrolls back to a few rows above the newly added ones, shifted
+		// by the rows skipped.
+		if (startIndex > checked(2 + bugDelta))
+		{
+			this.list.ScrollToItem(checked(startIndex - (2 + bugDelta)), 0f);
+		}
+		else if (startIndex == 0)
+		{
+			this.list.ScrollToItem(0, 0f);
+		}
+		// The next call continues from where this loop stopped.
+		startIndex = num2;
+		UIManager.instance.UnlockInput();
+	}
+
+	/// <summary>
+	/// Clears the cached gas list and gift inbox so ClearUnnecessary reloads both, and snapshots
+	/// the user's notifications as the list to page through.
+	/// </summary>
+	public override void ResetStartIndex()
+	{
+		bugDelta = 0;
+		startIndex = 0;
+		giftDict = null;
+		arrGas = null;
+		moreButton = null;
+		newsItemControllerList = new List<NewsItemController>();
+		notifications = new List<UpdateModel.BaseUpdate>(GameModels.user.Notifications());
+		notifyCount = notifications.Count;
+		this.ClearUnnecessary();
+	}
+
+	/// <summary>
+	/// Fetches gas items and then the gift inbox, removes gift notices whose offer is gone and all
+	/// refund notices, and adds a notice for each inbox gift that lacks one. It then rebuilds the
+	/// snapshot and the list.
+	/// </summary>
+	public override void ClearUnnecessary()
+	{
+		GameModels.company.CallListGas(new Callback<Hashtable>(delegate(Hashtable gasData)
+		{
+			arrGas = gasData["items"] as ArrayList;
+			GameModels.gift.CallInbox(new Callback<Dictionary<string, Hashtable>>(delegate(Dictionary<string, Hashtable> _giftDict)
+			{
+				giftDict = _giftDict;
+				float time2 = Time.time;
+				List<string> list = new List<string>();
+				// Only the first notifyCount entries of the snapshot are checked. Removals change
+				// the user's live list, not this snapshot.
+				for (int m = 0; m < notifyCount; m = checked(m + 1))
+				{
+					UpdateModel.BaseUpdate baseUpdate = notifications[m];
+					UpdateModel.Type type = baseUpdate.type;
+					Hashtable raw = baseUpdate.raw;
+					string key = null;
+					switch (type)
+					{
+					case UpdateModel.Type.GIFT_OFFER:
+					{
+						object obj = raw["offer_id"];
+						if (!(obj is string))
+						{
+							obj = RuntimeServices.Coerce(obj, typeof(string));
+						}
+						key = (string)obj;
+						if (!this.giftDict.ContainsKey(key))
+						{
+							GameModels.user.RemoveNotification(baseUpdate);
+							LogUtil.LogA("GIFT_OFFER Missing key", key);
+						}
+						else
+						{
+							list.Add(key);
+						}
+						break;
+					}
+					case UpdateModel.Type.GIFT_REFUNDED:
+					{
+						int num2 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+						LogUtil.LogA("Refunded_Coin", num2);
+						// Refund notices are only removed here and no coins are added; the credit
+						// happens in SetItems, which will not see them once they are removed.
+						GameModels.user.RemoveNotification(baseUpdate);
+						break;
+					}
+					default:
+						continue;
+					}
+				}
+				foreach (KeyValuePair<string, Hashtable> keyValuePair in giftDict)
+				{
+					object obj2 = keyValuePair.Value["id"];
+					if (!(obj2 is string))
+					{
+						obj2 = RuntimeServices.Coerce(obj2, typeof(string));
+					}
+					string text2 = (string)obj2;
+					// Inbox gifts with no matching notice get a new gift_offer notice built from
+					// the inbox entry. It is added only if its show mode is NEWS.
+					if (!list.Contains(text2))
+					{
+						Hashtable hashtable2 = new Hashtable();
+						hashtable2.Add("type", "gift_offer");
+						hashtable2.Add("offer_id", keyValuePair.Value["id"]);
+						hashtable2.Add("user", keyValuePair.Value["user"]);
+						hashtable2.Add("time", keyValuePair.Value["offered_at"]);
+						UpdateModel.BaseUpdate baseUpdate2 = UpdateModel.Create(hashtable2);
+						if (baseUpdate2.showMode == UpdateModel.ShowMode.NEWS)
+						{
+							GameModels.user.AddNotification(baseUpdate2);
+							LogUtil.LogA("news came", string.Empty);
+						}
+						else
+						{
+							UnityEngine.Debug.Log("bugs");
+						}
+					}
+				}
+				list = null;
+				LogUtil.LogA("time clear gift & refund", Time.time - time2);
+				// The snapshot and count are taken again after the removals and additions, so
+				// paging follows the updated notifications.
+				notifications = new List<UpdateModel.BaseUpdate>(GameModels.user.Notifications());
+				notifyCount = notifications.Count;
+				NewsController.Instance().countText.Text = notifyCount.ToString();
+				NewsController.Instance().SetNotOkAllButtonTapFlag();
+				// The base setup runs before ListSet. Both caches are filled by now, so ListSet
+				// goes straight to SetItems with no second fetch.
+				base.ListSet();
+				this.ListSet();
+			}));
+		}));
+	}
+
+	/// <summary>
+	/// Taps OK on every collected row and then empties the collection, so HaveOkButton returns
+	/// false until new rows are added.
+	/// </summary>
+	public override void OkAll()
+	{
+		SoundManager.SE("select");
+		NewsItemController newsItemController;
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(this.newsItemControllerList);
+		while (enumerator.MoveNext())
+		{
+			object current = enumerator.Current;
+			if (!(current is NewsItemController))
+			{
+				current = RuntimeServices.Coerce(current, typeof(NewsItemController));
+			}
+			newsItemController = (NewsItemController)current;
+			newsItemController.OkButtonTap();
+			UnityRuntimeServices.Update(enumerator, newsItemController);
+		}
+		this.newsItemControllerList.Clear();
+	}
+
+	public override List<NewsItemController> NewsItemControllerList()
+	{
+		return newsItemControllerList;
+	}
+
+	public override bool HaveOkButton()
+	{
+		return newsItemControllerList.Count > 0;
+	}
+
+	public override void Main()
+	{
+	}
+
+	/// <summary>
+	/// Wraps a typed delegate so the model calls can invoke it through Boo's callable interface;
+	/// only the first argument is passed, cast to T.
+	/// </summary>
+	private sealed class Callback<T> : Boo.Lang.ICallable
+	{
+		private readonly Action<T> action;
+
+		public Callback(Action<T> action)
+		{
+			this.action = action;
+		}
+
+		public object Call(object[] args)
+		{
+			action((T)args[0]);
+			return null;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RouteInfoController : MonoBehaviour {
+	
+	// Use this for initialization
+	public virtual void Start () {
+	}
+}
