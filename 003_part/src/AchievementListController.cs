@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TitleModel;
-using UserModel;
+using static TitleModel;
+using static UserModel;
 
 [System.Serializable]
 public class AchievementListController : BaseList {

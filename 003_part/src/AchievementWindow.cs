@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using TitleModel;
+using static TitleModel;
 
 [System.Serializable]
 public class AchievementWindow : MonoBehaviour {

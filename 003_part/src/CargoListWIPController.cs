@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Hash = Boo.Lang.Hash;
 using UnityEngine;
 using UnityScript.Lang;
-using ShippingModel;
+using static ShippingModel;
 
 [Serializable]
 public class CargoListWIPController : BaseList

@@ -3,7 +3,7 @@ using System.Collections;
 using Boo.Lang;
 using UnityEngine;
 using UnityScript.Lang;
-using ShippingModel;
+using static ShippingModel;
 
 [Serializable]
 public class DetailCheerItemController : MonoBehaviour

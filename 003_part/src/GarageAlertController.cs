@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-using VehicleModel;
+using static VehicleModel;
 
 [System.Serializable]
 public class GarageAlertController : MonoBehaviour {

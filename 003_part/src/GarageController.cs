@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using VehicleModel;
+using static VehicleModel;
 
 [System.Serializable]
 public class GarageController : MonoBehaviour {

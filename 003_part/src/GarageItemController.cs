@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using VehicleModel;
+using static VehicleModel;
 
 [System.Serializable]
 public class GarageItemController : MonoBehaviour {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using VehicleModel;
+using static VehicleModel;
 
 [System.Serializable]
 public class GarageListController : BaseList {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using VehicleModel;
-using UserModel;
+using static VehicleModel;
+using static UserModel;
 
 [System.Serializable]
 public class GarageWindowController : MonoBehaviour {

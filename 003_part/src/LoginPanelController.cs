@@ -39,7 +39,7 @@ public class @LoginPanelController : MonoBehaviour
 		if (@TextVaridateUtil.IsMailAddress (@email.Text)) {
 			// The reset request is sent only for a well-formed address; any failed status is shown
 			// as an unregistered e-mail.
-			@GameModels.user_setting.CallRestPassword (@email.Text, new HashtableCallback ((Hashtable data) =>  {
+			@GameModels.user_setting.CallRestPassword (@email.Text, new HashtableCallable ((Hashtable data) =>  {
 			if (@ServerModel.CheckStatus (data)) {
 				@loginPanelManager.BringIn ("reset_complete_panel");
 			} else {
@@ -58,7 +58,7 @@ public class @LoginPanelController : MonoBehaviour
 		// The server receives a hash built from nickname and password, so both fields must match
 		// what was used at registration.
 		String @hashed = @GameServer.MakeHashedPassword (@gameName.Text, @password.Text);
-		@GameModels.auth.CallLogin (@gameName.Text, @hashed, new HashtableCallback ((Hashtable data) => {
+		@GameModels.auth.CallLogin (@gameName.Text, @hashed, new HashtableCallable ((Hashtable data) => {
 			if (@ServerModel.CheckStatus (data)) {
 				@topPanelManager.BringIn ("TopPanel");
 				@loginSceneController.ActiveButtons (false);

@@ -98,7 +98,7 @@ public class LoginSceneController : MonoBehaviour
 
 	public virtual void Login (string login, string password)
 	{
-		GameModels.auth.CallLogin (login, password, new HashtableCallback ((Hashtable data) =>  {
+		GameModels.auth.CallLogin (login, password, new HashtableCallable ((Hashtable data) =>  {
 			this.onLoginResult (data);
 		}));
 	}
@@ -149,7 +149,7 @@ public class LoginSceneController : MonoBehaviour
 		version_model.CheckMasterDataCache ();
 		// If the socket server check fails, the whole init is started again, which raises
 		// socketReady again.
-		version_model.CallWhichSocketServer (new BoolCallback ((bool is_ok) =>  {
+		version_model.CallWhichSocketServer (new CallableAction<bool> ((bool is_ok) =>  {
 			if (is_ok) {
 				if (this.autoLogin && AuthModel.IsLogin ()) {
 					this.Login ();
@@ -190,7 +190,7 @@ public class LoginSceneController : MonoBehaviour
 			}
 			
 			VersionModel version_model = new VersionModel ();
-			version_model.CallLatest (new StringCallback ((string version) =>  {
+			version_model.CallLatest (new CallableAction<string> ((string version) =>  {
 				Debug.Log ("local v:" + GameModels.api_version + " api v:" + version);
 				// Same version, patch update or waiting for acceptance let the user in; every
 				// other status blocks play with the store prompt.
@@ -218,7 +218,7 @@ public class LoginSceneController : MonoBehaviour
 		// The game data calls run one after another, each started from the previous callback; the
 		// scene moves on only after the last one returns. A request whose callback never fires
 		// stops the chain and the game stays on this screen.
-		GameModels.spot.CallList (new HashtableCallback ((Hashtable data) =>  GameModels.init.CallInit (new HashtableCallback ((Hashtable data2) => GameModels.title.CallList (new HashtableCallback ((Hashtable a) => GameModels.relay.CallClaimable (new HashtableCallback ((Hashtable data3) => GameModels.quest.CallActive (new ActiveQuestListCallback ((System.Collections.Generic.List<QuestModel.ActiveQuest> quests) => GameModels.cargo.CallAvailable(new CargoDictionaryCallback((System.Collections.Generic.Dictionary<int, CargoModel.Cargo> cargos) => GameModels.decoration.CallList (new ObjectCallback ((object val) =>  {
+		GameModels.spot.CallList (new HashtableCallable ((Hashtable data) =>  GameModels.init.CallInit (new HashtableCallable ((Hashtable data2) => GameModels.title.CallList (new HashtableCallable ((Hashtable a) => GameModels.relay.CallClaimable (new HashtableCallable ((Hashtable data3) => GameModels.quest.CallActive (new ActiveQuestsCallable ((System.Collections.Generic.List<QuestModel.ActiveQuest> quests) => GameModels.cargo.CallAvailable(new CallableAction<System.Collections.Generic.Dictionary<int, CargoModel.Cargo>>((System.Collections.Generic.Dictionary<int, CargoModel.Cargo> cargos) => GameModels.decoration.CallList (new CallableAction<object> ((object val) =>  {
 									if (this.autoLogin) {
 										this.GotoMapScene ();
 									} else {

@@ -2,14 +2,13 @@ using System;
 using System.Security;
 using UnityEngine;
 
-[System.Serializable]
-public abstract class MapBaseController:MonoBehaviour {
-	public abstract void onSocketReady( object data );
+public abstract partial class MapBaseController:MonoBehaviour {
+	public virtual void onSocketReady( object data ) { }
 	// Use this for initialization
-	public abstract void Start ();
-	public abstract void OnGUI ();
-	public abstract void drawSelectArea();
-	public abstract void drawSelectLevel();
-	public abstract void drawCheck();
-	public abstract void Main ();
+	public virtual void Start () { }
+	public virtual void OnGUI () { }
+	public virtual void drawSelectArea() { }
+	public virtual void drawSelectLevel() { }
+	public virtual void drawCheck() { }
+	public virtual void Main () { }
 }

@@ -2,9 +2,10 @@ using UnityEngine;
 using Master;
 
 [System.Serializable]
-public class MapBaseController : MonoBehaviour
+public partial class MapBaseController : MonoBehaviour
 {
     public AreaDataModel areaData;
+    public MapObjIconFactory iconFactory;
 
     public virtual void Awake()
     {

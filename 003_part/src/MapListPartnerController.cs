@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityScript.Lang;
-using QuestModel;
-using PartnerModel;
+using static QuestModel;
+using static PartnerModel;
 
 [Serializable]
 public class MapListPartnerController : BaseList

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Boo.Lang;
 using UnityEngine;
 using UnityScript.Lang;
-using PartnerModel;
+using static PartnerModel;
 
 [Serializable]
 public class MapListPartnerItemController : MonoBehaviour

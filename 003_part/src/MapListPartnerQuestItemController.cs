@@ -3,8 +3,8 @@ using System.Collections;
 
 using Boo.Lang.Runtime;
 
-using RelayModel;
-using QuestModel;
+using static RelayModel;
+using static QuestModel;
 
 using UnityRuntimeServices = UnityScript.Lang.UnityRuntimeServices;
 

@@ -3,8 +3,8 @@ using System.Collections;
 
 using Boo.Lang.Runtime;
 
-using ShippingModel;
-using QuestModel;
+using static ShippingModel;
+using static QuestModel;
 
 using UnityRuntimeServices = UnityScript.Lang.UnityRuntimeServices;
 

@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityScript.Lang;
-using QuestModel;
-using PartnerModel;
-using RelayModel;
-using ShippingModel;
+using static QuestModel;
+using static PartnerModel;
+using static RelayModel;
+using static ShippingModel;
 
 [Serializable]
 public class MapListResultsController : BaseList

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityScript.Lang;
-using ShippingModel;
+using static ShippingModel;
 
 [Serializable]
 public class MapListTransportingController : BaseList

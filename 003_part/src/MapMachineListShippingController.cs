@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using VehicleModel;
+using static VehicleModel;
 
 /// <summary>
 /// Vehicle picker list. Free vehicles are listed first, then busy ones; the row nearest the scroll

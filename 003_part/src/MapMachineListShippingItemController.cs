@@ -2,7 +2,7 @@ using System;
 
 using UnityRuntimeServices = UnityScript.Lang.UnityRuntimeServices;
 
-using VehicleModel;
+using static VehicleModel;
 using Boo.Lang;
 
 /// <summary>

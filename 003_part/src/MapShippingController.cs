@@ -430,7 +430,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		// Instantiates a new copy from the prefab on each call; GoToEnd is passed in and runs when
 		// the animation finishes.
 		global::ShippingAnimationController shippingAnimationController = (global::ShippingAnimationController)global::UnityEngine.Object.Instantiate(this.shippingAnimationController, global::UnityEngine.Vector3.zero, global::UnityEngine.Quaternion.identity);
-		shippingAnimationController.SetDelegate(new global::CompilerGenerated.qd(this.GoToEnd), vehicleItem.master_id);
+		shippingAnimationController.SetDelegate(new global::CallableAction(this.GoToEnd), vehicleItem.master_id);
 	}
 
 	public virtual void GoToEnd()
@@ -643,7 +643,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				if (count > 0)
 				{
 					MapGlobalController.CheckOnline((global::System.Collections.Generic.List<global::PartnerModel.Partner>)(object)partners);
-					partners.Sort(global::CompilerGenerated.ra.Adapt(new global::CompilerGenerated.qz(global::MapGlobalController.alphabetical)));
+					partners.Sort(global::MapGlobalController.alphabetical);
 					mapListPartnerController.StartCoroutine_Auto(mapListPartnerController.ListSet(quest, partners));
 				}
 				else
@@ -754,7 +754,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			return;
 		}
 		SoundManager.SE("decide");
-		GameModels.relay.CallOffer(quest.id, partnerIDList, new global::CompilerGenerated.qa(delegate(global::System.Collections.Hashtable data)
+		GameModels.relay.CallOffer(quest.id, partnerIDList, new global::HashtableCallable(delegate(global::System.Collections.Hashtable data)
 		{
 			state = "SendTicket";
 			// Refreshes the ticket count from the server reply instead of decrementing it locally.
@@ -846,7 +846,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		global::UnityEngine.GameObject gameObject = global::UnityEngine.GameObject.Find("TruckStoreController");
 		global::TruckStoreController truckStoreController = gameObject.GetComponent<global::TruckStoreController>();
-		GameModels.vehicle.CallList(new global::CompilerGenerated.qp((global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> data) =>
+		GameModels.vehicle.CallList(new global::CallableAction<global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle>>((global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> data) =>
 		{
 			masterVehicleDict = data as global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle>;
 			truckStoreController.masterVehicleDict = masterVehicleDict;

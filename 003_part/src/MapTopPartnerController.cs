@@ -47,7 +47,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		// A current partner gets the gift button, and only when the server says a gift can be sent
 		// now; anyone else gets the add-partner button.
 		if ( GameModels.partner_user.IsPartner() )
-			GameModels.partner.CallCanSendGift(GameModels.partner_user.UserId(), new qb(delegate(bool can_send) {
+			GameModels.partner.CallCanSendGift(GameModels.partner_user.UserId(), new CallableAction<bool>(delegate(bool can_send) {
 				if(can_send) AnimeUtil.Play(sendGiftButton, "NextButtonAnime");;
 			}));
 		else AnimeUtil.Play(addPartnerButton, "NextButtonAnime");
@@ -85,7 +85,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		}
 	
 	public virtual void FindAndOffer () {
-		GameModels.partner.CallOffer(GameModels.partner_user.UserId(), new qa(delegate(System.Collections.Hashtable data_offer) {
+		GameModels.partner.CallOffer(GameModels.partner_user.UserId(), new HashtableCallable(delegate(System.Collections.Hashtable data_offer) {
 			// Any status other than "ok" is dropped without a message and the button stays.
 			if ( System.Object.Equals(data_offer["status"], "ok") ) {
 				LogUtil.LogA("Add sucessful", string.Empty);
@@ -120,7 +120,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		if ( GameModels.partner_user == null ) return; 
 		// Stops quietly when the text fields are not set.
 		if( !(partnerNameText) ) return;
-		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new qt(
+		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new CallableAction<PartnerModel.Partner>(
 		delegate(PartnerModel.Partner partner) {
 			string name = partner.name;
 			int level = partner.level;

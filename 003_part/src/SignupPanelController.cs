@@ -62,7 +62,7 @@ public class @SignupPanelController : MonoBehaviour
 	protected virtual void signup ()
 	{
 		String @hashed = @GameServer.MakeHashedPassword (@gameName.Text, @password.Text);
-		@GameModels.user_setting.CallRegister (@gameName.Text, @hashed, @email.Text, new HashtableCallback ((Hashtable data) =>  {
+		@GameModels.user_setting.CallRegister (@gameName.Text, @hashed, @email.Text, new HashtableCallable ((Hashtable data) =>  {
 			if (@ServerModel.CheckStatus (data)) {
 				// After a successful registration the same nickname and password are used for a
 				// normal login.
@@ -94,7 +94,7 @@ public class @SignupPanelController : MonoBehaviour
 	protected virtual void Login ()
 	{
 		String @hashed = @GameServer.MakeHashedPassword (@gameName.Text, @password.Text);
-		@GameModels.auth.CallLogin (@gameName.Text, @hashed, new HashtableCallback ((Hashtable data) => {
+		@GameModels.auth.CallLogin (@gameName.Text, @hashed, new HashtableCallable ((Hashtable data) => {
 			if (@ServerModel.CheckStatus (data)) {
 				@topPanelManager.BringIn ("TopPanel");
 				@loginSceneController.ActiveButtons (false);
@@ -117,7 +117,7 @@ public class @SignupPanelController : MonoBehaviour
 				new Vector3 (0, 0, -100), Quaternion.identity) as OpeningController;
 		// The animation calls OnAnimationFinish when it ends; that call is the only place input is
 		// unlocked again.
-		opening.SetDelegate (this, new VoidCallback (this.OnAnimationFinish));
+		opening.SetDelegate (this, new CallableAction (this.OnAnimationFinish));
 		opening.transform.parent = this.transform;
 		//Disable touch-screen
 		UIManager.instance.LockInput ();

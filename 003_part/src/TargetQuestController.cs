@@ -2,7 +2,7 @@ using System;
 
 using Boo.Lang.Runtime;
 
-using QuestModel;
+using static QuestModel;
 
 using UnityRuntimeServices = UnityScript.Lang.UnityRuntimeServices;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using UpdateModel;
+using static UpdateModel;
 
 public class UIUpdateManager : MonoBehaviour {
 	/// <summary>

@@ -1,0 +1,8 @@
+/// <summary>
+/// Popup kinds asked of PopupFactory.MakePopup.
+/// </summary>
+public enum PopupFactoryType
+{
+	TRANSPORTING,
+	TEAM_FRIEND_TRANSPORTING
+}
