@@ -20,7 +20,7 @@ public class AchievementController : MonoBehaviour
 		GoToAchievement();
 		// Panels are brought in first; titles load 0.3 seconds later, after one frame at least.
 		yield return new WaitForSeconds(0.3f);
-        GameModels.user_setting.CallTitle(titles => achievementListController.ListSet(titles));
+        GameModels.user_setting.CallTitle(new CallableAction<object>(titles => achievementListController.ListSet(titles)));
 
     }
 

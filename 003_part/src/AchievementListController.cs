@@ -16,7 +16,7 @@ public class AchievementListController : BaseList {
 		NUM_PER_PAGE = 9;
 	}
 	
-	public override void ListSet (object myTitles) {
+	public virtual void ListSet (object myTitles) {
 		this.myTitles = myTitles as int[];
 		base.ListSet();
 		UIManager.instance.LockInput();
@@ -52,5 +52,5 @@ public class AchievementListController : BaseList {
 		LogUtil.LogA( "SetUnlock", "ok" );
 	}
 	
-	public override void Main () {}
+	public virtual void Main () {}
 }

@@ -33,5 +33,5 @@ public class ActivityModel : ServerModel
 	}	
 
 
-	public override void Main(){}
+	public virtual void Main(){}
 }

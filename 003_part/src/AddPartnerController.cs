@@ -118,7 +118,7 @@ public class AddPartnerController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 		Facebook.SHARE_MESSAGE = ((string)(WordManager.W89[GameModels.user.Language()]));
-		Facebook.login(delegate(object err)
+		Facebook.login(delegate(string err, object data)
 		{
 			if(RuntimeServices.EqualityOperator(err, null))
 			{
@@ -156,7 +156,7 @@ public class AddPartnerController : MonoBehaviour
 	{
 		if(GameCenter.isAvailable())
 		{
-			GameCenter.login(delegate()
+			GameCenter.login(delegate(string err, object data)
 			{
 				GameCenter.showFriends(delegate(string error, string message)
 				{
@@ -205,7 +205,7 @@ public class AddPartnerController : MonoBehaviour
 	{
 		// Find resolves the typed text to a user, and the offer is sent with the ID the server
 		// returns, not with the typed text.
-		GameModels.partner.CallFind(idInput.Text, delegate(Hashtable data)
+		GameModels.partner.CallFind(idInput.Text, new HashtableCallable(delegate(Hashtable data)
 		{
 			if(RuntimeServices.EqualityOperator(data["status"], "ok"))
 			{
@@ -213,7 +213,7 @@ public class AddPartnerController : MonoBehaviour
 				string id = (string) user["id"];
 				string nickname = (string) user["name"];
 				string imageUrl = (string) user["image"];
-				GameModels.partner.CallOffer(id, delegate(Hashtable data_offer)
+				GameModels.partner.CallOffer(id, new HashtableCallable(delegate(Hashtable data_offer)
 				{
 					if(RuntimeServices.EqualityOperator(data_offer["status"], "ok"))
 					{
@@ -223,13 +223,13 @@ public class AddPartnerController : MonoBehaviour
 					{
 						addPartnerAlertController.Error((string) data_offer["message"]);
 					}
-				});
+				}));
 			}
 			else
 			{
 				addPartnerAlertController.Error((string) data["message"]);
 			}
-		});
+		}));
 	}
 	
 	/// <summary>

@@ -326,6 +326,6 @@ public class AreaDataModel : ModelBase {
 		return null;
 	}
     
-	public override void Main() { }
+	public virtual void Main() { }
 	
 }

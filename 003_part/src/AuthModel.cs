@@ -94,5 +94,5 @@ public class AuthModel : ServerModel
 		});
 	}	
 	
-	public override void Main(){}
+	public virtual void Main(){}
 }

@@ -11,14 +11,14 @@ public class CargoListTransportingController : BaseList
 	private UIListItemContainer item;
 	private DetailCargoItemController detailCargoItemController;
 	
-	public override void ListSet(ShippingModel.Shipping shipping)
+	public virtual void ListSet(ShippingModel.Shipping shipping)
 	{
 		base.ListSet();
 		
 		// Input stays locked until the quest callback has built the list; if the callback never
 		// runs, input stays locked.
 		UIManager.instance.LockInput();
-		ShippingToQuest.GetActiveQuest(shipping, delegate(QuestModel.ActiveQuest activeQuest)
+		ShippingToQuest.GetActiveQuest(shipping, new CallableAction<QuestModel.ActiveQuest>(delegate(QuestModel.ActiveQuest activeQuest)
 		{
 			List<Hashtable> cargoes = new List<Hashtable>();
 			int cnt = checked((int) activeQuest.cargoes_task.Count);
@@ -62,12 +62,12 @@ public class CargoListTransportingController : BaseList
 				detailCargoItemController.ItemSet(cargoes[k] as Hashtable);
 			}
 			UIManager.instance.UnlockInput();
-		});
+		}));
 	}
 	
 	
 	
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 }

@@ -27,7 +27,7 @@ public class CargoListWIPController : BaseList
         UIManager.instance.LockInput();
         ShippingToQuest.GetActiveQuest(
             shipping,
-            delegate(QuestModel.ActiveQuest activeQuest)
+            new CallableAction<QuestModel.ActiveQuest>(delegate(QuestModel.ActiveQuest activeQuest)
             {
                 List<Hashtable> hashtables = new List<Hashtable>();
 
@@ -86,11 +86,11 @@ public class CargoListWIPController : BaseList
 
                 UIManager.instance.UnlockInput();
             }
-        );
+        ));
     }
 
     // オーバーライドしてエラー回避
-    public override void Main()
+    public virtual void Main()
     {
 
     }

@@ -45,7 +45,7 @@ public class CargoModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

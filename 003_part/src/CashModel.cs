@@ -26,7 +26,7 @@ public class CashModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

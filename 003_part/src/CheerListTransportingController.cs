@@ -16,7 +16,7 @@ public class CheerListTransportingController : BaseList
     /// Both indicators start hidden, so nothing shows before ListSet decides between the arrows and
     /// the empty message.
     /// </summary>
-    public override void Awake()
+    public virtual void Awake()
     {
         arrows.gameObject.SetActiveRecursively(false);
         noCheering.gameObject.active = false;
@@ -54,7 +54,7 @@ public class CheerListTransportingController : BaseList
     }
 
     // オーバーライドしてエラー回避
-    public override void Main()
+    public virtual void Main()
     {
 
     }

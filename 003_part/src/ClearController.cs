@@ -23,7 +23,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
     public UnityEngine.Transform vehicleBox;
     UIInteractivePanel clearPanel;
     string type;
-    public override void Start() {
+    public virtual void Start() {
         spotAreaText.Text = (string)WordManager.W35[GameModels.user.Language()];
         specialDecoText.Text = (string)WordManager.W36[GameModels.user.Language()];
         vehicleText.Text = (string)WordManager.W37[GameModels.user.Language()];
@@ -32,20 +32,20 @@ public class ClearController : UnityEngine.MonoBehaviour {
     /// Zero scale marks the popup as hidden; BringIn and Dismiss use the scale to decide what to
     /// do.
     /// </summary>
-    public override void Format() {
+    public virtual void Format() {
         this.clear.transform.localScale = new UnityEngine.Vector3(0, 0, 0);
         foreach (UnityEngine.Transform obj in this.vehicleBox.transform) {
             UnityEngine.Object.Destroy(obj.gameObject);
         }
         FormatPanel();
     }
-    public override void FormatPanel() {
+    public virtual void FormatPanel() {
         clearPanel = this.clear.GetComponent<UIInteractivePanel>();
         chara.PlayAnim("Secretary");
         // Every Open method starts here, so only one sub-panel is ever shown.
         panels.Dismiss();
     }
-    public override void OpenTitle() {
+    public virtual void OpenTitle() {
         SoundManager.SE("popup_get_score");
         FormatPanel();
         var anim = titlePanel.transform.Find("Anime");
@@ -53,7 +53,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
         GoToPanel("Title");
         AnimeUtil.Play(anim.gameObject, "ClearPanelAnime");
     }
-    public override void OpenSpotArea(int spot_id) {
+    public virtual void OpenSpotArea(int spot_id) {
         SoundManager.SE("popup_get_score");
         FormatPanel();
         int stampNo = 0;
@@ -87,7 +87,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
         GoToPanel("SpotArea");
         AnimeUtil.Play(anim.gameObject, "ClearPanelAnime");
     }
-    public override void OpenSpecialDeco(int deco_id) {
+    public virtual void OpenSpecialDeco(int deco_id) {
         SoundManager.SE("popup_get_score");
         FormatPanel();
         var masterSpecialDeco = GameModels.master.special_decos[deco_id];
@@ -102,7 +102,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
         GoToPanel("SpecialDeco");
         AnimeUtil.Play(anim.gameObject, "ClearPanelAnime");
     }
-    public override void OpenLevelUp(int level) {
+    public virtual void OpenLevelUp(int level) {
         SoundManager.SE("popup_get_score");
         FormatPanel();
         // The level text assumes the new level: 5 shows as 4 to 5.
@@ -117,7 +117,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
     /// Unlike the other Open methods, this one skips FormatPanel. It clears the old vehicle sprites
     /// first so only one shows.
     /// </summary>
-    public override void OpenVehicle(int master_id) {
+    public virtual void OpenVehicle(int master_id) {
         SoundManager.SE("popup_get_score");
         foreach (UnityEngine.Transform obj in this.vehicleBox.transform) {
             UnityEngine.Object.Destroy(obj.gameObject);
@@ -129,21 +129,21 @@ public class ClearController : UnityEngine.MonoBehaviour {
         GoToPanel("Vehicle");
         AnimeUtil.Play(anime.gameObject, "ClearPanelAnime");
     }
-    public override void GoToPanel(string type) {
+    public virtual void GoToPanel(string type) {
         this.panels.BringIn(type + "Panel");
         BringIn();
     }
-    public override void BringIn() {
+    public virtual void BringIn() {
         // The popup is brought in only from the hidden, zero-scale state, so opening a second
         // panel does not replay the popup.
         if (this.clear.transform.localScale == new UnityEngine.Vector3(0, 0, 0)) {
             this.clearPanel.BringIn();
         }
     }
-    public override void Dismiss() {
+    public virtual void Dismiss() {
         if (this.clear.transform.localScale != new UnityEngine.Vector3(0, 0, 0)) {
             this.clearPanel.Dismiss();
         }
     }
-    public override void Main() {}
+    public virtual void Main() {}
 }

@@ -16,7 +16,7 @@ public class CollectionModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

@@ -68,7 +68,7 @@ public class CompanyModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Boo.Lang;
+using ICallable = Boo.Lang.ICallable;
 
 namespace CompilerGenerated
 {

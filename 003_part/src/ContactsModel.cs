@@ -17,7 +17,7 @@ public class ContactsModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

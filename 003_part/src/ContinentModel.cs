@@ -134,7 +134,7 @@ public class ContinentModel : ServerModel
         return;
     }
 
-    public override void Main ()
+    public virtual void Main ()
     {
         return;
     }

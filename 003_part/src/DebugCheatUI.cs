@@ -160,29 +160,29 @@ public class DebugCheatUI : MonoBehaviour {
 			//--------------------
 			if( GUILayout.Button( "Add 100 Coin : now " + GameModels.user.Coin() , GUILayout.MinHeight( 80) ) )
 			{
-				GameModels.company.Debug_CallFundCoin( 100, delegate(Hashtable data) {
+				GameModels.company.Debug_CallFundCoin( 100, new HashtableCallable(delegate(Hashtable data) {
 					
-				});
+				}));
 			}
 			
 			//--------------------
 			if( GUILayout.Button( "Add 100 Cash : now " + GameModels.user.Cash() , GUILayout.MinHeight( 80) ) )
 			{
-				GameModels.company.Debug_CallFundCash( 100, delegate(Hashtable data) {
+				GameModels.company.Debug_CallFundCash( 100, new HashtableCallable(delegate(Hashtable data) {
 					
-				});
+				}));
 			}
 			//--------------------
 			if( GUILayout.Button( "Fill Gas : now " + GameModels.user.Gas() , GUILayout.MinHeight( 80) ) )
 			{
-				GameModels.company.Debug_CallGasReplenish( delegate(Hashtable data) {
-				});
+				GameModels.company.Debug_CallGasReplenish( new HashtableCallable(delegate(Hashtable data) {
+				}));
 			}
 			//--------------------
 			if( GUILayout.Button( "Add HelpTicket : now " + GameModels.user.HelpTickets() , GUILayout.MinHeight( 80) ) )
 			{
-				GameModels.company.Debug_CallAddHelpTickets( delegate(Hashtable data) {
-				});
+				GameModels.company.Debug_CallAddHelpTickets( new HashtableCallable(delegate(Hashtable data) {
+				}));
 			}
 			//--------------------
 			if( GUILayout.Button( "Add Partner" , GUILayout.MinHeight( 80) ) )
@@ -250,7 +250,7 @@ public class DebugCheatUI : MonoBehaviour {
 	    	
 			if( GUILayout.Button( "Add Partner : " + this.username , GUILayout.MinHeight( 80) ) )
 			{
-				GameModels.partner.CallFind( this.username, OnPartnerFind );
+				GameModels.partner.CallFind( this.username, new HashtableCallable(OnPartnerFind) );
 			}
 			
 			//End gui

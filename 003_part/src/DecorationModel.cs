@@ -315,5 +315,5 @@ public class DecorationModel : ServerModel {
 		}
 	}
 	
-	public override void Main(){}
+	public virtual void Main(){}
 }

@@ -30,7 +30,7 @@ public class DesignCheckController:MapBaseController {
 		hash.Add("password","PASSWORD_PLACEHOLDER");
 		
 		GameServer.Login(hash, delegate(Hashtable result){
-			GameModels.init.CallInit(delegate(Hashtable a){});
+			GameModels.init.CallInit(new HashtableCallable(delegate(Hashtable a){}));
 		} );
 	}
 	// Use this for initialization
@@ -83,9 +83,9 @@ public class DesignCheckController:MapBaseController {
 			// once.
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 99,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 99,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 			
 			
@@ -97,9 +97,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		if( GUILayout.Button("AMERICA 2", GUILayout.MinHeight(80)) )
@@ -111,9 +111,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		if( GUILayout.Button("AMERICA 3", GUILayout.MinHeight(80)) )
@@ -123,9 +123,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		if( GUILayout.Button("AMERICA 4", GUILayout.MinHeight(80)) )
@@ -135,9 +135,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		if( GUILayout.Button("AMERICA 5", GUILayout.MinHeight(80)) )
@@ -147,9 +147,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		if( GUILayout.Button("AMERICA 6", GUILayout.MinHeight(80)) )
@@ -159,9 +159,9 @@ public class DesignCheckController:MapBaseController {
 			data = (Hashtable)DummyAPI.GetDummyAPIJSonData("test/area/1");
 			currentMode = DesignCheckControllerMode.SELECT_LEVEL;
 			
-			GameModels.continent.CallGet( 1,delegate(Hashtable data2){
+			GameModels.continent.CallGet( 1,new HashtableCallable(delegate(Hashtable data2){
 				
-			});
+			}));
 			
 		}
 		GUILayout.EndArea();

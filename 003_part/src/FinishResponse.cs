@@ -52,7 +52,7 @@ public class FinishResponse : LevelUpResponse {
 
         // Scores are reported only on the first completion and only after a Game Center login.
         // OpenFeint is only reached through this Game Center path.
-        if(is_first_complete && GameCenter.isAvailable()) GameCenter.login(()=>{
+        if(is_first_complete && GameCenter.isAvailable()) GameCenter.login((err, data)=>{
             reportGameCenter();
         });
     }

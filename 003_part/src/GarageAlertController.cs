@@ -42,10 +42,10 @@ public class GarageAlertController : MonoBehaviour {
 		if ( this.coinCautionData != null && object.Equals( this.coinCautionData["id"], alert["id"] ) ) {
 			// The alert closes and the garage refreshes only after the sell call returns. The sold
 			// Vehicle is sent so GarageUpdate takes the sell path.
-			GameModels.vehicle.CallSell( this.vehicle.id, delegate ( Hashtable data ) {
+			GameModels.vehicle.CallSell( this.vehicle.id, new HashtableCallable(delegate ( Hashtable data ) {
 				AlertController.GetInstance().CloseAlert();
 				EventDispatcher.dispatchEvent( "GarageUpdate", this.vehicle );
-			});
+			}));
 		}
 	}
 	

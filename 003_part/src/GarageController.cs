@@ -62,11 +62,11 @@ public class GarageController : MonoBehaviour {
 	public virtual void TruckStore () {
 		TruckStoreController truckStoreController = GameObject.Find("TruckStoreController").GetComponent<TruckStoreController>();
 		// The store slides in only after the master vehicle list arrives.
-		GameModels.vehicle.CallList( delegate ( Dictionary<int, MasterVehicle> data ) {
+		GameModels.vehicle.CallList( new CallableAction<Dictionary<int, MasterVehicle>>(delegate ( Dictionary<int, MasterVehicle> data ) {
 			this.masterVehicleDict = data as Dictionary<int, MasterVehicle>;
 			truckStoreController.masterVehicleDict = this.masterVehicleDict;
 			truckStoreController.StartCoroutine( truckStoreController.Slide() );
-		});
+		}));
 	}
 	
 	public virtual void Main () {}

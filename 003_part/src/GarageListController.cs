@@ -18,13 +18,13 @@ public class GarageListController : BaseList {
 	public override void ListSet () {
 		base.ListSet();
 		UIManager.instance.LockInput();
-		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+		GameModels.vehicle.CallAvailable( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> data ) {
 			this.ItemSet( data, false );
-			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+			GameModels.vehicle.CallInuse( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
 				this.ItemSet( dataUsing, true );
 				UIManager.instance.UnlockInput();
-			});
-		});
+			}));
+		}));
 	}
 	
 	/// <summary>
@@ -33,13 +33,13 @@ public class GarageListController : BaseList {
 	public virtual void ListSetFromSell ( Vehicle vehicle ) {
 		base.ListSet();
 		UIManager.instance.LockInput();
-		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+		GameModels.vehicle.CallAvailable( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> data ) {
 			this.ItemSet( data, false );
-			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+			GameModels.vehicle.CallInuse( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
 				this.ItemSet( dataUsing, true );
 				UIManager.instance.UnlockInput();
-			});
-		});
+			}));
+		}));
 	}
 	
 	/// <summary>
@@ -48,13 +48,13 @@ public class GarageListController : BaseList {
 	public virtual void ListSetFromBuy ( MasterVehicle masterVehicle ) {
 		base.ListSet();
 		UIManager.instance.LockInput();
-		GameModels.vehicle.CallAvailable( delegate ( Dictionary<string, List<Vehicle>> data ) {
+		GameModels.vehicle.CallAvailable( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> data ) {
 			this.ItemSet( data, false );
-			GameModels.vehicle.CallInuse( delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+			GameModels.vehicle.CallInuse( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
 				this.ItemSet( dataUsing, true );
 				UIManager.instance.UnlockInput();
-			});
-		});
+			}));
+		}));
 	}
 	
 	/// <summary>
@@ -70,5 +70,5 @@ public class GarageListController : BaseList {
 		}
 	}
 	
-	public override void Main () {}
+	public virtual void Main () {}
 }

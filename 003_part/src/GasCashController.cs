@@ -275,7 +275,7 @@ public class GasCashController : MonoBehaviour
         // サウンド再生
         SoundManager.SE("select");
 
-        WebView.get (OpenURLManager.CASH_EXPIRES, "Terms of Service", message => Debug.Log("WebView closed with message: " + message));
+        WebView.get (OpenURLManager.CASH_EXPIRES, "Terms of Service", (error, message) => Debug.Log("WebView closed with message: " + message));
     }
     
     // 戻るボタンタップ

@@ -42,9 +42,9 @@ public class GiftAlertController : MonoBehaviour {
 		// decide event is sent only after the open call returns.
 		if ( this.coin == 0 ) {
 			if ( isOpened ) EventDispatcher.dispatchEvent( "GiftItemDecideEvent", hash );
-			else GameModels.gift.CallOpen( Convert.ToInt32(hash["id"]), delegate ( Hashtable data ) {
+			else GameModels.gift.CallOpen( Convert.ToInt32(hash["id"]), new HashtableCallable(delegate ( Hashtable data ) {
 				EventDispatcher.dispatchEvent( "GiftItemDecideEvent", hash );
-			});
+			}));
 		} else {
 			Hashtable coinCaData = new Hashtable();
 				coinCaData.Add( "message", WordManager.W84[GameModels.user.Language()] );
@@ -83,10 +83,10 @@ public class GiftAlertController : MonoBehaviour {
 			// Cash is checked again at confirmation time. If it is short, a cash error alert opens
 			// instead.
 			if ( GameModels.user.CheckCash( Convert.ToInt32(this.hash["cash_to_open"]) ) ) {
-				GameModels.gift.CallOpen( System.Convert.ToInt32(this.hash["id"]), delegate ( Hashtable data ) {
+				GameModels.gift.CallOpen( System.Convert.ToInt32(this.hash["id"]), new HashtableCallable(delegate ( Hashtable data ) {
 					AlertController.GetInstance().CloseAlert();
 					EventDispatcher.dispatchEvent( "GiftUpdate", this.hash );
-				});
+				}));
 			} else {
 				Hashtable cashError = new Hashtable();
 					cashError.Add( "message", WordManager.W28[GameModels.user.Language()] );

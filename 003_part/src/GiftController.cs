@@ -72,7 +72,7 @@ public class GiftController : MonoBehaviour {
     public IEnumerator GiftStart(Hashtable hash) {
         GoToGift();
         yield return new WaitForSeconds(0.5f);
-        GameModels.gift.CallList(delegate(Hashtable data) {
+        GameModels.gift.CallList(new HashtableCallable(delegate(Hashtable data) {
             object gifts = data["gifts"];
             if (!(gifts is ArrayList)) {
                 // The response may hold a non-ArrayList value, so it is coerced before the cast.
@@ -80,7 +80,7 @@ public class GiftController : MonoBehaviour {
             }
             ArrayList giftList = (ArrayList)gifts;
             giftListController.ListSet(giftList, hash);
-        });
+        }));
     }
 
     /// <summary>
@@ -89,14 +89,14 @@ public class GiftController : MonoBehaviour {
     /// </summary>
     public IEnumerator GiftStartBack() {
         yield return new WaitForSeconds(0.5f);
-        GameModels.gift.CallList(delegate(Hashtable data) {
+        GameModels.gift.CallList(new HashtableCallable(delegate(Hashtable data) {
             object gifts = data["gifts"];
             if (!(gifts is ArrayList)) {
                 gifts = RuntimeServices.Coerce(gifts, typeof(ArrayList));
             }
             ArrayList giftList = (ArrayList)gifts;
             giftListController.ListSet(giftList, null);
-        });
+        }));
     }
 
     public void GiftUpdate(Hashtable hash) {
@@ -141,7 +141,7 @@ public class GiftController : MonoBehaviour {
         System.Collections.Generic.List<PartnerModel.HelpablePartner> onlinePartners = new System.Collections.Generic.List<PartnerModel.HelpablePartner>();
         // The call fills the partner list asynchronously, so GoToPartner below runs before the
         // partners arrive.
-        GameModels.partner.CallAllListByGift(0, 1, onlinePartners, delegate(System.Int32 count, System.Collections.Generic.List<PartnerModel.HelpablePartner> partners) {
+        GameModels.partner.CallAllListByGift(0, 1, onlinePartners, new CallableAction<System.Int32, System.Collections.Generic.List<PartnerModel.HelpablePartner>>(delegate(System.Int32 count, System.Collections.Generic.List<PartnerModel.HelpablePartner> partners) {
             // With zero partners the empty-list placeholder is shown instead of rows.
             if (count > 0) {
                 MapGlobalController.CheckOnline((System.Collections.Generic.List<PartnerModel.Partner>)(object)partners);
@@ -151,7 +151,7 @@ public class GiftController : MonoBehaviour {
             else {
                 giftPartnerListController.emptyListObject.gameObject.SetActiveRecursively(true);
             }
-        });
+        }));
         // Opening the partner panel always clears any earlier picks.
         GoToPartner();
     }
@@ -207,7 +207,7 @@ public class GiftController : MonoBehaviour {
         foreach (System.String partnerID in partnerIDList) {
             // The gift id is read from the hash stored at item selection; this needs
             // GiftItemSelectedEvent to have run first.
-            GameModels.gift.CallSend(RuntimeServices.UnboxInt32(giftHash["id"]), partnerID, delegate(Hashtable data) {
+            GameModels.gift.CallSend(RuntimeServices.UnboxInt32(giftHash["id"]), partnerID, new HashtableCallable(delegate(Hashtable data) {
                 responseCount = checked(responseCount + 1);
                 if (responseCount >= partnersCount) {
                     if (cash > 0) {
@@ -217,7 +217,7 @@ public class GiftController : MonoBehaviour {
                         GameModels.user.Coin(remainCoin);
                     }
                 }
-            });
+            }));
         }
         // The animation starts at once, without waiting for the send replies.
         GoToAnime();

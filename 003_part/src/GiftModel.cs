@@ -119,5 +119,5 @@ public class GiftModel : ServerModel {
 		);
 	}
 	
-	public override void Main(){}
+	public virtual void Main(){}
 }

@@ -57,7 +57,7 @@ public class HelpController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 
-		WebView.get (OpenURLManager.HELP, "Help", delegate( string message ) {
+		WebView.get (OpenURLManager.HELP, "Help", delegate( string error, string message ) {
 			Debug.Log("WebView closed with message: " + message );
 		});
 	}

@@ -97,5 +97,5 @@ public class InitModel : ServerModel {
 		}
 	}
 	
-	public override void Main(){}
+	public virtual void Main(){}
 }

@@ -3,7 +3,7 @@
 /// Lists reward decorations by id, then one Help Ticket row when any tickets were won.
 /// </summary>
 public class ListItemGetController : BaseList {
-    public override void ListSet(int[] data, int reward_help_tickets) {
+    public virtual void ListSet(int[] data, int reward_help_tickets) {
         base.ListSet();
         UIListItemContainer item = null;
         PackedSprite itemImg = null;
@@ -32,5 +32,5 @@ public class ListItemGetController : BaseList {
         }
         UIManager.instance.UnlockInput();
     }
-    public override void Main() {}
+    public virtual void Main() {}
 }

@@ -172,7 +172,7 @@ public class LoginSceneController : MonoBehaviour
 			GameModels.auth.OnLogin (data);
 			// Purchase setup runs on its own and does not hold up the version check and data
 			// loading below.
-			PurchaseManager.setup ((err) =>  {
+			PurchaseManager.setup ((err, data) =>  {
 				if (err != null) {
 					Debug.Log ("PurchaseManager.setup error: " + err);
 					GameModels.user.PurchaseManagerStatus (-1);
@@ -182,7 +182,7 @@ public class LoginSceneController : MonoBehaviour
 				}
 			});
 			if (GameCenter.isAvailable ()) {
-				GameCenter.login (() =>  {
+				GameCenter.login ((err, data) =>  {
 					GameCenter.reportScore ("01", 15L);
 					OpenFeint.reportScore ("YOUR_OPENFEINT_LEADERBOARD_ID", 15L);
 					
@@ -218,7 +218,7 @@ public class LoginSceneController : MonoBehaviour
 		// The game data calls run one after another, each started from the previous callback; the
 		// scene moves on only after the last one returns. A request whose callback never fires
 		// stops the chain and the game stays on this screen.
-		GameModels.spot.CallList (new HashtableCallable ((Hashtable data) =>  GameModels.init.CallInit (new HashtableCallable ((Hashtable data2) => GameModels.title.CallList (new HashtableCallable ((Hashtable a) => GameModels.relay.CallClaimable (new HashtableCallable ((Hashtable data3) => GameModels.quest.CallActive (new ActiveQuestsCallable ((System.Collections.Generic.List<QuestModel.ActiveQuest> quests) => GameModels.cargo.CallAvailable(new CallableAction<System.Collections.Generic.Dictionary<int, CargoModel.Cargo>>((System.Collections.Generic.Dictionary<int, CargoModel.Cargo> cargos) => GameModels.decoration.CallList (new CallableAction<object> ((object val) =>  {
+		GameModels.spot.CallList (new HashtableCallable ((Hashtable data) =>  GameModels.init.CallInit (new HashtableCallable ((Hashtable data2) => GameModels.title.CallList (new HashtableCallable ((Hashtable a) => GameModels.relay.CallClaimable (new HashtableCallable ((Hashtable data3) => GameModels.quest.CallActive (new CallableAction<System.Collections.Generic.List<QuestModel.ActiveQuest>> ((System.Collections.Generic.List<QuestModel.ActiveQuest> quests) => GameModels.cargo.CallAvailable(new CallableAction<System.Collections.Generic.Dictionary<int, CargoModel.Cargo>>((System.Collections.Generic.Dictionary<int, CargoModel.Cargo> cargos) => GameModels.decoration.CallList (new CallableAction<object> ((object val) =>  {
 									if (this.autoLogin) {
 										this.GotoMapScene ();
 									} else {

@@ -38,7 +38,7 @@ public class MapController : MapBaseController
 		return instance;
 	}
 
-	public override IEnumerator Start()
+	public virtual IEnumerator Start()
 	{
 		Resources.UnloadUnusedAssets();
 		SpotFactory.Init ();
@@ -84,7 +84,7 @@ public class MapController : MapBaseController
 		yield break;
 	}
 
-	public override void OnEnable(){
+	public virtual void OnEnable(){
 
 		string partner_id = null;
 		if (GameModels.partner_user != null) 
@@ -114,15 +114,15 @@ public class MapController : MapBaseController
 		var sw = TimeUtil.CreateStopWatch();
 		// The map is built only after the server answers, so spots, decorations and vehicles rely
 		// on the models this callback has just filled.
-		GameModels.continent.CallPertnerGet(area, partner_id, (data)=>{
+		GameModels.continent.CallPertnerGet(area, partner_id, new CallableAction<object>((data)=>{
 			TimeUtil.LogStopWatch(sw, "api & model set continent/get");
 			var sw2 = TimeUtil.CreateStopWatch();
 			StartCoroutine_Auto(OnContinentGet(areaId));
 			TimeUtil.LogStopWatch(sw2, "total OnContinentGet");
-		});
+		}));
 	}
 	
-	public override void QuestShow()
+	public virtual void QuestShow()
 	{
 		var quest_flag = PlayerPrefs.GetString("QuestFirstStarted" + GameModels.user.UserId());//クエスト操作済みかのFlag
 		var state = 0;
@@ -164,7 +164,7 @@ public class MapController : MapBaseController
 			GameModels.partner.DestroyPartnerMap();
 	}
 
-	public override void Dispose(){
+	public virtual void Dispose(){
 		EventDispatcher.removeEventListener("MapShippingEvent", this, "OnMapShippingEvent");
 		EventDispatcher.removeEventListener("MapDecoEvent", this, "OnMapDecoEvent");
 		EventDispatcher.removeEventListener("DecorationGUIEvent", this, "OnDecorationGUIEvent");
@@ -177,7 +177,7 @@ public class MapController : MapBaseController
 		GameModels.relay.RemoveObserver(this);
 	}
 	
-	public override void OnDisable()
+	public virtual void OnDisable()
 	{
 	}
 	
@@ -225,10 +225,10 @@ public class MapController : MapBaseController
 	}
 	
 	#region override event handler
-	public override void SetMode(MapController.Mode m){
+	public virtual void SetMode(MapController.Mode m){
 		mode = m;
 	}
-	public override void OnMapShippingEvent(object b)
+	public virtual void OnMapShippingEvent(object b)
 	{
 		// The value arrives untyped, so it is converted with Boo's truthiness rules rather than
 		// cast to bool.
@@ -243,7 +243,7 @@ public class MapController : MapBaseController
 			Resources.UnloadUnusedAssets();
 		}
 	}
-	public override void OnMapDecoEvent(bool b)
+	public virtual void OnMapDecoEvent(bool b)
 	{
 		if(b) {
 			mode = Mode.DECORATION;
@@ -253,7 +253,7 @@ public class MapController : MapBaseController
 			mapDecorationController.SetMode ("Save", 0);
 		}
 	}
-	public override void OnDecorationGUIEvent(Hashtable data){
+	public virtual void OnDecorationGUIEvent(Hashtable data){
 		var type = JSonUtil.GetValue<string>(data, "type");
 		// exitは作ったらいらない。save, cancel, start
 		if(type == "Start") mode = Mode.DECORATION;
@@ -262,21 +262,21 @@ public class MapController : MapBaseController
 		
 		mapDecorationController.SetMode (type, data["value"]);
 	}
-	public override void OnQuestShowEvent(bool b){
+	public virtual void OnQuestShowEvent(bool b){
 		if(b) mapQuestSelectController.CreateState (new MapQuestSelectController.QuestNormalModeState());
 		else mapQuestSelectController.CreateState (new MapQuestSelectController.QuestDefaultState());
 		_isShowQuest = b;
 	}
-	public override void OnMapSpotUpgradeEvent(int spot_id){
+	public virtual void OnMapSpotUpgradeEvent(int spot_id){
 		mapSpotController.StartCoroutine (mapSpotController.UpgradeSpot (spot_id));
 	}
 
-	public override void OnMapDecoGetEvent(int deco_id){
+	public virtual void OnMapDecoGetEvent(int deco_id){
 		mapDecorationController.AddDecoration(deco_id);
 	}
 	#endregion
 	
-	protected override void TestTileLocate()
+	protected virtual void TestTileLocate()
 	{
 		var size = 30;
 		for (var j = 0; j < size; ++j)
@@ -291,12 +291,12 @@ public class MapController : MapBaseController
 		}
 	}
 
-	public override void OnDummyEvent(object val)
+	public virtual void OnDummyEvent(object val)
 	{
 		Debug.Log("OnDummyEvent:" + val);
 	}
 
-	public override IEnumerator OnContinentGet(int area_id)
+	public virtual IEnumerator OnContinentGet(int area_id)
 	{
 		var user = GetUserModel();
 		
@@ -405,7 +405,7 @@ public class MapController : MapBaseController
 		yield break;
 	}
 
-	public override void MakeUserMoving()
+	public virtual void MakeUserMoving()
 	{
 		MapUserComponent.initedCities = false;
 
@@ -430,7 +430,7 @@ public class MapController : MapBaseController
 		// above zero.
 		MapGlobalController.CurrentTime = Time.time;
 		LogUtil.LogA("Get from server", "");
-		GameModels.teaser_user.CallList(100, (count, users)=>{
+		GameModels.teaser_user.CallList(100, new CallableAction<int, System.Collections.Generic.List<UserModel.User>>((count, users)=>{
 			if(count > 0)
 			{
 				var size = users.Count;
@@ -443,11 +443,11 @@ public class MapController : MapBaseController
 				}
 				MapGlobalController.Teasers = users;
 			}
-		});
+		}));
 
 	}
 
-	public override void OnArrive(UpdateModel.BaseUpdate update){
+	public virtual void OnArrive(UpdateModel.BaseUpdate update){
 		var arriv = update as UpdateModel.Arrive;
 		var dic = GameModels.user.Shippings();
 		if (!dic.ContainsKey(arriv.shipping_id) ) Debug.LogWarning("dont contains shipping:" + arriv.shipping_id);
@@ -468,38 +468,38 @@ public class MapController : MapBaseController
 		}
 	}
 
-	public override void OnGiftRefunded(UpdateModel.BaseUpdate update){
+	public virtual void OnGiftRefunded(UpdateModel.BaseUpdate update){
 
 	}
 
-	public override void OnRelayAccepted(UpdateModel.BaseUpdate update){
+	public virtual void OnRelayAccepted(UpdateModel.BaseUpdate update){
 		var accept = update as UpdateModel.RelayAccepted;
 		var offer_id = accept.offer_id;
 		Debug.LogWarning ("ON_RELAY_ACCEPTED");
-        GameModels.relay.CallClaimable((data)=>{
+        GameModels.relay.CallClaimable(new HashtableCallable((data)=>{
 			var dic = GameModels.user.ClaimableOffers();
 			GameModels.user.ClaimableOffers(dic);
 			// The offer is read from the claimable list right after the refresh, so the accepted
 			// offer id has to be present in it by then.
 			mapSpotController.SetClaimableOffer(dic[offer_id]);
 			if(mode != MapController.Mode.QUEST_SELECT) OnQuestShowEvent (_isShowQuest);
-		});
+		}));
 	}
 
-	public override void OnCheer(UpdateModel.BaseUpdate update){
+	public virtual void OnCheer(UpdateModel.BaseUpdate update){
 		var cheer = update as UpdateModel.Cheer;
 		mapVehicleController.CheerVehicle(cheer.shipping_id, cheer.elapsed);
 		Debug.LogWarning ("ONARRIVE");
 	}
-	public override void OnOwnCheer(UpdateModel.BaseUpdate update){
+	public virtual void OnOwnCheer(UpdateModel.BaseUpdate update){
 		var cheer = update as UpdateModel.OwnCheer;
 		mapVehicleController.CheerVehicle(cheer.shipping_id, cheer.elapsed);
 	}
-	public override void OnFinish (ShippingModel.Shipping shipping)
+	public virtual void OnFinish (ShippingModel.Shipping shipping)
 	{
 		if (mapSpotController) mapSpotController.RemoveIcon(shipping);
 	}
-	public override void OnFinish (RelayModel.Claimable claimable)
+	public virtual void OnFinish (RelayModel.Claimable claimable)
 	{
 		if (mapSpotController) mapSpotController.RemoveIcon(claimable);
 	}

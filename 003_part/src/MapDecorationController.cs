@@ -17,7 +17,7 @@ public class MapDecorationController : MapBaseController
 	public override void  Start(){
 		decorationModel = GameModels.decoration;
 	}
-    public override void  AddSpecialDecoBase ( AreaModel.DecorationLoc decoloc  ){
+    public virtual void  AddSpecialDecoBase ( AreaModel.DecorationLoc decoloc  ){
 		if ( GameModels.master.special_decos.ContainsKey(decoloc.id) ) { // デコバグ
 			if ( GameModels.master.special_decos[decoloc.id].is_secret ) return;	
 		}
@@ -36,7 +36,7 @@ public class MapDecorationController : MapBaseController
 		deco_obj.transform.localPosition = MapUtil.IndexToPosition3D( areaData.ContinentPos2AreaPos(new Vector2(decoloc.x, decoloc.y)) );
 		
     }
-    public override MapDecorationComponent  AddDecoration ( DecorationModel.UserDecoration deco  ){
+    public virtual MapDecorationComponent  AddDecoration ( DecorationModel.UserDecoration deco  ){
 		if ( !container ) container = areaData.map.Find("Decorations");
 		
 		string path = DecorationModel.GetPrefabPath( deco.decoration_id );
@@ -50,7 +50,7 @@ public class MapDecorationController : MapBaseController
 		areaData.AddDecoration(deco_component);
 		return deco_component;
     }
-    public override void  AddDecoration ( int master_id  ){
+    public virtual void  AddDecoration ( int master_id  ){
 		var self = this;
 		var specials = GameModels.master.special_decos;
 		if ( specials.ContainsKey(master_id) ) {
@@ -82,7 +82,7 @@ public class MapDecorationController : MapBaseController
     }
 
 
-    public override void SetMode(string type, object value){
+    public virtual void SetMode(string type, object value){
 		Debug.LogWarning("[MapDecorationController.SetMode] type:" + type + " value:" + value);
 		if ( !zoomableCamera ) zoomableCamera = ZoomableCamera.GetInstance();
 		switch (type) {
@@ -141,7 +141,7 @@ public class MapDecorationController : MapBaseController
 	    EventDispatcher.addEventListener("DecorationMapEvent", this, "onDummyEvent");
     }
 
-    public override void  onDummyEvent ( object data  ){
+    public virtual void  onDummyEvent ( object data  ){
 		EventDispatcher.removeEventListener("DecorationMapEvent", this, "onDummyEvent");
     }
 
@@ -151,7 +151,7 @@ public class MapDecorationController : MapBaseController
 
     private  bool  _isAddedTiles  = false;
 
-    protected override void  AddTiles ( ){
+    protected virtual void  AddTiles ( ){
 		if ( _isAddedTiles ) return;
 		_isAddedTiles = true;
 		GameObject go = new GameObject();
@@ -175,7 +175,7 @@ public class MapDecorationController : MapBaseController
 			}
 		}
     }
-    protected override void  RemoveTiles ( ){
+    protected virtual void  RemoveTiles ( ){
 		if ( !_isAddedTiles ) return;
 		Destroy( gridsContainer.gameObject );
 		_isAddedTiles = false;
@@ -196,14 +196,14 @@ public class MapDecorationController : MapBaseController
     public override void  OnMapClick ( ){
 		state.MouseClick();
     }
-    protected override void  DispatchEnableEvent ( bool b  ){
+    protected virtual void  DispatchEnableEvent ( bool b  ){
 		EventDispatcher.dispatchEvent("DecorationMapEvent", new Boo.Lang.Hash() { {"type", "ButtonEnable"}, {"value", b} });
     }
-    protected override void  SetMapIntaraction ( bool b  ){
+    protected virtual void  SetMapIntaraction ( bool b  ){
 		areaData.map.SendMessage("SetMapInteractionEnable", b);
     }
 
-    protected override bool IsPuttedDecoration ( string id ){
+    protected virtual bool IsPuttedDecoration ( string id ){
 		for (int i = 0; i < _putted_decorations.Count; i++) {
 			if ( _putted_decorations[i] == id ) return true;
 		}
@@ -449,7 +449,7 @@ public class MapDecorationController : MapBaseController
 				string id = c.selected_daco.id;
 				int continent_id = c.areaData.GetContinentID();
 				Vector2 continent_pos = c.areaData.AreaPos2ContinentPos(selectedIndex);
-				model.CallPut( id , (int) continent_pos.x , (int) continent_pos.y , continent_id , OnDecorationPut );
+				model.CallPut( id , (int) continent_pos.x , (int) continent_pos.y , continent_id , new HashtableCallable(OnDecorationPut) );
 				if ( TutorialController.FinishCheck("TutorialShipping") ) {
 					if ( TutorialController.GetContinue() ) {
 						if ( TutorialController.GetResult() ) {
@@ -575,7 +575,7 @@ public class MapDecorationController : MapBaseController
 				Debug.LogWarning("is move position");
 				int continent_id = c.areaData.GetContinentID();
 				Vector2 continent_pos = c.areaData.AreaPos2ContinentPos(selectedIndex);
-				model.CallMove(p.id, (int)continent_pos.x, (int)continent_pos.y, continent_id, delegate(Hashtable data){
+				model.CallMove(p.id, (int)continent_pos.x, (int)continent_pos.y, continent_id, new HashtableCallable(delegate(Hashtable data){
 					if ( !Equals(data["status"], "error") ) {
 						SoundManager.SE("select");
 						DestroyPanel();
@@ -587,7 +587,7 @@ public class MapDecorationController : MapBaseController
 					}else {
 						SoundManager.SE("cant_select");
 					}
-				});
+				}));
 			} else {
 				SoundManager.SE("cant_select");
 			}
@@ -598,23 +598,23 @@ public class MapDecorationController : MapBaseController
 			Debug.LogWarning("OnClickedDecoNewPanelStash");
 			SoundManager.SE("select");
 			var p = selectedDecoComponent.decoration;
-			model.CallStash( p.id , delegate(Hashtable data){
+			model.CallStash( p.id , new HashtableCallable(delegate(Hashtable data){
 				c.areaData.RemoveDecoration(selectedDecoComponent);
 				DestroyPanel();
 				Destroy(selectedDeco.gameObject);
 				c.SetMode("Start", null );				
-			});
+			}));
 		}
 		public virtual void  OnClickedDecoNewPanelDelete ( DecoNewPanel panel  ){
 			Debug.LogWarning("OnClickedDecoNewPanelDelete");
 			SoundManager.SE("select");
 			var p = selectedDecoComponent.decoration;
-			model.CallDelete( p.id , delegate(Hashtable data){
+			model.CallDelete( p.id , new HashtableCallable(delegate(Hashtable data){
 				c.areaData.RemoveDecoration(selectedDecoComponent);
 				DestroyPanel();
 				Destroy(selectedDeco.gameObject);
 				c.SetMode("Start", null );				
-			});
+			}));
 		}
 		
 		private void  moveUserDeco ( DecorationModel.UserDecoration deco , int x , int y  ){

@@ -66,10 +66,10 @@ public class MapDetailAlertController : MonoBehaviour
 		if(!RuntimeServices.EqualityOperator(cautionData, null) && RuntimeServices.EqualityOperator(cautionData["id"], alert["id"]))
 		{
 			AlertController.GetInstance().CloseAlert();
-			GameModels.shipping.CallAbort(shipping.id, delegate(Hashtable data)
+			GameModels.shipping.CallAbort(shipping.id, new HashtableCallable(delegate(Hashtable data)
 			{
 				EventDispatcher.dispatchEvent("MapDetailAlertRetireEvent", shipping);
-			});
+			}));
 		}
 		if(!RuntimeServices.EqualityOperator(cashCautionData, null) && RuntimeServices.EqualityOperator(cashCautionData["id"], alert["id"]))
 		{
@@ -80,11 +80,11 @@ public class MapDetailAlertController : MonoBehaviour
 				// The alert closes before the server call, so the event is dispatched later, from
 				// the callback.
 				AlertController.GetInstance().CloseAlert();
-				GameModels.shipping.CallBoost(shipping.id, delegate(Hashtable data)
+				GameModels.shipping.CallBoost(shipping.id, new HashtableCallable(delegate(Hashtable data)
 				{
 					TutorialController.ShippingContinueState("9b");
 					EventDispatcher.dispatchEvent("MapDetailAlertSpeedupEvent", shipping);
-				});
+				}));
 			}
 			else
 			{

@@ -11,12 +11,12 @@ public class MapInfoAlertController : UnityEngine.MonoBehaviour {
     Hashtable cashErrorData;
     GasCashController gasCashController;
     int cash;
-    public override void Awake() { gasCashController = GasCashController.GetInstance(); }
+    public virtual void Awake() { gasCashController = GasCashController.GetInstance(); }
     /// <summary>
     /// Keeps the spot and price so the Yes answer can upgrade the same spot for the same cost
     /// shown.
     /// </summary>
-    public override void UseCash(SpotModel.Spot spot, int cash) {
+    public virtual void UseCash(SpotModel.Spot spot, int cash) {
         this.spot = spot;
         this.cash = cash;
         Hashtable data = null;
@@ -31,7 +31,7 @@ public class MapInfoAlertController : UnityEngine.MonoBehaviour {
     /// An alert id is matched against each stored alert, so one handler can serve both the caution
     /// and the error dialog.
     /// </summary>
-    public override void AlertNo(Hashtable alert) {
+    public virtual void AlertNo(Hashtable alert) {
         if (this.cashCautionData != null && object.Equals(this.cashCautionData["id"], alert["id"])) {
             AlertController.GetInstance().CloseAllAlert();
         }
@@ -39,18 +39,18 @@ public class MapInfoAlertController : UnityEngine.MonoBehaviour {
             AlertController.GetInstance().CloseAllAlert();
         }
     }
-    public override void AlertYes(Hashtable alert) {
+    public virtual void AlertYes(Hashtable alert) {
         Hashtable data = null;
         if (this.cashCautionData != null && object.Equals(this.cashCautionData["id"], alert["id"])) {
             // The balance is checked again here, so a balance that changed after the caution
             // opened still falls through to the error dialog.
             if (GameModels.user.CheckCash(cash)) {
-                GameModels.spot.CallUpgradeByCash(spot.id, delegate(Hashtable response) {
+                GameModels.spot.CallUpgradeByCash(spot.id, new HashtableCallable(delegate(Hashtable response) {
                     AlertController.GetInstance().CloseAlert();
                     // Other screens learn of the upgrade through this event; MapInfoController
                     // closes its panel on it.
                     EventDispatcher.dispatchEvent("MapSpotUpgradeEvent", spot.id);
-                });
+                }));
             }
             else {
                 data = new Boo.Lang.Hash
@@ -67,6 +67,6 @@ public class MapInfoAlertController : UnityEngine.MonoBehaviour {
             gasCashController.CashStoreButtonTap();
         }
     }
-    public override void AlertOk(Hashtable alert) {}
-    public override void Main() {}
+    public virtual void AlertOk(Hashtable alert) {}
+    public virtual void Main() {}
 }

@@ -9,12 +9,12 @@ public class MapInfoCargoListController : BaseList {
     UnityEngine.Transform cargoCard0;
     UnityEngine.Transform cargoCard1;
     CargoModel.Cargo cargo;
-    public override void ListSet(SpotModel.CityType cityType) {
+    public virtual void ListSet(SpotModel.CityType cityType) {
         base.ListSet();
         // Input stays locked until the cargo callback has built every row, so taps cannot land on
         // a half-built list.
         UIManager.instance.LockInput();
-        GameModels.cargo.CallList(delegate(System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo> > data) {
+        GameModels.cargo.CallList(new CallableAction<System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo> >>(delegate(System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo> > data) {
             // The indexer throws if the city type has no entry in the dictionary, and input would
             // then stay locked.
             System.Collections.Generic.List<CargoModel.Cargo> cargos = data[cityType];
@@ -54,7 +54,7 @@ public class MapInfoCargoListController : BaseList {
                 }
             }
             UIManager.instance.UnlockInput();
-        });
+        }));
     }
-    public override void Main() {}
+    public virtual void Main() {}
 }

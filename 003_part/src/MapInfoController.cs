@@ -27,7 +27,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
     bool openFlag;
     SpotModel.Spot spot;
     SpotModel.UpgradeCost upgradeCost;
-    public override void Awake() {
+    public virtual void Awake() {
         // Starting at zero scale keeps the panel hidden until Open brings it in.
         this.mapInfoPanel.transform.localScale = new UnityEngine.Vector3(0, 0, 0);
         this.image = (PackedSprite)this.buildingPanel.transform.Find("Image").GetComponent("PackedSprite");
@@ -44,13 +44,13 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         // events.
         EventDispatcher.addEventListener("MapSpotUpgradeEvent", this, "MapSpotUpgrade");
     }
-    public override void OnDestroy() {
+    public virtual void OnDestroy() {
         EventDispatcher.removeEventListener("MapSpotUpgradeEvent", this, "MapSpotUpgrade");
     }
-    public override void MapSpotUpgrade(object obj) {
+    public virtual void MapSpotUpgrade(object obj) {
         StartCoroutine(Close());
     }
-    public override IEnumerator Open(SpotModel.Spot spot) {
+    public virtual IEnumerator Open(SpotModel.Spot spot) {
         // openFlag drops repeat taps while the panel is open or still opening.
         if (openFlag) {
             yield break;
@@ -62,7 +62,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         this.spot = spot;
         SetInfo();
     }
-    public override void SetInfo() {
+    public virtual void SetInfo() {
         var id = spot.id;
         var type = spot.type;
         var name = spot.name;
@@ -172,7 +172,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
     /// <summary>
     /// Returns the display label for a city type. Types with no case return an empty string.
     /// </summary>
-    public override string GetCategoryText(SpotModel.CityType cityType) {
+    public virtual string GetCategoryText(SpotModel.CityType cityType) {
         string name = string.Empty;
         switch (cityType) {
         case SpotModel.CityType.NONE:
@@ -208,19 +208,19 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         }
         return name;
     }
-    public override void UpdateButtonTap() {
+    public virtual void UpdateButtonTap() {
         SoundManager.SE("select");
-        GameModels.spot.CallUpgradeByCredit(spot.id, delegate(Hashtable data) {
+        GameModels.spot.CallUpgradeByCredit(spot.id, new HashtableCallable(delegate(Hashtable data) {
             EventDispatcher.dispatchEvent("MapSpotUpgradeEvent", spot.id);
-        });
+        }));
     }
-    public override void CushButtonTap() {
+    public virtual void CushButtonTap() {
         SoundManager.SE("select");
         // This uses upgradeCost from the last SetInfo. That field is set only for cities below
         // rank 5 that have costs.
         mapInfoAlertController.UseCash(this.spot, this.upgradeCost.cash);
     }
-    public override IEnumerator Close() {
+    public virtual IEnumerator Close() {
         if (!openFlag) {
             yield break;
         }
@@ -232,7 +232,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         yield return new UnityEngine.WaitForSeconds(0.5f);
         EventDispatcher.dispatchEvent("MapTopEvent", "INFO");
     }
-    public override void CloseButtonTap() {
+    public virtual void CloseButtonTap() {
         SoundManager.SE("cancel_back");
         StartCoroutine(Close());
     }
@@ -240,8 +240,8 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
     /// Only z changes, which moves a widget in front of or behind the others without moving it on
     /// screen.
     /// </summary>
-    public override void ChangeZ(UnityEngine.Transform target, int z) {
+    public virtual void ChangeZ(UnityEngine.Transform target, int z) {
         target.transform.localPosition = new UnityEngine.Vector3(target.transform.localPosition.x, target.transform.localPosition.y, z);
     }
-    public override void Main() {}
+    public virtual void Main() {}
 }

@@ -3,5 +3,5 @@
 /// Holds no logic.
 /// </summary>
 public class MapInfoHUD : UnityEngine.MonoBehaviour {
-    public override void Main() {}
+    public virtual void Main() {}
 }

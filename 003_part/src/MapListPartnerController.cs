@@ -13,7 +13,7 @@ public class MapListPartnerController : BaseList
     private UIListItemContainer item = null;
     private MapListPartnerItemController mapListPartnerItemController = null;
 
-    public override void Awake()
+    public virtual void Awake()
     {
         emptyListObject.gameObject.SetActiveRecursively(false);
     }
@@ -38,7 +38,7 @@ public class MapListPartnerController : BaseList
     }
 
     // オーバーライドしてエラー回避
-    public override void Main()
+    public virtual void Main()
     {
 
     }

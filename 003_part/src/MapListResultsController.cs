@@ -48,7 +48,7 @@ public class MapListResultsController : BaseList
     }
 
     // オーバーライドしてエラー回避
-    public override void Main()
+    public virtual void Main()
     {
 
     }

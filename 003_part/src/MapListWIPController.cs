@@ -66,14 +66,14 @@ public class MapListWIPController : BaseList
     /// <summary>
     /// Waits half a second so the rows have settled before the list lays out their positions again.
     /// </summary>
-    public override IEnumerator Review()
+    public virtual IEnumerator Review()
     {
         yield return new WaitForSeconds(0.5f);
         list.PositionItems();
     }
 
     // オーバーライドしてエラー回避
-    public override void Main()
+    public virtual void Main()
     {
 
     }

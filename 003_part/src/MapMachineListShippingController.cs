@@ -38,7 +38,7 @@ public class MapMachineListShippingController : BaseList
 	private MasterVehicle masterVehicle = null;
 	
 	//
-	override public void Awake()
+	virtual public void Awake()
 	{
 		machinePanel = machineWindow.GetComponent("UIInteractivePanel") as UIInteractivePanel;
 		// The window starts at zero scale and appears only through BringWindow.
@@ -46,7 +46,7 @@ public class MapMachineListShippingController : BaseList
 	}
 	
 	// データの入れ直しをする前に確実にいれる処理
-	override public void Format()
+	virtual public void Format()
 	{
     	vehicleArr = new ArrayList();
     	itemArr = new ArrayList();
@@ -100,7 +100,7 @@ public class MapMachineListShippingController : BaseList
         }));
 	}
 	
-	override public void ItemSet(Dictionary<string, List<Vehicle>> data, bool useingFlag) 
+	virtual public void ItemSet(Dictionary<string, List<Vehicle>> data, bool useingFlag) 
 	{
 	    if(data == null) return;
 		// Only the "road" entry is listed. Indexing throws if that key is missing.
@@ -120,7 +120,7 @@ public class MapMachineListShippingController : BaseList
 		}
 	}
 	
-	override public void VehicleAlluseingCheck() 
+	virtual public void VehicleAlluseingCheck() 
 	{
 	    bool allUseing = true;
 	    for(int i=0; i<useingFlagArr.Count; i++) {
@@ -135,7 +135,7 @@ public class MapMachineListShippingController : BaseList
 	    }
 	}
 
-	override public void Update()
+	virtual public void Update()
 	{
 		if(windowFlag) {
 			float currentScrollPosition = list.ScrollPosition;
@@ -171,13 +171,13 @@ public class MapMachineListShippingController : BaseList
 	/// Clamps x to 0..1 and maps it to an index. Mathf.Round rounds halves to even, so 0.5*4 = 2
 	/// while 0.375*4 = 1.5 also gives 2.
 	/// </summary>
-	override public float Tick(int number, float x) { 
+	virtual public float Tick(int number, float x) { 
 	    if(x > 1) x = 1;
 		else if(x < 0) x = 0;
 		return Mathf.Round(x * (number - 1));
 	}
 
-    override public void SetWindow(Vehicle data)
+    virtual public void SetWindow(Vehicle data)
     {
         int master_id = data.master_id;
         // 車両
@@ -189,16 +189,16 @@ public class MapMachineListShippingController : BaseList
 		speedLevel.PlayAnim ("Normal", data.SpeedRank());
     }
     
-    override public void BringWindow() 
+    virtual public void BringWindow() 
     {
         machinePanel.BringIn();
     }
     
-    override public void DismissWindow() {
+    virtual public void DismissWindow() {
         machinePanel.Dismiss();
     }
 	
-	override public void Main () { }
+	virtual public void Main () { }
 
 	/// <summary>
 	/// Wraps a typed delegate for the model's callback interface, passing on only the first

@@ -59,7 +59,7 @@ public class MapNormalController : MapBaseController
 					}
 					else if( user.status == 1 )
 					{
-						GameModels.teaser_user.MakeUserMap(user.user, () => SceneController.MapToPartnerMap());
+						GameModels.teaser_user.MakeUserMap(user.user, new CallableAction(() => SceneController.MapToPartnerMap()));
 						user.status = 0;			
 					}
 					
@@ -230,7 +230,7 @@ public class MapNormalController : MapBaseController
 			return;
 		}
 		lastCheerTime = now;
-		GameModels.shipping.CallCheer(shipping.id, delegate(System.Collections.Hashtable data)
+		GameModels.shipping.CallCheer(shipping.id, new HashtableCallable(delegate(System.Collections.Hashtable data)
 		{
 			if( data.ContainsKey("error") )
 			{
@@ -240,10 +240,10 @@ public class MapNormalController : MapBaseController
 			{
 				SoundManager.SE( "popup_get_skill" );
 			}
-		});
+		}));
 	}
 	
-	public override void AlertOk( System.Collections.Hashtable alert )
+	public virtual void AlertOk( System.Collections.Hashtable alert )
 	{
 		AlertController.GetInstance().CloseAlert();
 	}	

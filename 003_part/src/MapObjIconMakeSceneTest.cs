@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class MapObjIconMakeSceneTest : MonoBehaviour, IDecoNewPanelDelegate {
 	
+	public MapObjIconFactory factory;
 	public MapQuestDetailPanel questDetailPanelPrefab;
 	public MapQuestHubSpotPanel questHubSoptPanelPrefab;
 	public MapQuestSelectedPanel questSummaryPanelPrefab;

@@ -40,7 +40,7 @@ public class MapQuestSelectController
 	//----------
 	// ステート変更
 	//----------
-	public override MapQuestSelectController.IQuestSelectState CreateState(MapQuestSelectController.IQuestSelectState s)
+	public virtual MapQuestSelectController.IQuestSelectState CreateState(MapQuestSelectController.IQuestSelectState s)
 	{
 		// Setup runs before the state is returned. Callers also assign the result to state, so
 		// state is set twice.
@@ -58,7 +58,7 @@ public class MapQuestSelectController
 	/// <summary>
 	/// The return value tells the map whether the tap was used by the current state.
 	/// </summary>
-	public override bool OnMapClickChecking() { return state.OnClick(); }
+	public virtual bool OnMapClickChecking() { return state.OnClick(); }
 	//Mapイベントから参照する
 	ZoomableCamera GetZoomableCamera()
 	{
@@ -80,13 +80,13 @@ public class MapQuestSelectController
 	}
 	
 	//都市のハイライトを設定する
-	protected override void SetHighlight(bool b, SpotModel.Spot spot)
+	protected virtual void SetHighlight(bool b, SpotModel.Spot spot)
 	{
 		GameObject city = areaData.GetSpotObj(spot.id);
 		if(city)SetHighlight(b, spot, city.transform);		
 	}	
 
-	protected override void SetHighlight(bool b, SpotModel.Spot spot, Transform city, Transform panel)
+	protected virtual void SetHighlight(bool b, SpotModel.Spot spot, Transform city, Transform panel)
 	{
 		Vector3 pos = MapUtil.IndexToPosition3D(spot.local_loc);
 		if(b)
@@ -112,7 +112,7 @@ public class MapQuestSelectController
 		}
 	}
 
-	protected override void SetHighlight(bool b, SpotModel.Spot spot, Transform city)
+	protected virtual void SetHighlight(bool b, SpotModel.Spot spot, Transform city)
 	{
 		// With no panel registered for the spot, only the city is moved.
 		if(_spotPanel != null && _spotPanel.ContainsKey(spot.id))
@@ -160,7 +160,7 @@ public class MapQuestSelectController
 		}
 	}
 
-	public override void Init()
+	public virtual void Init()
 	{
 		// The listener is registered only once, however many times Init is called.
 		if(!_isInit)
@@ -173,7 +173,7 @@ public class MapQuestSelectController
 		
 	}
 
-	public override void Uninit()
+	public virtual void Uninit()
 	{
 		// Uninit does nothing unless Init has run, so calling it twice is harmless.
 		if(!_isInit)return;
@@ -207,7 +207,7 @@ public class MapQuestSelectController
 		GC.Collect();
 	}
 	
-	public override void Dispose()
+	public virtual void Dispose()
 	{
 		_selectedCity = null;
 		_selectedStart = null;
@@ -228,7 +228,7 @@ public class MapQuestSelectController
 		Uninit();
 	}
 	
-	public override void onQuestGUISelectEvent(Hashtable data)
+	public virtual void onQuestGUISelectEvent(Hashtable data)
 	{
 		string type = JSonUtil.GetValue<string>(data, "type");		
 		object obj = data["value"];
@@ -262,7 +262,7 @@ public class MapQuestSelectController
 	}
 
 	//クエスト用都市
-	protected override SpotModel.Spot GetSpotModel(GameObject city)
+	protected virtual SpotModel.Spot GetSpotModel(GameObject city)
 	{
 		SpotComponent com = city.GetComponent<SpotComponent>();
 		return com.spot;
@@ -943,7 +943,7 @@ public class MapQuestSelectController
 			//ルート選択機能を追加
 			AreaModel.Area _master = c.areaData.master_area;
 			c._routeSelecter
-				= new MapRouteSelecter(OnRouteSearch, c._selectedVehicle, new Vector2(_master.origin_x, _master.origin_y));
+				= new MapRouteSelecter(new HashtableCallable(OnRouteSearch), c._selectedVehicle, new Vector2(_master.origin_x, _master.origin_y));
 			
 			Transform routeLayer = map.Find("Route");
 			c._routeSelecter.AddRouteLine(c.routeRendererPrefab, routeLayer);

@@ -9,14 +9,14 @@ public class MapResultsAlertController : UnityEngine.MonoBehaviour {
     VehicleModel.MasterVehicle masterVehicle;
     Hashtable vehicleBrokenErrorData;
     Hashtable serverErrorData;
-    public override void VehicleBroken() {
+    public virtual void VehicleBroken() {
         var data = new Boo.Lang.Hash
             {
                 {"message", WordManager.W97[GameModels.user.Language()]}
             };
         this.vehicleBrokenErrorData = AlertController.GetInstance().OpenAlert("VehicleBrokenError", this, data);
     }
-    public override void ServerError(Hashtable hash) {
+    public virtual void ServerError(Hashtable hash) {
         // A request timeout gets no alert here.
         if (object.Equals(hash["error"], "RequestTimeout")) {
             return;
@@ -27,9 +27,9 @@ public class MapResultsAlertController : UnityEngine.MonoBehaviour {
             };
         this.serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, data);
     }
-    public override void AlertNo(Hashtable alert) {}
-    public override void AlertYes(Hashtable alert) {}
-    public override void AlertOk(Hashtable alert) {
+    public virtual void AlertNo(Hashtable alert) {}
+    public virtual void AlertYes(Hashtable alert) {}
+    public virtual void AlertOk(Hashtable alert) {
         if (this.vehicleBrokenErrorData != null && object.Equals(this.vehicleBrokenErrorData["id"], alert["id"])) {
             AlertController.GetInstance().CloseAlert();
             // The broken-vehicle event fires only after its alert is closed.
@@ -39,5 +39,5 @@ public class MapResultsAlertController : UnityEngine.MonoBehaviour {
             AlertController.GetInstance().CloseAlert();
         }
     }
-    public override void Main() {}
+    public virtual void Main() {}
 }

@@ -180,7 +180,7 @@ public class MapResultsController : MonoBehaviour
 
     public virtual void MapResultShipping()
     {
-        GameModels.shipping.CallFinish(shipping, delegate(FinishResponse response, Hashtable hash) {
+        GameModels.shipping.CallFinish(shipping, new CallableAction<FinishResponse, Hashtable>(delegate(FinishResponse response, Hashtable hash) {
             if (response == null)
             {
                 // エラー処理
@@ -188,32 +188,32 @@ public class MapResultsController : MonoBehaviour
             }
             else
             {
-                GameModels.quest.CallGet(shipping.quest_id, delegate(QuestModel.Quest quest) {
+                GameModels.quest.CallGet(shipping.quest_id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest quest) {
                     this.quest = quest as QuestModel.Quest;
                     Response(response);
-                });
+                }));
             }
-        });
+        }));
     }
 
     public virtual void MapResult(RelayModel.Claimable relay)
     {
-        GameModels.relay.CallFinish(relay.id, delegate(FinishResponse response) {
-            GameModels.quest.CallGet(relay.quest_id, delegate(QuestModel.Quest quest) {
+        GameModels.relay.CallFinish(relay.id, new CallableAction<FinishResponse>(delegate(FinishResponse response) {
+            GameModels.quest.CallGet(relay.quest_id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest quest) {
                 this.quest = quest as QuestModel.Quest;
                 Response(response);
-            });
-        });
+            }));
+        }));
     }
 
     public virtual void MapResult(QuestModel.Quest quest)
     {
-        GameModels.quest.CallBuyBouquet(quest, delegate(QuestModel.BouquetFinishResponse response) {
-            GameModels.quest.CallGet(quest.id, delegate(QuestModel.Quest loadedQuest) {
+        GameModels.quest.CallBuyBouquet(quest, new CallableAction<QuestModel.BouquetFinishResponse>(delegate(QuestModel.BouquetFinishResponse response) {
+            GameModels.quest.CallGet(quest.id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest loadedQuest) {
                 this.quest = loadedQuest as QuestModel.Quest;
                 Response(response);
-            });
-        });
+            }));
+        }));
     }
 
     /// <summary>
@@ -660,7 +660,7 @@ public class MapResultsController : MonoBehaviour
     public virtual void FacebookButtonTap()
     {
         SoundManager.SE("select");
-        Facebook.login(delegate(object err) {
+        Facebook.login(delegate(string err, object data) {
             if (err != null)
             {
                 Debug.LogError("Facebook login error: " + err);
@@ -668,7 +668,7 @@ public class MapResultsController : MonoBehaviour
             else
             {
                 string mesg = "No." + quest.id + " completed!" + WordManager.W73[GameModels.user.Language()];
-                Facebook.postActivity(mesg, delegate(string postErr) {
+                Facebook.postActivity(mesg, delegate(string postErr, string postMessage) {
                     if (postErr != null)
                         return;
 

@@ -40,21 +40,21 @@ public class MapRuinController : MapBaseController
 		AlertController.GetInstance().OpenAlert("ServerError", this, alert);
 	}
 	
-	public override void AlertNo( Hashtable alert )
+	public virtual void AlertNo( Hashtable alert )
 	{
 	}
 	
-	public override void AlertYes( Hashtable alert )
+	public virtual void AlertYes( Hashtable alert )
 	{
 	}
 	
-	public override void AlertOk( Hashtable alert )
+	public virtual void AlertOk( Hashtable alert )
 	{
 		AlertController.GetInstance().CloseAlert();
 		Debug.Log("Closed all aleat");
 		// The flag is cleared and the animation starts only inside the recover callback. Gas is
 		// updated only when the response holds a positive value; -1 means the value is absent.
-		GameModels.company.CallRecover( delegate( System.Collections.Hashtable data )
+		GameModels.company.CallRecover( new HashtableCallable(delegate( System.Collections.Hashtable data )
 		{
 			Debug.Log("Ruin fixed");
 			GameModels.user.IsRuined(false);
@@ -62,7 +62,7 @@ public class MapRuinController : MapBaseController
 			if(gas > 0 ) GameModels.user.Gas(gas);
 			
 			startRuinAnimation();
-		} );
+		} ));
 	}
 	
 	private void startRuinAnimation()
@@ -71,10 +71,10 @@ public class MapRuinController : MapBaseController
 		
 		ruinAnim = UnityEngine.Object.Instantiate( Resources.Load("Map/RuinAnimation"), Vector3.zero, Quaternion.identity ) as GameObject;
 		OpeningController controller = ruinAnim.GetComponent("OpeningController") as OpeningController;
-		controller.SetDelegate(this, ()=>{EndRuin();});
+		controller.SetDelegate(this, new CallableAction(()=>{EndRuin();}));
 	}
 	
-	public override void EndRuin()
+	public virtual void EndRuin()
 	{
 		Destroy(ruinObj);
 		ruinObj = null;
@@ -86,7 +86,7 @@ public class MapRuinController : MapBaseController
 		// This component removes itself after handing control back to NORTH... NORMAL mode.
 		Destroy(this);
 	}
-	public override void OnDummyEvent(System.Object val)
+	public virtual void OnDummyEvent(System.Object val)
 	{
 		Debug.Log("OnDummyEvent:" + val);
 	}

@@ -288,9 +288,9 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				spriteText2.Text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(FormatterUtil.comma(routeCount), "/"), FormatterUtil.comma(vehicleItem.capacity));
 				TutorialController.ShippingState("5");
 				UnityEngine.Debug.Log(routeInfoFlag);
-				UnityEngine.Debug.Log(array.get_length());
+				UnityEngine.Debug.Log(array.Length);
 				// The info panel stays up only while the route carries at least one cargo.
-				if (array.get_length() > 0)
+				if (array.Length > 0)
 				{
 					routeInfoPanel.BringIn();
 					routeInfoFlag = true;

@@ -23,13 +23,13 @@ public class MapSpotController : MapBaseController
 		_spot_icons = null;
 	}
 	
-	public override void SetClaimableOffer(RelayModel.Claimable claimable)
+	public virtual void SetClaimableOffer(RelayModel.Claimable claimable)
 	{
 		int spot_id = claimable.to;
 		AddIcon(spot_id, claimable);
 	}
 	
-	public override void SetShippings(ShippingModel.Shipping shipping)
+	public virtual void SetShippings(ShippingModel.Shipping shipping)
 	{
 		int spot_id = 0;
 		// Only shippings that are transferred or completed get a spot icon.
@@ -43,7 +43,7 @@ public class MapSpotController : MapBaseController
 	/// Each call adds one item and rebuilds the icon. With one item the icon is a summary balloon;
 	/// with two or more it is a numbered icon, so a second item on a spot shows "2".
 	/// </summary>
-	public override void AddIcon(int spot_id, System.Object shipping)
+	public virtual void AddIcon(int spot_id, System.Object shipping)
 	{
 		GameObject spot = areaData.GetSpotObj(spot_id);
 		
@@ -91,13 +91,13 @@ public class MapSpotController : MapBaseController
 		
 	}
 	
-	public override void RemoveIcon(RelayModel.Claimable claimable)
+	public virtual void RemoveIcon(RelayModel.Claimable claimable)
 	{
 		int to_id = claimable.to;
 		removeIcon(to_id, claimable);
 	}
 	
-	public override void RemoveIcon(ShippingModel.Shipping shipping)
+	public virtual void RemoveIcon(ShippingModel.Shipping shipping)
 	{
 		int to_id = shipping.to.id;
 		removeIcon(to_id, shipping);
@@ -138,7 +138,7 @@ public class MapSpotController : MapBaseController
 	/// Items match by id within their own type only, so a Shipping and a Claimable with the same id
 	/// never match. Returns -1 when nothing matches.
 	/// </summary>
-	public override int getSpotsVehiclesIndex(ArrayList arr, System.Object model)
+	public virtual int getSpotsVehiclesIndex(ArrayList arr, System.Object model)
 	{
 		for(int i = 0 ; i < arr.Count ; i++)
 		{
@@ -190,7 +190,7 @@ public class MapSpotController : MapBaseController
 	/// If the spot is newly opened, the camera first pans to it for 0.6 s and then it unlocks;
 	/// otherwise it levels up. city_level is copied in either case.
 	/// </summary>
-	public override IEnumerator UpgradeSpot(int spot_id)
+	public virtual IEnumerator UpgradeSpot(int spot_id)
 	{
 		GameObject spotObj = areaData.GetSpotObj(spot_id);
 		if( spotObj == null ) yield break;
@@ -209,7 +209,7 @@ public class MapSpotController : MapBaseController
 		else spotComponent.LevelUpSpot();
 	}
 	
-	protected override void _lateUnlock()
+	protected virtual void _lateUnlock()
 	{
 		
 	}

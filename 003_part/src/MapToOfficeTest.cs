@@ -86,7 +86,7 @@ public class MapToOfficeTest : MonoBehaviour {
 		public PartnerState(MapToOfficeTest controller) : base(controller) {
 			// Requests up to 100 partners from the first page; the state shows a loading label
 			// while partners is still null.
-			GameModels.partner.CallList(100, 1, OnGetList);
+			GameModels.partner.CallList(100, 1, new CallableAction<int, List<PartnerModel.Partner>>(OnGetList));
 		}
 		public virtual void OnGetList(int count, List<PartnerModel.Partner> partners) {
 			partnersCount = count;
@@ -108,10 +108,10 @@ public class MapToOfficeTest : MonoBehaviour {
 			if (GUILayout.Button(partner.ToString(), GUILayout.MinHeight(80))) {
 				SoundManager.SE("select");
 				// The office object is destroyed only once the partner map has been built.
-				GameModels.partner.MakePartnerMap(partner, delegate(){
+				GameModels.partner.MakePartnerMap(partner, new CallableAction(delegate(){
 					Object.Destroy(GameObject.Find("/OfficeSceneTest"));
 					SceneController.OfficeToMap();
-				});
+				}));
 			}
 		}
 	}

@@ -89,10 +89,10 @@ public class MapTransportingController : MonoBehaviour
 				shipping = (ShippingModel.Shipping)arr[0];
 				// The quest arrives through a callback, so the cheer and cargo lists below may be
 				// filled before the quest view.
-				ShippingToQuest.GetActiveQuest(shipping, (QuestModel.ActiveQuest activeQuest) => {
+				ShippingToQuest.GetActiveQuest(shipping, new CallableAction<QuestModel.ActiveQuest>((QuestModel.ActiveQuest activeQuest) => {
 					targetQuestController.SetQuest(activeQuest);
 					targetQuestController.SetCargoes(activeQuest, null);
-				});
+				}));
 				cheerListTransportingController.SendMessage("ListSet", shipping);
 				cargoListTransportingController.SendMessage("ListSet", shipping);
 			}

@@ -23,7 +23,7 @@ public class MapUserController : MapBaseController
 	/// <summary>
 	/// A duplicate user id is ignored, so each user has at most one map object.
 	/// </summary>
-	public override void MakeUser(UserModel.User _user)
+	public virtual void MakeUser(UserModel.User _user)
 	{
 		if( areaData.users.ContainsKey(_user.id) )
 		{
@@ -51,7 +51,7 @@ public class MapUserController : MapBaseController
 	/// <summary>
 	/// The index must exist in areaData.users; this method returns true unconditionally.
 	/// </summary>
-	public override bool RemoveUser(string index)
+	public virtual bool RemoveUser(string index)
 	{
 		GameObject user_obj = areaData.users[index] as GameObject;
 		areaData.users.Remove(index);

@@ -22,7 +22,7 @@ public class MapVehicleController : MapBaseController
 		
 	}
 	
-	public override GameObject MakeVehicle( ShippingModel.Shipping shipping )
+	public virtual GameObject MakeVehicle( ShippingModel.Shipping shipping )
 	{
 		GameObject vehicle = MapVehicleComponent.InstantiateFromShipping(shipping);
 		
@@ -71,7 +71,7 @@ public class MapVehicleController : MapBaseController
 		return vehicle;
 	}
 	
-	public override bool RemoveVehicle(string shipping_id)
+	public virtual bool RemoveVehicle(string shipping_id)
 	{
 		if(areaData.vehicles.ContainsKey(shipping_id))
 		{
@@ -83,7 +83,7 @@ public class MapVehicleController : MapBaseController
 		return false;
 	}
 	
-	public override void CheerVehicle(string shipping_id, int elapsed)
+	public virtual void CheerVehicle(string shipping_id, int elapsed)
 	{
 		if(!areaData.vehicles.ContainsKey(shipping_id))
 		{
@@ -95,7 +95,7 @@ public class MapVehicleController : MapBaseController
 		vehicleComponent.Cheer(elapsed);
 	}
 	
-	public override void BoostVehicle(string shipping_id)
+	public virtual void BoostVehicle(string shipping_id)
 	{
 		if(!areaData.vehicles.ContainsKey(shipping_id))
 		{

@@ -85,10 +85,10 @@ public class MapWIPController : MonoBehaviour
 					GoToResult("CallFinishShipping");		
 				}else{
 					// get quest data
-					ShippingToQuest.GetActiveQuest(shipping, (QuestModel.ActiveQuest activeQuest) => {
+					ShippingToQuest.GetActiveQuest(shipping, new CallableAction<QuestModel.ActiveQuest>((QuestModel.ActiveQuest activeQuest) => {
 						targetQuestController.SetQuest(activeQuest);
 						targetQuestController.SetCargoes(activeQuest, null);
-					});
+					}));
 					
 					cheerListWIPController.SendMessage("ListSet", shipping);
 					cargoListWIPController.SendMessage("ListSet", shipping);

@@ -38,5 +38,5 @@ public class MasterDataModel : ModelBase {
 		areas = new Dictionary<int, AreaModel.Area>();
 	}
 	
-	public override void Main() { }
+	public virtual void Main() { }
 }

@@ -56,7 +56,7 @@ public class NewsListController : BaseList
 		SetItems();
 	}
 
-	public override void SetItems()
+	public virtual void SetItems()
 	{
 		LogUtil.LogA("Start Index", startIndex);
 		int num;
@@ -515,7 +515,7 @@ public class NewsListController : BaseList
 	/// Clears the cached gas list and gift inbox so ClearUnnecessary reloads both, and snapshots
 	/// the user's notifications as the list to page through.
 	/// </summary>
-	public override void ResetStartIndex()
+	public virtual void ResetStartIndex()
 	{
 		bugDelta = 0;
 		startIndex = 0;
@@ -533,7 +533,7 @@ public class NewsListController : BaseList
 	/// refund notices, and adds a notice for each inbox gift that lacks one. It then rebuilds the
 	/// snapshot and the list.
 	/// </summary>
-	public override void ClearUnnecessary()
+	public virtual void ClearUnnecessary()
 	{
 		GameModels.company.CallListGas(new Callback<Hashtable>(delegate(Hashtable gasData)
 		{
@@ -634,7 +634,7 @@ public class NewsListController : BaseList
 	/// Taps OK on every collected row and then empties the collection, so HaveOkButton returns
 	/// false until new rows are added.
 	/// </summary>
-	public override void OkAll()
+	public virtual void OkAll()
 	{
 		SoundManager.SE("select");
 		NewsItemController newsItemController;
@@ -653,17 +653,17 @@ public class NewsListController : BaseList
 		this.newsItemControllerList.Clear();
 	}
 
-	public override List<NewsItemController> NewsItemControllerList()
+	public virtual List<NewsItemController> NewsItemControllerList()
 	{
 		return newsItemControllerList;
 	}
 
-	public override bool HaveOkButton()
+	public virtual bool HaveOkButton()
 	{
 		return newsItemControllerList.Count > 0;
 	}
 
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 

@@ -42,7 +42,7 @@ public class OfficeController : MonoBehaviour{
 		yield return new WaitForSeconds(0.5f);
 
 		List<PartnerModel.Partner> allPartners = new List<PartnerModel.Partner>();
-		GameModels.partner.CallAllList(0, 1, allPartners, delegate(int count, List<PartnerModel.Partner> partners){
+		GameModels.partner.CallAllList(0, 1, allPartners, new CallableAction<int, List<PartnerModel.Partner>>(delegate(int count, List<PartnerModel.Partner> partners){
 
 			// Online status is refreshed before sorting so each card reads the current value in
 			// ItemSet.
@@ -62,7 +62,7 @@ public class OfficeController : MonoBehaviour{
 	        }
 		    // The count is written again outside the branch, so zero is also shown.
 		    countText.Text = count.ToString();
-		});
+		}));
 		
 		partnerPanels.BringIn("PartnerPanel");
 

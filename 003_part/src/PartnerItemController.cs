@@ -79,9 +79,9 @@ public class PartnerItemController : MonoBehaviour{
 	public virtual void SelectButtonTap(){
 		SoundManager.SE("select");
 		PartnerModel.Partner data = itemData as PartnerModel.Partner;
-		GameModels.partner.MakePartnerMap(data, delegate(){
+		GameModels.partner.MakePartnerMap(data, new CallableAction(delegate(){
 			SceneController.OfficeToPartnerMap();
-		});
+		}));
 	}
 
 	/// <summary>

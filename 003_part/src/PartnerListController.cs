@@ -14,7 +14,7 @@ public class PartnerListController : BaseList{
 	/// Cards are laid out two per row; with five partners the rows are (0,1), (2,3) and then (4)
 	/// alone.
 	/// </summary>
-	public override IEnumerator ListSet(List<PartnerModel.Partner> partners) {
+	public virtual IEnumerator ListSet(List<PartnerModel.Partner> partners) {
 		base.ListSet ();
 		int listLen = partners.Count;
 		
@@ -55,5 +55,5 @@ public class PartnerListController : BaseList{
 		}
 	}
 	
-    public override void Main(){}
+    public virtual void Main(){}
 }

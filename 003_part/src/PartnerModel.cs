@@ -500,7 +500,7 @@ public class PartnerModel : ServerModel
         });
     }
 
-    public override void Main()
+    public virtual void Main()
     {
 
     }

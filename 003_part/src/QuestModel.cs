@@ -445,5 +445,5 @@ public class QuestModel : ServerModel {
         return IsCompleteShipping(quest_id, carrying_cargoes);
     }
 
-	public override void Main () {}
+	public virtual void Main () {}
 }

@@ -328,7 +328,7 @@ callback.Call(new object[] { data });
 }
 });
 }
-public override void Main()
+public virtual void Main()
 {
 }
 }

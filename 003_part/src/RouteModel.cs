@@ -30,7 +30,7 @@ callback.Call(new object[] { ht });
 }
 });
 }
-public override void Main()
+public virtual void Main()
 {
 }
 }

@@ -196,7 +196,7 @@ bool is_success = CheckStatus(data);
 callback.Call(new object[] { data });
 });
 }
-public override void Main()
+public virtual void Main()
 {
 }
 }

@@ -340,7 +340,7 @@ public class SceneController : MonoBehaviour
     /// </summary>
     public static void LoadingToTop()
     {
-        GameModels.quest.CallAvailable(99, OnQuestAvailable);
+        GameModels.quest.CallAvailable(99, new HashtableCallable(OnQuestAvailable));
     }
     internal static void OnQuestAvailable(Hashtable data) {
         // The player counts as in the tutorial unless quest id 1 is among the available quests.

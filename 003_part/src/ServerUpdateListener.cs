@@ -30,14 +30,14 @@ public class ServerUpdateListener : MonoObserver {
 		ServerUpdateListener.instance = this;
 	}
 	
-	public override void Start(){
+	public virtual void Start(){
 	}
 	
-	public override void CheckNetwork()
+	public virtual void CheckNetwork()
 	{
 	}
 
-	public override void OnEnable(){
+	public virtual void OnEnable(){
 		// Listeners are added on enable and removed on disable by the same names, so a disabled
 		// listener receives nothing.
 		EventDispatcher.addEventListener(  "update", this, "onServerUpdate" );
@@ -48,7 +48,7 @@ public class ServerUpdateListener : MonoObserver {
 		EventDispatcher.addEventListener(  "cashAdded", this, "onCashAdded" );
 	}
 
-	public override void OnDisable(){
+	public virtual void OnDisable(){
 		EventDispatcher.removeEventListener(  "update", this, "onServerUpdate" );
 		EventDispatcher.removeEventListener(  "disconnect", this, "onDisconnect" );
 		EventDispatcher.removeEventListener(  "connectFailed", this, "onConnectFailed" );
@@ -57,7 +57,7 @@ public class ServerUpdateListener : MonoObserver {
 		EventDispatcher.removeEventListener(  "cashAdded", this, "onCashAdded" );
 	}
 		
-    public override void onServerUpdate( Hashtable val )
+    public virtual void onServerUpdate( Hashtable val )
     {
     	Debug.LogWarning( "onUpdate: " + JSON.JsonEncode( val ) );
     	
@@ -94,7 +94,7 @@ public class ServerUpdateListener : MonoObserver {
 		}
     }
 	
-	public override void onPurchaseCompleted( int val )
+	public virtual void onPurchaseCompleted( int val )
 	{
 		// Type is set after Make so observers and notifications see the native purchase type.
 		UpdateModel.BaseUpdate updateModel = UpdateModel.NativePurchaseCompleted.Make(val);
@@ -106,7 +106,7 @@ public class ServerUpdateListener : MonoObserver {
 		Debug.Log("onPurchaseCompleted came val:" + val);
 	}
 	
-	public override void onCashAdded( int val )
+	public virtual void onCashAdded( int val )
 	{
 		UpdateModel.BaseUpdate updateModel = UpdateModel.NativeCashAdded.Make(val);
 		updateModel.type = UpdateModel.Type.NATIVE_CASH_ADDED;
@@ -117,7 +117,7 @@ public class ServerUpdateListener : MonoObserver {
 		Debug.Log("onCashAdded came val:" + val);
 	}
 
-	public override void onDisconnect( object val )
+	public virtual void onDisconnect( object val )
 	{
 		//== 소켓 재접속 메커니즘
 		Debug.LogWarning( "disconnected from server" );
@@ -138,7 +138,7 @@ public class ServerUpdateListener : MonoObserver {
 			this.logout( DISCONNECTED_FROM_SERVER );
 	}
 
-	public override IEnumerator reInit()
+	public virtual IEnumerator reInit()
 	{
 		// Input stays locked through the wait, the socket init and the login reply.
 		LoadingShield.On();
@@ -153,7 +153,7 @@ public class ServerUpdateListener : MonoObserver {
 	}
 	
 	// 재접속 처리 : 소켓 초기화됨
-	public override void onSocketReady( object val )
+	public virtual void onSocketReady( object val )
 	{
 		EventDispatcher.removeEventListener(  "socketReady", this, "onSocketReady" );
 
@@ -167,7 +167,7 @@ public class ServerUpdateListener : MonoObserver {
 		
 		// Re-login uses locally stored credentials; failure is only logged and the user stays in
 		// the current scene.
-		GameModels.auth.CallLogin( login, password, delegate(Hashtable data) {
+		GameModels.auth.CallLogin( login, password, new HashtableCallable(delegate(Hashtable data) {
 			LoadingShield.Off();
 
 			if( ServerModel.CheckStatus( data ) )
@@ -178,7 +178,7 @@ public class ServerUpdateListener : MonoObserver {
 			{
 				Debug.Log( DISCONNECTED_FROM_SERVER );
 			}
-		});
+		}));
 	}
 	
 	// 로그아웃 처리
@@ -194,19 +194,19 @@ public class ServerUpdateListener : MonoObserver {
 				);
 	}
 	
-	public override void AlertOk( Hashtable alert )
+	public virtual void AlertOk( Hashtable alert )
 	{
 		AlertController.GetInstance().CloseAllAlert();
 		SceneController.BackToLogin();
 	}
-    public override void AlertNo( Hashtable alert ){}
-    public override void AlertYes( Hashtable alert ){}
+    public virtual void AlertNo( Hashtable alert ){}
+    public virtual void AlertYes( Hashtable alert ){}
 	
 	/// <summary>
 	/// Removing socketReady stops a late ready event from logging in after the user was sent to
 	/// login.
 	/// </summary>
-	public override void onConnectFailed( object val )
+	public virtual void onConnectFailed( object val )
 	{
 		LoadingShield.Off();
 		//리트라이 제거 이벤트 제거.

@@ -236,7 +236,7 @@ public class SettingController : MonoBehaviour
                 int n = this.facebookButton.GetStateIndex(this.facebookStateName);
                 this.facebookButton.SetToggleState(n);
                 
-                Facebook.login(delegate(object err)
+                Facebook.login(delegate(string err, object data)
                 {
                     if (err != null)
                     {

@@ -569,5 +569,5 @@ public class ShippingModel : ServerModel
 		} );
 	}
 	
-	public override void Main(){}
+	public virtual void Main(){}
 }

@@ -53,7 +53,7 @@ public class @SignupPanelController : MonoBehaviour
 	private void gotoWebView (string url, string title)
 	{
 		Debug.Log ("goto webview:" + url + " title:" + title);
-		WebView.@get (url, title, (message) =>  {
+		WebView.@get (url, title, (error, message) =>  {
 			Debug.Log ("WebView closed with message: " + message);
 			
 		});

@@ -332,6 +332,6 @@ public class SpotModel : ServerModel
     }
     #endregion
 
-    public override void Main () {
+    public virtual void Main () {
     }
 }

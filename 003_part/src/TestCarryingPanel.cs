@@ -88,13 +88,13 @@ public class TestCarryingPanel:TestGUIDrawer {
 			if( GUILayout.Button("RETIRE", GUILayout.MinHeight(80)) )
 			{
 				SoundManager.SE("voice_down");
-				GameModels.shipping.CallAbort(shipping.id,delegate(Hashtable data){ c.BackSceneDelegate(); });
+				GameModels.shipping.CallAbort(shipping.id,new HashtableCallable(delegate(Hashtable data){ c.BackSceneDelegate(); }));
 				
 			}
 			if( GUILayout.Button("SPEED UP", GUILayout.MinHeight(80)) )
 			{
 				SoundManager.SE("popup_get_skill");
-				GameModels.shipping.CallBoost(shipping.id,delegate(Hashtable data){ c.BackSceneDelegate(); });
+				GameModels.shipping.CallBoost(shipping.id,new HashtableCallable(delegate(Hashtable data){ c.BackSceneDelegate(); }));
 			}
 			
 			
@@ -119,7 +119,7 @@ public class TestCarryingPanel:TestGUIDrawer {
 				// newElt is computed, but CallCheer only receives the shipping id.
 				double newElt = shipping.GetElapsed() + 300;
 				
-				GameModels.shipping.CallCheer(shipping.id,delegate(Hashtable data){ c.BackSceneDelegate(); });
+				GameModels.shipping.CallCheer(shipping.id,new HashtableCallable(delegate(Hashtable data){ c.BackSceneDelegate(); }));
 			}
 			
 			GUILayout.EndArea();
@@ -128,18 +128,18 @@ public class TestCarryingPanel:TestGUIDrawer {
 	}
 	
 	// Use this for initialization
-	public override void Awake () {
+	public virtual void Awake () {
 		EventDispatcher.addEventListener( "MapCarryingEvent", this, "onMapCarryingEvent");
 		state = new BaseState(this);
 		
 	}
 	
-	public override void OnDestroy ()
+	public virtual void OnDestroy ()
 	{
 		EventDispatcher.removeEventListener( "MapCarryingEvent", this, "onMapCarryingEvent");
 	}
 	
-	public override void OnEnable()
+	public virtual void OnEnable()
 	{
 		// Expects a sibling named MapController under the same parent; without it controllerT is
 		// null and GetComponent throws.
@@ -147,11 +147,11 @@ public class TestCarryingPanel:TestGUIDrawer {
 		_mapVehicleController = controllerT.GetComponent<MapVehicleController>();
 	}
 	
-	public override void OnDisable()
+	public virtual void OnDisable()
 	{
 	}
 	
-	public override void onMapCarryingEvent( System.Object @params)
+	public virtual void onMapCarryingEvent( System.Object @params)
 	{
 		shippings = (ArrayList)@params;
 		
@@ -170,7 +170,7 @@ public class TestCarryingPanel:TestGUIDrawer {
 		ChangeSceneDelegate( MapSceneTest.TestGUISceneMode.NONE );
 	}
 	
-	public override void OnGUI () {
+	public virtual void OnGUI () {
 		state.Draw();
 	}
 	public override void Main (){}

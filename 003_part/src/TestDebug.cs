@@ -30,15 +30,15 @@ public class TestDebug:TestGUIDrawer {
 			GUILayout.BeginArea(new Rect(0, 80, Screen.width, Screen.height));
 			
 			if( GUILayout.Button("fund_coin", GUILayout.MinHeight(80)) )
-				GameModels.company.Debug_CallFundCoin(100, delegate(){});
+				GameModels.company.Debug_CallFundCoin(100, new CallableAction(delegate(){}));
 			if( GUILayout.Button("fund_cash", GUILayout.MinHeight(80)) )
-				GameModels.company.Debug_CallFundCash(100, delegate(){});
+				GameModels.company.Debug_CallFundCash(100, new CallableAction(delegate(){}));
 			if( GUILayout.Button("gas_replenish", GUILayout.MinHeight(80)) )
-				GameModels.company.Debug_CallGasReplenish(delegate (){});
+				GameModels.company.Debug_CallGasReplenish(new CallableAction(delegate (){}));
 			if( GUILayout.Button("vehicle/release", GUILayout.MinHeight(80)) )
-				GameModels.vehicle.Debug_CallRelease(delegate (){});
+				GameModels.vehicle.Debug_CallRelease(new CallableAction(delegate (){}));
 			if( GUILayout.Button("add_help_tickets", GUILayout.MinHeight(80)) )
-				GameModels.company.Debug_CallAddHelpTickets(delegate (){});
+				GameModels.company.Debug_CallAddHelpTickets(new CallableAction(delegate (){}));
 
 			GUILayout.EndArea();
 		}
@@ -52,13 +52,13 @@ public class TestDebug:TestGUIDrawer {
 	
 	public IState state;
 	// Use this for initialization
-	public override void Start () {
+	public virtual void Start () {
 		// State is made in Start, so an OnGUI call before Start would hit a null state.
 		state = new MenuState();
 		state.Setup( this );
 	}
 	
-	public override void OnGUI () {
+	public virtual void OnGUI () {
 		state.Draw();
 	}
 	

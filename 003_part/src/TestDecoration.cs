@@ -27,10 +27,10 @@ public class TestDecoration : TestGUIDrawer
         state.Setup(this);
         // The inventory data is ignored here; the call only gates the switch to ShowState.
         // ListState fetches the inventory again on its own.
-        GameModels.decoration.CallInventory(delegate(List<DecorationModel.Decoration> data)
+        GameModels.decoration.CallInventory(new CallableAction<List<DecorationModel.Decoration>>(delegate(List<DecorationModel.Decoration> data)
                 { 
                 state = (new ShowState() as ITestDecorationState);
-                state.Setup(this);} );
+                state.Setup(this);} ));
         EventDispatcher.addEventListener("DecorationMapEvent", this,"OnDecorationMapEvent"); 
         // Tells the map that decoration mode is on; BackSceneDelegate sends false to turn it off
         // again.
@@ -185,7 +185,7 @@ public class TestDecoration : TestGUIDrawer
         public override void  Setup(TestDecoration controller)
         {
             base.Setup(controller);
-            GameModels.decoration.CallInventory(delegate(List<DecorationModel.Decoration> data) { inventory = data;});
+            GameModels.decoration.CallInventory(new CallableAction<List<DecorationModel.Decoration>>(delegate(List<DecorationModel.Decoration> data) { inventory = data;}));
         }
         
         public override void  Draw()

@@ -68,7 +68,7 @@ public class TestNewsPanel : TestGUIDrawer
         if (update.GetType() == typeof(UpdateModel.RelayOffer))
         {
             UpdateModel.RelayOffer offer = (update as UpdateModel.RelayOffer);
-            GameModels.relay.CallAccept(offer.offer_id, delegate(LevelUpResponse response, Hashtable error) {});
+            GameModels.relay.CallAccept(offer.offer_id, new CallableAction<LevelUpResponse, Hashtable>(delegate(LevelUpResponse response, Hashtable error) {}));
         }
         // The notification is removed without waiting for the accept callback.
         GameModels.user.RemoveNotification(update);

@@ -127,12 +127,11 @@ public class TestParkingPanel : TestGUIDrawer
                     SoundManager.SE("cheer");
                     // selectedShipping is set before the request so the result can be linked back
                     // even though the state swaps in the callback.
-                    GameModels.shipping.CallFinish(shipping, delegate(FinishResponse response) 
+                    GameModels.shipping.CallFinish(shipping, new CallableAction<FinishResponse>(delegate(FinishResponse response) 
                     { 
                         c.state = (new ResultState(c, response, shipping) as IState);
-                        return  c.state as ResultState;
                     }
-                    );
+                    ));
                 }
             }
 
@@ -142,11 +141,10 @@ public class TestParkingPanel : TestGUIDrawer
             if (GUILayout.Button("RLAY CLAIM", GUILayout.MinHeight(50)))
             {
                 SoundManager.SE("cheer");
-                GameModels.relay.CallFinish(claimable.id,delegate(FinishResponse response, Hashtable error) 
+                GameModels.relay.CallFinish(claimable.id,new CallableAction<FinishResponse, Hashtable>(delegate(FinishResponse response, Hashtable error) 
                 { 
                     c.state = (new ResultState(c, response, claimable) as IState);
-                    return  c.state as ResultState;
-                });
+                }));
 
             }   
             

@@ -235,10 +235,10 @@ public class TestQuest : TestGUIDrawer
                 }
             } 
             // Needs c._selectedQuest set before this state opens, or .id throws.
-            GameModels.relay.CallOffer(c._selectedQuest.id, ids, delegate(Hashtable data) {
+            GameModels.relay.CallOffer(c._selectedQuest.id, ids, new HashtableCallable(delegate(Hashtable data) {
                 EventDispatcher.dispatchEvent("MapShippingEvent", false);
                 c.BackSceneDelegate();
-            });
+            }));
         }
         
         private bool  IsAnableSend()
@@ -269,11 +269,11 @@ public class TestQuest : TestGUIDrawer
             base.Setup(controller);
             // A new request runs each time this state is built; Draw shows nothing until it
             // answers.
-            GameModels.vehicle.CallAvailable(delegate(Dictionary<string,List<VehicleModel.Vehicle>> data) 
+            GameModels.vehicle.CallAvailable(new CallableAction<Dictionary<string,List<VehicleModel.Vehicle>>>(delegate(Dictionary<string,List<VehicleModel.Vehicle>> data) 
                 {
                     c.vehicles = data; 
                     _isLoaded = true;
-                });            
+                }));            
         }
         
         public override void  Draw()

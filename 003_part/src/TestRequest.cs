@@ -12,21 +12,21 @@ public class TestRequest : TestGUIDrawer {
 	/// <summary>
 	/// Throws if state is null, which is the case after OnDisable until the next OnEnable.
 	/// </summary>
-	public override void OnGUI() {
+	public virtual void OnGUI() {
 		state.Draw();
 	}
-	public override void OnEnable() {
+	public virtual void OnEnable() {
 		// Clearing first means OnGUI draws a plain back-button state until the inbox reply arrives
 		// and swaps in the offer list.
 		state = null;
 		state = new TestRequest.BaseState(this);
 		// The callback replaces whatever state is current, so a reply after a later OnEnable still
 		// overwrites that newer state.
-		GameModels.relay.CallInbox(delegate(List<RelayModel.Offer> offers) {
+		GameModels.relay.CallInbox(new CallableAction<List<RelayModel.Offer>>(delegate(List<RelayModel.Offer> offers) {
 			this.state = new TestRequest.AcceptListState(this, offers);
-		});
+		}));
 	}
-	public override void OnDisable() {
+	public virtual void OnDisable() {
 		state = null;
 	}
 	public override void Main() { }
@@ -70,8 +70,8 @@ public class TestRequest : TestGUIDrawer {
 			// The label uses the offer's ToString; the accept reply is ignored, so the list is not
 			// refreshed after accepting.
 			if (GUILayout.Button("ASSEPT:" + offer, GUILayout.MinHeight(50))) {
-				GameModels.relay.CallAccept(offer.id, delegate(Hashtable data){
-				});
+				GameModels.relay.CallAccept(offer.id, new HashtableCallable(delegate(Hashtable data){
+				}));
 			}
 		}
 	}

@@ -9,7 +9,7 @@ public class TestSpotPanel : TestGUIDrawer {
 	public TestSpotPanel() : base() {
 		backButtonRect =  new Rect(0, 0, 100, 80);
 	}
-	public override void OnGUI() {
+	public virtual void OnGUI() {
 		if (GUI.Button(backButtonRect, "BACK")) {
 			BackSceneDelegate();
 		}
@@ -31,11 +31,11 @@ public class TestSpotPanel : TestGUIDrawer {
 	
 	private void UnlockDraw(){
 		if (GUILayout.Button("UNLOCK", GUILayout.MinHeight(100))) {
-			GameModels.spot.CallOpen(spot.id, SpotModel.CallOpenType.CASH, delegate(Hashtable data){
+			GameModels.spot.CallOpen(spot.id, SpotModel.CallOpenType.CASH, new HashtableCallable(delegate(Hashtable data){
 				// Both unlock and upgrade announce the change with the same event name and the
 				// spot id.
 				EventDispatcher.dispatchEvent("MapSpotUpgradeEvent", spot.id);
-			});
+			}));
 		}
 		
 	}
@@ -44,19 +44,19 @@ public class TestSpotPanel : TestGUIDrawer {
 		// Only city spots get a level-up button; other opened spots show the details alone.
 		if(spot.type != SpotModel.Type.CITY) return;
 		if (GUILayout.Button("LEVEL_UP", GUILayout.MinHeight(100))) {
-			GameModels.spot.CallUpgradeByCash(spot.id, delegate(Hashtable data){
+			GameModels.spot.CallUpgradeByCash(spot.id, new HashtableCallable(delegate(Hashtable data){
 				EventDispatcher.dispatchEvent("MapSpotUpgradeEvent", spot.id);
-			});
+			}));
 		}
 		
 	}
 	
-	public override void Awake() {
+	public virtual void Awake() {
 		EventDispatcher.addEventListener("MapSpotDetailEvent", this, "onMapSpotDetailEvent");
 	}
-	public override void OnDestory() {}
-	public override void OnEnable() {}
-	public override void OnDisable() {
+	public virtual void OnDestory() {}
+	public virtual void OnEnable() {}
+	public virtual void OnDisable() {
 		if(gameObject.active){
 			print("Disabled");
 		}else{
@@ -73,7 +73,7 @@ public class TestSpotPanel : TestGUIDrawer {
 	/// Switches the scene mode before storing the spot, so the panel shows this spot on its next
 	/// draw.
 	/// </summary>
-	public override void onMapSpotDetailEvent(SpotModel.Spot spot) {
+	public virtual void onMapSpotDetailEvent(SpotModel.Spot spot) {
 		ChangeSceneDelegate(MapSceneTest.TestGUISceneMode.NONE);
 		this.spot = spot;
 	}

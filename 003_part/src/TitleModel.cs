@@ -53,6 +53,6 @@ public class TitleModel : ServerModel
         }, false);
     }
 
-    public override void Main () {
+    public virtual void Main () {
     }
 }

@@ -331,5 +331,5 @@ public class UserDataModel : ModelBase {
 	
 	private void SendUpdateUserEvent() {}
 
-	public override void Main() { }
+	public virtual void Main() { }
 }

@@ -9,7 +9,7 @@ public class UserListController : BaseList
 	private PartnerModel.Partner partner;
 	
 	//BaseList非表示用
-	public override void Start()
+	public virtual void Start()
 	{
 	}
 	

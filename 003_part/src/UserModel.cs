@@ -118,7 +118,7 @@ public class UserModel : PartnerModel
 		);       
 	}
 
-	public override void CallList (int max, ICallable callback)
+	public virtual void CallList (int max, ICallable callback)
 	{
 		this.CallApi ("user/teaser_list", new Hash{{"max",max}}, delegate(Hashtable data) {
 			LogUtil.LogA("custom log", data);

@@ -111,7 +111,7 @@ public class UserSettingModel : ServerModel {
 			callback.Call(new object[]{data});
 		});
 	}
-	public override void Main () {
+	public virtual void Main () {
 		
 	}
 

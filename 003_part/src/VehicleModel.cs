@@ -269,7 +269,7 @@ public class VehicleModel : ServerModel {
 		return attachPath;
 	}
 	
-	public override void Main () {
+	public virtual void Main () {
 		
 	}
 }
