@@ -144,9 +144,32 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Component.constructingFor = null; Engine.LogException(e.InnerException ?? e); return null; }
 			finally { Component.constructingFor = null; }
 			c.gameObject_ = this;
+			if (c is MonoBehaviour) SerializedDefaults(c, 0);
 			components.Add(c);
 			if (IsLive) Engine.AwakeAndEnable(c);
 			return c;
+		}
+
+		// As Unity's serializer does for a new script: null serialized strings, arrays, lists and
+		// [Serializable] classes become empty values.
+		static void SerializedDefaults(object target, int depth)
+		{
+			if (depth > 3) return;
+			foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic || f.GetValue(target) != null) continue;
+				Type t = f.FieldType;
+				object v = null;
+				if (t == typeof(string)) v = "";
+				else if (t.IsArray && t.GetArrayRank() == 1) v = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+				else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && !typeof(System.Collections.IEnumerable).IsAssignableFrom(t))
+				{
+					v = Activator.CreateInstance(t);
+					SerializedDefaults(v, depth + 1);
+				}
+				if (v != null) f.SetValue(target, v);
+			}
 		}
 
 		public Component GetComponent(string type)

@@ -1,0 +1,60 @@
+// The host's part for the tests: the server stand-in, the scenes as example/ builds them, and frames.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Host
+{
+	public static GameServerStandIn.Server Server;
+	public static List<string> BootRequests;
+
+	public static void Start()
+	{
+		if (Server != null) return;
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.json");
+		PlayerPrefs.DeleteAll();
+		Server = new GameServerStandIn.Server();
+		Server.Log = line => { };
+		Server.Start();
+	}
+
+	public static bool Run(Func<bool> condition, float seconds = 20f)
+	{
+		return HostScenes.Run(condition, seconds);
+	}
+
+	public static string[] Methods()
+	{
+		return Server.Requests.Select(r => r.method).ToArray();
+	}
+
+	// The start, once: log-in, the data chain and the move to the map.
+	public static void Boot()
+	{
+		Start();
+		if (BootRequests != null) return;
+		Server.ClearRequests();
+		HostScenes.SignedIn("player1", "secret1");
+		HostScenes.FirstScene();
+		Assert.True(Run(() => SceneController.currentScene == "Map" && Engine.LoadedScenes.Contains("MapScene"), 60f));
+		BootRequests = Methods().ToList();
+	}
+
+	public static Hashtable TopAlert()
+	{
+		var alerts = AlertController.GetInstance().alerts;
+		return alerts.Count > 0 ? alerts[alerts.Count - 1] : null;
+	}
+
+	public static void Destroy(UnityEngine.Object obj)
+	{
+		UnityEngine.Object.Destroy(obj);
+		Engine.Frame();
+	}
+}

@@ -1,0 +1,82 @@
+// Jobs SRV-1, SRV-2, ACC-1, ACC-6: the start, and its error paths.
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void StartLogsInLoadsTheDataAndEntersTheMap()
+	{
+		Host.Boot();
+		Assert.Equal(new[] { "which_socket_server", "auth/login", "version/latest", "spot/list", "init", "title/list",
+			"relay/claimable", "quest/active", "quest/active", "cargo/available", "decoration/list", "quest/available" }, Host.BootRequests.Take(12));
+		Assert.Equal("player1", GameModels.user.Name());
+		Assert.Equal("u1001", GameModels.user.UserId());
+		Assert.Equal(5, GameModels.user.Level());
+		Assert.Equal(1500, GameModels.user.Coin());
+		Assert.Equal(50, GameModels.user.Cash());
+		Assert.Equal(40, GameModels.user.Gas());
+		Assert.True(TutorialController.quest1Clear);
+		Assert.Equal(new[] { "TutorialScene", "CommonGUIScene", "MapGUIScene", "MapScene" },
+			Engine.LoadedScenes.SkipWhile(s => s != "TutorialScene").Take(4));
+		Assert.Equal("Map", SceneController.currentScene);
+	}
+
+	[Fact]
+	public void RefusedLoginPutsTheButtonsBack()
+	{
+		Host.Start();
+		HostScenes.SignedIn("player1", "wrong");
+		Host.Server.SetReply("auth/login", "{\"status\":\"error\",\"error\":\"LoginFailed\"}");
+		var login = HostScenes.LoginScene(true, "TestLoginScene");
+		try {
+			Host.Run(() => !login.loginButton.active);
+			Assert.True(Host.Run(() => login.loginButton.active && login.signupButton.active));
+			Assert.Equal("auth/login", Host.Methods().Last());
+		} finally {
+			Host.Server.ResetReplies();
+			Host.Destroy(login.gameObject);
+		}
+	}
+
+	[Fact]
+	public void FailedConnectionOpensTheServerErrorAlert()
+	{
+		Host.Start();
+		Host.Server.Refuse = true;
+		var login = HostScenes.LoginScene(true, "TestLoginScene");
+		try {
+			Assert.True(Host.Run(() => Host.TopAlert() != null));
+			Hashtable alert = Host.TopAlert();
+			Assert.Equal("ServerError", alert["type"]);
+			Assert.Equal(WordManager.W94[GameModels.user.Language()], ((Hashtable)alert["data"])["message"]);
+		} finally {
+			Host.Server.Refuse = false;
+			AlertController.GetInstance().CloseAllAlert();
+			Host.Destroy(login.gameObject);
+		}
+	}
+
+	[Fact]
+	public void NewMajorVersionOpensTheUpdateAlertWithTheStoreUrl()
+	{
+		Host.Start();
+		HostScenes.SignedIn("player1", "secret1");
+		Host.Server.SetReply("version/latest", "{\"status\":\"ok\",\"version\":\"2.0.0\"}");
+		var login = HostScenes.LoginScene(true, "TestLoginScene");
+		try {
+			Assert.True(Host.Run(() => Host.TopAlert() != null));
+			var data = (Hashtable)Host.TopAlert()["data"];
+			Assert.Equal(LoginSceneController.ANDROID_URL, data["url"]);
+			Assert.NotEqual("spot/list", Host.Methods().Last());
+			AlertController.GetInstance().OkButtonTap();
+			Assert.Contains(LoginSceneController.ANDROID_URL, Engine.OpenedUrls);
+		} finally {
+			Host.Server.ResetReplies();
+			AlertController.GetInstance().CloseAllAlert();
+			Host.Destroy(login.gameObject);
+		}
+	}
+}
