@@ -17,11 +17,13 @@ public static class Host
 	public static void Start()
 	{
 		if (Server != null) return;
-		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.json");
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".json");
 		PlayerPrefs.DeleteAll();
-		Server = new GameServerStandIn.Server();
+		// A free port of this machine, so that test runs side by side don't meet.
+		Server = new GameServerStandIn.Server(0);
 		Server.Log = line => { };
 		Server.Start();
+		GameServer.port = Server.Port;
 	}
 
 	public static bool Run(Func<bool> condition, float seconds = 20f)
