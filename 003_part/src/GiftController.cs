@@ -144,7 +144,7 @@ public class GiftController : MonoBehaviour {
         GameModels.partner.CallAllListByGift(0, 1, onlinePartners, new CallableAction<System.Int32, System.Collections.Generic.List<PartnerModel.HelpablePartner>>(delegate(System.Int32 count, System.Collections.Generic.List<PartnerModel.HelpablePartner> partners) {
             // With zero partners the empty-list placeholder is shown instead of rows.
             if (count > 0) {
-                MapGlobalController.CheckOnline((System.Collections.Generic.List<PartnerModel.Partner>)(object)partners);
+                MapGlobalController.CheckOnline(new System.Collections.Generic.List<PartnerModel.Partner>(partners));
                 partners.Sort((System.Comparison<PartnerModel.HelpablePartner>)(MapGlobalController.alphabetical));
                 giftPartnerListController.StartCoroutine_Auto(giftPartnerListController.ListSet(hash, partners));
             }

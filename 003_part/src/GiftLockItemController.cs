@@ -31,13 +31,14 @@ public class GiftLockItemController : MonoBehaviour
 	{
 		itemData = hash;
 
-		// Each key is unboxed directly, so a missing key or a value of another type throws here.
-		int id                = (int)hash["id"];
+		// Numbers are converted (JSON gives doubles); the other keys are cast directly, so a value of
+		// another type throws here.
+		int id                = System.Convert.ToInt32(hash["id"]);
 		string type           = (string)hash["type"];
 		string name           = (string)hash["name"];
-		int coin              = (int)hash["coin"];
-		int cash_to_open      = (int)hash["cash_to_open"];
-		int level_to_open     = (int)hash["level_to_open"];
+		int coin              = System.Convert.ToInt32(hash["coin"]);
+		int cash_to_open      = System.Convert.ToInt32(hash["cash_to_open"]);
+		int level_to_open     = System.Convert.ToInt32(hash["level_to_open"]);
 		bool is_opened        = (bool)hash["is_opened"];
 
 		iconBox          = item.transform.Find("IconBox") as Transform;
@@ -49,7 +50,7 @@ public class GiftLockItemController : MonoBehaviour
 		coinCashText.Text = FormatterUtil.comma(cash_to_open);
 		GameObject item_icon = null;
 
-			int deco_id = (int)hash["decoration_id"];
+			int deco_id = System.Convert.ToInt32(hash["decoration_id"]);
 			var deco_masters = GameModels.master.normal_decos;
 			DecorationModel.Decoration deco_master;
 			if (deco_masters.Count>0) deco_master = deco_masters[deco_id] as DecorationModel.Decoration;

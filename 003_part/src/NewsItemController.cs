@@ -100,7 +100,7 @@ public class NewsItemController : MonoBehaviour
         if(iconIndex != -1){
             ((AutoSpriteBase)icon).PlayAnim("Item", iconIndex);
         }else{
-            int decoration_id = (int)itemData["decoration_id"];
+            int decoration_id = System.Convert.ToInt32(itemData["decoration_id"]);
             print(decoration_id);
             foreach(Transform t in ((Component)icon).transform){
                 Destroy(t.gameObject);
@@ -384,15 +384,17 @@ public class NewsItemController : MonoBehaviour
     }
 
     /// <summary>
-    /// The itemData parameter is the one carried by the event, not this item's field.
+    /// The event reaches every row; only the row whose itemData it carries acts on it.
     /// </summary>
     public virtual void GiftOfferRejectEvent (Hashtable itemData)
     {
+        if (itemData != this.itemData) return;
         GameModels.gift.CallReject((string)itemData["id"], ToCallable((Hashtable data) =>RejectCommon()));
     }
 
     public virtual void PartnerOfferRejectEvent (Hashtable itemData)
     {
+        if (itemData != this.itemData) return;
         GameModels.partner.CallReject((string)itemData["id"], ToCallable((Hashtable data) =>	RejectCommon()));
     }
 
