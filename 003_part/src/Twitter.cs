@@ -3,18 +3,20 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Static facade over the game server's Twitter link, the twin of Facebook. On Android the
-/// Twitter account is linked on the server side (TwitterModel's "twitter/connect"), so there is
-/// no native receiver object; the friends page opens in the web view.
+/// Static facade over the Android activity's Twitter calls, the twin of Facebook; the native side
+/// reports back through UnitySendMessage-style callbacks on the "Twitter" GameObject, so the
+/// object name must match.
 /// </summary>
-public static class Twitter
+public class Twitter : MonoBehaviour
 {
-	public static string SHARE_MESSAGE = "_placeholder_";
+	public static string SHARE_MESSAGE = "_placeholder_";		// used by sharePost()
+
+	private static GameObject go;
 
 	public static bool isLoggedIn = false;
 
 	/// <summary>
-	/// err is null on success, else the server's message.
+	/// err is null on success, else the reason or the server's message.
 	/// </summary>
 	public delegate void LoginCallback(object err);
 
@@ -23,96 +25,142 @@ public static class Twitter
 	/// </summary>
 	public delegate void PostCallback(string err);
 
-	private static TwitterModel model = new TwitterModel();
+	private static LoginCallback loginCallback;
+
+	static Twitter ()
+	{
+		go = new GameObject("Twitter");
+		go.AddComponent("Twitter");
+	}
+
+	public static void logout()
+	{
+		isLoggedIn = false;
+
+		using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		{
+			using (AndroidJavaObject playerActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				playerActivity.Call("twitterLogout");
+			}
+		}
+	}
+
+	/// <summary>
+	/// Native result is either empty when a token already exists, or "accessToken|accessTokenSecret"
+	/// which is forwarded to the server.
+	/// </summary>
+	public void onLoginComplete(string result)
+	{
+		Debug.Log("onLoginComplete: " + result);
+
+		isLoggedIn = true;
+
+		if (result == string.Empty)
+		{
+			Debug.Log("Already has access token");
+			if (loginCallback != null)
+			{
+				loginCallback(null);
+				loginCallback = null;
+			}
+		}
+		else
+		{
+			string[] values = result.Split("|".ToCharArray(), 2);
+
+			Hashtable data = new Hashtable();
+			data.Add("access_token", values[0]);
+			data.Add("access_token_secret", values[1]);
+			// The pending login callback fires once and is cleared, whether the server accepts the
+			// token or not.
+			GameServer.MyDelegateMethod callback = delegate(Hashtable webData) {
+				if (loginCallback != null)
+				{
+					loginCallback(((string)webData["status"] != "ok") ? (string)webData["message"] : null);
+					loginCallback = null;
+				}
+			};
+			GameServer.CallApi("twitter/login", data, callback);
+		}
+	}
+
+	public void onLoginCanceled(string empty)
+	{
+		Debug.Log("Twitter login canceled");
+		if (loginCallback != null)
+		{
+			loginCallback("canceled");
+			loginCallback = null;
+		}
+	}
+
+	public void onLoginError(string reason)
+	{
+		Debug.Log("Twitter login error: " + reason);
+		if (loginCallback != null)
+		{
+			loginCallback(reason);
+			loginCallback = null;
+		}
+	}
 
 	/// <summary>
 	/// Already logged in means the callback runs at once, synchronously, with no error. Otherwise
-	/// the server connects the account and the callback gets null or the reply's message.
+	/// only one pending callback is kept until the native reply.
 	/// </summary>
 	public static void login(LoginCallback callback)
 	{
-		if (isLoggedIn)
+		if (isLoggedIn == false)
 		{
-			Debug.Log("Twitter: already logged in");
+			Debug.Log("logging in");
+			loginCallback = callback;
+
+			using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			{
+				using (AndroidJavaObject playerActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+				{
+					playerActivity.Call("twitterLogin");
+				}
+			}
+		}
+		else
+		{
+			Debug.Log("already initialized");
 			if (callback != null)
 			{
 				callback(null);
 			}
-			return;
 		}
-
-		Debug.Log("Twitter: logging in");
-		model.CallConnect(new HashtableCallable(delegate(Hashtable data) {
-			if (data != null && object.Equals(data["status"], "ok"))
-			{
-				isLoggedIn = true;
-				if (callback != null)
-				{
-					callback(null);
-				}
-			}
-			else
-			{
-				if (callback != null)
-				{
-					callback(errorMessage(data));
-				}
-			}
-		}));
 	}
 
 	/// <summary>
-	/// Forgets the link here and asks the server to drop it; the reply is only logged.
-	/// </summary>
-	public static void logout()
-	{
-		isLoggedIn = false;
-		model.CallDisconnect(new HashtableCallable(delegate(Hashtable data) {
-			Debug.Log("Twitter: logged out");
-		}));
-	}
-
-	/// <summary>
-	/// Posts through the server. A rejected or missing token logs out, logs in again and repeats
-	/// the post once.
+	/// A rejected or missing token triggers logout, a fresh login and a repeat of the same post,
+	/// as Facebook.postActivity does.
 	/// </summary>
 	public static void postActivity(string message, PostCallback callback)
-	{
-		postActivity(message, callback, true);
-	}
-
-	private static void postActivity(string message, PostCallback callback, bool retry)
 	{
 		Debug.Log("Twitter.postActivity() message=" + message);
 
 		GameServer.MyDelegateMethod callback1 = delegate(Hashtable data) {
-			if (!object.Equals(data["status"], "ok"))
+			if ((string)data["status"] != "ok")
 			{
 				//failed
-				string errStr = data["error"] as string;
-				if (retry && (errStr == "AuthorizationError" || errStr == "AccessTokenNotFound"))
+				string errStr = (string)data["error"];
+				if (errStr == "AuthorizationError" || errStr == "AccessTokenNotFound")
 				{
 					Debug.Log("AuthorizationError detected");
-					isLoggedIn = false;
+					logout();
+
 					login(delegate(object err) {
-						if (err != null)
-						{
-							if (callback != null)
-							{
-								callback(err.ToString());
-							}
-						}
-						else
-						{
-							postActivity(message, callback, false);
-						}
+						postActivity(message, callback);
 					});
 				}
 				else
 				{
 					if (callback != null)
 					{
-						callback(errorMessage(data));
+						callback((string)data["message"]);
 					}
 				}
 			}
@@ -131,6 +179,28 @@ public static class Twitter
 		GameServer.CallApi("twitter/share", param, callback1);
 	}
 
+	/// <summary>
+	/// Instance method so native code (the friends page) can invoke it by message; the argument is
+	/// ignored and SHARE_MESSAGE is posted.
+	/// </summary>
+	public void sharePost(string empty)
+	{
+		Debug.Log("Twitter.sharePost()");
+
+		postActivity(SHARE_MESSAGE, delegate(string err) {
+			if (err != null)
+			{
+				Debug.LogError("sharePost error: " + err);
+				WebView.shareFailed(err);
+			}
+			else
+			{
+				Debug.Log("sharePost success");
+				WebView.shareComplete();
+			}
+		});
+	}
+
 	public static void showFriends(WebView.CallbackWithError callback)
 	{
 		WebView.openTwitterFriends(callback);
@@ -139,15 +209,5 @@ public static class Twitter
 	public static void getProfileImage(GameServer.MyDelegateMethod callback)
 	{
 		GameServer.CallApi("twitter/get_profile_image", null, callback);
-	}
-
-	/// <summary>
-	/// The reply's message, or a fixed text when there is none, so a failure is never reported as
-	/// null (success).
-	/// </summary>
-	private static string errorMessage(Hashtable data)
-	{
-		string message = (data != null) ? data["message"] as string : null;
-		return (message != null) ? message : "error";
 	}
 }
