@@ -43,6 +43,8 @@ public static class Host
 		if (BootRequests != null) return;
 		Server.ClearRequests();
 		HostScenes.SignedIn("player1", "secret1");
+		// The common GUI scene, loaded on entering the map, stays for the session.
+		Engine.SceneBuilders["CommonGUIScene"] = () => new GameObject("CommonGUIScene").AddComponent<CommonGUIController>();
 		HostScenes.FirstScene();
 		Assert.True(Run(() => SceneController.currentScene == "Map" && Engine.LoadedScenes.Contains("MapScene"), 60f));
 		BootRequests = Methods().ToList();
