@@ -9,7 +9,7 @@ using Xunit;
 public class MapTests
 {
 	// What MapScene holds: the controller with its parts, the map with its layers, a zoomable camera.
-	static MapController MapScene()
+	internal static MapController MapScene()
 	{
 		// A decoration's art: a sprite with the decoration component (unless a test already serves one).
 		foreach (var id in new[] { 1, 2, 101 }) {
@@ -44,6 +44,12 @@ public class MapTests
 		var label = new GameObject("Time");
 		label.transform.parent = icons.arriveTimeBalloon.transform;
 		icons.arriveTimeBalloon.AddComponent<ArriveTimeBalloon>().timeLabel = label.AddComponent<SpriteText>();
+		// A walking user's balloon: its sprite and the name text.
+		Part<PackedSprite>(icons.userImageBalloon.transform, "Balloon");
+		Part<SpriteText>(icons.userImageBalloon.transform, "Name");
+		// The area arrows: a sprite (open) and a lock mark (closed).
+		icons.moveAreaBtnPrefab.AddComponent<PackedSprite>();
+		Part<Transform>(icons.lockAreaBtnPrefab.transform, "lock");
 		// The art of vehicles and walking users: a sprite that turns with its direction.
 		foreach (var path in new[] { "Map/Vehicles/Track/Track1", "Map/Vehicles/Track/Track2", "Map/Vehicles/Train/Train1", "Map/Vehicles/Ship/Ship1", "Map/Vehicles/Airplane/Airplane1", "Map/Users/User1" }) {
 			var art = Resources.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
@@ -74,7 +80,7 @@ public class MapTests
 		return controller;
 	}
 
-	static void Leave(MapController controller)
+	internal static void Leave(MapController controller)
 	{
 		Host.Destroy(controller.transform.parent.gameObject);
 	}
@@ -157,6 +163,443 @@ public class MapTests
 			SceneController.currentScene = "Map";
 			if (gui) Host.Destroy(gui);
 		}
+	}
+
+	// ---- MAP-3 … MAP-11 ----
+
+	// What a test changes of the user, the scenes and the wandering users, put back at its end.
+	sealed class Keep : IDisposable
+	{
+		readonly int credit, cash, gas, cheer, log;
+		readonly string current = SceneController.currentScene, before = SceneController.beforeScene;
+		readonly SceneController.TypeChange type = SceneController.typeChange;
+		readonly float teaserTime = MapGlobalController.CurrentTime;
+		readonly List<UserModel.User> teasers = MapGlobalController.Teasers;
+		public readonly List<GameObject> Roots = new List<GameObject>();
+		public Keep(bool walkers = false)
+		{
+			Host.Boot();
+			Host.Server.ClearRequests();
+			var u = GameModels.user;
+			credit = u.Credit(); cash = u.Cash(); gas = u.Gas(); cheer = u.CheerCount();
+			log = SceneController.SceneLog.Get().Count;
+			// Walking users come from user/teaser_list only when asked for; else the cache has none.
+			MapGlobalController.CurrentTime = walkers ? -1000f : Time.time;
+			if (!walkers) MapGlobalController.Teasers = new List<UserModel.User>();
+		}
+		public void Dispose()
+		{
+			AlertController.GetInstance().CloseAllAlert();
+			Host.Server.ResetReplies();
+			foreach (var go in Roots) if (go) UnityEngine.Object.Destroy(go);
+			Engine.Frame();
+			while (UIManager.instance.InputLocked) UIManager.instance.UnlockInput();
+			var u = GameModels.user;
+			u.Credit(credit); u.Cash(cash); u.Gas(gas); u.CheerCount(cheer); u.IsRuined(false);
+			GameModels.partner.DestroyPartnerMap();
+			AreaDataModel.SetAreaID(99);
+			MapGlobalController.CurrentTime = teaserTime; MapGlobalController.Teasers = teasers;
+			var l = SceneController.SceneLog.Get();
+			while (l.Count > log) l.RemoveAt(l.Count - 1);
+			SceneController.currentScene = current; SceneController.beforeScene = before; SceneController.typeChange = type;
+		}
+	}
+
+	// MapScene built and its map made (MapWipeReadyEvent seen).
+	static MapController Built(Keep k)
+	{
+		bool ready = false;
+		var probe = new GameObject("MapProbe").AddComponent<MapProbe>();
+		probe.onEvent = e => ready = true;
+		EventDispatcher.addEventListener("MapWipeReadyEvent", probe, "On");
+		try {
+			var c = MapScene();
+			k.Roots.Add(c.transform.parent.gameObject);
+			Assert.True(Host.Run(() => ready));
+			return c;
+		} finally {
+			EventDispatcher.removeEventListener("MapWipeReadyEvent", probe, "On");
+			Host.Destroy(probe.gameObject);
+		}
+	}
+
+	// A tap on the map's plane, as the engine sends it to MapMaker.
+	static void TapMap(MapController c, Vector3 local)
+	{
+		var map = c.areaData.map;
+		ToughToMouseConverter.worldMousePosition = map.TransformPoint(local);
+		var maker = map.GetComponent<MapMaker>();
+		maker.OnMouseDown();
+		maker.OnMouseUp();
+	}
+	static Vector3 Cell(float x, float y) { return MapUtil.IndexToPosition3D(x, y); }
+	static void Moved(int loaded, string scene) { Assert.True(Host.Run(() => Engine.LoadedScenes.Skip(loaded).Contains(scene))); }
+	static Hashtable Sent(string method) { return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json); }
+	static int Count(string method) { return Host.Server.Requests.Count(r => r.method == method); }
+	static object Data(string key) { return ((Hashtable)Host.TopAlert()["data"])[key]; }
+	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
+
+	// A part at a path under root, made as needed.
+	static T Part<T>(Transform root, string path) where T : Component
+	{
+		foreach (var name in path.Split('/')) {
+			var next = root.Find(name);
+			if (next == null) { next = new GameObject(name).transform; next.parent = root; }
+			root = next;
+		}
+		return typeof(T) == typeof(Transform) ? (T)(Component)root : root.GetComponent<T>() ?? root.gameObject.AddComponent<T>();
+	}
+	static GameObject Root(Keep k, string name)
+	{
+		var root = new GameObject(name);
+		root.active = false;
+		k.Roots.Add(root);
+		return root;
+	}
+
+	[Fact]
+	public void TapPastAnOpenEdgeMovesToTheNeighbouringArea()
+	{
+		using var k = new Keep();
+		var opened = GameModels.user.OpenedAreas();
+		try {
+			// Area 1, with area 2 to its east opened (to its west there is none).
+			GameModels.user.OpenedAreas(new[] { 99, 1, 2 });
+			AreaDataModel.SetAreaID(1);
+			Assert.Equal(1, AreaDataModel.GetAreaID());
+			var c = Built(k);
+			Assert.Equal(30, c.areaData.master_area.width);
+			int loaded = Engine.LoadedScenes.Count;
+			TapMap(c, Cell(-4, 10));   // past the west edge: nothing
+			TapMap(c, Cell(33, 10));
+			Moved(loaded, "MapScene");
+			Assert.Equal(2, AreaDataModel.GetAreaID());
+			Assert.Equal(new[] { "MapGUIScene", "MapScene" }, (string[])SceneController.SceneLog.Get().Last()["load"]);
+			Assert.Equal(1, Engine.LoadedScenes.Skip(loaded).Count(s => s == "MapScene"));
+		} finally {
+			GameModels.user.OpenedAreas(opened);
+		}
+	}
+
+	[Fact]
+	public void ContinentShowsLockedAndNewlyOpenedAreasAndATapGoesToThatMap()
+	{
+		using var k = new Keep();
+		string seen = "OPENED_AREA_" + GameModels.user.UserId();
+		PlayerPrefs.DeleteKey(seen);
+		var root = Root(k, "MapContinentScene");
+		var continent = root.AddComponent<MapContinentController>();
+		var button = Resources.CreatePrefab("AreaButton");
+		button.AddComponent<Animation>();
+		var lockMark = Resources.CreatePrefab("LockMark");
+		lockMark.AddComponent<Animation>();
+		continent.areaButtons = new[] { 1, 2 }.Select(id => {
+			var b = Part<AreaButton>(root.transform, "Area" + id);
+			b.areaID = id;
+			b.buttonPrefab = button.AddComponent<UIButton>();
+			b.lockMarkPrefab = lockMark;
+			return b;
+		}).ToArray();
+		continent.beltelio_map_button = Part<Transform>(root.transform, "Beltelio");
+		continent.pin = Part<Transform>(root.transform, "Pin");
+		var drop = Part<Animation>(continent.pin, "Drop");
+		try {
+			root.active = true;
+			var area1 = continent.areaButtons[0].transform;
+			var area2 = continent.areaButtons[1].transform;
+			// Area 1 opened since the last visit: its button, then a lock mark that animates away.
+			Assert.True(Host.Run(() => drop.played.Count > 0 && area1.childCount == 2));
+			Assert.NotNull(area1.GetComponentInChildren<UIButton>());
+			Assert.Single(area1.Cast<Transform>().ElementAt(1).GetComponent<Animation>().played);
+			Assert.Null(area2.GetComponentInChildren<UIButton>());
+			Assert.Equal(1, area2.childCount);
+			Assert.Equal(continent.beltelio_map_button.position, continent.pin.position);
+			Assert.Equal("[99,1]", PlayerPrefs.GetString(seen));
+
+			int loaded = Engine.LoadedScenes.Count;
+			area1.GetComponentInChildren<UIButton>().Tap();
+			Moved(loaded, "MapScene");
+			Assert.Equal(1, AreaDataModel.GetAreaID());
+			Assert.Equal("Map", SceneController.currentScene);
+		} finally {
+			PlayerPrefs.DeleteKey(seen);
+		}
+	}
+
+	// What MapGUIScene holds for a spot: the router and the spot info panel with its cash caution.
+	static MapInfoController InfoPanel(Keep k)
+	{
+		var t = Root(k, "MapGUISceneTest").transform;
+		var info = Part<MapInfoController>(t, "MapInfo");
+		info.mapInfoPanel = Part<UIInteractivePanel>(t, "MapInfoPanel");
+		info.panels = Part<UIPanelManager>(t, "Panels");
+		info.buildingPanel = Part<UIPanel>(info.panels.transform, "BuildingPanel");
+		info.cityPanel = Part<UIPanel>(info.panels.transform, "CityPanel");
+		foreach (var panel in new[] { info.buildingPanel.transform, info.cityPanel.transform }) {
+			Part<PackedSprite>(panel, "CategoryIcon");
+			foreach (var text in new[] { "NameText", "CategoryText", "CaptionText", "RewardBonusText", "RequiresText", "CashText", "TrustText" })
+				Part<SpriteText>(panel, "Text/" + text);
+		}
+		Part<PackedSprite>(info.buildingPanel.transform, "Image");
+		for (int i = 1; i <= 5; i++)
+			foreach (var star in new[] { "StarIcon", "StarEmptyIcon" }) Part<Transform>(info.cityPanel.transform, "Stars/Star" + i + "/" + star);
+		Button<UIButton>(Part<Transform>(info.cityPanel.transform, "Buttons"), "UpdateButton", info, "UpdateButtonTap");
+		Part<Transform>(info.cityPanel.transform, "MaxRank");
+		info.mapInfoAlertController = Part<MapInfoAlertController>(t, "MapInfoAlert");
+		Part<MapGUIController>(t, "Router").mapInfoController = info;
+		t.gameObject.active = true;
+		return info;
+	}
+	static string CityText(MapInfoController info, string name) { return info.cityPanel.transform.Find("Text/" + name).GetComponent<SpriteText>().Text; }
+
+	// Fishport (spot 3, area 99): a fish city at rank 1.
+	static MapInfoController OpenFishport(Keep k, MapController c)
+	{
+		var info = InfoPanel(k);
+		Engine.Frame();
+		TapMap(c, Cell(15 - 0.7f, 12 - 0.7f));
+		Assert.True(Host.Run(() => CityText(info, "NameText") == "Fishport"));
+		return info;
+	}
+
+	[Fact]
+	public void SpotInfoShowsTheCityAndUpgradeByCreditRaisesItsRank()
+	{
+		using var k = new Keep();
+		var c = Built(k);
+		var info = OpenFishport(k, c);
+		Assert.Equal("CityPanel", info.panels.CurrentPanelName);
+		Assert.True(info.mapInfoPanel.IsShowing);
+		Assert.Equal("Fish City", CityText(info, "CategoryText"));
+		Assert.Equal("+0%", CityText(info, "RewardBonusText"));
+		var stars = info.cityPanel.transform.Find("Stars");
+		Assert.Equal(new[] { true, false, false, false, false }, Enumerable.Range(1, 5).Select(i => stars.Find("Star" + i + "/StarIcon").gameObject.active));
+		Assert.Equal(new[] { "10", "2", "50" }, new[] { "RequiresText", "CashText", "TrustText" }.Select(n => CityText(info, n)));
+		var update = info.cityPanel.transform.Find("Buttons/UpdateButton").GetComponent<UIButton>();
+		Assert.True(update.controlIsEnabled);
+
+		update.Tap();
+		Assert.True(Host.Run(() => !info.mapInfoPanel.IsShowing));
+		Assert.Equal(3.0, Sent("spot/upgrade_by_credit")["spot"]);
+		Assert.Equal(40, GameModels.user.Credit());
+		Assert.Equal(2, GameModels.user.UserSpots()[3].city_level);
+		Assert.Equal(2, c.areaData.GetSpotObj(3).GetComponent<SpotComponent>().spot.city_level);
+	}
+
+	[Fact]
+	public void UpgradeByCashAsksFirstAndShortCashLeadsToTheCashStore()
+	{
+		using var k = new Keep();
+		// The gas/cash HUD of CommonGUIScene, whose cash store the error's Yes opens.
+		var hudRoot = Root(k, "GasCashController");
+		var hud = hudRoot.AddComponent<GasCashController>();
+		foreach (var f in typeof(GasCashController).GetFields().Where(f => f.FieldType == typeof(SpriteText) || f.FieldType == typeof(PackedSprite) || f.FieldType == typeof(Transform) || f.FieldType == typeof(UIPanelManager) || f.FieldType == typeof(UIInteractivePanel) || typeof(BaseList).IsAssignableFrom(f.FieldType)))
+			f.SetValue(hud, f.FieldType == typeof(Transform) ? Part<Transform>(hudRoot.transform, f.Name) : hudRoot.transform.Find(f.Name) ?? (object)Part<Transform>(hudRoot.transform, f.Name).gameObject.AddComponent(f.FieldType));
+		Part<UIInteractivePanel>(hud.gasCashPanels.transform, "CashPanel");
+		hudRoot.active = true;
+		var c = Built(k);
+		var info = OpenFishport(k, c);
+
+		info.CushButtonTap();
+		Assert.Equal("CashCaution", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W15), Data("message"));
+		Assert.Equal(2, Data("cash"));
+		AlertController.GetInstance().YesButtonTap();
+		Assert.True(Host.Run(() => !info.mapInfoPanel.IsShowing));
+		Assert.Equal(3.0, Sent("spot/upgrade_by_cash")["spot"]);
+		Assert.Equal(48, GameModels.user.Cash());
+		Assert.Null(Host.TopAlert());
+
+		// Short of cash: the caution's Yes opens the cash error, whose Yes opens the cash store.
+		GameModels.user.Cash(1);
+		info = OpenFishport(k, c);
+		info.CushButtonTap();
+		AlertController.GetInstance().YesButtonTap();
+		Assert.Equal("CashError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W28), Data("message"));
+		AlertController.GetInstance().YesButtonTap();
+		Assert.Null(Host.TopAlert());
+		Assert.True(Host.Run(() => hud.gasCashPanels.CurrentPanelName == "CashPanel"));
+		Assert.Equal(1, Count("spot/upgrade_by_cash"));
+	}
+
+	[Fact]
+	public void TwoTapsOnAWanderingUserOpenThatUsersMap()
+	{
+		using var k = new Keep(walkers: true);
+		var c = Built(k);
+		Assert.True(Host.Run(() => c.areaData.users.ContainsKey("u2001") && c.areaData.users["u2001"].active));
+		var alice = c.areaData.users["u2001"];
+		var walker = alice.GetComponent<MapUserComponent>();
+		TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0));
+		Assert.True(walker.IsPause());
+		Assert.True(Host.Run(() => alice.GetComponentsInChildren<SpriteText>(true).Any(t => t.Text == "Alice")));
+		Assert.Equal(0, Count("partner/get"));
+
+		int loaded = Engine.LoadedScenes.Count;
+		TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0));
+		Moved(loaded, "MapScene");
+		Assert.Equal("u2001", Sent("partner/get")["partner"]);
+		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
+		Assert.Equal("Alice", GameModels.partner_user.Name());
+		Assert.True(GameModels.partner_user.IsPartner());
+		Assert.Equal(2, GameModels.user.CheerCount());
+		Assert.Equal(99, AreaDataModel.GetAreaID());
+		Assert.Equal(SceneController.TypeChange.MAP_TO_PARTNERMAP, SceneController.typeChange);
+	}
+
+	[Fact]
+	public void PartnerTopPanelShowsTheUserAndAddsThemAsPartner()
+	{
+		using var k = new Keep();
+		Host.Server.SetReply("partner/get", "{\"status\":\"ok\",\"id\":\"u3001\",\"name\":\"Carol\",\"image\":\"3\",\"level\":3,\"credit\":20,\"remaining_cheer_count\":28,\"opened_areas\":[99]}");
+		bool made = false;
+		GameModels.teaser_user.MakeUserMap(new UserModel.User("u3001,Carol,3,False,3,20"), new CallableAction(() => made = true));
+		Assert.True(Host.Run(() => made));
+		var t = Root(k, "MapGUISceneTest").transform;
+		var top = t.gameObject.AddComponent<MapTopPartnerController>();
+		top.windowsPanel = Part<UIInteractivePanel>(t, "WindowsPanel");
+		top.giftPanel = Part<UIInteractivePanel>(t, "GiftPanel");
+		top.backButton = Part<Animation>(t, "BackButton").gameObject;
+		top.sendGiftButton = Part<Animation>(t, "SendGiftButton").gameObject;
+		top.addPartnerButton = Part<Animation>(t, "AddPartnerButton").gameObject;
+		top.addPartnerAnimePanel = Part<UIInteractivePanel>(t, "AddPartnerAnimePanel");
+		top.addPartnerDoneAnime = Part<Animation>(t, "AddPartnerDoneAnime");
+		top.imageBox = Part<Transform>(t, "ImageBox");
+		top.expBar = Part<Transform>(t, "ExpBar");
+		foreach (var f in typeof(MapTopPartnerController).GetFields().Where(f => f.FieldType == typeof(SpriteText)))
+			f.SetValue(top, Part<SpriteText>(t, f.Name));
+		t.gameObject.active = true;
+		Assert.True(Host.Run(() => top.addPartnerButton.animation.played.Contains("NextButtonAnime")));
+		Assert.True(top.windowsPanel.IsShowing);
+		Assert.Equal(new[] { "Carol", "3", "20", "50", "28 / 30" }, new[] { top.partnerNameText, top.partnerLevelText, top.partnerCreditText, top.creditText, top.cheerText }.Select(x => x.Text));
+		Assert.Equal(1, top.imageBox.childCount);
+		Assert.Empty(top.sendGiftButton.animation.played);
+		Assert.Equal(0, Count("partner/can_send_gift"));
+
+		top.NaviAddPartnerButtonTap();
+		Assert.True(Host.Run(() => top.addPartnerAnimePanel.IsShowing));
+		Assert.Equal("u3001", Sent("partner/offer")["user"]);
+		Assert.Equal("NextButtonAnimeDismiss", top.addPartnerButton.animation.played.Last());
+		Assert.NotEmpty(top.addPartnerDoneAnime.played);
+		Assert.True(Host.Run(() => !top.addPartnerAnimePanel.IsShowing));
+
+		// Back from a partner's map entered from the map.
+		SceneController.beforeScene = "Map";
+		int loaded = Engine.LoadedScenes.Count;
+		top.BackButtonTap();
+		Moved(loaded, "MapScene");
+		Assert.Equal(SceneController.TypeChange.PARTNERMAP_TO_MAP, SceneController.typeChange);
+	}
+
+	// A partner's map, entered as MAP-7 enters it: Alice, a partner, with her truck ps1 on its way.
+	static MapController AlicesMap(Keep k)
+	{
+		bool made = false;
+		GameModels.teaser_user.MakeUserMap(new UserModel.User("u2001,Alice,1,True,6,80"), new CallableAction(() => made = true));
+		Assert.True(Host.Run(() => made));
+		var c = Built(k);
+		Assert.Contains("\"partner\":\"u2001\"", Host.Server.Requests.Last(r => r.method == "continent/get").json);
+		// The game has run longer than the cheer wait (5 s of real time), as it has on a device by now.
+		while (Time.realtimeSinceStartup < 5.5f) System.Threading.Thread.Sleep(100);
+		return c;
+	}
+
+	[Fact]
+	public void TapOnAPartnersTruckCheersItAndASecondTapWithin5SecondsIsRefused()
+	{
+		using var k = new Keep();
+		var c = AlicesMap(k);
+		var truck = c.areaData.vehicles["ps1"].transform;
+		var move = truck.GetComponent<MapVehicleComponent>();
+		TapMap(c, truck.localPosition);
+		Assert.True(Host.Run(() => GameModels.user.CheerCount() == 3));
+		Assert.Equal("ps1", Sent("shipping/cheer")["shipping"]);
+		Assert.Equal(MapVehicleComponent.Mode.CHEER, move.mode);   // the truck jumps ahead
+		Assert.Null(Host.TopAlert());
+
+		Assert.True(Host.Run(() => move.mode == MapVehicleComponent.Mode.MOVE));
+		TapMap(c, truck.localPosition);
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal("You can't cheer same partner in less than 5 seconds", Data("message"));
+		Assert.Equal(1, Count("shipping/cheer"));
+	}
+
+	[Fact]
+	public void CheerRefusedByTheServerShowsItsMessage()
+	{
+		using var k = new Keep();
+		Host.Server.SetReply("shipping/cheer", "{\"status\":\"error\",\"error\":\"CheerLimit\",\"message\":\"No cheers left for today\"}");
+		var c = AlicesMap(k);
+		TapMap(c, c.areaData.vehicles["ps1"].transform.localPosition);
+		Assert.True(Host.Run(() => Host.TopAlert() != null));
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal("No cheers left for today", Data("message"));
+		Assert.Equal(2, GameModels.user.CheerCount());
+	}
+
+	[Fact]
+	public void RuinedCompanyIsRecoveredFromItsMap()
+	{
+		using var k = new Keep();
+		var opening = Resources.CreatePrefab("RuinAnimation");
+		opening.AddComponent<Animation>();
+		opening.AddComponent<OpeningController>();
+		Resources.Register("Map/RuinAnimation", opening);
+		int ready = 0;
+		var probe = new GameObject("MapProbe").AddComponent<MapProbe>();
+		k.Roots.Add(probe.gameObject);
+		probe.onEvent = e => ready++;
+		EventDispatcher.addEventListener("MapReadyEvent", probe, "On");
+		try {
+			GameModels.user.IsRuined(true);
+			var c = Built(k);
+			Assert.True(Host.Run(() => UIManager.instance.InputLocked));
+			Assert.Equal(0, ready);
+			TapMap(c, Cell(10, 10));
+			Assert.False(UIManager.instance.InputLocked);
+			Assert.Equal(Word(WordManager.W96), Data("message"));
+			AlertController.GetInstance().OkButtonTap();
+			Assert.True(Host.Run(() => !GameModels.user.IsRuined()));
+			Assert.Equal(1, Count("company/recover"));
+			Assert.Equal(50, GameModels.user.Gas());
+			// The ruin animation ends with its event; then a tap anywhere returns to the normal map.
+			var anim = GameObject.Find("RuinAnimation(Clone)") ?? GameObject.Find("RuinAnimation");
+			anim.SendMessage("OnAnimationFinish");
+			Engine.QueueClick("");
+			Assert.True(Host.Run(() => ready == 1));
+			Assert.True(Host.Run(() => c.GetComponent<MapRuinController>() == null));
+		} finally {
+			EventDispatcher.removeEventListener("MapReadyEvent", probe, "On");
+		}
+	}
+
+	[Fact]
+	public void CargoCatalogueListsTheCargoesOfACityTypeTwoACard()
+	{
+		using var k = new Keep();
+		PlayerPrefs.DeleteKey("cargo/available");
+		int loaded = Engine.LoadedScenes.Count;
+		Root(k, "OfficeScene").AddComponent<OfficeController>().CargoesButtonTap();
+		Moved(loaded, "CargoesScene");
+		Assert.Equal("Cargoes", SceneController.currentScene);
+		// CargoesScene's list, filled as its controller (not in the sources) would fill it.
+		var t = Root(k, "CargoesSceneTest").transform;
+		t.gameObject.active = true;
+		var cargoes = Part<MapInfoCargoListController>(t, "CargoList");
+		cargoes.list = Part<UIScrollList>(t, "List");
+		var row = Resources.CreatePrefab("CargoRow");
+		row.AddComponent<UIListItemContainer>();
+		foreach (var card in new[] { "CargoCard0", "CargoCard1" }) {
+			Part<Transform>(row.transform, card + "/Image");
+			Part<MapInfoCargoItemController>(row.transform, card + "/MapInfoCargoItemController");
+		}
+		cargoes.listItem = row;
+		cargoes.ListSet(SpotModel.CityType.FISH);
+		Assert.True(Host.Run(() => cargoes.list.Count == 1 && !UIManager.instance.InputLocked));
+		Assert.Equal(1, Count("cargo/available"));
+		var item = ((Component)cargoes.list.GetItem(0)).transform;
+		Assert.Equal(new[] { "11(Clone)", "12(Clone)" }, new[] { "CargoCard0", "CargoCard1" }.Select(n => item.Find(n + "/Image").Cast<Transform>().First().name));
 	}
 }
 

@@ -88,7 +88,7 @@ public class UserModel : PartnerModel
 			GameModels.partner_user = tmp_partner_user;
 			Debug.LogWarning("partner_user:" + GameModels.partner_user);
 
-			GameModels.shipping.CallPartnerList (partner.id, new CallableAction<List<ShippingModel.Shipping>>(delegate(List<ShippingModel.Shipping > list) {
+			GameModels.shipping.CallPartnerList (partner.id, new CallableAction<Hashtable>(delegate(Hashtable data) {
 				int areaId = GetShippingAreaID(GameModels.partner_user.Shippings());
 				AreaDataModel.SetAreaID(areaId);
 				callback.Call (new object[0]);
