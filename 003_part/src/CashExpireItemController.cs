@@ -32,7 +32,7 @@ public class CashExpireItemController : MonoBehaviour
         dateText = item.transform.Find("DateText").GetComponent("SpriteText") as SpriteText;
         cashText = item.transform.Find("CashText").GetComponent("SpriteText") as SpriteText;
         
-        string month = expirationDate.ToString("MM");
+        string month = expirationDate.Month.ToString();
         dateText.Text = MonthUtil.ConvertName(month) + expirationDate.ToString(".dd,yyyy");
         cashText.Text = FormatterUtil.comma(cash);
     }

@@ -28,7 +28,7 @@ public class CashExpireListController : BaseList
                 cashExpireItemController.ItemSet(data[i]);
 
                 DateTime date = data[i].date;
-                string m = date.ToString("MM");
+                string m = date.Month.ToString();
 
                 // With one entry both the from and to texts get the same date; with none, neither
                 // text changes.
