@@ -1,0 +1,568 @@
+// Jobs SHP-1 … SHP-10: quests on the map, the create flow, shipments in transit, work in progress, retire,
+// speed up, results, shares and the map's pushes; the shipping and results routes of MapGUIController.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ShippingTests : IDisposable
+{
+	readonly List<GameObject> roots = new List<GameObject>();
+	readonly int coin, cash, gas, exp, level, credit, tickets, nextExp, currExp, maxGas;
+	readonly Dictionary<string, ShippingModel.Shipping> shippings;
+	readonly Dictionary<string, bool[]> flags;
+	readonly Dictionary<string, int> remaining, cheers;
+	readonly Probe probe;
+	static readonly string[] heard = { "MapTopEvent", "MapSpotUpgradeEvent", "MapDecorationGet" };
+
+	public ShippingTests()
+	{
+		Host.Boot();
+		var u = GameModels.user;
+		coin = u.Coin(); cash = u.Cash(); gas = u.Gas(); exp = u.Exp(); level = u.Level(); credit = u.Credit(); tickets = u.HelpTickets();
+		nextExp = u.NextLevelExp(); currExp = u.CurrLevelExp(); maxGas = u.MaxGas();
+		shippings = new Dictionary<string, ShippingModel.Shipping>(u.Shippings());
+		flags = shippings.ToDictionary(p => p.Key, p => new[] { p.Value.is_transferred, p.Value.is_boosting, p.Value.is_completed });
+		remaining = shippings.ToDictionary(p => p.Key, p => p.Value.user_vehicle.remaining);
+		cheers = shippings.ToDictionary(p => p.Key, p => p.Value.cheers.Count);
+		probe = Root("Probe").AddComponent<Probe>();
+		probe.gameObject.active = true;
+		foreach (var e in heard) EventDispatcher.addEventListener(e, probe, "On");
+		Host.Server.ClearRequests();
+	}
+
+	public void Dispose()
+	{
+		foreach (var e in heard) EventDispatcher.removeEventListener(e, probe, "On");
+		foreach (var go in roots) if (go) UnityEngine.Object.Destroy(go);
+		Engine.Frame();
+		Host.Server.ResetReplies();
+		AlertController.GetInstance().CloseAllAlert();
+		var u = GameModels.user;
+		u.Coin(coin); u.Cash(cash); u.Gas(gas); u.Exp(exp); u.Level(level); u.Credit(credit); u.HelpTickets(tickets);
+		u.NextLevelExp(nextExp); u.CurrLevelExp(currExp); u.MaxGas(maxGas);
+		foreach (var p in flags) { var s = shippings[p.Key]; s.is_transferred = p.Value[0]; s.is_boosting = p.Value[1]; s.is_completed = p.Value[2]; s.user_vehicle.remaining = remaining[p.Key];
+			s.cheers.RemoveRange(cheers[p.Key], s.cheers.Count - cheers[p.Key]); }
+		u.Shippings(new Dictionary<string, ShippingModel.Shipping>(shippings));
+	}
+
+	public class Probe : MonoBehaviour
+	{
+		public List<object> seen = new List<object>();
+		public void On(object value) { seen.Add(value); }
+	}
+
+	GameObject Root(string name)
+	{
+		var go = new GameObject(name);
+		go.active = false;
+		roots.Add(go);
+		return go;
+	}
+
+	// "Name:Component:Component" under parent.
+	static GameObject Make(Transform parent, string spec)
+	{
+		string[] p = spec.Split(':');
+		var go = new GameObject(p[0]);
+		go.transform.parent = parent;
+		foreach (string c in p.Skip(1)) go.AddComponent(c);
+		return go;
+	}
+
+	static T Make<T>(Transform parent, string spec) where T : Component { return Make(parent, spec).GetComponent<T>(); }
+
+	// The inspector's references of an engine or EZ GUI type that are still unset: a child holding each.
+	static T Fill<T>(T c) where T : Component
+	{
+		foreach (var f in c.GetType().GetFields()) {
+			var t = f.FieldType;
+			if (f.IsStatic || t.Assembly == typeof(GameModels).Assembly) continue;
+			var v = f.GetValue(c);
+			if (t == typeof(Transform[])) {
+				if (v == null || ((Array)v).Length == 0) f.SetValue(c, Enumerable.Range(0, 3).Select(i => Make(c.transform, f.Name + i).transform).ToArray());
+			} else if (v == null || v is UnityEngine.Object o && !o) {
+				if (t == typeof(GameObject)) f.SetValue(c, Make(c.transform, f.Name));
+				else if (t == typeof(Transform)) f.SetValue(c, Make(c.transform, f.Name).transform);
+				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Make(c.transform, f.Name).AddComponent(t));
+			}
+		}
+		return c;
+	}
+
+	static UIPanelManager Panels(Transform parent, string name, params string[] names)
+	{
+		var m = Make<UIPanelManager>(parent, name + ":UIPanelManager");
+		foreach (var n in names) {
+			int slash = n.LastIndexOf('/');
+			Make(slash < 0 ? m.transform : m.transform.Find(n.Substring(0, slash)), n.Substring(slash + 1) + ":UIInteractivePanel");
+		}
+		return m;
+	}
+
+	// A list row as its prefab, kept inactive so that only the list's copies wake.
+	static GameObject Row(Transform parent, string name, params string[] parts)
+	{
+		var row = Make(parent, name + ":UIListItemContainer");
+		row.active = false;
+		foreach (string part in parts) {
+			int slash = part.LastIndexOf('/');
+			Make(slash < 0 ? row.transform : row.transform.Find(part.Substring(0, slash)), part.Substring(slash + 1));
+		}
+		return row;
+	}
+
+	static T List<T>(Transform parent, GameObject row) where T : BaseList
+	{
+		var l = Make<T>(parent, typeof(T).Name + ":" + typeof(T).Name);
+		l.list = Make<UIScrollList>(l.transform, "List:UIScrollList");
+		l.listItem = row;
+		return Fill(l);
+	}
+
+	static GameObject QuestRow(Transform t) { return Row(t, "QuestRow", "Icon:PackedSprite", "IconTrack", "TimeLabel", "TimeText:SpriteText", "DoneText:SpriteText",
+		"FinishText:SpriteText", "FinishedBack", "QuestTypeText:SpriteText", "StatusIcon:PackedSprite", "MapListQuestItemController:MapListQuestItemController"); }
+	static GameObject RelayRow(Transform t) { return Row(t, "RelayRow", "Icon:PackedSprite", "PartnerIcon", "TimeIcon", "TimeText:SpriteText",
+		"FinishText:SpriteText", "FinishedBack", "QuestTypeText:SpriteText", "StatusIcon:PackedSprite", "MapListPartnerQuestItemController:MapListPartnerQuestItemController"); }
+	static GameObject CargoRow(Transform t)
+	{
+		var row = Row(t, "CargoRow", "DetailCargoItemController:DetailCargoItemController");
+		Fill(row.transform.Find("DetailCargoItemController").GetComponent<DetailCargoItemController>());
+		return row;
+	}
+	static GameObject CheerRow(Transform t) { return Row(t, "CheerRow", "ImageBox", "NameText:SpriteText", "DetailCheerItemController:DetailCheerItemController"); }
+
+	static Transform Item(UIScrollList list, int i) { return ((Component)list.GetItem(i)).transform; }
+	static string Text(UIScrollList list, int i, string path) { return Item(list, i).Find(path).GetComponent<SpriteText>().Text; }
+	static Hashtable Sent(string method) { return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json); }
+	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
+	static string AlertMessage() { return (string)((Hashtable)Host.TopAlert()["data"])["message"]; }
+
+	static TargetQuestController Target(Transform parent)
+	{
+		var q = Fill(Make<TargetQuestController>(parent, "TargetQuest:TargetQuestController"));
+		q.mapQuestChara = null;
+		return q;
+	}
+
+	// What MapGUIScene holds for the map top, the shipments in transit, the work in progress and the results, joined by the router.
+	MapGUIController Gui()
+	{
+		var t = Root("TestMapGUI").transform;
+		var r = t.gameObject.AddComponent<MapGUIController>();
+		r.mapTopController = Fill(Make<MapTopController>(t, "Top:MapTopController"));
+		var detailAlert = Make<MapDetailAlertController>(t, "DetailAlert:MapDetailAlertController");
+
+		var w = r.mapWIPController = Make<MapWIPController>(t, "WIP:MapWIPController");
+		w.panels = Panels(w.transform, "Panels", "MapListPanel", "MapDetailPanel");
+		w.naviPanels = Panels(w.transform, "NaviPanels", "NaviListPanel", "NaviDetailPanel");
+		w.mapDetailAlertController = detailAlert;
+		w.mapWIPAlertController = Make<MapWIPAlertController>(w.transform, "WIPAlert:MapWIPAlertController");
+		w.targetQuestController = Target(w.transform);
+		w.mapListWIPController = List<MapListWIPController>(w.transform, QuestRow(w.transform));
+		w.mapListWIPController.relayListItem = RelayRow(w.transform);
+		w.cargoListWIPController = List<CargoListWIPController>(w.transform, CargoRow(w.transform));
+		w.cheerListWIPController = List<CheerListWIPController>(w.transform, CheerRow(w.transform));
+
+		var m = r.mapTransportingController = Make<MapTransportingController>(t, "Transporting:MapTransportingController");
+		m.panels = Panels(m.transform, "Panels", "MapListPanel", "MapDetailPanel");
+		m.naviPanels = Panels(m.transform, "NaviPanels", "NaviListPanel", "NaviDetailPanel");
+		m.mapDetailAlertController = detailAlert;
+		m.targetQuestController = Target(m.transform);
+		m.mapListTransportingController = List<MapListTransportingController>(m.transform, QuestRow(m.transform));
+		m.cargoListTransportingController = List<CargoListTransportingController>(m.transform, CargoRow(m.transform));
+		m.cheerListTransportingController = List<CheerListTransportingController>(m.transform, CheerRow(m.transform));
+
+		var s = r.mapResultsController = Make<MapResultsController>(t, "Results:MapResultsController");
+		s.panels = Panels(s.transform, "Panels", "MapListPanel", "MapResultPanel", "MapResultPanel/GameObject", "ClearPanel");
+		var result = s.panels.transform.Find("MapResultPanel/GameObject");
+		foreach (var part in new[] { "ResultPic:PackedSprite", "ResultStamp:PackedSprite", "TargetQuest", "QuestChara:PackedSprite", "ItemGet",
+			"CoinIcon", "ExpIcon", "CoinText:SpriteText", "ExpText:SpriteText" }) Make(result, part);
+		s.naviPanels = Panels(s.transform, "NaviPanels", "NaviListPanel", "NaviResultPanel", "ButtonPanel");
+		s.targetQuestController = Target(s.transform);
+		s.mapListResultsController = List<MapListResultsController>(s.transform, QuestRow(s.transform));
+		s.mapListResultsController.relayListItem = RelayRow(s.transform);
+		s.listItemGetController = List<ListItemGetController>(s.transform, Row(s.transform, "ItemRow", "ItemImg:PackedSprite", "NameText:SpriteText"));
+		var clear = s.clearController = Make<ClearController>(s.transform, "Clear:ClearController");
+		clear.panels = Panels(clear.transform, "ClearPanels", "TitlePanel", "SpotAreaPanel", "SpecialDecoPanel", "LevelUpPanel", "VehiclePanel");
+		foreach (var p in new[] { "Title", "SpotArea", "SpecialDeco", "LevelUp", "Vehicle" }) {
+			var panel = clear.panels.transform.Find(p + "Panel");
+			Make(panel, "Anime");
+			typeof(ClearController).GetField(char.ToLower(p[0]) + p.Substring(1) + "Panel").SetValue(clear, panel.gameObject.AddComponent<UIPanel>());
+		}
+		clear.clear = Make(clear.transform, "ClearWindow:UIInteractivePanel");
+		Fill(clear);
+		s.mapResultsAlertController = Make<MapResultsAlertController>(s.transform, "ResultsAlert:MapResultsAlertController");
+		Fill(s);
+		t.gameObject.active = true;
+		Engine.Frame();
+		return r;
+	}
+
+	[Fact]
+	public void WorkInProgressListsEachShipmentAndRelayAndARowLeadsToItsDetail()
+	{
+		var r = Gui();
+		var w = r.mapWIPController;
+		r.mapTopController.WIPButtonTap();
+		var rows = w.mapListWIPController.list;
+		Assert.True(Host.Run(() => rows.Count == 3));
+		Assert.Equal("MapListPanel", w.panels.CurrentPanelName);
+		Assert.Equal(new[] { "PARTNER QUEST", "QUEST", "QUEST" }, Enumerable.Range(0, 3).Select(i => Text(rows, i, "QuestTypeText")));
+		var s1 = Enumerable.Range(1, 2).Select(i => Item(rows, i).GetComponentInChildren<MapListQuestItemController>()).Single(c => c.itemData.id == "s1");
+		Assert.Equal(TimeUtil.SecondsToString((int)s1.itemData.GetLastTime()), s1.transform.parent.Find("TimeText").GetComponent<SpriteText>().Text);
+
+		s1.SelectButtonTap();
+		Assert.Equal("MapDetailPanel", w.panels.CurrentPanelName);
+		Assert.True(Host.Run(() => w.targetQuestController.questNoText.Text == "No.2" && w.cargoListWIPController.list.Count == 1));
+		Assert.Equal("Wheat for Fishport", w.targetQuestController.questText.Text);
+		Assert.Equal("0/5", w.targetQuestController.cargo1Text.Text);
+		Assert.Equal("x3", Item(w.cargoListWIPController.list, 0).GetComponentInChildren<DetailCargoItemController>().countText.Text);
+		Assert.Equal("Alice", Text(w.cheerListWIPController.list, 0, "NameText"));
+	}
+
+	static AlertController Alerts { get { return AlertController.GetInstance(); } }
+
+	// A tap on the own truck (s1, cheered once) on the map; the detail is up once its lists are filled.
+	static void Carrying(MapGUIController r, ShippingModel.Shipping s1)
+	{
+		EventDispatcher.dispatchEvent("MapCarryingEvent", new ArrayList { s1 });
+		Assert.True(Host.Run(() => r.mapTransportingController.cheerListTransportingController.list.Count == 1));
+	}
+
+	[Fact]
+	public void TappingAnOwnTruckShowsItsShipmentAndSeveralShowTheListFirst()
+	{
+		var r = Gui();
+		var m = r.mapTransportingController;
+		var u = GameModels.user.Shippings();
+		EventDispatcher.dispatchEvent("MapCarryingEvent", new ArrayList { u["s1"] });
+		Assert.Equal("MapDetailPanel", m.panels.CurrentPanelName);
+		Assert.True(Host.Run(() => m.targetQuestController.questNoText.Text == "No.2" && m.cheerListTransportingController.list.Count == 1));
+		Assert.Equal("Wheat for Fishport", m.targetQuestController.questText.Text);
+		Assert.Equal("0/5", m.targetQuestController.cargo1Text.Text);
+		Assert.True(Host.Run(() => m.cargoListTransportingController.list.Count == 1));
+		Assert.Equal("x3", Item(m.cargoListTransportingController.list, 0).GetComponentInChildren<DetailCargoItemController>().countText.Text);
+		Assert.Equal("Alice", Text(m.cheerListTransportingController.list, 0, "NameText"));
+		m.BackToList();
+		Assert.Null(m.panels.CurrentPanelName);
+		Assert.Equal("TRANSPORTING", probe.seen.Last());
+
+		EventDispatcher.dispatchEvent("MapCarryingEvent", new ArrayList { u["s1"], u["s2"] });
+		Assert.Equal("MapListPanel", m.panels.CurrentPanelName);
+		Assert.True(Host.Run(() => m.mapListTransportingController.list.Count == 2));
+		Item(m.mapListTransportingController.list, 1).GetComponentInChildren<MapListQuestItemController>().SelectButtonTap();
+		Assert.Equal("MapDetailPanel", m.panels.CurrentPanelName);
+		// An arrived shipment can't be retired or sped up.
+		Make<MapDetailController>(m.transform, "Detail:MapDetailController").RetireButtonTap();
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W93), AlertMessage());
+	}
+
+	[Fact]
+	public void RetireAbortsAfterTheCautionAndShowsTheRetireResult()
+	{
+		var r = Gui();
+		var s = r.mapResultsController;
+		var s1 = GameModels.user.Shippings()["s1"];
+		Carrying(r, s1);
+		Make<MapDetailController>(r.transform, "Detail:MapDetailController").RetireButtonTap();
+		Assert.Equal("Caution", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W5), AlertMessage());
+		Alerts.YesButtonTap();
+		Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
+		Assert.Equal("s1", Sent("shipping/abort")["shipping"]);
+		Assert.False(GameModels.user.Shippings().ContainsKey("s1"));
+		var result = s.panels.transform.Find("MapResultPanel/GameObject");
+		Assert.Equal("Retire", result.Find("ResultPic").GetComponent<PackedSprite>().CurrentAnim);
+		Assert.Equal("Bad", result.Find("ResultStamp").GetComponent<PackedSprite>().CurrentAnim);
+		Assert.Equal("+0 +0", result.Find("CoinText").GetComponent<SpriteText>().Text + " " + result.Find("ExpText").GetComponent<SpriteText>().Text);
+		Assert.Null(r.mapTransportingController.panels.CurrentPanelName);
+		s.ShieldButtonTap();
+		Assert.Null(s.panels.CurrentPanelName);
+		Assert.Equal("RESULTS", probe.seen.Last());
+	}
+
+	[Fact]
+	public void BrokenTruckShowsItsAlertBeforeTheResult()
+	{
+		var r = Gui();
+		var s = r.mapResultsController;
+		var s1 = GameModels.user.Shippings()["s1"];
+		s1.user_vehicle.remaining = 0;
+		Carrying(r, s1);
+		Make<MapDetailController>(r.transform, "Detail:MapDetailController").RetireButtonTap();
+		Alerts.YesButtonTap();
+		Assert.True(Host.Run(() => Host.TopAlert() != null && (string)Host.TopAlert()["type"] == "VehicleBrokenError"));
+		Assert.Equal(Word(WordManager.W97), AlertMessage());
+		Assert.Null(s.panels.CurrentPanelName);
+		Alerts.OkButtonTap();
+		Assert.Equal("MapResultPanel", s.panels.CurrentPanelName);
+		Assert.Equal("Retire", s.panels.transform.Find("MapResultPanel/GameObject/ResultPic").GetComponent<PackedSprite>().CurrentAnim);
+	}
+
+	[Fact]
+	public void SpeedUpBoostsAfterTheCashCautionAndShortCashOpensTheCashError()
+	{
+		var r = Gui();
+		var m = r.mapTransportingController;
+		var s1 = GameModels.user.Shippings()["s1"];
+		Carrying(r, s1);
+		var detail = Make<MapDetailController>(r.transform, "Detail:MapDetailController");
+		GameModels.user.Cash(0);
+		detail.SpeedupButtonTap();
+		Assert.Equal("CashCaution", Host.TopAlert()["type"]);
+		var data = (Hashtable)Host.TopAlert()["data"];
+		Assert.Equal(Word(WordManager.W4), data["message"]);
+		Assert.Equal(DateUtil.ToHours((int)s1.GetLastTime(), "ceil"), data["cash"]);
+		Alerts.YesButtonTap();
+		Assert.Equal("CashError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W28), AlertMessage());
+		Alerts.NoButtonTap();
+		Assert.Null(Host.TopAlert());
+
+		GameModels.user.Cash(50);
+		detail.SpeedupButtonTap();
+		Alerts.YesButtonTap();
+		Assert.True(Host.Run(() => GameModels.user.Cash() == 49));
+		Assert.Equal("s1", Sent("shipping/boost")["shipping"]);
+		Assert.True(s1.is_boosting);
+		Assert.Null(m.panels.CurrentPanelName);
+		Assert.Equal("TRANSPORTING", probe.seen.Last());
+	}
+
+	[Fact]
+	public void CollectingAnArrivedShipmentStepsThroughTheResultScreensToItsEnd()
+	{
+		Host.Server.SetReply("shipping/finish", "{\"status\":\"ok\",\"is_quest_completed\":true,\"is_first_complete\":true,\"open_spots\":[7],\"open_areas\":[]," +
+			"\"normal_decorations\":[1],\"special_decorations\":[101],\"reward_help_tickets\":1,\"help_tickets\":4,\"reward_exp\":30,\"exp\":230," +
+			"\"reward_coin\":120,\"coin\":1620,\"level\":6,\"next_level_exp\":500,\"max_gas\":60,\"gas\":60,\"open_vehicle_ids\":[3]}");
+		MapScene();
+		var spot7 = GameModels.user.UserSpots()[7];
+		var parked = GameModels.area_data.spotsVehicles;
+		Assert.Contains(GameModels.user.Shippings()["s2"], parked[5].Cast<object>());
+		var r = Gui();
+		var w = r.mapWIPController;
+		var s = r.mapResultsController;
+		var clear = s.clearController.panels;
+		try {
+			r.mapTopController.WIPButtonTap();
+			var rows = w.mapListWIPController.list;
+			Assert.True(Host.Run(() => rows.Count == 3));
+			Enumerable.Range(1, 2).Select(i => Item(rows, i).GetComponentInChildren<MapListQuestItemController>()).Single(c => c.itemData.id == "s2").SelectButtonTap();
+			Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
+			Assert.Equal("s2", Sent("shipping/finish")["shipping"]);
+			Assert.Equal(6, Convert.ToInt32(Sent("quest/get")["quest"]));
+			var u = GameModels.user;
+			Assert.Equal("1620 230 6 4 True False", string.Join(" ", u.Coin(), u.Exp(), u.Level(), u.HelpTickets(), spot7.is_opened, u.Shippings().ContainsKey("s2")));
+			Assert.False(parked.ContainsKey(5) && parked[5].Count > 0);
+			var result = s.panels.transform.Find("MapResultPanel/GameObject");
+			Assert.Equal("Done", result.Find("ResultPic").GetComponent<PackedSprite>().CurrentAnim);
+			Assert.Equal("Done", s.targetQuestController.cargo1Text.Text);
+
+			s.ShieldButtonTap();
+			Assert.Equal("GoodJob", result.Find("ResultStamp").GetComponent<PackedSprite>().CurrentAnim);
+			Assert.Equal("+120 +30", result.Find("CoinText").GetComponent<SpriteText>().Text + " " + result.Find("ExpText").GetComponent<SpriteText>().Text);
+			var items = s.listItemGetController.list;
+			Assert.Equal(new[] { "Flower Bed", "Help Ticket" }, Enumerable.Range(0, items.Count).Select(i => Text(items, i, "NameText")));
+
+			s.ShieldButtonTap();
+			Assert.True(Host.Run(() => clear.CurrentPanelName == "SpotAreaPanel"));
+			Assert.Equal("ClearPanel", s.panels.CurrentPanelName);
+			Assert.Equal(Word(WordManager.W35), s.clearController.spotAreaText.Text);
+			s.ShieldButtonTap();
+			Assert.Equal("LevelUpPanel", clear.CurrentPanelName);
+			Assert.Equal("5 → 6", s.clearController.beforeLevelText.Text + " → " + s.clearController.afterLevelText.Text);
+			s.ShieldButtonTap();
+			Assert.Equal("VehiclePanel", clear.CurrentPanelName);
+			Assert.Equal("ButtonPanel", s.naviPanels.CurrentPanelName);
+			s.OkButtonTap();
+			Assert.Equal(new object[] { 7, 101, "RESULTS" }, probe.seen.Skip(probe.seen.Count - 3));
+			Assert.Null(s.panels.CurrentPanelName);
+		} finally {
+			spot7.is_opened = false;
+		}
+	}
+
+	[Fact]
+	public void RefusedFinishOpensTheServerError()
+	{
+		Host.Server.SetReply("shipping/finish", "{\"status\":\"error\",\"error\":\"NotArrived\",\"message\":\"The truck has not arrived yet\"}");
+		var r = Gui();
+		EventDispatcher.dispatchEvent("MapResultsEvent", new Hashtable { { "actionType", "CallFinishShipping" }, { "value", GameModels.user.Shippings()["s2"] } });
+		Assert.True(Host.Run(() => Host.TopAlert() != null));
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal("The truck has not arrived yet", AlertMessage());
+		Assert.True(GameModels.user.Shippings().ContainsKey("s2"));
+		Assert.Null(r.mapResultsController.panels.CurrentPanelName);
+	}
+
+	// What MapScene holds (as MapTests builds it): the controller with its parts, the map with its layers, a zoomable camera.
+	MapController MapScene()
+	{
+		foreach (var id in new[] { 1, 2, 101 }) {
+			var art = Resources.Load(DecorationModel.GetPrefabPath(id)) as GameObject;
+			if (art != null && art.GetComponent<MapDecorationComponent>() != null) continue;
+			var prefab = Resources.CreatePrefab("Deco" + id);
+			prefab.AddComponent<SpriteManager>();
+			prefab.AddComponent<MapDecorationComponent>().mapSize = new Vector2(id == 1 ? 1 : 2, id == 1 ? 1 : 2);
+			Make(prefab.transform, "Sprite:PackedSprite");
+			Resources.Register(DecorationModel.GetPrefabPath(id), prefab);
+		}
+		var temp = GameObject.Find("/TempScenes") ?? new GameObject("TempScenes");
+		var scene = new GameObject("MapScene");
+		scene.transform.parent = temp.transform;
+		roots.Add(scene);
+		var map = Make(scene.transform, "Map");
+		foreach (var layer in new[] { "Maps", "Spots", "Decorations", "Vehicles", "Users", "Info", "Route" }) Make(map.transform, layer);
+		Make(scene.transform, "MapCamera:Camera:ZoomableCamera");
+		var c = Make(scene.transform, "MapController");
+		var icons = c.AddComponent<MapObjIconFactory>();
+		foreach (var f in typeof(MapObjIconFactory).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+			f.SetValue(icons, Resources.CreatePrefab(f.Name));
+		icons.map_count_number_prefab.AddComponent<SpriteText>();
+		icons.arriveTimeBalloon.AddComponent<ArriveTimeBalloon>().timeLabel = Make<SpriteText>(icons.arriveTimeBalloon.transform, "Time:SpriteText");
+		foreach (var path in new[] { "Map/Vehicles/Track/Track1", "Map/Vehicles/Track/Track2", "Map/Users/User1" }) {
+			var art = Resources.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+			Component turn = path.Contains("Users") ? art.AddComponent<UserDirectionComponent>() : art.AddComponent<VehicleDirectionComponent>();
+			foreach (var side in new[] { "northEast", "northWest", "southEast", "southWest" })
+				turn.GetType().GetField(side).SetValue(turn, Make(art.transform, side + ":PackedSprite"));
+			Resources.Register(path, art);
+		}
+		foreach (var t in new[] { typeof(MapQuestSelectController), typeof(MapVehicleController), typeof(MapNormalController),
+			typeof(MapDecorationController), typeof(MapSpotController), typeof(MapUserController) }) c.AddComponent(t);
+		if (ServerUpdateListener.getInstance() == null) Make(scene.transform, "ServerUpdateListener:ServerUpdateListener");
+		var maker = map.AddComponent<MapMaker>();
+		maker.shield = Make<SimpleSprite>(map.transform, "Shield:SimpleSprite");
+		var controller = c.AddComponent<MapController>();
+		foreach (var part in new MonoBehaviour[] { controller, c.GetComponent<MapVehicleController>(), c.GetComponent<MapNormalController>(), c.GetComponent<MapQuestSelectController>(), c.GetComponent<MapUserController>() }) {
+			var f = part.GetType().GetField("map");
+			if (f != null && f.FieldType == typeof(Transform)) f.SetValue(part, map.transform);
+		}
+		maker.mapController = controller;
+		int seen = probe.seen.Count;
+		EventDispatcher.addEventListener("MapWipeReadyEvent", probe, "On");
+		Assert.True(Host.Run(() => probe.seen.Count > seen));
+		EventDispatcher.removeEventListener("MapWipeReadyEvent", probe, "On");
+		return controller;
+	}
+
+	[Fact]
+	public void QuestsOnShowABalloonOnEachDestinationCityAndOffRemovesThem()
+	{
+		string key = "QuestPlaying" + GameModels.user.UserId();
+		int saved = PlayerPrefs.GetInt(key);
+		PlayerPrefs.SetInt(key, 0);
+		try {
+			var map = MapScene();
+			var info = map.transform.parent.Find("Map/Info");
+			var top = Fill(Make<MapTopController>(Root("TestTop").transform, "Top:MapTopController"));
+			top.transform.parent.gameObject.active = true;
+			Host.Run(() => false, 0.2f);
+			// The info layer already holds the map's own icons (move arrows, arrival times).
+			var before = info.Cast<Transform>().ToList();
+			Host.Server.ClearRequests();
+			top.QuestButtonTap();
+			Assert.True(Host.Run(() => info.childCount > before.Count));
+			Assert.Equal(new[] { "quest/active", "quest/available" }, Host.Methods());
+			Assert.Equal(99, Convert.ToInt32(Sent("quest/available")["area"]));
+			// Quest 6's city (5) has a truck parked and no cargo left to send; quest 5's (2) holds the claimable relay's icon.
+			var at = info.Cast<Transform>().Except(before).Select(b => b.position).ToList();
+			var area = GameModels.area_data;
+			Assert.Equal(3, at.Count);
+			Assert.Equal(new[] { 3, 6, 7 }, area.spots.Where(p => at.Contains(area.GetSpotObj(p.id).transform.position)).Select(p => p.id).OrderBy(i => i));
+			top.QuestButtonTap();
+			Assert.True(Host.Run(() => info.childCount == before.Count(b => b)));
+		} finally {
+			PlayerPrefs.SetInt(key, saved);
+		}
+	}
+
+	[Fact]
+	public void ArriveAndCheerPushesMoveTheMapsVehicleAndIcons()
+	{
+		var map = MapScene();
+		var area = GameModels.area_data;
+		var truck = ((GameObject)area.vehicles["s1"]).GetComponent<MapVehicleComponent>();
+		Host.Server.Push("{\"type\":\"cheer\",\"shipping_id\":\"s1\",\"forwarded_distance\":2,\"forwarded_time\":60,\"elapsed\":600,\"user\":{\"id\":\"u2002\",\"name\":\"Bobby\",\"image\":\"2\"}}");
+		Assert.True(Host.Run(() => truck.mode == MapVehicleComponent.Mode.CHEER));
+		Host.Server.Push("{\"type\":\"arrive\",\"shipping_id\":\"s1\"}");
+		Assert.True(Host.Run(() => !area.vehicles.ContainsKey("s1")));
+		Assert.True(GameModels.user.Shippings()["s1"].is_transferred);
+		Assert.Contains(GameModels.user.Shippings()["s1"], area.spotsVehicles[3].Cast<object>());
+		Assert.True(Host.Run(() => !truck));
+	}
+
+	[Fact]
+	public void ResultSharesGoThroughTheFacebookAndTwitterBridges()
+	{
+		bool facebookWas = Facebook.isLoggedIn, twitterWas = Twitter.isLoggedIn;
+		Facebook.isLoggedIn = Twitter.isLoggedIn = false;
+		Host.Server.SetReply("twitter/share", "{\"status\":\"error\",\"error\":\"Duplicate\",\"message\":\"Status is a duplicate\"}");
+		try {
+			MapScene();
+			var s = Gui().mapResultsController;
+			EventDispatcher.dispatchEvent("MapResultsEvent", new Hashtable { { "actionType", "CallFinishShipping" }, { "value", GameModels.user.Shippings()["s2"] } });
+			Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
+			s.FacebookButtonTap();
+			AndroidActivity.Reply("Facebook", "onLoginComplete", "3600|tok|en");
+			Assert.True(Host.Run(() => !s.facebookButton.controlIsEnabled));
+			Assert.Equal("No.6 completed!" + Word(WordManager.W73), Sent("facebook/share")["message"]);
+			// A refused post leaves the button to try again.
+			s.TwitterButtonTap();
+			AndroidActivity.Reply("Twitter", "onLoginComplete", "tok|sec");
+			Assert.True(Host.Run(() => Host.Methods().Contains("twitter/share")));
+			Assert.Equal("No.6 completed!" + Word(WordManager.W72), Sent("twitter/share")["message"]);
+			Host.Run(() => false, 0.3f);
+			Assert.True(s.twitterButton.controlIsEnabled);
+		} finally {
+			Facebook.isLoggedIn = facebookWas;
+			Twitter.isLoggedIn = twitterWas;
+		}
+	}
+
+	[Fact]
+	public void PartnerQuestFinishedWithCashAfterTheCautionShowsThePartnerResult()
+	{
+		Host.Server.SetReply("quest/get", "{\"status\":\"ok\",\"quest\":{\"id\":5,\"is_completed\":true,\"to\":2,\"name\":\"Bouquets for Farmton\",\"type\":\"normal\"," +
+			"\"cargoes\":{\"181\":3},\"carried_cargoes\":{\"181\":3},\"reward_coin\":200,\"reward_exp\":50}}");
+		MapScene();
+		var r = Gui();
+		var t = Root("TestShippingGUI").transform;
+		var sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
+		sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
+		sh.panels = Panels(t, "Panels", "MapPartnerDetailPanel");
+		sh.naviPanels = Panels(t, "NaviPanels", "NaviQuestPanel");
+		sh.mapPartnerDetailController = Fill(Make<MapPartnerDetailController>(t, "PartnerDetail:MapPartnerDetailController"));
+		sh.mapPartnerDetailAlertController = Make<MapPartnerDetailAlertController>(t, "PartnerAlert:MapPartnerDetailAlertController");
+		Fill(sh);
+		t.gameObject.active = true;
+		Engine.Frame();
+		var quest = GameModels.user.AvailableQuests().First(q => q.id == 5);
+		EventDispatcher.dispatchEvent("MapShippingEvent", new Hashtable { { "type", "QuestSelect" }, { "value", quest } });
+		Assert.Equal("MapPartnerDetailPanel", sh.panels.CurrentPanelName);
+
+		GameModels.user.Cash(3);
+		sh.mapPartnerDetailController.FinishButtonTap();
+		Assert.Equal("CashCaution", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W61), AlertMessage());
+		Assert.Equal(GameModels.master.bouquet_price * 2, ((Hashtable)Host.TopAlert()["data"])["cash"]);
+		Alerts.YesButtonTap();
+		Assert.Equal("CashError", Host.TopAlert()["type"]);
+		Alerts.NoButtonTap();
+
+		GameModels.user.Cash(50);
+		sh.mapPartnerDetailController.FinishButtonTap();
+		Alerts.YesButtonTap();
+		var s = r.mapResultsController;
+		Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
+		Assert.Equal(5, Convert.ToInt32(Sent("quest/buy_bouquet")["quest"]));
+		Assert.Equal(46, GameModels.user.Cash());
+		var result = s.panels.transform.Find("MapResultPanel/GameObject");
+		Assert.Equal("Partner", result.Find("ResultPic").GetComponent<PackedSprite>().CurrentAnim);
+		Assert.Equal("GoodJob", result.Find("ResultStamp").GetComponent<PackedSprite>().CurrentAnim);
+		Assert.Equal("+120 +30", result.Find("CoinText").GetComponent<SpriteText>().Text + " " + result.Find("ExpText").GetComponent<SpriteText>().Text);
+	}
+}
