@@ -642,7 +642,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			{
 				if (count > 0)
 				{
-					MapGlobalController.CheckOnline((global::System.Collections.Generic.List<global::PartnerModel.Partner>)(object)partners);
+					MapGlobalController.CheckOnline(new global::System.Collections.Generic.List<global::PartnerModel.Partner>(partners));
 					partners.Sort(global::MapGlobalController.alphabetical);
 					mapListPartnerController.StartCoroutine_Auto(mapListPartnerController.ListSet(quest, partners));
 				}
