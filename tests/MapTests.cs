@@ -88,8 +88,7 @@ public class MapTests
 	[Fact]
 	public void OwnMapIsBuiltFromContinentGet()
 	{
-		Host.Boot();
-		Host.Server.ClearRequests();
+		using var k = new Keep(true);
 		bool wipeReady = false;
 		var probe = new GameObject("MapProbe").AddComponent<MapProbe>();
 		probe.onEvent = e => wipeReady |= e == "MapWipeReadyEvent";
