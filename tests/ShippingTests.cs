@@ -565,4 +565,176 @@ public class ShippingTests : IDisposable
 		Assert.Equal("GoodJob", result.Find("ResultStamp").GetComponent<PackedSprite>().CurrentAnim);
 		Assert.Equal("+120 +30", result.Find("CoinText").GetComponent<SpriteText>().Text + " " + result.Find("ExpText").GetComponent<SpriteText>().Text);
 	}
+
+	// SHP-2: what MapGUIScene holds for the create flow (header with the route info, panels, the truck list, the alerts, the start
+	// animation's prefab), joined to the router; the map's quest-select art as its prefabs hold it; then quests on and a tap on
+	// Hilltown (spot 6, quest 3): the truck step is up.
+	MapShippingController QuestPicked(out MapController map)
+	{
+		string key = "QuestPlaying" + GameModels.user.UserId();
+		int saved = PlayerPrefs.GetInt(key);
+		PlayerPrefs.SetInt(key, 0);
+		PlayerPrefs.SetString("QuestFirstStarted" + GameModels.user.UserId(), "Started");
+		map = MapScene();
+		var icons = map.GetComponent<MapObjIconFactory>();
+		Fill(icons.questSelectedPanel.AddComponent<MapQuestSelectedPanel>());
+		foreach (var (art, type) in new[] { (icons.cargoBalloon, typeof(MapQuestHubCargoBalloon)), (icons.decoBalloon, typeof(MapQuestHubDecoBalloon)),
+			(icons.bonusBalloon, typeof(MapQuestHubBonusBalloon)) }) { art.AddComponent<Animation>(); Fill(art.AddComponent(type)); }
+		Fill(icons.rewardPanelPrefab.AddComponent<QuestRewardPanel>());
+		var select = map.GetComponent<MapQuestSelectController>();
+		select.startMarkPrefab = Resources.CreatePrefab("StartMark").transform;
+		select.routeRendererPrefab = Resources.CreatePrefab("RouteLine").AddComponent<LineRenderer>();
+
+		var r = Gui();
+		var t = Root("TestShippingGUI").transform;
+		var sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
+		sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
+		var info = Make(sh.headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel"), "GameObject").transform;
+		foreach (var part in new[] { "GasBar", "GasUseBar", "Text" }) Make(info, part);
+		foreach (var part in new[] { "TimeText:SpriteText", "CargoText:SpriteText" }) Make(info.Find("Text"), part);
+		sh.panels = Panels(t, "Panels", "MapMachinePanel", "MapAnimePanel");
+		sh.naviPanels = Panels(t, "NaviPanels", "NaviMachinePanel", "NaviRoutePanel");
+		var row = Row(t, "TruckRow", "ItemBox", "SelectButton", "MapMachineListShippingItemController:MapMachineListShippingItemController");
+		Fill(row.transform.Find("MapMachineListShippingItemController").GetComponent<MapMachineListShippingItemController>());
+		sh.mapMachineListShippingController = List<MapMachineListShippingController>(t, row);
+		sh.mapMachineListShippingController.machineWindow.gameObject.AddComponent<UIInteractivePanel>();
+		sh.mapListPartnerController = Fill(Make<MapListPartnerController>(t, "Partners:MapListPartnerController"));
+		sh.targetQuestController = Target(t);
+		var anim = Resources.CreatePrefab("ShippingAnimation");
+		anim.AddComponent<Animation>();
+		sh.shippingAnimationController = anim.AddComponent<ShippingAnimationController>();
+		sh.shippingAnimationController.vehileContainer = Make(anim.transform, "Vehicles").transform;
+		sh.mapShippingAlertController = Make<MapShippingAlertController>(t, "ShippingAlert:MapShippingAlertController");
+		sh.mapMachineAlertController = Make<MapMachineAlertController>(t, "MachineAlert:MapMachineAlertController");
+		Fill(sh);
+		t.gameObject.active = true;
+		Engine.Frame();
+
+		r.mapTopController.QuestButtonTap();
+		PlayerPrefs.SetInt(key, saved);
+		// Set up once Hilltown shows its balloon.
+		var balloons = map.transform.parent.Find("Map/Info");
+		var hilltown = map.areaData.GetSpotObj(6).transform.position;
+		Assert.True(Host.Run(() => balloons.Cast<Transform>().Any(b => b.position == hilltown)));
+		Host.Server.ClearRequests();
+		TapCity(map, 6);
+		Assert.True(Host.Run(() => sh.panels.CurrentPanelName == "MapMachinePanel"));
+		Assert.Equal(3, Convert.ToInt32(Sent("quest/select")["quest"]));
+		Assert.Equal("MapQuestPanel", sh.headerPanels.CurrentPanelName);
+		Assert.Equal("No.3 Lumber for Hilltown", sh.targetQuestController.questNoText.Text + " " + sh.targetQuestController.questText.Text);
+		return sh;
+	}
+
+	// A tap on a city, as the engine sends it to MapMaker.
+	static void TapCity(MapController map, int spot)
+	{
+		var at = map.areaData.spots.Single(s => s.id == spot).local_loc + AreaDataModel._SPOT_CENTER_AJUST;
+		ToughToMouseConverter.worldMousePosition = map.areaData.map.TransformPoint(MapUtil.IndexToPosition3D(at));
+		var maker = map.areaData.map.GetComponent<MapMaker>();
+		maker.OnMouseDown();
+		maker.OnMouseUp();
+	}
+
+	// Picks truck row i and adds Woodvale (spot 5, the lumber) to the route.
+	static void Routed(MapController map, MapShippingController sh, int i, string cargo)
+	{
+		Item(sh.mapMachineListShippingController.list, i).GetComponentInChildren<MapMachineListShippingItemController>().SelectButtonTap();
+		Assert.Equal("NaviRoutePanel", sh.naviPanels.CurrentPanelName);
+		TapCity(map, 5);
+		var info = sh.headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel/GameObject/Text");
+		Assert.True(Host.Run(() => info.Find("CargoText").GetComponent<SpriteText>().Text == cargo));
+		Assert.Equal(new object[] { 1.0, 5.0, 6.0 }, ((ArrayList)Sent("route/search")["spots"]).ToArray());
+		Assert.Equal(TimeUtil.SecondsToString(1500), info.Find("TimeText").GetComponent<SpriteText>().Text);
+	}
+
+	static string Created(string id) { return "{\"status\":\"ok\",\"id\":\"" + id + "\",\"used_gas\":6,\"gas\":34,\"distance\":22,\"started_at\":1700000500,\"time\":1500," +
+		"\"from\":1,\"to\":6,\"segments\":[{\"from\":1,\"to\":5,\"type\":\"road\",\"distance\":14,\"time\":900,\"path\":[[8,3],[8,13]]}," +
+		"{\"from\":5,\"to\":6,\"type\":\"road\",\"distance\":8,\"time\":600,\"path\":[[8,13],[4,13]]}],\"user_vehicle\":{\"id\":\"uv1\",\"remaining\":50,\"vehicle_id\":1}," +
+		"\"is_transferred\":false,\"is_completed\":false,\"elapsed\":0,\"cheers\":[],\"quest\":{\"id\":3,\"type\":\"normal\"}," +
+		"\"cargoes\":[{\"spot\":5,\"id\":21,\"num\":3,\"weight\":2}],\"bonuses\":[]}"; }
+
+	[Fact]
+	public void CreatingAShipmentPicksAQuestCityAFreeTruckAndARouteThenStartsIt()
+	{
+		// A one-crate truck, so that the capacity check bites on the second city.
+		Host.Server.SetReply("vehicle/available", "{\"status\":\"ok\",\"road\":[{\"id\":\"uv1\",\"master_id\":1,\"name\":\"Mini Truck\",\"capacity\":1,\"speed\":700,\"mileage\":100,\"remaining\":50}]}");
+		Host.Server.SetReply("shipping/create", Created("s21"));
+		var sh = QuestPicked(out var map);
+		var trucks = sh.mapMachineListShippingController;
+		Assert.True(Host.Run(() => trucks.list.Count == 3 && trucks.nameText.Text != ""));
+		Assert.Equal(new[] { "vehicle/list", "vehicle/available", "vehicle/inuse" }, Host.Methods().Skip(1));
+		Assert.Equal("Mini Truck 1 50 / 50", trucks.nameText.Text + " " + trucks.maxLoadText.Text + " " + trucks.lifeText.Text);
+		// A busy truck can't be picked.
+		Item(trucks.list, 1).GetComponentInChildren<MapMachineListShippingItemController>().SelectButtonTap();
+		Assert.Equal("NaviMachinePanel", sh.naviPanels.CurrentPanelName);
+
+		Routed(map, sh, 0, "1/1");
+		Assert.Equal(1, Convert.ToInt32(Sent("route/search")["vehicle"]));
+		// Fishport (the decoration bonus) would be a second crate: refused with a buzz, no search.
+		int lines = Engine.LogLines.Count;
+		TapCity(map, 3);
+		Assert.Contains("[Log] iPhoneUtils.Vibrate", Engine.LogLines.Skip(lines));
+		Assert.Single(Host.Methods(), m => m == "route/search");
+
+		sh.ShippingStartCheck();
+		Assert.True(Host.Run(() => GameObject.Find("ShippingAnimation(Clone)") != null));
+		var create = Sent("shipping/create");
+		Assert.Equal("3 uv1 1,5,6", create["quest"] + " " + create["user_vehicle"] + " " + string.Join(",", ((ArrayList)create["spots"]).ToArray()));
+		Assert.True(map.areaData.vehicles.ContainsKey("s21"));
+		Assert.Equal(34, GameModels.user.Gas());
+		GameObject.Find("ShippingAnimation(Clone)").GetComponent<ShippingAnimationController>().OnAnimationFinish();
+		Assert.Equal(new string[3], new[] { sh.headerPanels.CurrentPanelName, sh.panels.CurrentPanelName, sh.naviPanels.CurrentPanelName });
+		Assert.Equal("SHIPPING", probe.seen.Last());
+	}
+
+	[Fact]
+	public void CreateFlowErrorsNoTruckLastCargoShortGasAndARefusedStart()
+	{
+		// The gas/cash HUD of CommonGUIScene, whose gas store the gas error's Yes opens.
+		var hud = Make<GasCashController>(Root("TestGasCash").transform, "GasCash:GasCashController");
+		hud.gasListController = List<GasListController>(hud.transform, Row(hud.transform, "GasRow"));
+		hud.cashListController = List<CashListController>(hud.transform, Row(hud.transform, "CashRow"));
+		hud.cashExpireListController = List<CashExpireListController>(hud.transform, Row(hud.transform, "ExpireRow"));
+		Make(Fill(hud).gasCashPanels.transform, "GasPanel:UIInteractivePanel");
+		hud.transform.parent.gameObject.active = true;
+
+		// No truck at all: the truck error (its Yes opens the truck store, STORE-1).
+		Host.Server.SetReply("vehicle/available", "{\"status\":\"ok\",\"road\":[]}");
+		Host.Server.SetReply("vehicle/inuse", "{\"status\":\"ok\",\"road\":[]}");
+		var sh = QuestPicked(out var map);
+		Assert.True(Host.Run(() => Host.TopAlert() != null));
+		Assert.Equal("VehicleError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W62), AlertMessage());
+		Alerts.NoButtonTap();
+
+		// Quest 6's last cargo is already on its way.
+		EventDispatcher.dispatchEvent("MapShippingEvent", new Hashtable { { "type", "QuestSelect" }, { "value", GameModels.user.ActiveQuests().Single(q => q.id == 6) } });
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W31), AlertMessage());
+		Alerts.OkButtonTap();
+		Assert.Equal("No.3", sh.targetQuestController.questNoText.Text);
+
+		// A truck bought meanwhile reloads the list (GarageUpdate); short of gas, the start opens the gas error, whose Yes opens the gas store.
+		Host.Server.ResetReplies();
+		Host.Server.SetReply("company/list_gas", "{\"status\":\"ok\",\"items\":[]}");
+		EventDispatcher.dispatchEvent("GarageUpdate", GameModels.user.MasterVehicles()[1]);
+		Assert.True(Host.Run(() => sh.mapMachineListShippingController.list.Count == 4));
+		Routed(map, sh, 0, "1/10");
+		GameModels.user.Gas(5);
+		sh.ShippingStartCheck();
+		Assert.Equal("GasError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W26), AlertMessage());
+		Alerts.YesButtonTap();
+		Assert.True(Host.Run(() => hud.gasCashPanels.CurrentPanelName == "GasPanel"));
+		Assert.Null(Host.TopAlert());
+
+		// A refused start: the server error for the route panel (W48), no shipment added.
+		GameModels.user.Gas(40);
+		Host.Server.SetReply("shipping/create", "{\"status\":\"error\",\"error\":\"QuestClosed\",\"message\":\"The quest is closed\"}");
+		sh.ShippingStartCheck();
+		Assert.True(Host.Run(() => Host.TopAlert() != null));
+		Assert.Equal("ServerError", Host.TopAlert()["type"]);
+		Assert.Equal(Word(WordManager.W48), AlertMessage());
+		Assert.Equal(new[] { "s1", "s2" }, GameModels.user.Shippings().Keys.OrderBy(k => k));
+	}
 }
