@@ -54,7 +54,8 @@ public class AccountTests
 			signup.openingAnimationPrefab = Resources.CreatePrefab("Opening").AddComponent<OpeningController>();
 			Host.Server.ClearRequests();
 			Engine.QueueClick("Server INIT");
-			Assert.True(Host.Run(() => Stage == 1 && Host.Methods().Contains("which_socket_server")));
+			// Connected and which_socket_server answered: nothing of the connection is left in flight.
+			Assert.True(Host.Run(() => Stage == 1 && Host.Methods().Contains("which_socket_server")) && Host.Settle());
 			Host.Server.ClearRequests();
 		}
 
@@ -89,6 +90,8 @@ public class AccountTests
 
 		public void Dispose()
 		{
+			// No reply of this test may reach the next one (or a closure of this destroyed scene).
+			Host.Settle();
 			Host.Server.ResetReplies();
 			Host.Destroy(scene.gameObject);
 			if (shield != null) Host.Destroy(shield.gameObject);

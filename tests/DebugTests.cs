@@ -40,6 +40,7 @@ public class DebugTests
 	{
 		readonly List<(FieldInfo f, object value, object[] items)> user = new List<(FieldInfo, object, object[])>();
 		readonly Dictionary<SpotModel.UserSpot, (short, bool)> spots;
+		readonly Dictionary<ShippingModel.Shipping, (bool, bool, bool, int, int)> shippings;
 		readonly string current, before, login, password;
 		readonly int log;
 		readonly Vector2 zero = MapUtil.ZERO_POSITION;
@@ -60,6 +61,7 @@ public class DebugTests
 				user.Add((f, v, v is IDictionary d ? Entries(d) : v is IList l && !(v is Array) ? l.Cast<object>().ToArray() : null));
 			}
 			spots = GameModels.user.UserSpots().Values.ToDictionary(s => s, s => (s.city_level, s.is_opened));
+			shippings = GameModels.user.Shippings().Values.ToDictionary(s => s, s => (s.is_transferred, s.is_boosting, s.is_completed, s.user_vehicle.remaining, s.cheers.Count));
 		}
 		static object[] Entries(IDictionary d)
 		{
@@ -76,6 +78,7 @@ public class DebugTests
 		}
 		public void Dispose()
 		{
+			Host.Settle();
 			foreach (var (evt, p) in probes) EventDispatcher.removeEventListener(evt, p, "On");
 			foreach (var a in Then) a();
 			AlertController.GetInstance().CloseAllAlert();
@@ -88,6 +91,10 @@ public class DebugTests
 				else if (items != null) { var l = (IList)v; l.Clear(); foreach (var i in items) l.Add(i); }
 			}
 			foreach (var s in spots) (s.Key.city_level, s.Key.is_opened) = s.Value;
+			foreach (var (s, (transferred, boosting, completed, remaining, cheers)) in shippings) {
+				(s.is_transferred, s.is_boosting, s.is_completed, s.user_vehicle.remaining) = (transferred, boosting, completed, remaining);
+				s.cheers.RemoveRange(cheers, s.cheers.Count - cheers);
+			}
 			PlayerPrefs.SetString(AuthModel.KEY_LOGIN, login); PlayerPrefs.SetString(AuthModel.KEY_PASSWORD, password);
 			MapUtil.ZERO_POSITION = zero;
 			MapGlobalController.CurrentTime = teaserTime; MapGlobalController.Teasers = teasers;
@@ -106,13 +113,16 @@ public class DebugTests
 			var ready = k.Listen("MapWipeReadyEvent");
 			var map = MapTests.MapScene();
 			k.Roots.Add(map.transform.parent.gameObject);
+			// The decoration panel, added enabled, puts the map in decoration mode, whose one-shot listener outlives the map.
+			k.Then.Add(() => EventDispatcher.removeEventListener("DecorationMapEvent", map.GetComponent<MapDecorationController>(), "onDummyEvent"));
 			Assert.True(Host.Run(() => ready.Got.Count > 0));
 			go.transform.parent = map.transform.parent;
 		}
 		else k.Roots.Add(go);
 		var harness = go.AddComponent<MapSceneTest>();
+		// The panels wake enabled before the harness disables them: their calls (the decoration inventory among them) are answered before the test starts.
 		Engine.Frame();
-		Host.Run(() => Host.Methods().Contains("decoration/inventory"));
+		Assert.True(Host.Run(() => Host.Methods().Contains("decoration/inventory")) && Host.Settle());
 		return harness;
 	}
 

@@ -31,6 +31,7 @@ public class GiftNewsTests
 
 		public void Dispose()
 		{
+			Host.Settle();
 			foreach (var go in Roots) UnityEngine.Object.Destroy(go);
 			GameModels.partner_user = null;
 			// Scenes were loaded: back to the player's own map, as a move to the map does.

@@ -40,7 +40,8 @@ public static class Host
 	public static void Boot()
 	{
 		Start();
-		if (BootRequests != null) return;
+		// Booted: an earlier test's reply still in flight must not land in this one.
+		if (BootRequests != null) { Settle(); return; }
 		Server.ClearRequests();
 		HostScenes.SignedIn("player1", "secret1");
 		// The common GUI scene, loaded on entering the map, stays for the session.
@@ -48,6 +49,16 @@ public static class Host
 		HostScenes.FirstScene();
 		Assert.True(Run(() => SceneController.currentScene == "Map" && Engine.LoadedScenes.Contains("MapScene"), 60f));
 		BootRequests = Methods().ToList();
+	}
+
+	// Frames until no request sent with a callback still waits for its reply (none in flight).
+	public static bool Settle(float seconds = 10f)
+	{
+		const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+		return Run(() => {
+			var worker = typeof(GameServer).GetField("headWorker", hidden).GetValue(null);
+			return worker == null || ((IDictionary)worker.GetType().GetField("callbacks", hidden).GetValue(worker)).Count == 0;
+		}, seconds);
 	}
 
 	public static Hashtable TopAlert()

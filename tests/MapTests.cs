@@ -188,6 +188,7 @@ public class MapTests
 		}
 		public void Dispose()
 		{
+			Host.Settle();
 			AlertController.GetInstance().CloseAllAlert();
 			Host.Server.ResetReplies();
 			foreach (var go in Roots) if (go) UnityEngine.Object.Destroy(go);

@@ -37,6 +37,7 @@ public class PartnerTests : IDisposable
 
 	public void Dispose()
 	{
+		Host.Settle();
 		foreach (var e in new[] { "MapTopEvent", "MapResultsLevelupEvent" }) EventDispatcher.removeEventListener(e, probe, "On");
 		foreach (var go in roots) if (go) UnityEngine.Object.Destroy(go);
 		Engine.Frame();

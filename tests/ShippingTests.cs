@@ -35,6 +35,7 @@ public class ShippingTests : IDisposable
 
 	public void Dispose()
 	{
+		Host.Settle();
 		foreach (var e in heard) EventDispatcher.removeEventListener(e, probe, "On");
 		foreach (var go in roots) if (go) UnityEngine.Object.Destroy(go);
 		Engine.Frame();

@@ -52,6 +52,7 @@ public class StoreTests : IDisposable
 
 	public void Dispose()
 	{
+		Host.Settle();
 		AlertController.GetInstance().CloseAllAlert();
 		Host.Server.ResetReplies();
 		// A store left open keeps the map shield up: it is closed as its close button would.
