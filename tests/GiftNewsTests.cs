@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class GiftNewsTests
 {
@@ -61,46 +62,9 @@ public class GiftNewsTests
 		UpdateModel.SaveNotifications(list);
 	}
 
-	// "Name:Component:Component" under parent (made before its components, so nothing wakes under an inactive parent).
-	static GameObject Make(Transform parent, string spec)
-	{
-		string[] p = spec.Split(':');
-		var go = new GameObject(p[0]);
-		if (parent != null) go.transform.parent = parent;
-		else go.active = false;
-		foreach (string c in p.Skip(1)) go.AddComponent(c);
-		return go;
-	}
-
-	static T Make<T>(Transform parent, string spec) where T : Component { return Make(parent, spec).GetComponent<T>(); }
-
-	// A list row as its prefab: a container with the named parts, kept inactive so that only the list's copies wake.
-	static GameObject Row(Transform parent, string name, params string[] parts)
-	{
-		var row = Make(parent, name + ":UIListItemContainer");
-		row.active = false;
-		foreach (string part in parts) {
-			int slash = part.LastIndexOf('/');
-			Make(slash < 0 ? row.transform : row.transform.Find(part.Substring(0, slash)), part.Substring(slash + 1));
-		}
-		return row;
-	}
-
-	static T Part<T>(UIScrollList list, int i, string path) where T : Component
-	{
-		return ((Component)list.GetItem(i)).transform.Find(path).GetComponent<T>();
-	}
-
-	static string Text(UIScrollList list, int i, string path) { return Part<SpriteText>(list, i, path).Text; }
-
-	static Hashtable Sent(string method)
-	{
-		return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json);
-	}
+	static T Part<T>(UIScrollList list, int i, string path) where T : Component { return Item(list, i).Find(path).GetComponent<T>(); }
 
 	static int Count(string method) { return Host.Methods().Count(m => m == method); }
-
-	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
 
 	static GiftListController GiftList(Transform t)
 	{
@@ -154,13 +118,7 @@ public class GiftNewsTests
 		news.newsButton = Make<UIButton>(t, "NewsButton:UIButton");
 		news.okAllButton = Make<UIBtnChangePanel>(t, "OkAllButton:UIBtnChangePanel:Animation");
 		news.countText = Make<SpriteText>(t, "CountText:SpriteText");
-		var list = news.newsListController = Make<NewsListController>(t, "NewsList:NewsListController");
-		list.list = Make<UIScrollList>(list.transform, "List:UIScrollList");
-		list.listItem = Row(t, "NewsItem", "NewsItemController:NewsItemController:NewsItemAlertController", "GiftBack", "Icon:PackedSprite",
-			"TitleText:SpriteText", "NameText:SpriteText", "FromLabel:SpriteText", "AcceptButton", "RejectButton", "OkButton", "MoreButton",
-			"GoMapButton", "ActionLabel:PackedSprite", "GetPoint:Animation", "GetPoint/ExpText:SpriteText", "GetPoint/TrustText:SpriteText", "ImageBox");
-		var item = list.listItem.transform.Find("NewsItemController");
-		item.GetComponent<NewsItemController>().newsItemAlertController = item.GetComponent<NewsItemAlertController>();
+		var list = news.newsListController = NewsList(t);
 		root.active = true;
 		Engine.Frame();
 		return news;
@@ -172,17 +130,6 @@ public class GiftNewsTests
 		news.NewsButtonTap();
 		Assert.True(Host.Run(() => news.newsPanel.IsShowing && news.newsListController.ListCount() == rows && !UIManager.instance.InputLocked));
 		return news;
-	}
-
-	static NewsItemController NewsRow(NewsController news, int i)
-	{
-		return Part<NewsItemController>(news.newsListController.list, i, "NewsItemController");
-	}
-
-	static string Label(NewsController news, int i)
-	{
-		var label = Part<PackedSprite>(news.newsListController.list, i, "ActionLabel");
-		return label.CurrentAnim == null ? null : label.CurrentAnim + " " + label.CurrentFrame;
 	}
 
 	static float ButtonX(NewsController news) { return news.newsButton.transform.localPosition.x; }
@@ -299,12 +246,12 @@ public class GiftNewsTests
 		Assert.Equal("Bobby", Text(rows, 0, "NameText"));
 		Assert.Equal(1, Part<Transform>(rows, 0, "Icon").childCount);
 
-		NewsRow(news, 3).AcceptButtonTap();
+		NewsItem(news, 3).AcceptButtonTap();
 		Assert.True(Host.Run(() => Label(news, 3) == "Label 0"));
 		Assert.Equal("g1", Sent("gift/accept")["offer"]);
 		Assert.Equal(50, GameModels.user.Gas());
 
-		NewsRow(news, 0).RejectButtonTap();
+		NewsItem(news, 0).RejectButtonTap();
 		Assert.Equal("Caution", Host.TopAlert()["type"]);
 		Assert.Equal(Word(WordManager.W38), ((Hashtable)Host.TopAlert()["data"])["message"]);
 		AlertController.GetInstance().YesButtonTap();
@@ -359,7 +306,7 @@ public class GiftNewsTests
 		Assert.Equal("P9", Text(rows, 1, "NameText"));
 		Assert.Equal(-1f, Part<Transform>(rows, 10, "MoreButton").localPosition.z);
 
-		NewsRow(news, 10).MoreButtonTap();
+		NewsItem(news, 10).MoreButtonTap();
 		Assert.Equal(13, rows.Count);
 		Assert.Equal("[#333333]" + Word(WordManager.W76), Text(rows, 10, "TitleText"));
 		Assert.Equal("[#e12f2f]GIFT [#333333]Gas x10", Text(rows, 12, "TitleText"));
@@ -384,13 +331,13 @@ public class GiftNewsTests
 		Assert.Equal("+3", Text(rows, 1, "GetPoint/TrustText"));
 		Assert.Null(Label(news, 2));
 
-		NewsRow(news, 2).AcceptButtonTap();
+		NewsItem(news, 2).AcceptButtonTap();
 		Assert.True(Host.Run(() => Label(news, 2) == "Label 0"));
 		Assert.Equal("po2", Sent("partner/accept")["offer"]);
 		Assert.Equal(new[] { "gift_offer", "gift_offer" }, StoredTypes());
 
 		int n = Engine.LoadedScenes.Count;
-		NewsRow(news, 3).GoMapButtonTap();
+		NewsItem(news, 3).GoMapButtonTap();
 		Assert.True(Host.Run(() => Engine.LoadedScenes.Count == n + 2));
 		Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class MapTests
 {
@@ -234,10 +235,8 @@ public class MapTests
 	}
 	static Vector3 Cell(float x, float y) { return MapUtil.IndexToPosition3D(x, y); }
 	static void Moved(int loaded, string scene) { Assert.True(Host.Run(() => Engine.LoadedScenes.Skip(loaded).Contains(scene))); }
-	static Hashtable Sent(string method) { return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json); }
 	static int Count(string method) { return Host.Server.Requests.Count(r => r.method == method); }
 	static object Data(string key) { return ((Hashtable)Host.TopAlert()["data"])[key]; }
-	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
 
 	// A part at a path under root, made as needed.
 	static T Part<T>(Transform root, string path) where T : Component

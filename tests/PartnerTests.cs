@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class PartnerTests : IDisposable
 {
@@ -54,12 +55,6 @@ public class PartnerTests : IDisposable
 		foreach (var kv in claimable) u.ClaimableOffers()[kv.Key] = kv.Value;
 	}
 
-	public class Probe : MonoBehaviour
-	{
-		public List<object> seen = new List<object>();
-		public void On(object value) { seen.Add(value); }
-	}
-
 	GameObject Root(string name)
 	{
 		var go = new GameObject(name);
@@ -68,62 +63,7 @@ public class PartnerTests : IDisposable
 		return go;
 	}
 
-	// "Name:Component:Component" under parent.
-	static GameObject Make(Transform parent, string spec)
-	{
-		string[] p = spec.Split(':');
-		var go = new GameObject(p[0]);
-		go.transform.parent = parent;
-		foreach (string c in p.Skip(1)) go.AddComponent(c);
-		return go;
-	}
-
-	static T Make<T>(Transform parent, string spec) where T : Component { return Make(parent, spec).GetComponent<T>(); }
-
-	// The inspector's references of an engine or EZ GUI type that are still unset: a child holding each.
-	static T Fill<T>(T c) where T : Component
-	{
-		foreach (var f in c.GetType().GetFields()) {
-			var t = f.FieldType;
-			if (f.IsStatic || t.Assembly == typeof(GameModels).Assembly) continue;
-			var v = f.GetValue(c);
-			if (t == typeof(Transform[])) {
-				if (v == null || ((Array)v).Length == 0) f.SetValue(c, Enumerable.Range(0, 3).Select(i => Make(c.transform, f.Name + i).transform).ToArray());
-			} else if (v == null || v is UnityEngine.Object o && !o) {
-				if (t == typeof(GameObject)) f.SetValue(c, Make(c.transform, f.Name));
-				else if (t == typeof(Transform)) f.SetValue(c, Make(c.transform, f.Name).transform);
-				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Make(c.transform, f.Name).AddComponent(t));
-			}
-		}
-		return c;
-	}
-
-	static void Panels(UIPanelManager m, params string[] names)
-	{
-		foreach (var n in names) {
-			int slash = n.LastIndexOf('/');
-			Make(slash < 0 ? m.transform : m.transform.Find(n.Substring(0, slash)), n.Substring(slash + 1) + ":UIInteractivePanel");
-		}
-	}
-
-	// A list row as its prefab, kept inactive so that only the list's copies wake.
-	static GameObject Row(Transform parent, string name, params string[] parts)
-	{
-		var row = Make(parent, name + ":UIListItemContainer");
-		row.active = false;
-		foreach (string part in parts) {
-			int slash = part.LastIndexOf('/');
-			Make(slash < 0 ? row.transform : row.transform.Find(part.Substring(0, slash)), part.Substring(slash + 1));
-		}
-		return row;
-	}
-
-	static Transform Item(UIScrollList list, int i) { return ((Component)list.GetItem(i)).transform; }
-	static string Text(UIScrollList list, int i, string path) { return Item(list, i).Find(path).GetComponent<SpriteText>().Text; }
-	static Hashtable Sent(string method) { return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json); }
 	static IEnumerable<Hashtable> AllSent(string method) { return Host.Server.Requests.Where(r => r.method == method).Select(r => (Hashtable)JSON.JsonDecode(r.json)); }
-	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
-	static string AlertMessage() { return (string)((Hashtable)Host.TopAlert()["data"])["message"]; }
 
 	// What MapGUIScene holds for the shipping screens, with the partner quest's detail open as a quest pick on the map leaves it.
 	MapShippingController ShippingGUI()
@@ -134,12 +74,9 @@ public class PartnerTests : IDisposable
 		}
 		var t = Root("TestShippingGUI").transform;
 		var s = t.gameObject.AddComponent<MapShippingController>();
-		s.headerPanels = Make<UIPanelManager>(t, "HeaderPanels:UIPanelManager");
-		Panels(s.headerPanels, "MapQuestPanel", "MapQuestPanel/RouteInfoPanel", "HelpTicketPanel");
-		s.panels = Make<UIPanelManager>(t, "Panels:UIPanelManager");
-		Panels(s.panels, "MapPartnerDetailPanel", "MapPartnerListPanel");
-		s.naviPanels = Make<UIPanelManager>(t, "NaviPanels:UIPanelManager");
-		Panels(s.naviPanels, "NaviQuestPanel", "NaviListPanel");
+		s.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel", "HelpTicketPanel");
+		s.panels = Panels(t, "Panels", "MapPartnerDetailPanel", "MapPartnerListPanel");
+		s.naviPanels = Panels(t, "NaviPanels", "NaviQuestPanel", "NaviListPanel");
 		var partners = s.mapListPartnerController = Fill(Make<MapListPartnerController>(t, "PartnerList:MapListPartnerController"));
 		partners.listItem = Row(t, "PartnerItem", "MapListPartnerItemController:MapListPartnerItemController", "PartnerText:SpriteText", "TrustText:SpriteText",
 			"ImageBox", "UsedBack", "SelectButton:UIStateToggleBtn", "NotSelectLabel:SpriteText", "Online");
@@ -217,10 +154,8 @@ public class PartnerTests : IDisposable
 	{
 		var t = Root("TestAddPartnerGUI").transform;
 		var a = t.gameObject.AddComponent<AddPartnerController>();
-		a.panels = Make<UIPanelManager>(t, "Panels:UIPanelManager");
-		Panels(a.panels, "ButtonsPanel", "NicknamePanel", "AnimePanel");
-		a.naviPanels = Make<UIPanelManager>(t, "NaviPanels:UIPanelManager");
-		Panels(a.naviPanels, "NaviNicknamePanel");
+		a.panels = Panels(t, "Panels", "ButtonsPanel", "NicknamePanel", "AnimePanel");
+		a.naviPanels = Panels(t, "NaviPanels", "NaviNicknamePanel");
 		a.addPartnerAlertController = Make<AddPartnerAlertController>(t, "Alert:AddPartnerAlertController");
 		a.idInput = Make<UITextField>(t, "IdInput:UITextField");
 		Fill(a.idInput.gameObject.AddComponent<TextFieldUtil>());
@@ -352,13 +287,7 @@ public class PartnerTests : IDisposable
 		var t = Root("TestNewsGUI").transform;
 		var news = t.gameObject.AddComponent<NewsController>();
 		news.okAllButton = Make<UIBtnChangePanel>(t, "OkAllButton:UIBtnChangePanel:Animation");
-		var list = news.newsListController = Make<NewsListController>(t, "NewsList:NewsListController");
-		list.list = Make<UIScrollList>(list.transform, "List:UIScrollList");
-		list.listItem = Row(t, "NewsItem", "NewsItemController:NewsItemController:NewsItemAlertController", "GiftBack", "Icon:PackedSprite",
-			"TitleText:SpriteText", "NameText:SpriteText", "FromLabel:SpriteText", "AcceptButton", "RejectButton", "OkButton", "MoreButton",
-			"GoMapButton", "ActionLabel:PackedSprite", "GetPoint:Animation", "GetPoint/ExpText:SpriteText", "GetPoint/TrustText:SpriteText", "ImageBox");
-		var item = list.listItem.transform.Find("NewsItemController");
-		item.GetComponent<NewsItemController>().newsItemAlertController = item.GetComponent<NewsItemAlertController>();
+		var list = news.newsListController = NewsList(t);
 		Fill(news);
 		t.gameObject.active = true;
 		Engine.Frame();
@@ -373,25 +302,16 @@ public class PartnerTests : IDisposable
 		return Enumerable.Range(0, rows.Count).Single(i => Text(rows, i, "TitleText").EndsWith(Word(title)));
 	}
 
-	static NewsItemController RowController(NewsController news, int i) { return Item(news.newsListController.list, i).Find("NewsItemController").GetComponent<NewsItemController>(); }
-
-	static string Label(NewsController news, int i)
-	{
-		var label = Item(news.newsListController.list, i).Find("ActionLabel").GetComponent<PackedSprite>();
-		return label.CurrentAnim == null ? null : label.CurrentAnim + " " + label.CurrentFrame;
-	}
 
 	// The results part of MapGUIScene and the router that hands it the map GUI events.
 	MapResultsController ResultsGUI()
 	{
 		var t = Root("TestResultsGUI").transform;
 		var r = t.gameObject.AddComponent<MapResultsController>();
-		r.panels = Make<UIPanelManager>(t, "Panels:UIPanelManager");
-		Panels(r.panels, "MapResultPanel", "ClearPanel", "MapListPanel");
+		r.panels = Panels(t, "Panels", "MapResultPanel", "ClearPanel", "MapListPanel");
 		var g = Make(r.panels.transform.Find("MapResultPanel"), "GameObject").transform;
 		foreach (var part in new[] { "ResultPic:PackedSprite", "ResultStamp:PackedSprite", "TargetQuest", "QuestChara:PackedSprite", "ItemGet", "CoinIcon", "ExpIcon", "CoinText:SpriteText", "ExpText:SpriteText" }) Make(g, part);
-		r.naviPanels = Make<UIPanelManager>(t, "NaviPanels:UIPanelManager");
-		Panels(r.naviPanels, "NaviResultPanel", "NaviListPanel", "ButtonPanel");
+		r.naviPanels = Panels(t, "NaviPanels", "NaviResultPanel", "NaviListPanel", "ButtonPanel");
 		r.mapListResultsController = Fill(Make<MapListResultsController>(t, "ResultList:MapListResultsController"));
 		r.targetQuestController = Fill(Make<TargetQuestController>(t, "TargetQuest:TargetQuestController"));
 		var items = r.listItemGetController = Fill(Make<ListItemGetController>(t, "ItemGet:ListItemGetController"));
@@ -419,7 +339,7 @@ public class PartnerTests : IDisposable
 		int row = NewsRow(news, WordManager.W76);
 		Assert.Equal("Bobby", Text(news.newsListController.list, row, "NameText"));
 		var points = new[] { "ExpText", "TrustText" }.Select(n => Item(news.newsListController.list, row).Find("GetPoint/" + n).GetComponent<SpriteText>()).ToArray();
-		RowController(news, row).OkButtonTap();
+		NewsItem(news, row).OkButtonTap();
 		// The level-up closes the news and brings in the level-up screen.
 		Assert.True(Host.Run(() => results.panels.CurrentPanelName == "ClearPanel"));
 		Assert.Equal("ro1", Sent("relay/accept")["offer"]);
@@ -472,12 +392,12 @@ public class PartnerTests : IDisposable
 		int dave = Enumerable.Range(0, rows.Count).Single(i => Text(rows, i, "NameText") == "Dave"), carol = Enumerable.Range(0, rows.Count).Single(i => Text(rows, i, "NameText") == "Carol");
 		Assert.EndsWith(Word(WordManager.W80), Text(rows, carol, "TitleText"));
 
-		RowController(news, carol).AcceptButtonTap();
+		NewsItem(news, carol).AcceptButtonTap();
 		Assert.True(Host.Run(() => Label(news, carol) == "Label 0"));
 		Assert.Equal("po2", Sent("partner/accept")["offer"]);
 		Assert.Equal(partners + 1, GameModels.user.Partners());
 
-		RowController(news, dave).RejectButtonTap();
+		NewsItem(news, dave).RejectButtonTap();
 		Assert.Equal("Caution", Host.TopAlert()["type"]);
 		Assert.Equal(Word(WordManager.W39), AlertMessage());
 		AlertController.GetInstance().YesButtonTap();
@@ -527,8 +447,7 @@ public class PartnerTests : IDisposable
 		Engine.SceneBuilders["OfficeScene"] = () => {
 			var t = Root("OfficeScene").transform;
 			office = t.gameObject.AddComponent<OfficeController>();
-			office.partnerPanels = Make<UIPanelManager>(t, "PartnerPanels:UIPanelManager");
-			Panels(office.partnerPanels, "PartnerPanel");
+			office.partnerPanels = Panels(t, "PartnerPanels", "PartnerPanel");
 			var list = office.partnerListController = Fill(Make<PartnerListController>(t, "PartnerList:PartnerListController"));
 			list.listItem = Row(t, "PartnerRow");
 			foreach (var card in new[] { "PartnerCard0", "PartnerCard1" })

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class ShippingTests : IDisposable
 {
@@ -49,70 +50,12 @@ public class ShippingTests : IDisposable
 		u.Shippings(new Dictionary<string, ShippingModel.Shipping>(shippings));
 	}
 
-	public class Probe : MonoBehaviour
-	{
-		public List<object> seen = new List<object>();
-		public void On(object value) { seen.Add(value); }
-	}
-
 	GameObject Root(string name)
 	{
 		var go = new GameObject(name);
 		go.active = false;
 		roots.Add(go);
 		return go;
-	}
-
-	// "Name:Component:Component" under parent.
-	static GameObject Make(Transform parent, string spec)
-	{
-		string[] p = spec.Split(':');
-		var go = new GameObject(p[0]);
-		go.transform.parent = parent;
-		foreach (string c in p.Skip(1)) go.AddComponent(c);
-		return go;
-	}
-
-	static T Make<T>(Transform parent, string spec) where T : Component { return Make(parent, spec).GetComponent<T>(); }
-
-	// The inspector's references of an engine or EZ GUI type that are still unset: a child holding each.
-	static T Fill<T>(T c) where T : Component
-	{
-		foreach (var f in c.GetType().GetFields()) {
-			var t = f.FieldType;
-			if (f.IsStatic || t.Assembly == typeof(GameModels).Assembly) continue;
-			var v = f.GetValue(c);
-			if (t == typeof(Transform[])) {
-				if (v == null || ((Array)v).Length == 0) f.SetValue(c, Enumerable.Range(0, 3).Select(i => Make(c.transform, f.Name + i).transform).ToArray());
-			} else if (v == null || v is UnityEngine.Object o && !o) {
-				if (t == typeof(GameObject)) f.SetValue(c, Make(c.transform, f.Name));
-				else if (t == typeof(Transform)) f.SetValue(c, Make(c.transform, f.Name).transform);
-				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Make(c.transform, f.Name).AddComponent(t));
-			}
-		}
-		return c;
-	}
-
-	static UIPanelManager Panels(Transform parent, string name, params string[] names)
-	{
-		var m = Make<UIPanelManager>(parent, name + ":UIPanelManager");
-		foreach (var n in names) {
-			int slash = n.LastIndexOf('/');
-			Make(slash < 0 ? m.transform : m.transform.Find(n.Substring(0, slash)), n.Substring(slash + 1) + ":UIInteractivePanel");
-		}
-		return m;
-	}
-
-	// A list row as its prefab, kept inactive so that only the list's copies wake.
-	static GameObject Row(Transform parent, string name, params string[] parts)
-	{
-		var row = Make(parent, name + ":UIListItemContainer");
-		row.active = false;
-		foreach (string part in parts) {
-			int slash = part.LastIndexOf('/');
-			Make(slash < 0 ? row.transform : row.transform.Find(part.Substring(0, slash)), part.Substring(slash + 1));
-		}
-		return row;
 	}
 
 	static T List<T>(Transform parent, GameObject row) where T : BaseList
@@ -134,12 +77,6 @@ public class ShippingTests : IDisposable
 		return row;
 	}
 	static GameObject CheerRow(Transform t) { return Row(t, "CheerRow", "ImageBox", "NameText:SpriteText", "DetailCheerItemController:DetailCheerItemController"); }
-
-	static Transform Item(UIScrollList list, int i) { return ((Component)list.GetItem(i)).transform; }
-	static string Text(UIScrollList list, int i, string path) { return Item(list, i).Find(path).GetComponent<SpriteText>().Text; }
-	static Hashtable Sent(string method) { return (Hashtable)JSON.JsonDecode(Host.Server.Requests.Last(r => r.method == method).json); }
-	static string Word(Hashtable w) { return (string)w[GameModels.user.Language()]; }
-	static string AlertMessage() { return (string)((Hashtable)Host.TopAlert()["data"])["message"]; }
 
 	static TargetQuestController Target(Transform parent)
 	{
