@@ -135,7 +135,9 @@ public class DecorationTests
 		gui.naviBackButton.AddComponent<Animation>();
 		gui.naviDecoButton = Child(decoGui.transform, "Decorate");
 		gui.naviDecoButton.AddComponent<Animation>();
+		// The top menu's first start may turn quests on: its requests are answered before the test goes on.
 		Host.Run(() => false, 0.6f);
+		Host.Settle();
 	}
 
 	// DEC-1's entry: the top menu's Deco button, through the router.
