@@ -529,9 +529,8 @@ public class NewsListController : BaseList
 	}
 
 	/// <summary>
-	/// Fetches gas items and then the gift inbox, removes gift notices whose offer is gone, credits
-	/// and removes refund notices, and adds a notice for each inbox gift that lacks one. It then
-	/// rebuilds the snapshot and the list.
+	/// Fetches gas items and then the gift inbox, removes gift notices whose offer is gone, and adds
+	/// a notice for each inbox gift that lacks one. It then rebuilds the snapshot and the list.
 	/// </summary>
 	public virtual void ClearUnnecessary()
 	{
@@ -576,10 +575,7 @@ public class NewsListController : BaseList
 					{
 						int num2 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
 						LogUtil.LogA("Refunded_Coin", num2);
-						// Refunded coins are credited here, as SetItems would, since the notice is
-						// removed before SetItems sees it.
-						GameModels.user.Coin(checked(GameModels.user.Coin() + num2));
-						GameModels.user.RemoveNotification(baseUpdate);
+						// The notice is kept for SetItems, which credits the coins and removes it.
 						break;
 					}
 					default:
