@@ -178,8 +178,11 @@ public class DebugTests
 	{
 		Host.Boot();
 		var cheat = new GameObject("DebugCheatUI").AddComponent<DebugCheatUI>();
+		int n = Engine.LogLines.Count;
 		Engine.Frame();
 		Assert.True(cheat == null);
+		// Gone before the frame's OnGUI.
+		Assert.DoesNotContain(Engine.LogLines.Skip(n), l => l.StartsWith("[Error]"));
 	}
 
 	[Fact]

@@ -56,7 +56,6 @@ public class DecorationTests
 		var s = new Scene();
 		s.root = new GameObject("MapScene");
 		s.root.active = false;
-		s.root.transform.parent = GameObject.Find("/TempScenes").transform;
 		if (ServerUpdateListener.getInstance() == null) Child(s.root.transform, "ServerUpdateListener").AddComponent<ServerUpdateListener>();
 		var mapObj = Child(s.root.transform, "Map");
 		foreach (var n in new[] { "Maps", "Spots", "Decorations", "Vehicles", "Users", "Info", "Route" }) Child(mapObj.transform, n);
@@ -88,7 +87,8 @@ public class DecorationTests
 		}
 		s.maker.mapController = s.map;
 		Host.Server.ClearRequests();
-		s.root.active = true;
+		// Its objects wake as the map move loads it.
+		Scenes.ToMap(() => s.root.active = true);
 		bool loaded = Host.Run(() => s.Area != null && s.Area.map == s.map.map && s.Area.decorations.Count > 0);
 		// A reply a test set for the map's load is spent.
 		Host.Server.ResetReplies();

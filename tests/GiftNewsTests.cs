@@ -34,7 +34,6 @@ public class GiftNewsTests
 		{
 			Host.Settle();
 			foreach (var go in Roots) UnityEngine.Object.Destroy(go);
-			GameModels.partner_user = null;
 			// Scenes were loaded: back to the player's own map, as a move to the map does.
 			if (Engine.LoadedScenes.Count > loaded) {
 				int n = Engine.LoadedScenes.Count;
@@ -231,6 +230,8 @@ public class GiftNewsTests
 		Assert.Equal("NextButtonAnimeDismiss", played.Last());
 		Assert.False(send.animePanel.IsShowing);
 		Assert.Equal(0, send.giftListController.ListCount());
+		// The partner this test set goes with it (no map of theirs was loaded to take it away).
+		GameModels.partner_user = null;
 	}
 
 	[Fact]
@@ -337,11 +338,14 @@ public class GiftNewsTests
 		Assert.Equal(new[] { "gift_offer", "gift_offer" }, StoredTypes());
 
 		int n = Engine.LoadedScenes.Count;
-		NewsItem(news, 3).GoMapButtonTap();
-		Assert.True(Host.Run(() => Engine.LoadedScenes.Count == n + 2));
+		ToMap(MapTests.BuildMapScene, null, NewsItem(news, 3).GoMapButtonTap);
 		Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);
 		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 		Assert.Equal("u2001", GameModels.partner_user.UserId());
+		Assert.True(Host.Settle());
+		// Back, as the partner top menu does: the partner's map goes and takes the partner with it.
+		ToMap(MapTests.BuildMapScene, null, SceneController.PartnerMapToMap);
+		Assert.Null(GameModels.partner_user);
 	}
 }

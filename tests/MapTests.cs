@@ -9,8 +9,15 @@ using static Scenes;
 
 public class MapTests
 {
-	// What MapScene holds: the controller with its parts, the map with its layers, a zoomable camera.
+	// The map move with MapScene as it loads.
 	internal static MapController MapScene()
+	{
+		ToMap(BuildMapScene);
+		return MapController.Instance();
+	}
+
+	// What MapScene holds: the controller with its parts, the map with its layers, a zoomable camera.
+	internal static void BuildMapScene()
 	{
 		// A decoration's art: a sprite with the decoration component (unless a test already serves one).
 		foreach (var id in new[] { 1, 2, 101 }) {
@@ -24,9 +31,7 @@ public class MapTests
 			sprite.AddComponent<PackedSprite>();
 			Resources.Register(DecorationModel.GetPrefabPath(id), prefab);
 		}
-		var temp = GameObject.Find("/TempScenes") ?? new GameObject("TempScenes");
 		var scene = new GameObject("MapScene");
-		scene.transform.parent = temp.transform;
 		var map = new GameObject("Map");
 		map.transform.parent = scene.transform;
 		foreach (var layer in new[] { "Maps", "Spots", "Decorations", "Vehicles", "Users", "Info", "Route" })
@@ -78,7 +83,6 @@ public class MapTests
 			if (f != null && f.FieldType == typeof(Transform)) f.SetValue(part, map.transform);
 		}
 		maker.mapController = controller;
-		return controller;
 	}
 
 	internal static void Leave(MapController controller)
@@ -435,16 +439,22 @@ public class MapTests
 		Assert.True(Host.Run(() => alice.GetComponentsInChildren<SpriteText>(true).Any(t => t.Text == "Alice")));
 		Assert.Equal(0, Count("partner/get"));
 
-		int loaded = Engine.LoadedScenes.Count;
-		TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0));
-		Moved(loaded, "MapScene");
+		ToMap(BuildMapScene, null, () => TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0)));
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);
 		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
+		Assert.Equal("u2001", Sent("continent/get")["partner"]);
 		Assert.Equal("Alice", GameModels.partner_user.Name());
 		Assert.True(GameModels.partner_user.IsPartner());
 		Assert.Equal(2, GameModels.user.CheerCount());
 		Assert.Equal(99, AreaDataModel.GetAreaID());
 		Assert.Equal(SceneController.TypeChange.MAP_TO_PARTNERMAP, SceneController.typeChange);
+		Assert.True(Host.Settle());
+
+		// Back (the partner top menu's move): the partner's map is gone before the own map wakes and asks for its continent.
+		ToMap(BuildMapScene, null, SceneController.PartnerMapToMap);
+		k.Roots.Add(MapController.Instance().transform.parent.gameObject);
+		Assert.Null(GameModels.partner_user);
+		Assert.Null(Sent("continent/get")["partner"]);
 	}
 
 	[Fact]

@@ -68,10 +68,6 @@ public class PartnerTests : IDisposable
 	// What MapGUIScene holds for the shipping screens, with the partner quest's detail open as a quest pick on the map leaves it.
 	MapShippingController ShippingGUI()
 	{
-		if (GameObject.Find("/TempScenes/MapScene") == null) {
-			var temp = GameObject.Find("/TempScenes") ?? new GameObject("TempScenes");
-			roots.Add(Make(temp.transform, "MapScene"));
-		}
 		var t = Root("TestShippingGUI").transform;
 		var s = t.gameObject.AddComponent<MapShippingController>();
 		s.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel", "HelpTicketPanel");
@@ -89,8 +85,8 @@ public class PartnerTests : IDisposable
 		s.mapShippingAlertController = Make<MapShippingAlertController>(t, "Alert:MapShippingAlertController");
 		Make<MapPartnerListPanelController>(s.panels.transform.Find("MapPartnerListPanel"), "Buttons:MapPartnerListPanelController");
 		Fill(s);
-		t.gameObject.active = true;
-		Engine.Frame();
+		// Its objects wake as the map move loads it beside the map scene.
+		ToMap(() => roots.Add(new GameObject("MapScene")), () => t.gameObject.active = true);
 		var quest = GameModels.user.AvailableQuests().First(q => q.id == 5);
 		EventDispatcher.dispatchEvent("QuestMapSelectEvent", new Hashtable { { "type", "QuestSelect" }, { "value", quest } });
 		Assert.Equal("MapPartnerDetailPanel", s.panels.CurrentPanelName);
@@ -473,7 +469,6 @@ public class PartnerTests : IDisposable
 		EventDispatcher.dispatchEvent<bool>("MapWipeReadyEvent", true);
 		Assert.True(Host.Run(() => !WipeController.GetWipeingFlag()));
 		Engine.SceneBuilders.Remove("OfficeScene");
-		GameModels.partner_user = null;
 	}
 
 	static string Card(Transform row, int i) { return string.Join(" ", new[] { "NameText", "LevelText", "TrustText" }.Select(n => row.Find("PartnerCard" + i + "/" + n).GetComponent<SpriteText>().Text)); }
@@ -503,13 +498,14 @@ public class PartnerTests : IDisposable
 		try {
 			ToOffice();
 			int n = Engine.LoadedScenes.Count;
-			Item(office.partnerListController.list, 0).Find("PartnerCard0/PartnerItemController").GetComponent<PartnerItemController>().SelectButtonTap();
+			ToMap(MapTests.BuildMapScene, null, Item(office.partnerListController.list, 0).Find("PartnerCard0/PartnerItemController").GetComponent<PartnerItemController>().SelectButtonTap);
 			Assert.True(Host.Run(() => Engine.LoadedScenes.Count == n + 2));
 			Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 			Assert.Equal("u2001", Sent("partner/get")["partner"]);
 			Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 			Assert.Equal("Alice", GameModels.partner_user.Name());
 			Assert.Equal("Map", SceneController.currentScene);
+			Assert.True(Host.Settle());
 		} finally { LeaveOffice(); }
 	}
 }

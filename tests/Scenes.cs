@@ -26,6 +26,17 @@ public static class Scenes
 
 	public static T Make<T>(Transform parent, string spec) where T : Component { return Make(parent, spec).GetComponent<T>(); }
 
+	// A move to the map (SceneController.MapToMap unless another is given), its scenes built as they load; SceneController puts them under /TempScenes.
+	public static void ToMap(Action mapScene, Action mapGuiScene = null, Action move = null)
+	{
+		Engine.SceneBuilders["MapScene"] = mapScene;
+		Engine.SceneBuilders["MapGUIScene"] = mapGuiScene;
+		int n = Engine.LoadedScenes.Count;
+		(move ?? SceneController.MapToMap)();
+		try { Xunit.Assert.True(Host.Run(() => Engine.LoadedScenes.Skip(n).Contains("MapScene")) && Host.Settle()); }
+		finally { Engine.SceneBuilders.Remove("MapScene"); Engine.SceneBuilders.Remove("MapGUIScene"); }
+	}
+
 	// The inspector's references of an engine or EZ GUI type that are still unset: a child holding each.
 	public static T Fill<T>(T c) where T : Component
 	{

@@ -16,6 +16,8 @@ public class ShippingTests : IDisposable
 	readonly Dictionary<string, bool[]> flags;
 	readonly Dictionary<string, int> remaining, cheers;
 	readonly Probe probe;
+	readonly float teaserTime = MapGlobalController.CurrentTime;
+	readonly List<UserModel.User> teasers = MapGlobalController.Teasers;
 	static readonly string[] heard = { "MapTopEvent", "MapSpotUpgradeEvent", "MapDecorationGet" };
 
 	public ShippingTests()
@@ -31,6 +33,9 @@ public class ShippingTests : IDisposable
 		probe = Root("Probe").AddComponent<Probe>();
 		probe.gameObject.active = true;
 		foreach (var e in heard) EventDispatcher.addEventListener(e, probe, "On");
+		// No walking users on the map: they would stand in the way of the taps.
+		MapGlobalController.CurrentTime = Time.time;
+		MapGlobalController.Teasers = new List<UserModel.User>();
 		Host.Server.ClearRequests();
 	}
 
@@ -42,6 +47,7 @@ public class ShippingTests : IDisposable
 		Engine.Frame();
 		Host.Server.ResetReplies();
 		AlertController.GetInstance().CloseAllAlert();
+		MapGlobalController.CurrentTime = teaserTime; MapGlobalController.Teasers = teasers;
 		var u = GameModels.user;
 		u.Coin(coin); u.Cash(cash); u.Gas(gas); u.Exp(exp); u.Level(level); u.Credit(credit); u.HelpTickets(tickets);
 		u.NextLevelExp(nextExp); u.CurrLevelExp(currExp); u.MaxGas(maxGas);
@@ -337,51 +343,13 @@ public class ShippingTests : IDisposable
 		Assert.Null(r.mapResultsController.panels.CurrentPanelName);
 	}
 
-	// What MapScene holds (as MapTests builds it): the controller with its parts, the map with its layers, a zoomable camera.
+	// MapScene as MapTests builds it, loaded by the map move, its map made (MapWipeReadyEvent seen).
 	MapController MapScene()
 	{
-		foreach (var id in new[] { 1, 2, 101 }) {
-			var art = Resources.Load(DecorationModel.GetPrefabPath(id)) as GameObject;
-			if (art != null && art.GetComponent<MapDecorationComponent>() != null) continue;
-			var prefab = Resources.CreatePrefab("Deco" + id);
-			prefab.AddComponent<SpriteManager>();
-			prefab.AddComponent<MapDecorationComponent>().mapSize = new Vector2(id == 1 ? 1 : 2, id == 1 ? 1 : 2);
-			Make(prefab.transform, "Sprite:PackedSprite");
-			Resources.Register(DecorationModel.GetPrefabPath(id), prefab);
-		}
-		var temp = GameObject.Find("/TempScenes") ?? new GameObject("TempScenes");
-		var scene = new GameObject("MapScene");
-		scene.transform.parent = temp.transform;
-		roots.Add(scene);
-		var map = Make(scene.transform, "Map");
-		foreach (var layer in new[] { "Maps", "Spots", "Decorations", "Vehicles", "Users", "Info", "Route" }) Make(map.transform, layer);
-		Make(scene.transform, "MapCamera:Camera:ZoomableCamera");
-		var c = Make(scene.transform, "MapController");
-		var icons = c.AddComponent<MapObjIconFactory>();
-		foreach (var f in typeof(MapObjIconFactory).GetFields().Where(f => f.FieldType == typeof(GameObject)))
-			f.SetValue(icons, Resources.CreatePrefab(f.Name));
-		icons.map_count_number_prefab.AddComponent<SpriteText>();
-		icons.arriveTimeBalloon.AddComponent<ArriveTimeBalloon>().timeLabel = Make<SpriteText>(icons.arriveTimeBalloon.transform, "Time:SpriteText");
-		foreach (var path in new[] { "Map/Vehicles/Track/Track1", "Map/Vehicles/Track/Track2", "Map/Users/User1" }) {
-			var art = Resources.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-			Component turn = path.Contains("Users") ? art.AddComponent<UserDirectionComponent>() : art.AddComponent<VehicleDirectionComponent>();
-			foreach (var side in new[] { "northEast", "northWest", "southEast", "southWest" })
-				turn.GetType().GetField(side).SetValue(turn, Make(art.transform, side + ":PackedSprite"));
-			Resources.Register(path, art);
-		}
-		foreach (var t in new[] { typeof(MapQuestSelectController), typeof(MapVehicleController), typeof(MapNormalController),
-			typeof(MapDecorationController), typeof(MapSpotController), typeof(MapUserController) }) c.AddComponent(t);
-		if (ServerUpdateListener.getInstance() == null) Make(scene.transform, "ServerUpdateListener:ServerUpdateListener");
-		var maker = map.AddComponent<MapMaker>();
-		maker.shield = Make<SimpleSprite>(map.transform, "Shield:SimpleSprite");
-		var controller = c.AddComponent<MapController>();
-		foreach (var part in new MonoBehaviour[] { controller, c.GetComponent<MapVehicleController>(), c.GetComponent<MapNormalController>(), c.GetComponent<MapQuestSelectController>(), c.GetComponent<MapUserController>() }) {
-			var f = part.GetType().GetField("map");
-			if (f != null && f.FieldType == typeof(Transform)) f.SetValue(part, map.transform);
-		}
-		maker.mapController = controller;
 		int seen = probe.seen.Count;
 		EventDispatcher.addEventListener("MapWipeReadyEvent", probe, "On");
+		var controller = MapTests.MapScene();
+		roots.Add(controller.transform.parent.gameObject);
 		Assert.True(Host.Run(() => probe.seen.Count > seen));
 		EventDispatcher.removeEventListener("MapWipeReadyEvent", probe, "On");
 		return controller;

@@ -24,9 +24,9 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) { Load(name); }
 		public static void LoadLevelAdditive(string name) { Load(name); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { Load(name); return new AsyncOperation(); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.QueueLoad(name); }
 
-		static void Load(string name)
+		internal static void Load(string name)
 		{
 			lock (Engine.LoadedScenes) Engine.LoadedScenes.Add(name);
 			if (name != null && Engine.SceneBuilders.TryGetValue(name, out var build) && build != null)

@@ -26,6 +26,7 @@ namespace UnityEngine
 		static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 		static readonly List<string> clicks = new List<string>();
 		static readonly List<string> texts = new List<string>();
+		static readonly List<KeyValuePair<string, AsyncOperation>> loads = new List<KeyValuePair<string, AsyncOperation>>();
 		static bool inFrame, inEndOfFrame;
 
 		sealed class InvokeEntry { public MonoBehaviour owner; public string name; public double due; public float rate; public bool dead; }
@@ -41,11 +42,13 @@ namespace UnityEngine
 			Time.simTime += Time.deltaTime;
 			try
 			{
+				RunLoads();
 				RunStarts();
 				foreach (var mb in LiveBehaviours())
 					if (mb.started && Runnable(mb)) CallByName(mb, "Update");
 				RunCoroutines(false);
 				RunInvokes();
+				ProcessDestroys();
 				foreach (var mb in LiveBehaviours())
 					if (mb.started && Runnable(mb)) CallByName(mb, "OnGUI");
 				inEndOfFrame = true;
@@ -84,6 +87,27 @@ namespace UnityEngine
 		internal static string TakeText(string current)
 		{
 			lock (texts) { if (texts.Count == 0) return current; var t = texts[0]; texts.RemoveAt(0); return t; }
+		}
+
+		// ---- scenes loaded on a later frame ----
+
+		internal static AsyncOperation QueueLoad(string name)
+		{
+			var op = new AsyncOperation { isDone = false };
+			lock (loads) loads.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+			return op;
+		}
+
+		// As Unity: what was destroyed before is gone, the scenes load (their objects wake) in the order asked,
+		// then the coroutines waiting on them resume, all before the new objects' Start.
+		static void RunLoads()
+		{
+			KeyValuePair<string, AsyncOperation>[] batch;
+			lock (loads) { if (loads.Count == 0) return; batch = loads.ToArray(); loads.Clear(); }
+			ProcessDestroys();
+			foreach (var l in batch) { Application.Load(l.Key); l.Value.isDone = true; }
+			foreach (var co in routines.ToArray())
+				if (!co.done && co.op != null && co.op.isDone && co.owner.gameObject_ != null && co.owner.gameObject_.IsLive) Step(co);
 		}
 
 		// ---- world ----
@@ -385,12 +409,13 @@ namespace UnityEngine
 			co.readyFrame = Time.frameCount + 1;
 			co.readyTime = 0;
 			co.until = null;
+			co.op = null;
 			co.eof = false;
 			switch (y)
 			{
 				case WaitForSeconds ws: co.readyTime = Time.simTime + ws.seconds; break;
 				case WaitForEndOfFrame _: co.eof = true; co.readyFrame = inFrame && !inEndOfFrame ? Time.frameCount : Time.frameCount + 1; break;
-				case AsyncOperation op: co.until = () => op.isDone; break;
+				case AsyncOperation op: co.op = op; co.until = () => op.isDone; break;
 				case WWW w: co.until = () => w.isDone; break;
 				case Coroutine c: co.until = () => c.done; break;
 				case IEnumerator nested:

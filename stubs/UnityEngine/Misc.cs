@@ -54,6 +54,7 @@ namespace UnityEngine
 		internal int readyFrame;
 		internal double readyTime;
 		internal Func<bool> until;
+		internal AsyncOperation op;
 		internal Coroutine() { }
 	}
 
