@@ -63,6 +63,7 @@ public class InitModel : ServerModel {
 			if( up.type == UpdateModel.Type.CASH_ADDED ) {
 				var ca    = (up as UpdateModel.CashAdded);
 				var add_n = UpdateModel.NativeCashAdded.Make( ca.added_cash );
+				add_n.type = UpdateModel.Type.NATIVE_CASH_ADDED;
 				nots.Add(up); nots.Add(add_n);
 			}
 			else if( up.showMode == UpdateModel.ShowMode.NEWS ) nots.Add(up);
