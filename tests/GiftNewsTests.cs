@@ -344,4 +344,24 @@ public class GiftNewsTests
 		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 		Assert.Equal("u2001", GameModels.partner_user.UserId());
 	}
+
+	[Fact]
+	public void PurchaseConfirmedWhileAwayShowsOnceAndOkAllAcceptsEachHelpRequestOnce()
+	{
+		using var w = new World();
+		SetNotes(new List<UpdateModel.BaseUpdate>());
+		string po = "{\"type\":\"partner_offer\"";
+		Host.Server.SetReply("init", Host.Server.GetReply("init").Replace(po,
+			"{\"type\":\"cash_added\",\"added_cash\":1200,\"cash\":1250},{\"type\":\"relay_offer\",\"offer_id\":\"ro2\",\"user\":{\"id\":\"u2001\"}}," + po));
+		int n = Engine.LoadedScenes.Count;
+		w.Roots.Add(HostScenes.LoginScene(true, "TestLoginScene").gameObject);
+		Assert.True(Host.Run(() => Engine.LoadedScenes.Skip(n).Contains("MapScene"), 60f));
+		var news = OpenNews(w, 6);
+		var titles = Enumerable.Range(0, 6).Select(i => Text(news.newsListController.list, i, "TitleText"));
+		Assert.Equal(1, titles.Count(t => t == "'1,200 Cash' purchase completed successfully."));
+
+		news.OkAllButtonTap();
+		Assert.True(Host.Settle());
+		Assert.Equal(new[] { "ro1", "ro2" }, Host.Server.Requests.Where(r => r.method == "relay/accept").Select(r => (string)((Hashtable)JSON.JsonDecode(r.json))["offer"]));
+	}
 }

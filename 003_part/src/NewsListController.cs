@@ -92,6 +92,7 @@ public class NewsListController : BaseList
 			Hashtable raw = baseUpdate.raw;
 			Hashtable hashtable = null;
 			string value = null;
+			this.itemData = null;
 			int num3;
 			num3 = default(int);
 			LogUtil.LogA("type", type);
@@ -465,8 +466,12 @@ public class NewsListController : BaseList
 					break;
 				}
 			}
-			// Runs for every processed notification, including types with no case, which reuse the
-			// controller and itemData of the last row built.
+			// Only a notification that built a row (and so set itemData) wires that row's controller;
+			// one with no row leaves the previous row alone.
+			if (this.itemData == null)
+			{
+				continue;
+			}
 			this.newsItemController.SetNewsListController(this);
 			// Only rows without a reject button join the accept-all list, so OkAll never confirms
 			// an offer that could be declined.
