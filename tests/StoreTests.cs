@@ -149,18 +149,12 @@ public class StoreTests : IDisposable
 		return s;
 	}
 
-	// vehicle/list as the truck step or the store leaves it: the window reads durability from it.
-	static void MasterVehiclesLoaded()
-	{
-		User.MasterVehicles(null);
-		GameModels.vehicle.CallList(new CallableAction<Dictionary<int, VehicleModel.MasterVehicle>>(d => { }));
-		Assert.True(Host.Run(() => User.MasterVehicles() != null));
-	}
-
 	[Fact]
 	public void GarageListsTheTrucksAndTheWindowShowsTheChosenOne()
 	{
-		MasterVehiclesLoaded();
+		// The master vehicles as a fresh log-in leaves them: its chain never asks vehicle/list.
+		Assert.DoesNotContain("vehicle/list", Host.BootRequests);
+		User.MasterVehicles(new UserDataModel().MasterVehicles());
 		var garage = Garage();
 		var rows = Rows(garage.garageListController);
 		Assert.Equal(new[] { "1(Clone)", "2(Clone)", "2(Clone)", "1(Clone)" }, rows.Select(r => r.Find("ItemBox").Cast<Transform>().Single().name));
@@ -179,7 +173,6 @@ public class StoreTests : IDisposable
 	[Fact]
 	public void SellingATruckAfterTheCautionRaisesCoinAndDropsItFromTheList()
 	{
-		MasterVehiclesLoaded();
 		var garage = Garage();
 		var w = garage.garageWindowController;
 		Item<GarageItemController>(Rows(garage.garageListController)[1]).SelectButtonTap();

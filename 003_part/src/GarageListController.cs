@@ -12,17 +12,20 @@ public class GarageListController : BaseList {
 	public GarageListController () {}
 	
 	/// <summary>
-	/// Available trucks are listed first and in-use trucks after them. Input stays locked until
-	/// both calls have returned.
+	/// The master vehicles come first, because the window looks up durability in them; then
+	/// available trucks are listed first and in-use trucks after them. Input stays locked until
+	/// all three calls have returned.
 	/// </summary>
 	public override void ListSet () {
 		base.ListSet();
 		UIManager.instance.LockInput();
-		GameModels.vehicle.CallAvailable( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> data ) {
-			this.ItemSet( data, false );
-			GameModels.vehicle.CallInuse( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
-				this.ItemSet( dataUsing, true );
-				UIManager.instance.UnlockInput();
+		GameModels.vehicle.CallList( new CallableAction<Dictionary<int, MasterVehicle>>(delegate ( Dictionary<int, MasterVehicle> master ) {
+			GameModels.vehicle.CallAvailable( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> data ) {
+				this.ItemSet( data, false );
+				GameModels.vehicle.CallInuse( new CallableAction<Dictionary<string, List<Vehicle>>>(delegate ( Dictionary<string, List<Vehicle>> dataUsing ) {
+					this.ItemSet( dataUsing, true );
+					UIManager.instance.UnlockInput();
+				}));
 			}));
 		}));
 	}

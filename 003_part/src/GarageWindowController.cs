@@ -32,8 +32,8 @@ public class GarageWindowController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The master entry for master_id must exist in the user's master vehicles, or the lookup
-	/// throws.
+	/// The master entry for master_id comes from the master vehicles that
+	/// GarageListController.ListSet loads before the trucks.
 	/// </summary>
 	public virtual void GarageListSelectedEvent ( Vehicle vehicle ) {
 		this.vehicle = vehicle;
