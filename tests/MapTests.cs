@@ -423,6 +423,23 @@ public class MapTests
 	}
 
 	[Fact]
+	public void WalkingUsersWalkOnVisiblyAfterTheirStopAtACity()
+	{
+		using var k = new Keep(walkers: true);
+		var c = Built(k);
+		Assert.True(Host.Run(() => c.areaData.users.Count == 2));
+		int lines = Engine.LogLines.Count;
+		foreach (GameObject user in c.areaData.users.Values) {
+			var walker = user.GetComponent<MapUserComponent>();
+			Assert.True(Host.Run(() => !user.active));   // hidden at the city it reached
+			Assert.True(Host.Run(() => user.active));
+			var at = user.transform.localPosition;
+			Assert.True(Host.Run(() => user.active && walker.anim.gameObject.active && user.transform.localPosition != at));
+		}
+		Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
+	}
+
+	[Fact]
 	public void TwoTapsOnAWanderingUserOpenThatUsersMap()
 	{
 		using var k = new Keep(walkers: true);

@@ -362,6 +362,7 @@ public partial class MapUserComponent : MonoBehaviour
     public virtual void NextMove()
     {
         gameObject.active = true;
+        userObj.active = true;
         _icon.active = true;
         if (image) image.active = true;
 
