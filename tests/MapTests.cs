@@ -330,8 +330,10 @@ public class MapTests
 	{
 		var t = Root(k, "MapGUISceneTest").transform;
 		var info = Part<MapInfoController>(t, "MapInfo");
+		// The info panel holds the city and building panels and brings them all back in.
 		info.mapInfoPanel = Part<UIInteractivePanel>(t, "MapInfoPanel");
-		info.panels = Part<UIPanelManager>(t, "Panels");
+		info.mapInfoPanel.deactivateAllOnDismiss = true;
+		info.panels = Part<UIPanelManager>(info.mapInfoPanel.transform, "Panels");
 		info.buildingPanel = Part<UIPanel>(info.panels.transform, "BuildingPanel");
 		info.cityPanel = Part<UIPanel>(info.panels.transform, "CityPanel");
 		foreach (var panel in new[] { info.buildingPanel.transform, info.cityPanel.transform }) {
@@ -356,9 +358,13 @@ public class MapTests
 	{
 		var info = InfoPanel(k);
 		Engine.Frame();
-		TapMap(c, Cell(15 - 0.7f, 12 - 0.7f));
-		Assert.True(Host.Run(() => CityText(info, "NameText") == "Fishport"));
+		OpenCity(c, info, 15, 12, "Fishport");
 		return info;
+	}
+	static void OpenCity(MapController c, MapInfoController info, int x, int y, string name)
+	{
+		TapMap(c, Cell(x - 0.7f, y - 0.7f));
+		Assert.True(Host.Run(() => CityText(info, "NameText") == name));
 	}
 
 	[Fact]
@@ -383,6 +389,31 @@ public class MapTests
 		Assert.Equal(40, GameModels.user.Credit());
 		Assert.Equal(2, GameModels.user.UserSpots()[3].city_level);
 		Assert.Equal(2, c.areaData.GetSpotObj(3).GetComponent<SpotComponent>().spot.city_level);
+	}
+
+	[Fact]
+	public void EachOpeningShowsTheUpgradeStateOfTheCityOpened()
+	{
+		using var k = new Keep();
+		// Millbrook opened at rank 5; Hilltown at rank 4, whose upgrade costs 80 credit (the player has 50).
+		Host.Server.SetReply("continent/get", Host.Server.GetReply("continent/get").Replace("\"6\":{\"is_opened\":true,\"city_level\":1}", "\"6\":{\"is_opened\":true,\"city_level\":4}")
+			.Replace("\"7\":{\"is_opened\":false,\"city_level\":1}", "\"7\":{\"is_opened\":true,\"city_level\":5}"));
+		var c = Built(k);
+		var info = InfoPanel(k);
+		Engine.Frame();
+		var t = info.cityPanel.transform;
+		var update = t.Find("Buttons/UpdateButton").GetComponent<UIButton>();
+		OpenCity(c, info, 17, 8, "Millbrook");
+		info.CloseButtonTap();
+		OpenCity(c, info, 4, 10, "Hilltown");
+		Assert.False(update.controlIsEnabled);
+		// The costs in front of the MAX marker again.
+		Assert.All(new[] { "Buttons", "Text/RequiresText", "Text/CashText", "Text/TrustText" }, p => Assert.True(t.Find(p).localPosition.z < t.Find("MaxRank").localPosition.z));
+		info.CloseButtonTap();
+		OpenCity(c, info, 15, 12, "Fishport");
+		update.Tap();
+		Assert.True(Host.Run(() => !info.mapInfoPanel.IsShowing));
+		Assert.Equal(3.0, Sent("spot/upgrade_by_credit")["spot"]);
 	}
 
 	[Fact]

@@ -93,7 +93,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
             var rankStarController = new RankStarController();
             rankStarController.SetStar(stars, rank);
             // At rank 5 and above the cost widgets move to z 10 and the max-rank marker to z 0,
-            // which puts the marker in front.
+            // which puts the marker in front; below rank 5 they move back.
             if (rank >= 5) {
                 ChangeZ(buttons.transform, 10);
                 ChangeZ(requiresText.transform, 10);
@@ -102,6 +102,11 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
                 ChangeZ(maxRank.transform, 0);
             }
             else {
+                ChangeZ(buttons.transform, 0);
+                ChangeZ(requiresText.transform, 0);
+                ChangeZ(cashText.transform, 0);
+                ChangeZ(trustText.transform, 0);
+                ChangeZ(maxRank.transform, 10);
                 // requiresText
                 int credit = 0;
                 int cash = 0;
@@ -111,11 +116,9 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
                     this.upgradeCost = (SpotModel.UpgradeCost)upgradeCosts[city_level - 1];
                     credit = upgradeCost.credit;
                     cash = upgradeCost.cash;
-                    // deactivate button when credit is short
-                    if (credit > GameModels.user.Credit()) {
-                        this.updateButton.controlIsEnabled = false;
-                    }
                 }
+                // the button is enabled only when the credit suffices
+                this.updateButton.controlIsEnabled = credit <= GameModels.user.Credit();
                 requiresText.Text = FormatterUtil.comma(credit);
                 // cashText
                 cashText.Text = FormatterUtil.comma(cash);
