@@ -574,31 +574,42 @@ public class MapTests
 	}
 
 	[Fact]
-	public void CargoCatalogueListsTheCargoesOfACityTypeTwoACard()
+	public void CargoCatalogueShowsThePickedCityTypesCargoesTwoARowAndGoesBack()
 	{
 		using var k = new Keep();
 		PlayerPrefs.DeleteKey("cargo/available");
-		int loaded = Engine.LoadedScenes.Count;
-		Root(k, "OfficeScene").AddComponent<OfficeController>().CargoesButtonTap();
-		Moved(loaded, "CargoesScene");
-		Assert.Equal("Cargoes", SceneController.currentScene);
-		// CargoesScene's list, filled as its controller (not in the sources) would fill it.
-		var t = Root(k, "CargoesSceneTest").transform;
-		t.gameObject.active = true;
-		var cargoes = Part<MapInfoCargoListController>(t, "CargoList");
-		cargoes.list = Part<UIScrollList>(t, "List");
-		var row = Resources.CreatePrefab("CargoRow");
-		row.AddComponent<UIListItemContainer>();
-		foreach (var card in new[] { "CargoCard0", "CargoCard1" }) {
-			Part<Transform>(row.transform, card + "/Image");
-			Part<MapInfoCargoItemController>(row.transform, card + "/MapInfoCargoItemController");
-		}
-		cargoes.listItem = row;
-		cargoes.ListSet(SpotModel.CityType.FISH);
-		Assert.True(Host.Run(() => cargoes.list.Count == 1 && !UIManager.instance.InputLocked));
-		Assert.Equal(1, Count("cargo/available"));
-		var item = ((Component)cargoes.list.GetItem(0)).transform;
-		Assert.Equal(new[] { "11(Clone)", "12(Clone)" }, new[] { "CargoCard0", "CargoCard1" }.Select(n => item.Find(n + "/Image").Cast<Transform>().First().name));
+		Host.Server.SetReply("cargo/available", "{\"status\":\"ok\",\"cargoes\":{\"farming\":[{\"id\":1},{\"id\":2},{\"id\":3}],\"fish\":[{\"id\":11},{\"id\":12}],\"wood\":[{\"id\":21}]}}");
+		CargoesController c = null;
+		Engine.SceneBuilders["CargoesScene"] = () => {
+			var root = Make(null, "CargoesScene");
+			k.Roots.Add(root);
+			c = root.AddComponent<CargoesController>();
+			var cargoes = c.mapInfoCargoListController = Make<MapInfoCargoListController>(root.transform, "CargoList:MapInfoCargoListController");
+			cargoes.list = Make<UIScrollList>(cargoes.transform, "List:UIScrollList");
+			cargoes.listItem = Row(root.transform, "CargoRow", "CargoCard0", "CargoCard0/Image", "CargoCard0/MapInfoCargoItemController:MapInfoCargoItemController",
+				"CargoCard1", "CargoCard1/Image", "CargoCard1/MapInfoCargoItemController:MapInfoCargoItemController");
+			root.active = true;
+		};
+		// Each row as its two cards' cargo images ("-" for none).
+		Func<string> rows = () => string.Join("|", Enumerable.Range(0, c.mapInfoCargoListController.list.Count).Select(i => string.Join(" ",
+			new[] { "CargoCard0", "CargoCard1" }.Select(n => Item(c.mapInfoCargoListController.list, i).Find(n + "/Image").Cast<Transform>().Select(t => t.name.Replace("(Clone)", "")).FirstOrDefault() ?? "-"))));
+		try {
+			int loaded = Engine.LoadedScenes.Count;
+			Root(k, "OfficeScene").AddComponent<OfficeController>().CargoesButtonTap();
+			Moved(loaded, "CargoesScene");
+			Assert.True(Host.Run(() => c != null && c.mapInfoCargoListController.list.Count == 2 && !UIManager.instance.InputLocked));
+			Assert.Equal("1 2|3 -", rows());
+			c.FishButtonTap();
+			Assert.True(Host.Run(() => rows() == "11 12" && !UIManager.instance.InputLocked));
+			c.WoodButtonTap();
+			Assert.True(Host.Run(() => rows() == "21 -" && !UIManager.instance.InputLocked));
+			Assert.Equal(1, Count("cargo/available"));
+			loaded = Engine.LoadedScenes.Count;
+			c.BackToOfficeButtonTap();
+			Moved(loaded, "OfficeScene");
+			Assert.Equal("Office", SceneController.currentScene);
+			Assert.True(Host.Run(() => c == null));
+		} finally { Engine.SceneBuilders.Remove("CargoesScene"); PlayerPrefs.DeleteKey("cargo/available"); }
 	}
 }
 
