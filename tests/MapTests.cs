@@ -604,6 +604,8 @@ public class MapTests
 			c.WoodButtonTap();
 			Assert.True(Host.Run(() => rows() == "21 -" && !UIManager.instance.InputLocked));
 			Assert.Equal(1, Count("cargo/available"));
+			c.PlantButtonTap();
+			Assert.True(Host.Run(() => rows() == "" && !UIManager.instance.InputLocked));
 			loaded = Engine.LoadedScenes.Count;
 			c.BackToOfficeButtonTap();
 			Moved(loaded, "OfficeScene");

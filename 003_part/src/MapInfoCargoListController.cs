@@ -15,9 +15,8 @@ public class MapInfoCargoListController : BaseList {
         // a half-built list.
         UIManager.instance.LockInput();
         GameModels.cargo.CallList(new CallableAction<System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo> >>(delegate(System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo> > data) {
-            // The indexer throws if the city type has no entry in the dictionary, and input would
-            // then stay locked.
-            System.Collections.Generic.List<CargoModel.Cargo> cargos = data[cityType];
+            // A city type with no entry in the dictionary shows an empty list.
+            System.Collections.Generic.List<CargoModel.Cargo> cargos = data.ContainsKey(cityType) ? data[cityType] : new System.Collections.Generic.List<CargoModel.Cargo>();
             int cargosLength = cargos.Count;
             for (int i = 0; i < cargosLength; i++) {
                 // Even indices that are not the last start a full row: with 5 cargos, rows start
