@@ -487,7 +487,12 @@ public class MapTests
 		Assert.True(Host.Run(() => alice.GetComponentsInChildren<SpriteText>(true).Any(t => t.Text == "Alice")));
 		Assert.Equal(0, Count("partner/get"));
 
-		ToMap(BuildMapScene, null, () => TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0)));
+		ToMap(BuildMapScene, TopMenus, () => TapMap(c, alice.transform.localPosition + new Vector3(0, 4, 0)));
+		// Her map's top is the partner panel, not the own top menu.
+		var top = GameObject.Find("/TempScenes/MapGUIScene/PartnerTop").GetComponent<MapTopPartnerController>();
+		Assert.False(GameObject.Find("/TempScenes/MapGUIScene").transform.Find("Top").gameObject.active);
+		Assert.True(Host.Run(() => top.windowsPanel.IsShowing && top.partnerNameText.Text == "Alice"));
+		Assert.Equal("6 28 / 30", top.partnerLevelText.Text + " " + top.cheerText.Text);
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);
 		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 		Assert.Equal("u2001", Sent("continent/get")["partner"]);
@@ -498,11 +503,30 @@ public class MapTests
 		Assert.Equal(SceneController.TypeChange.MAP_TO_PARTNERMAP, SceneController.typeChange);
 		Assert.True(Host.Settle());
 
-		// Back (the partner top menu's move): the partner's map is gone before the own map wakes and asks for its continent.
-		ToMap(BuildMapScene, null, SceneController.PartnerMapToMap);
+		// Back: the partner's map is gone before the own map wakes and asks for its continent; the own top menu is back.
+		ToMap(BuildMapScene, TopMenus, top.BackButtonTap);
 		k.Roots.Add(MapController.Instance().transform.parent.gameObject);
 		Assert.Null(GameModels.partner_user);
 		Assert.Null(Sent("continent/get")["partner"]);
+		var gui = GameObject.Find("/TempScenes/MapGUIScene").transform;
+		k.Roots.Add(gui.gameObject);
+		Assert.True(gui.Find("Top").gameObject.active);
+		Assert.False(gui.Find("PartnerTop").gameObject.active);
+	}
+
+	// What MapGUIScene holds of the top menus: the own one, the partner panel and the listener that chooses between them.
+	static void TopMenus()
+	{
+		var t = Make(null, "MapGUIScene").transform;
+		var own = Fill(Make<MapTopController>(t, "Top:MapTopController"));
+		var top = Make<MapTopPartnerController>(t, "PartnerTop:MapTopPartnerController");
+		foreach (var f in typeof(MapTopPartnerController).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+			f.SetValue(top, Part<Animation>(top.transform, f.Name).gameObject);
+		Fill(top);
+		var router = Make<MapGUIController>(t, "Router:MapGUIController");
+		router.mapTopController = own;
+		router.mapTopPartnerController = top;
+		t.gameObject.active = true;
 	}
 
 	[Fact]

@@ -535,7 +535,12 @@ public class ShippingTests : IDisposable
 	static void TapCity(MapController map, int spot)
 	{
 		var at = map.areaData.spots.Single(s => s.id == spot).local_loc + AreaDataModel._SPOT_CENTER_AJUST;
-		ToughToMouseConverter.worldMousePosition = map.areaData.map.TransformPoint(MapUtil.IndexToPosition3D(at));
+		Tap(map, map.areaData.map.TransformPoint(MapUtil.IndexToPosition3D(at)));
+	}
+
+	static void Tap(MapController map, Vector3 world)
+	{
+		ToughToMouseConverter.worldMousePosition = world;
 		var maker = map.areaData.map.GetComponent<MapMaker>();
 		maker.OnMouseDown();
 		maker.OnMouseUp();
@@ -591,6 +596,10 @@ public class ShippingTests : IDisposable
 		GameObject.Find("ShippingAnimation(Clone)").GetComponent<ShippingAnimationController>().OnAnimationFinish();
 		Assert.Equal(new string[3], new[] { sh.headerPanels.CurrentPanelName, sh.panels.CurrentPanelName, sh.naviPanels.CurrentPanelName });
 		Assert.Equal("SHIPPING", probe.seen.Last());
+		// Out of quest selection: once the requests that follow are answered, a tap on the new truck opens its detail.
+		Assert.True(Host.Settle());
+		Tap(map, ((GameObject)map.areaData.vehicles["s21"]).transform.position);
+		Assert.Equal("MapDetailPanel", GameObject.Find("TestMapGUI/Transporting").GetComponent<MapTransportingController>().panels.CurrentPanelName);
 	}
 
 	[Fact]
@@ -620,9 +629,13 @@ public class ShippingTests : IDisposable
 		Alerts.OkButtonTap();
 		Assert.Equal("No.3", sh.targetQuestController.questNoText.Text);
 
-		// A truck bought meanwhile reloads the list (GarageUpdate); short of gas, the start opens the gas error, whose Yes opens the gas store.
+		// The error ended the flow: Hilltown's quest is picked again. A truck bought meanwhile reloads the list (GarageUpdate);
+		// short of gas, the start opens the gas error, whose Yes opens the gas store.
 		Host.Server.ResetReplies();
 		Host.Server.SetReply("company/list_gas", "{\"status\":\"ok\",\"items\":[]}");
+		Assert.True(Host.Settle());
+		TapCity(map, 6);
+		Assert.True(Host.Run(() => sh.panels.CurrentPanelName == "MapMachinePanel"));
 		EventDispatcher.dispatchEvent("GarageUpdate", GameModels.user.MasterVehicles()[1]);
 		Assert.True(Host.Run(() => sh.mapMachineListShippingController.list.Count == 4));
 		Routed(map, sh, 0, "1/10");

@@ -4,7 +4,9 @@ using System.Collections;
 /// <summary>
 /// The map GUI scene's listener for the map GUI events that no panel registers itself; it hands
 /// each one to the panel its name and that panel's handlers point at (the sources lack it).
-///   MapTopEvent(type)            → MapTopController.ButtonsOn (a panel went back to the top)
+///   MapTopEvent(type)            → MapTopController.ButtonsOn (a panel went back to the top); after "SHIPPING"
+///                                  and "RESULTS_PARTNER" (the shipping flow a quest pick started has ended)
+///                                  also MapShippingEvent(false), which takes MapController out of quest selection
 ///   MapWIPStartEvent             → MapTopController.ButtonsOff, MapWIPController.MapWIP
 ///   MapDecoStartEvent            → MapTopController.ButtonsOff, MapDecoController (loaded: Start → MapDeco; after: MapDeco)
 ///   MapSpotDetailEvent(spot)     → MapTopController.ButtonsOff, MapInfoController.Open(spot)
@@ -19,11 +21,14 @@ using System.Collections;
 ///   MapResultsLevelupEvent, CheerLevelupEvent (LevelUpResponse) → MapResultsController.MapResultLevelup
 ///   MapShippingReadyEvent        → no hop: MapShippingController sends it from its own Start, which
 ///                                  runs before the map can be tapped.
-/// The own top menu is absent on a partner's map (its top is MapTopPartnerController), so it is skipped.
+/// Both top menus are in the scene: on waking it leaves only the one that fits the map active, the
+/// partner's (MapTopPartnerController) on a partner's map and the own one elsewhere; the inactive own
+/// top menu is skipped.
 /// </summary>
 public class MapGUIController : MonoBehaviour
 {
 	public MapTopController mapTopController;
+	public MapTopPartnerController mapTopPartnerController;
 	public MapWIPController mapWIPController;
 	public MapDecoController mapDecoController;
 	public MapInfoController mapInfoController;
@@ -34,6 +39,13 @@ public class MapGUIController : MonoBehaviour
 	static readonly string[] events = { "MapTopEvent", "MapWIPStartEvent", "MapDecoStartEvent", "MapSpotDetailEvent",
 		"MapSpotClickEvent", "MapCarryingEvent", "MapShippingEvent", "MapResultsEvent", "MapResultsPartnerEvent",
 		"MapResultsLevelupEvent", "CheerLevelupEvent" };
+
+	public virtual void Awake()
+	{
+		bool partnerMap = GameModels.IsPartnerMap();
+		if (mapTopController != null) mapTopController.gameObject.active = !partnerMap;
+		if (mapTopPartnerController != null) mapTopPartnerController.gameObject.active = partnerMap;
+	}
 
 	public virtual void Start()
 	{
@@ -47,12 +59,13 @@ public class MapGUIController : MonoBehaviour
 
 	void TopOff()
 	{
-		if (mapTopController != null) mapTopController.ButtonsOff();
+		if (mapTopController != null && mapTopController.gameObject.activeSelf) mapTopController.ButtonsOff();
 	}
 
 	public virtual void MapTopEvent(string type)
 	{
-		if (mapTopController != null) mapTopController.ButtonsOn();
+		if (type == "SHIPPING" || type == "RESULTS_PARTNER") EventDispatcher.dispatchEvent("MapShippingEvent", false);
+		if (mapTopController != null && mapTopController.gameObject.activeSelf) mapTopController.ButtonsOn();
 	}
 
 	public virtual void MapWIPStartEvent(bool flag)
