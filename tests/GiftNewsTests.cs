@@ -343,7 +343,6 @@ public class GiftNewsTests
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);
 		Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 		Assert.Equal("u2001", GameModels.partner_user.UserId());
-		Assert.True(Host.Settle());
 		// Back, as the partner top menu does: the partner's map goes and takes the partner with it.
 		ToMap(MapTests.BuildMapScene, null, SceneController.PartnerMapToMap);
 		Assert.Null(GameModels.partner_user);

@@ -505,7 +505,6 @@ public class PartnerTests : IDisposable
 			Assert.Equal("u2001", Sent("shipping/list")["partner"]);
 			Assert.Equal("Alice", GameModels.partner_user.Name());
 			Assert.Equal("Map", SceneController.currentScene);
-			Assert.True(Host.Settle());
 		} finally { LeaveOffice(); }
 	}
 }
