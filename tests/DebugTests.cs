@@ -428,31 +428,66 @@ public class DebugTests
 		Assert.Equal("u2001", GameModels.partner_user.UserId());
 	}
 
+	// DBG-12 is started on its own: each run is a process of its own whose first scene holds only the design check screen.
 	[Fact]
-	public void DesignCheckLogsInBuildsAnAreaAndShowsItsSpotsAtALevel()
+	public void DesignCheckStartedOnItsOwnLogsInLoadsTheSpotsAndBuildsAnAreaAtALevel()
 	{
-		using var k = new Keep();
+		foreach (var args in new[] { new[] { "BELTELIO MAP", "3" }, new[] { "AMERICA 1", "2" } }) {
+			var start = new System.Diagnostics.ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true };
+			foreach (var a in new[] { "exec", typeof(DebugTests).Assembly.Location }.Concat(args)) start.ArgumentList.Add(a);
+			using var run = System.Diagnostics.Process.Start(start);
+			var output = run.StandardOutput.ReadToEnd();
+			run.WaitForExit();
+			Assert.True(run.ExitCode == 0, output);
+		}
+	}
+
+	// The entry of that process (Tests.csproj generates none): an area button and a level.
+	public static int Main(string[] args)
+	{
+		try { DesignCheck(args[0], int.Parse(args[1])); }
+		catch (Exception e) { Console.WriteLine(e + "\n" + string.Join("\n", Engine.LogLines)); Environment.Exit(1); }
+		Environment.Exit(0);
+		return 0;
+	}
+
+	static void DesignCheck(string area, int level)
+	{
+		Host.Start();
 		var scene = new GameObject("MapDesignCheckScene");
-		k.Roots.Add(scene);
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.parent = scene.transform;
 		var map = new GameObject("Map");
 		map.transform.parent = scene.transform;
 		map.AddComponent<MapMaker>().shield = new GameObject("Shield").AddComponent<SimpleSprite>();
 		var check = scene.AddComponent<DesignCheckController>();
 		check.map = map.transform;
-		k.Then.Add(() => EventDispatcher.removeEventListener("socketReady", check, "onSocketReady"));
-		Assert.True(Host.Run(() => Host.Methods().Contains("init")));
+		Assert.True(Host.Run(() => Host.Methods().Contains("init")) && Host.Settle());
 		Assert.Equal("test_user", Sent("auth/login")["login"]);
-		GameModels.user.UserSpots().Clear();
-		Click("BELTELIO MAP");
-		Assert.Equal(99L, Convert.ToInt64(Sent("continent/get")["continent"]));
-		Assert.Equal(MapUtil.ZERO_POSITION_20x20, MapUtil.ZERO_POSITION);
-		Assert.Equal(new[] { 0, 0 }, ((ArrayList)check.data["origin_loc"]).Cast<object>().Select(Convert.ToInt32));
+		Assert.Equal(new[] { "auth/login", "spot/list", "init" }, Host.Methods().SkipWhile(m => m != "auth/login"));
+		Assert.DoesNotContain(Engine.LogLines, l => l.Contains("Exception"));
+		Click(area);
+		var continent = area == "BELTELIO MAP" ? 99 : 1;
+		Assert.Equal(continent, Convert.ToInt32(Sent("continent/get")["continent"]));
+		Assert.Equal(continent == 99 ? MapUtil.ZERO_POSITION_20x20 : MapUtil.ZERO_POSITION_30x30, MapUtil.ZERO_POSITION);
 		Assert.Equal(DesignCheckController.DesignCheckControllerMode.SELECT_LEVEL, check.currentMode);
 		Assert.True(Host.Run(() => GameModels.user.UserSpots().Count == GameModels.master.spots.Count));
-		Click("LEVEL 3");
+		int tiles = map.transform.childCount;
+		Click("LEVEL " + level);
 		Assert.Equal(DesignCheckController.DesignCheckControllerMode.CHECK, check.currentMode);
-		Assert.Equal(GameModels.master.spots.Count, map.transform.childCount - 30);
-		Assert.All(GameModels.user.UserSpots().Values, s => Assert.Equal(3, s.city_level));
+		Assert.Equal(GameModels.master.spots.Count, map.transform.childCount - tiles);
+		// The area's spots, from the data under dummyapi, stand where the data puts them, cities at the level picked.
+		var origin = ((ArrayList)check.data["origin_loc"]).Cast<object>().Select(Convert.ToSingle).ToArray();
+		var spots = (Hashtable)check.data["spots"];
+		Assert.NotEmpty(spots.Keys);
+		foreach (DictionaryEntry e in spots) {
+			var id = int.Parse((string)e.Key);
+			var xy = (Hashtable)e.Value;
+			var body = map.transform.Find(id + "_" + GameModels.master.spots[id].name);
+			Assert.Equal(GameModels.master.spots[id].area, (short)continent);
+			Assert.Equal(MapUtil.IndexToPosition3D(new Vector2(Convert.ToSingle(xy["x"]) - origin[0], Convert.ToSingle(xy["y"]) - origin[1])), body.localPosition);
+			var spot = body.GetComponent<SpotComponent>().spot;
+			Assert.Equal(spot.type == SpotModel.Type.CITY ? level : 0, spot.city_level);
+		}
 		int loaded = Engine.LoadedScenes.Count;
 		Click("BACK");
 		Assert.Equal(new[] { "MapDesignCheckScene" }, Engine.LoadedScenes.Skip(loaded));

@@ -21,8 +21,8 @@ public class DesignCheckController:MapBaseController {
 	public Hashtable data;
 
 	/// <summary>
-	/// Logs in with a fixed test account once the socket is ready, then loads the initial game
-	/// data.
+	/// Logs in with a fixed test account once the socket is ready, then loads the spot list and the
+	/// initial game data.
 	/// </summary>
 	public override void onSocketReady( object data ){
 		var hash = new Hash();
@@ -30,7 +30,9 @@ public class DesignCheckController:MapBaseController {
 		hash.Add("password","PASSWORD_PLACEHOLDER");
 		
 		GameServer.Login(hash, delegate(Hashtable result){
-			GameModels.init.CallInit(new HashtableCallable(delegate(Hashtable a){}));
+			GameModels.spot.CallList(new HashtableCallable(delegate(Hashtable spots){
+				GameModels.init.CallInit(new HashtableCallable(delegate(Hashtable a){}));
+			}));
 		} );
 	}
 	// Use this for initialization
@@ -39,6 +41,7 @@ public class DesignCheckController:MapBaseController {
 		// missed.
 		EventDispatcher.addEventListener ("socketReady", this,"onSocketReady");
 		GameServer.init();
+		SpotFactory.Init ();
 		
 		// A missing MapMaker is only logged; any area button then throws on mapMaker.
 		mapMaker = (MapMaker)map.gameObject.GetComponent( typeof(MapMaker));
