@@ -445,10 +445,8 @@ public class DebugTests
 	// The entry of that process (Tests.csproj generates none): an area button and a level.
 	public static int Main(string[] args)
 	{
-		try { DesignCheck(args[0], int.Parse(args[1])); }
-		catch (Exception e) { Console.WriteLine(e + "\n" + string.Join("\n", Engine.LogLines)); Environment.Exit(1); }
-		Environment.Exit(0);
-		return 0;
+		try { DesignCheck(args[0], int.Parse(args[1])); return 0; }
+		catch (Exception e) { Console.WriteLine(e + "\n" + string.Join("\n", Engine.LogLines)); return 1; }
 	}
 
 	static void DesignCheck(string area, int level)
