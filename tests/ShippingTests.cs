@@ -15,6 +15,7 @@ public class ShippingTests : IDisposable
 	readonly Dictionary<string, ShippingModel.Shipping> shippings;
 	readonly Dictionary<string, bool[]> flags;
 	readonly Dictionary<string, int> remaining, cheers;
+	readonly List<QuestModel.Quest> available;
 	readonly Probe probe;
 	readonly float teaserTime = MapGlobalController.CurrentTime;
 	readonly List<UserModel.User> teasers = MapGlobalController.Teasers;
@@ -30,6 +31,7 @@ public class ShippingTests : IDisposable
 		flags = shippings.ToDictionary(p => p.Key, p => new[] { p.Value.is_transferred, p.Value.is_boosting, p.Value.is_completed });
 		remaining = shippings.ToDictionary(p => p.Key, p => p.Value.user_vehicle.remaining);
 		cheers = shippings.ToDictionary(p => p.Key, p => p.Value.cheers.Count);
+		available = u.AvailableQuests();
 		probe = Root("Probe").AddComponent<Probe>();
 		probe.gameObject.active = true;
 		foreach (var e in heard) EventDispatcher.addEventListener(e, probe, "On");
@@ -54,6 +56,7 @@ public class ShippingTests : IDisposable
 		foreach (var p in flags) { var s = shippings[p.Key]; s.is_transferred = p.Value[0]; s.is_boosting = p.Value[1]; s.is_completed = p.Value[2]; s.user_vehicle.remaining = remaining[p.Key];
 			s.cheers.RemoveRange(cheers[p.Key], s.cheers.Count - cheers[p.Key]); }
 		u.Shippings(new Dictionary<string, ShippingModel.Shipping>(shippings));
+		u.AvailableQuests(available);
 	}
 
 	GameObject Root(string name)
@@ -430,25 +433,28 @@ public class ShippingTests : IDisposable
 	}
 
 	[Fact]
-	public void PartnerQuestFinishedWithCashAfterTheCautionShowsThePartnerResult()
+	public void PartnerQuestFinishedWithCashAfterTheCautionShowsThePartnerResultAndLeavesQuestSelection()
 	{
-		Host.Server.SetReply("quest/get", "{\"status\":\"ok\",\"quest\":{\"id\":5,\"is_completed\":true,\"to\":2,\"name\":\"Bouquets for Farmton\",\"type\":\"normal\"," +
-			"\"cargoes\":{\"181\":3},\"carried_cargoes\":{\"181\":3},\"reward_coin\":200,\"reward_exp\":50}}");
-		MapScene();
-		var r = Gui();
-		var t = Root("TestShippingGUI").transform;
-		var sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
-		sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
-		sh.panels = Panels(t, "Panels", "MapPartnerDetailPanel");
-		sh.naviPanels = Panels(t, "NaviPanels", "NaviQuestPanel");
-		sh.mapPartnerDetailController = Fill(Make<MapPartnerDetailController>(t, "PartnerDetail:MapPartnerDetailController"));
-		sh.mapPartnerDetailAlertController = Make<MapPartnerDetailAlertController>(t, "PartnerAlert:MapPartnerDetailAlertController");
-		Fill(sh);
-		t.gameObject.active = true;
-		Engine.Frame();
-		var quest = GameModels.user.AvailableQuests().First(q => q.id == 5);
-		EventDispatcher.dispatchEvent("MapShippingEvent", new Hashtable { { "type", "QuestSelect" }, { "value", quest } });
-		Assert.Equal("MapPartnerDetailPanel", sh.panels.CurrentPanelName);
+		const string bouquets = "{\"id\":7,\"is_completed\":false,\"to\":6,\"name\":\"Bouquets for Hilltown\",\"type\":\"normal\",\"cargoes\":{\"181\":3}," +
+			"\"carried_cargoes\":{\"181\":1},\"reward_coin\":200,\"reward_exp\":50}";
+		Host.Server.SetReply("quest/available", "{\"status\":\"ok\",\"quests\":[" + bouquets + "]}");
+		Host.Server.SetReply("quest/get", "{\"status\":\"ok\",\"quest\":" + bouquets.Replace("false", "true").Replace(":1}", ":3}") + "}");
+		MapGUIController r = null;
+		MapShippingController sh = null;
+		var map = QuestsOn(6, g => {
+			r = g;
+			var t = Root("TestShippingGUI").transform;
+			sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
+			sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
+			sh.panels = Panels(t, "Panels", "MapPartnerDetailPanel");
+			sh.naviPanels = Panels(t, "NaviPanels", "NaviQuestPanel");
+			sh.mapPartnerDetailController = Fill(Make<MapPartnerDetailController>(t, "PartnerDetail:MapPartnerDetailController"));
+			sh.mapPartnerDetailAlertController = Make<MapPartnerDetailAlertController>(t, "PartnerAlert:MapPartnerDetailAlertController");
+			return t;
+		});
+		TapCity(map, 6);
+		Assert.True(Host.Run(() => sh.panels.CurrentPanelName == "MapPartnerDetailPanel"));
+		Assert.Equal(7, Convert.ToInt32(Sent("quest/select")["quest"]));
 
 		GameModels.user.Cash(3);
 		sh.mapPartnerDetailController.FinishButtonTap();
@@ -459,29 +465,47 @@ public class ShippingTests : IDisposable
 		Assert.Equal("CashError", Host.TopAlert()["type"]);
 		Alerts.NoButtonTap();
 
+		// The next partner quest at Hilltown comes with the quests reloaded after the purchase.
+		Host.Server.SetReply("quest/available", "{\"status\":\"ok\",\"quests\":[{\"id\":8,\"is_completed\":false,\"to\":6,\"name\":\"Roses for Hilltown\"," +
+			"\"type\":\"normal\",\"cargoes\":{\"181\":4},\"carried_cargoes\":{\"181\":1},\"reward_coin\":90,\"reward_exp\":20}]}");
 		GameModels.user.Cash(50);
 		sh.mapPartnerDetailController.FinishButtonTap();
 		Alerts.YesButtonTap();
 		var s = r.mapResultsController;
 		Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
-		Assert.Equal(5, Convert.ToInt32(Sent("quest/buy_bouquet")["quest"]));
+		Assert.Equal(7, Convert.ToInt32(Sent("quest/buy_bouquet")["quest"]));
 		Assert.Equal(46, GameModels.user.Cash());
 		var result = s.panels.transform.Find("MapResultPanel/GameObject");
 		Assert.Equal("Partner", result.Find("ResultPic").GetComponent<PackedSprite>().CurrentAnim);
 		Assert.Equal("GoodJob", result.Find("ResultStamp").GetComponent<PackedSprite>().CurrentAnim);
 		Assert.Equal("+120 +30", result.Find("CoinText").GetComponent<SpriteText>().Text + " " + result.Find("ExpText").GetComponent<SpriteText>().Text);
+
+		s.OkButtonTap();
+		Assert.True(Host.Run(() => GameModels.user.AvailableQuests().Any(q => q.id == 8)));
+		Host.Server.ClearRequests();
+		TapCity(map, 6);
+		Assert.True(Host.Run(() => Host.Methods().Contains("quest/select")));
+		Assert.Equal(8, Convert.ToInt32(Sent("quest/select")["quest"]));
+		var detail = sh.mapPartnerDetailController;
+		Assert.True(Host.Run(() => detail.questNoText.Text == "No.8"));
+		Assert.Equal("MapPartnerDetailPanel", sh.panels.CurrentPanelName);
+		Assert.Equal("Roses for Hilltown 1/4 " + GameModels.master.bouquet_price * 3, detail.questText.Text + " " + detail.partnerNoText.Text + "/" +
+			detail.totalPartnerNoText.Text + " " + detail.cashText.Text);
+		detail.FinishButtonTap();
+		Alerts.YesButtonTap();
+		Assert.True(Host.Run(() => Host.Methods().Contains("quest/buy_bouquet")));
+		Assert.Equal(8, Convert.ToInt32(Sent("quest/buy_bouquet")["quest"]));
 	}
 
-	// SHP-2: what MapGUIScene holds for the create flow (header with the route info, panels, the truck list, the alerts, the start
-	// animation's prefab), joined to the router; the map's quest-select art as its prefabs hold it; then quests on and a tap on
-	// Hilltown (spot 6, quest 3): the truck step is up.
-	MapShippingController QuestPicked(out MapController map)
+	// MapScene with quests Off and the map's quest-select art as its prefabs hold it, the GUI's shipping part built by shipping (its
+	// root returned) and started, then quests On through the top menu (the saved toggle put back after), up once the city's balloon is.
+	MapController QuestsOn(int city, Func<MapGUIController, Transform> shipping)
 	{
 		string key = "QuestPlaying" + GameModels.user.UserId();
 		int saved = PlayerPrefs.GetInt(key);
 		PlayerPrefs.SetInt(key, 0);
 		PlayerPrefs.SetString("QuestFirstStarted" + GameModels.user.UserId(), "Started");
-		map = MapScene();
+		var map = MapScene();
 		var icons = map.GetComponent<MapObjIconFactory>();
 		Fill(icons.questSelectedPanel.AddComponent<MapQuestSelectedPanel>());
 		foreach (var (art, type) in new[] { (icons.cargoBalloon, typeof(MapQuestHubCargoBalloon)), (icons.decoBalloon, typeof(MapQuestHubDecoBalloon)),
@@ -492,37 +516,49 @@ public class ShippingTests : IDisposable
 		select.routeRendererPrefab = Resources.CreatePrefab("RouteLine").AddComponent<LineRenderer>();
 
 		var r = Gui();
-		var t = Root("TestShippingGUI").transform;
-		var sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
-		sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
-		var info = Make(sh.headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel"), "GameObject").transform;
-		foreach (var part in new[] { "GasBar", "GasUseBar", "Text" }) Make(info, part);
-		foreach (var part in new[] { "TimeText:SpriteText", "CargoText:SpriteText" }) Make(info.Find("Text"), part);
-		sh.panels = Panels(t, "Panels", "MapMachinePanel", "MapAnimePanel");
-		sh.naviPanels = Panels(t, "NaviPanels", "NaviMachinePanel", "NaviRoutePanel");
-		var row = Row(t, "TruckRow", "ItemBox", "SelectButton", "MapMachineListShippingItemController:MapMachineListShippingItemController");
-		Fill(row.transform.Find("MapMachineListShippingItemController").GetComponent<MapMachineListShippingItemController>());
-		sh.mapMachineListShippingController = List<MapMachineListShippingController>(t, row);
-		sh.mapMachineListShippingController.machineWindow.gameObject.AddComponent<UIInteractivePanel>();
-		sh.mapListPartnerController = Fill(Make<MapListPartnerController>(t, "Partners:MapListPartnerController"));
-		sh.targetQuestController = Target(t);
-		var anim = Resources.CreatePrefab("ShippingAnimation");
-		anim.AddComponent<Animation>();
-		sh.shippingAnimationController = anim.AddComponent<ShippingAnimationController>();
-		sh.shippingAnimationController.vehileContainer = Make(anim.transform, "Vehicles").transform;
-		sh.mapShippingAlertController = Make<MapShippingAlertController>(t, "ShippingAlert:MapShippingAlertController");
-		sh.mapMachineAlertController = Make<MapMachineAlertController>(t, "MachineAlert:MapMachineAlertController");
-		Fill(sh);
+		var t = shipping(r);
+		Fill(r.mapShippingController);
 		t.gameObject.active = true;
 		Engine.Frame();
 
 		r.mapTopController.QuestButtonTap();
 		PlayerPrefs.SetInt(key, saved);
-		// Set up once Hilltown shows its balloon.
 		var balloons = map.transform.parent.Find("Map/Info");
-		var hilltown = map.areaData.GetSpotObj(6).transform.position;
-		Assert.True(Host.Run(() => balloons.Cast<Transform>().Any(b => b.position == hilltown)));
+		var at = map.areaData.GetSpotObj(city).transform.position;
+		Assert.True(Host.Run(() => balloons.Cast<Transform>().Any(b => b.position == at)));
 		Host.Server.ClearRequests();
+		return map;
+	}
+
+	// SHP-2: what MapGUIScene holds for the create flow (header with the route info, panels, the truck list, the alerts, the start
+	// animation's prefab), joined to the router; the map's quest-select art as its prefabs hold it; then quests on and a tap on
+	// Hilltown (spot 6, quest 3): the truck step is up.
+	MapShippingController QuestPicked(out MapController map)
+	{
+		MapShippingController sh = null;
+		map = QuestsOn(6, r => {
+			var t = Root("TestShippingGUI").transform;
+			sh = r.mapShippingController = t.gameObject.AddComponent<MapShippingController>();
+			sh.headerPanels = Panels(t, "HeaderPanels", "MapQuestPanel", "MapQuestPanel/RouteInfoPanel");
+			var info = Make(sh.headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel"), "GameObject").transform;
+			foreach (var part in new[] { "GasBar", "GasUseBar", "Text" }) Make(info, part);
+			foreach (var part in new[] { "TimeText:SpriteText", "CargoText:SpriteText" }) Make(info.Find("Text"), part);
+			sh.panels = Panels(t, "Panels", "MapMachinePanel", "MapAnimePanel");
+			sh.naviPanels = Panels(t, "NaviPanels", "NaviMachinePanel", "NaviRoutePanel");
+			var row = Row(t, "TruckRow", "ItemBox", "SelectButton", "MapMachineListShippingItemController:MapMachineListShippingItemController");
+			Fill(row.transform.Find("MapMachineListShippingItemController").GetComponent<MapMachineListShippingItemController>());
+			sh.mapMachineListShippingController = List<MapMachineListShippingController>(t, row);
+			sh.mapMachineListShippingController.machineWindow.gameObject.AddComponent<UIInteractivePanel>();
+			sh.mapListPartnerController = Fill(Make<MapListPartnerController>(t, "Partners:MapListPartnerController"));
+			sh.targetQuestController = Target(t);
+			var anim = Resources.CreatePrefab("ShippingAnimation");
+			anim.AddComponent<Animation>();
+			sh.shippingAnimationController = anim.AddComponent<ShippingAnimationController>();
+			sh.shippingAnimationController.vehileContainer = Make(anim.transform, "Vehicles").transform;
+			sh.mapShippingAlertController = Make<MapShippingAlertController>(t, "ShippingAlert:MapShippingAlertController");
+			sh.mapMachineAlertController = Make<MapMachineAlertController>(t, "MachineAlert:MapMachineAlertController");
+			return t;
+		});
 		TapCity(map, 6);
 		Assert.True(Host.Run(() => sh.panels.CurrentPanelName == "MapMachinePanel"));
 		Assert.Equal(3, Convert.ToInt32(Sent("quest/select")["quest"]));

@@ -17,7 +17,9 @@ using System.Collections;
 ///                                  switches MapController's mode)
 ///   MapResultsEvent{actionType, value} → MapResultsController: CallFinishShipping → MapResult(shipping),
 ///                                  CallFinishRelay → MapResult(claimable), Retire → MapResultRetire(shipping)
-///   MapResultsPartnerEvent(quest) → MapResultsController.MapResult(quest)
+///   MapResultsPartnerEvent(quest) → MapResultsController.MapResult(quest), then MapShippingEvent(false) (the
+///                                  partner quest's flow has ended; sent after quest/buy_bouquet, so the quests
+///                                  reloaded on leaving quest selection are those after the purchase)
 ///   MapResultsLevelupEvent, CheerLevelupEvent (LevelUpResponse) → MapResultsController.MapResultLevelup
 ///   MapShippingReadyEvent        → no hop: MapShippingController sends it from its own Start, which
 ///                                  runs before the map can be tapped.
@@ -119,6 +121,7 @@ public class MapGUIController : MonoBehaviour
 	public virtual void MapResultsPartnerEvent(QuestModel.Quest quest)
 	{
 		mapResultsController.MapResult(quest);
+		EventDispatcher.dispatchEvent("MapShippingEvent", false);
 	}
 
 	public virtual void MapResultsLevelupEvent(LevelUpResponse response)
