@@ -141,6 +141,7 @@ public class MapTests
 		string key = "QuestPlaying" + GameModels.user.UserId();
 		int saved = PlayerPrefs.GetInt(key);
 		int logCount = SceneController.SceneLog.Get().Count;
+		GameObject back = null;
 		try {
 			Host.Run(() => false, 1f);
 			int shown = PlayerPrefs.GetInt(key);
@@ -158,10 +159,15 @@ public class MapTests
 			Assert.Equal("Office", SceneController.currentScene);
 			Assert.Equal(new[] { "OfficeScene" }, (string[])SceneController.SceneLog.Get().Last()["load"]);
 			loaded = Engine.LoadedScenes.Count;
+			Engine.SceneBuilders["MapGUIScene"] = () => back = new GameObject("MapGUIScene");
 			SceneController.Back();
 			Assert.True(Host.Run(() => SceneController.SceneLog.Get().Count == logCount));
 			Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(loaded));
+			// The scene loaded on the way back sits under /TempScenes, so the next move clears it.
+			Assert.Same(GameObject.Find("/TempScenes"), back.transform.parent?.gameObject);
 		} finally {
+			Engine.SceneBuilders.Remove("MapGUIScene");
+			if (back) Host.Destroy(back);
 			PlayerPrefs.SetInt(key, saved);
 			SceneController.beforeScene = SceneController.currentScene;
 			SceneController.currentScene = "Map";

@@ -56,8 +56,9 @@ public class SceneController : MonoBehaviour
 
     public void OnDestroy()
     {
-        // Removes "MapReadyEvent", while Start registered "MapReadyFirstEvent"; which one is still
-        // registered depends on whether the map has loaded yet.
+        // Start registered "MapReadyFirstEvent", which swaps itself for "MapReadyEvent" once the
+        // map has loaded; either may still be registered, so both are removed.
+        EventDispatcher.removeEventListener("MapWipeReadyEvent", this, "MapReadyFirstEvent");
         EventDispatcher.removeEventListener("MapWipeReadyEvent", this, "MapReadyEvent");
         EventDispatcher.removeEventListener("WipeEvent", this, "WipeEvent");
     }
@@ -209,6 +210,8 @@ public class SceneController : MonoBehaviour
         Hashtable backData = log[logBackIndex];
         string[] load = (string[])backData["load"];
         string bgm = (string)backData["bgm"];
+        beforeScene = currentScene;
+        currentScene = (string)backData["scene"];
 
         // TempSceneを削除
         foreach (Transform childScene in tempScenes.transform)
@@ -219,8 +222,7 @@ public class SceneController : MonoBehaviour
         // リソースロード
         foreach (string s in load)
         {
-            AsyncOperation async = Application.LoadLevelAdditiveAsync(s);
-            yield return async;
+            yield return StartCoroutine(AsyncLoadScene(s));
         }
 
         if (currentScene != "Login" && currentScene != "Map")
@@ -275,7 +277,8 @@ public class SceneController : MonoBehaviour
         {
             {"commonload", commonload},
             {"load", load},
-            {"bgm", bgm}
+            {"bgm", bgm},
+            {"scene", currentScene}
         };
 
             if (log == null)
