@@ -515,5 +515,21 @@ public class DebugTests
 		int loaded = Engine.LoadedScenes.Count;
 		foreach (var b in new[] { "deco", "vehicle", "spot" }) Click(b);
 		Assert.Equal(new[] { "DecorationMakeScene", "VehicleMakeScene", "SpotMakeScene" }, Engine.LoadedScenes.Skip(loaded));
+		// The truck animation preview: at the clip's end (its OnFinish event) the next vehicle replaces the shown one.
+		var preview = new GameObject("TestShippingAnimation").AddComponent<TestShippingAnimation>();
+		k.Roots.Add(preview.gameObject);
+		var prefab = Resources.CreatePrefab("ShippingAnimation");
+		prefab.AddComponent<Animation>();
+		preview.prefab = prefab.AddComponent<ShippingAnimationController>();
+		preview.prefab.vehileContainer = Scenes.Make(prefab.transform, "Vehicles").transform;
+		Engine.Frame();
+		Click("1");
+		var shown = GameObject.Find("ShippingAnimation(Clone)").GetComponent<ShippingAnimationController>();
+		k.Roots.Add(shown.gameObject);
+		Engine.Frame();
+		Assert.Equal(1, shown.vehileContainer.childCount);
+		shown.OnFinish();
+		Engine.Frame();
+		Assert.Equal(1, shown.vehileContainer.childCount);
 	}
 }

@@ -33,6 +33,7 @@ public class ShippingAnimationController : MonoBehaviour
 			Destroy(vehicle.gameObject);
 			break;
 		}
+		setVehicle(vehicle_index);
 				
 		SetDelegate(new CallableAction(OnFinish), vehicle_index);
 		animation.Play();
@@ -56,6 +57,7 @@ public class ShippingAnimationController : MonoBehaviour
 	/// Fires the callback once and destroys the controller whether or not a delegate was set.
 	/// </summary>
 	public virtual void OnAnimationFinish() {
+		if( isAnimationFinish ) return;
 		isAnimationFinish = true;
 		if( delegateMethod != null ) {
 			delegateMethod.Call(new object[0]);
