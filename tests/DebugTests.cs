@@ -323,6 +323,12 @@ public class DebugTests
 		}
 		Assert.Equal(49, GameModels.user.Cash());
 		Assert.False(GameModels.user.Shippings().ContainsKey("s1"));
+		// No shipment: the list, whose back button closes the panel.
+		EventDispatcher.dispatchEvent("MapCarryingEvent", new ArrayList());
+		int n = Engine.LogLines.Count;
+		Click("back");
+		Assert.False(harness.carringPanelGUI.enabled);
+		Assert.DoesNotContain(Engine.LogLines.Skip(n), l => l.Contains("Exception"));
 	}
 
 	[Fact]

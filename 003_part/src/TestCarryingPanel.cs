@@ -155,9 +155,8 @@ public class TestCarryingPanel:TestGUIDrawer {
 	{
 		shippings = (ArrayList)@params;
 		
-		// More than one shipment shows the list; one, or none, goes to the carrying view at index
-		// 0.
-		if( shippings.Count > 1 )
+		// One shipment goes to the carrying view at index 0; none, or more than one, shows the list.
+		if( shippings.Count != 1 )
 		{
 			state = new ListState(this);
 		}
