@@ -24,7 +24,7 @@ public class TestParkingPanel : TestGUIDrawer
     }
 
 
-    public virtual void OnDestory()
+    public virtual void OnDestroy()
     {
         Debug.LogWarning("OnDestory TestParkingPanel");
         Format();
