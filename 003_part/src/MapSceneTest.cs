@@ -155,7 +155,8 @@ public class MapSceneTest:MonoBehaviour, TestGUIDrawer.IGUIDrawerDelegate {
 	/// </summary>
 	public virtual void OnEnable()
 	{
-		// Enabling this component again adds a second set of panels and replaces these references.
+		// Enabling this component again keeps the panels already added.
+		if( questGUI ) return;
 		questGUI = (TestQuest)gameObject.AddComponent(typeof(TestQuest));
 		questGUI.enabled = false;
 		questGUI.@delegate = this;
