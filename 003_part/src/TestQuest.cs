@@ -114,13 +114,14 @@ public class TestQuest : TestGUIDrawer
             var status = value["status"] as string;
             if (status == "ok")
             {    
-                // A successful shipping create closes the quest panel; failure only logs and keeps
-                // the current state.
+                // A successful shipping create closes the quest panel; failure logs and returns to
+                // the route selection, whose buttons lead back or out.
                 BackSceneDelegate();
             }
             else
             {
                 Debug.LogError("shipping/create error");
+                state = CreateState(new RouteSelectState());
             }
         }
 #endregion
@@ -150,12 +151,13 @@ public class TestQuest : TestGUIDrawer
         public QuestStateBase()
         {
             backButtonRect = new Rect(0, 0, 100, 80);
-            okButtonRect = new Rect(Screen.width - 100, 0, 100, 80);
         }
 
         public virtual void Setup(TestQuest controller)
         {
             this.c = controller;
+            // Read here, not in the constructor: TestQuest's own constructor builds a state.
+            okButtonRect = new Rect(Screen.width - 100, 0, 100, 80);
         }
 
         public virtual void Draw()
