@@ -52,8 +52,8 @@ public class DebugCheatUI : MonoBehaviour {
 	
 	public virtual void HandleLog(string logString, string stackTrace, LogType type)
     {
-    	// Only errors are kept, and each new error overwrites the previous message and stack.
-    	if( type == LogType.Error )
+    	// Only errors and exceptions are kept, and each new one overwrites the previous message and stack.
+    	if( type == LogType.Error || type == LogType.Exception )
     	{
     		this.logStr = logString;
     		this.stackStr = stackTrace;
