@@ -9,7 +9,7 @@ public class MapObjIconMakeSceneTest : MonoBehaviour, IDecoNewPanelDelegate {
 	
 	public DecoNewPanel decoNewPanelPrefab;
 	private MapQuestHubSpotPanel hubSpotPanel;
-	private bool isAnim;
+	private bool isAnim = true;
 	/// <summary>
 	/// Builds every test object at scene start, in this order.
 	/// </summary>
