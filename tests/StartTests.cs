@@ -64,19 +64,22 @@ public class StartTests
 	{
 		Host.Start();
 		HostScenes.SignedIn("player1", "secret1");
-		Host.Server.SetReply("version/latest", "{\"status\":\"ok\",\"version\":\"2.0.0\"}");
-		var login = HostScenes.LoginScene(true, "TestLoginScene");
-		try {
-			Assert.True(Host.Run(() => Host.TopAlert() != null));
-			var data = (Hashtable)Host.TopAlert()["data"];
-			Assert.Equal(LoginSceneController.ANDROID_URL, data["url"]);
-			Assert.NotEqual("spot/list", Host.Methods().Last());
-			AlertController.GetInstance().OkButtonTap();
-			Assert.Contains(LoginSceneController.ANDROID_URL, Engine.OpenedUrls);
-		} finally {
-			Host.Server.ResetReplies();
-			AlertController.GetInstance().CloseAllAlert();
-			Host.Destroy(login.gameObject);
+		// A version of two parts is no valid version either: it asks for the update too.
+		foreach (var version in new[] { "2.0.0", "2.0" }) {
+			Host.Server.SetReply("version/latest", "{\"status\":\"ok\",\"version\":\"" + version + "\"}");
+			var login = HostScenes.LoginScene(true, "TestLoginScene");
+			try {
+				Assert.True(Host.Run(() => Host.TopAlert() != null), version);
+				var data = (Hashtable)Host.TopAlert()["data"];
+				Assert.Equal(LoginSceneController.ANDROID_URL, data["url"]);
+				Assert.NotEqual("spot/list", Host.Methods().Last());
+				AlertController.GetInstance().OkButtonTap();
+				Assert.Contains(LoginSceneController.ANDROID_URL, Engine.OpenedUrls);
+			} finally {
+				Host.Server.ResetReplies();
+				AlertController.GetInstance().CloseAllAlert();
+				Host.Destroy(login.gameObject);
+			}
 		}
 	}
 }

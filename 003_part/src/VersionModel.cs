@@ -92,10 +92,8 @@ public class VersionModel : ServerModel {
 		string[] new_version_arr = new_ver.Split('.');
 		string[] curr_version_arr = curr_ver.Split('.');
 
-		// These logs index parts 0 to 2 before the length check, so an input with fewer than three
-		// dot-separated parts throws here instead of returning INVAILED_VERSION.
-		Debug.Log("new_ver:"+new_version_arr[0]+"."+new_version_arr[1]+"."+new_version_arr[2]);
-		Debug.Log("curr_ver:"+curr_version_arr[0]+"."+curr_version_arr[1]+"."+curr_version_arr[2]);
+		Debug.Log("new_ver:"+new_ver);
+		Debug.Log("curr_ver:"+curr_ver);
 
 		//check version
 		if((new_version_arr.Length == 3) && (curr_version_arr.Length == 3)) {
