@@ -143,6 +143,8 @@ public class OfficeTests
 				list.listItemTop = list.listItemContainer = list.listItemBtm = page;
 			});
 			Assert.True(Host.Run(() => board.achievementListController.list.Count > 0));
+			// Four titles fit on one page: no second page repeats them.
+			Assert.Equal(1, board.achievementListController.list.Count);
 			Assert.Equal("user/title", Host.Methods().Last());
 			Assert.Equal("AchievementPanel", board.panels.CurrentPanelName);
 			var top = (AchievementItemContainer)board.achievementListController.list.GetItem(0);

@@ -34,9 +34,10 @@ public class AchievementListController : BaseList {
 			LogUtil.LogA( "page", page );
 			CreateAchivementItem( listItemContainer, (page * NUM_PER_PAGE) + 1 );
 		}
-		// The bottom container starts so that it covers the last NUM_PER_PAGE titles. For example,
-		// 30 titles give a start of 22.
-		CreateAchivementItem( listItemBtm, num - NUM_PER_PAGE + 1 );
+		// The bottom container covers the last page, after the top one. For example, 30 titles give
+		// a start of 28.
+		if (num_page > 1)
+			CreateAchivementItem( listItemBtm, ((num_page - 1) * NUM_PER_PAGE) + 1 );
 		
 		UIManager.instance.UnlockInput();
 	}
