@@ -326,6 +326,25 @@ public class StoreTests : IDisposable
 	}
 
 	[Fact]
+	public void GasListThatFailedIsAskedAgainWhenTheStoreOpensAgain()
+	{
+		GameModels.company.ClearCache("company/list_gas"); // as after a start: no list asked yet
+		Host.Server.SetReply("company/list_gas", "{\"status\":\"error\",\"error\":\"ServerError\",\"message\":\"Try again later\"}");
+		Host.Server.ClearRequests();
+		hud.GasStoreButtonTap();
+		try {
+			Assert.True(Host.Run(() => Host.Methods().Contains("company/list_gas")) && Host.Settle());
+		} finally { UIManager.instance.UnlockInput(); } // the list's lock, which a failed list does not undo
+		Host.Server.ResetReplies();
+		hud.GasCloseButtonTap();
+		float end = Time.time + 0.6f;
+		Host.Run(() => Time.time >= end);
+		hud.GasStoreButtonTap();
+		Assert.True(Host.Run(() => Loaded(hud.gasListController, 3)));
+		Assert.Equal(2, Host.Methods().Count(m => m == "company/list_gas"));
+	}
+
+	[Fact]
 	public void ShortCashForGasOpensTheCashErrorWhoseYesOpensTheCashStore()
 	{
 		hud.GasStoreButtonTap();

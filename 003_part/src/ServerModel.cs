@@ -40,14 +40,13 @@ public class ServerModel : ModelBase {
 		if (!api_cache.ContainsKey(url)) {
 			api_cache[url] = new List<CacheData>();
 		}
-		// The reply is cached whatever its status, so a failed reply is also served on later
-		// calls.
+		// Only an ok reply is cached, so a failed one is asked of the server again on the next call.
 		CallApi(url, param, delegate(Hashtable data) {
 			List<CacheData> list = api_cache[url] as List<CacheData>;
 			CacheData cache = new CacheData();
 			cache.param = (param == null) ? null : param;
 			cache.data = data;
-			list.Add(cache);
+			if (CheckStatus(data)) list.Add(cache);
 			func(data);
 		});
 	}
