@@ -406,5 +406,13 @@ public class StoreTests : IDisposable
 		Assert.Equal(new[] { "Jan.31,2030", "Mar.31,2030" }, new[] { list.fromText.Text, list.toText.Text });
 		hud.NaviMoreDetailsButtonTap();
 		Assert.Equal(new object[] { OpenURLManager.CASH_EXPIRES, "Terms of Service" }, AndroidActivity.CallsNamed("webViewGet").Last().Args);
+
+		// A failed reply leaves the list empty and the input free.
+		Host.Server.SetReply("user/cash_expirations", "{\"status\":\"error\",\"error\":\"ServerError\",\"message\":\"Try again later\"}");
+		Host.Server.ClearRequests();
+		hud.NaviCashExpiresButtonTap();
+		Assert.True(Host.Run(() => Host.Methods().Contains("user/cash_expirations")) && Host.Settle());
+		Assert.False(UIManager.instance.InputLocked);
+		Assert.Empty(Rows(list));
 	}
 }

@@ -6,12 +6,12 @@ using System.Collections.Generic;
 public class UserSettingModel : ServerModel {
 	/// <summary>
 	/// Each expiration entry is parsed into an Expiration and handed to the callback as one list. A
-	/// missing "expirations" array would throw on arr.Count.
+	/// failed status gives an empty list; an ok reply without "expirations" would throw on arr.Count.
 	/// </summary>
 	public virtual void CallCashExpirations(Boo.Lang.ICallable callback){
 		CallApi("user/cash_expirations", null, delegate(Hashtable data){
 			LoadingShield.Off();
-			ArrayList arr = JSonUtil.GetValue<ArrayList>(data, "expirations");
+			ArrayList arr = CheckStatus(data) ? JSonUtil.GetValue<ArrayList>(data, "expirations") : new ArrayList();
 			List<Expiration> expirations = new List<Expiration>();
 			for(int i = 0; i < arr.Count; i++)
 				expirations.Add(new Expiration(arr[i] as Hashtable));
