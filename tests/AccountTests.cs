@@ -196,6 +196,23 @@ public class AccountTests
 	}
 
 	[Fact]
+	public void FieldsWithoutTheirPlaceholderOrErrorTextStillCheckAndFocus()
+	{
+		using var s = new LoginScreen();
+		// As a scene whose password field has no placeholder text and whose email field has no error text.
+		s.signup.password.GetComponent<TextFieldUtil>().defaultText = null;
+		s.signup.email.GetComponent<TextFieldUtil>().errorText = null;
+		Type(s.signup.gameName, "newcomer");
+		Type(s.signup.password, "12345");
+		s.signup.OnOkButtonClick();
+		Assert.Equal("6+ characters", Error(s.signup.password));
+		s.signup.email.Tap();
+		s.signup.email.Commit();
+		Assert.True(s.signup.email.GetComponent<TextFieldUtil>().defaultText.gameObject.active);
+		Assert.Empty(Host.Server.Requests);
+	}
+
+	[Fact]
 	public void SignupRefusedByTheServerShowsTheMessageOfEachErrorCode()
 	{
 		using var s = new LoginScreen();

@@ -46,7 +46,8 @@ public class TextFieldUtil : MonoBehaviour
 	public virtual void ShowError(string message)
 	{
 		//hide default
-		defaultText.gameObject.active = false;
+		if (defaultText)
+			defaultText.gameObject.active = false;
 		errorText.gameObject.SetActiveRecursively(true);
 		
 		errorText.Text = message;
@@ -55,7 +56,8 @@ public class TextFieldUtil : MonoBehaviour
 	
 	public virtual void HideError()
 	{
-		errorText.gameObject.SetActiveRecursively(false);
+		if (errorText)
+			errorText.gameObject.SetActiveRecursively(false);
 	}
 	
 	public virtual void OnFocus(UITextField field)
