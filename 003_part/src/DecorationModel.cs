@@ -168,6 +168,8 @@ public class DecorationModel : ServerModel {
 			LoadingShield.Off();
 			if( CheckStatus(data) ) 
 				callback.Call(new object[]{ convertUserDecoration(JSonUtil.GetValue<ArrayList>(data, "user_decorations")) });
+			else 
+				callback.Call(new object[1]);
 			callback = null;
 		});
 	}
