@@ -76,6 +76,12 @@ public class TruckStoreAlertController : MonoBehaviour
         if(GameModels.user.CheckCash (cash)){
         	Action<Hashtable> successCallback = delegate(Hashtable data) {
         		AlertController.GetInstance().CloseAlert();
+        		// An error opens the server's message as the buy path does; a timeout shows none.
+        		if(Equals(data["status"], "error")){
+        			if(!Equals(data["error"], "RequestTimeout"))
+        				serverErrorData = AlertController.GetInstance().OpenAlert("ServerError",this,new Hashtable(){{"message", data["message"]}});
+        			return;
+        		}
     		  	// The store listens for this event and reloads the list, keeping the scroll
     		  	// position for the unlocked truck.
     		  	EventDispatcher.dispatchEvent<VehicleModel.MasterVehicle>("TruckStoreUpdate", vehicle);				
