@@ -23,7 +23,7 @@ public class UIUpdateManager : MonoBehaviour {
 		
 		// フロント消去
 		static public void DelFirst() {
-			if (log.Count <= 0) return;
+			if (log == null || log.Count <= 0) return;
 			log.RemoveAt(0);
 		}
 
