@@ -337,7 +337,14 @@ public class GiftNewsTests
 		Assert.Equal("po2", Sent("partner/accept")["offer"]);
 		Assert.Equal(new[] { "gift_offer", "gift_offer" }, StoredTypes());
 
-		int n = Engine.LoadedScenes.Count;
+		// A partner the server cannot give: the news stays, with nothing thrown.
+		int lines = Engine.LogLines.Count, n = Engine.LoadedScenes.Count;
+		Host.Server.SetReply("partner/get", "{\"status\":\"error\",\"message\":\"no such user\"}");
+		NewsItem(news, 3).GoMapButtonTap();
+		Assert.True(Host.Settle());
+		Assert.Equal(n, Engine.LoadedScenes.Count);
+		Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
+		Host.Server.ResetReplies();
 		ToMap(MapTests.BuildMapScene, null, NewsItem(news, 3).GoMapButtonTap);
 		Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);

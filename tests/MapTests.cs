@@ -533,8 +533,15 @@ public class MapTests
 	public void PartnerTopPanelShowsTheUserAndAddsThemAsPartner()
 	{
 		using var k = new Keep();
-		Host.Server.SetReply("partner/get", "{\"status\":\"ok\",\"id\":\"u3001\",\"name\":\"Carol\",\"image\":\"3\",\"level\":3,\"credit\":20,\"remaining_cheer_count\":28,\"opened_areas\":[99]}");
+		// A user the server cannot give: no map is made, and nothing is thrown.
+		int lines = Engine.LogLines.Count;
 		bool made = false;
+		Host.Server.SetReply("partner/get", "{\"status\":\"error\",\"message\":\"no such user\"}");
+		GameModels.teaser_user.MakeUserMap(new UserModel.User("u3001,Carol,3,False,3,20"), new CallableAction(() => made = true));
+		Assert.True(Host.Settle());
+		Assert.False(made);
+		Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
+		Host.Server.SetReply("partner/get", "{\"status\":\"ok\",\"id\":\"u3001\",\"name\":\"Carol\",\"image\":\"3\",\"level\":3,\"credit\":20,\"remaining_cheer_count\":28,\"opened_areas\":[99]}");
 		GameModels.teaser_user.MakeUserMap(new UserModel.User("u3001,Carol,3,False,3,20"), new CallableAction(() => made = true));
 		Assert.True(Host.Run(() => made));
 		var t = Root(k, "MapGUISceneTest").transform;

@@ -497,8 +497,17 @@ public class PartnerTests : IDisposable
 		MapGlobalController.Teasers = new List<UserModel.User>();
 		try {
 			ToOffice();
+			var card = Item(office.partnerListController.list, 0).Find("PartnerCard0/PartnerItemController").GetComponent<PartnerItemController>();
+			// A partner the server cannot give: the office stays, with nothing thrown.
+			int lines = Engine.LogLines.Count;
+			Host.Server.SetReply("partner/get", "{\"status\":\"error\",\"message\":\"no such user\"}");
+			card.SelectButtonTap();
+			Assert.True(Host.Settle());
+			Assert.Equal("Office", SceneController.currentScene);
+			Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
+			Host.Server.ResetReplies();
 			int n = Engine.LoadedScenes.Count;
-			ToMap(MapTests.BuildMapScene, null, Item(office.partnerListController.list, 0).Find("PartnerCard0/PartnerItemController").GetComponent<PartnerItemController>().SelectButtonTap);
+			ToMap(MapTests.BuildMapScene, null, card.SelectButtonTap);
 			Assert.True(Host.Run(() => Engine.LoadedScenes.Count == n + 2));
 			Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 			Assert.Equal("u2001", Sent("partner/get")["partner"]);

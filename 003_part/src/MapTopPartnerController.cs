@@ -120,8 +120,11 @@ public class MapTopPartnerController : MonoBehaviour {
 		if ( GameModels.partner_user == null ) return; 
 		// Stops quietly when the text fields are not set.
 		if( !(partnerNameText) ) return;
-		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new CallableAction<PartnerModel.Partner>(
-		delegate(PartnerModel.Partner partner) {
+		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new CallableAction<object>(
+		delegate(object res) {
+			// A failed request hands over the raw response; the panel keeps what it shows.
+			PartnerModel.Partner partner = res as PartnerModel.Partner;
+			if (partner == null) return;
 			string name = partner.name;
 			int level = partner.level;
 			int credit = partner.credit;

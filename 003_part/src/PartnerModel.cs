@@ -92,7 +92,10 @@ public class PartnerModel : ServerModel
         // The partner's profile is fetched first, and their shipments are requested only after it
         // arrives, because the area lookup reads GameModels.partner_user, which is set inside this
         // callback.
-        CallGet(partner.id, new CallableAction<Partner>((obj) => {
+        // A failed request hands over the raw response instead of a Partner; then no map is made.
+        CallGet(partner.id, new CallableAction<object>((res) => {
+            Partner obj = res as Partner;
+            if (obj == null) return;
             _partnerUser.UserId(obj.id);
             _partnerUser.Name(obj.name);
             _partnerUser.Image(obj.image);
@@ -129,7 +132,9 @@ public class PartnerModel : ServerModel
 
         UserDataModel _partnerUser = new UserDataModel();
 
-        CallGet(partnerId, new CallableAction<Partner>((obj) => {
+        CallGet(partnerId, new CallableAction<object>((res) => {
+            Partner obj = res as Partner;
+            if (obj == null) return;
             _partnerUser.UserId(obj.id);
             _partnerUser.Name(obj.name);
             _partnerUser.Image(obj.image);

@@ -67,9 +67,11 @@ public class UserModel : PartnerModel
 		
 		var tmp_partner_user = new UserDataModel ();
 		
-		// If the request fails, CallGet passes the raw Hashtable, and CallableAction<User> throws
-		// when it casts it.
-		this.CallGet (_partner.id, new CallableAction<User>(delegate(User partner) {
+		// If the request fails, CallGet passes the raw Hashtable instead of a User; then no map is
+		// made.
+		this.CallGet (_partner.id, new CallableAction<object>(delegate(object res) {
+			User partner = res as User;
+			if (partner == null) return;
 			tmp_partner_user.UserId (partner.id);
 			tmp_partner_user.Name(partner.name);
 			tmp_partner_user.Image(partner.image);
