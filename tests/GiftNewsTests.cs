@@ -176,6 +176,15 @@ public class GiftNewsTests
 	}
 
 	[Fact]
+	public void GiftsOfASpecialDecorationAreListedWithTheirSize()
+	{
+		using var w = new World();
+		Host.Server.SetReply("gift/list", Host.Server.GetReply("gift/list").Replace("\"decoration_id\":1,", "\"decoration_id\":101,").Replace("\"decoration_id\":2,", "\"decoration_id\":101,"));
+		var gift = EnterGiftScene();
+		Assert.Equal(1, Part<PackedSprite>(gift.giftListController.list, 2, "Size").CurrentFrame);
+	}
+
+	[Fact]
 	public void ShortCoinOpensTheCoinErrorAndLeavesThePartnersUnasked()
 	{
 		using var w = new World();

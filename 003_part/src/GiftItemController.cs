@@ -61,7 +61,8 @@ public class GiftItemController : MonoBehaviour {
             // When no decoration master data is loaded, the icon and size badge are left
             // unchanged.
             if (normalDecos.Count > 0) {
-                DecorationModel.Decoration deco = (normalDecos[decorationId] as DecorationModel.Decoration);
+                // A special decoration is looked up in the special master, as the map does.
+                DecorationModel.Decoration deco = normalDecos.ContainsKey(decorationId) ? normalDecos[decorationId] : GameModels.master.special_decos[decorationId];
                 // Old icons are removed before the new one is added, so a refreshed item never
                 // shows two icons.
                 foreach (UnityEngine.Transform t in iconBox.transform) {

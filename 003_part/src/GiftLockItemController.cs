@@ -53,7 +53,7 @@ public class GiftLockItemController : MonoBehaviour
 			int deco_id = System.Convert.ToInt32(hash["decoration_id"]);
 			var deco_masters = GameModels.master.normal_decos;
 			DecorationModel.Decoration deco_master;
-			if (deco_masters.Count>0) deco_master = deco_masters[deco_id] as DecorationModel.Decoration;
+			if (deco_masters.Count>0) deco_master = deco_masters.ContainsKey(deco_id) ? deco_masters[deco_id] : GameModels.master.special_decos[deco_id];
 
 			// Clear the icon left from an earlier ItemSet so icons do not stack when a row is
 			// refilled.
