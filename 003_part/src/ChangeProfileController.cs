@@ -151,6 +151,7 @@ public class ChangeProfileController : MonoBehaviour
 		
 		tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
+		www.Dispose();
 		
 		var icon = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
 		icon.name = "iconService";			

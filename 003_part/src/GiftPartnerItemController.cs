@@ -116,6 +116,7 @@ public class GiftPartnerItemController : MonoBehaviour {
 		
         // Load the image.
         tex.LoadImage(www.bytes);
+        www.Dispose();
 
         GameObject go = GameObjectUtil.InstantiateSpriteFromTexture (tex, new Vector3 (0, 0, 0), target.transform, "GUI");
 

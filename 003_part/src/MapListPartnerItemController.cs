@@ -106,6 +106,7 @@ public class MapListPartnerItemController : MonoBehaviour
         Texture2D tex = null;
         tex = new Texture2D(50, 50);
         tex.LoadImage(www.bytes);
+        www.Dispose();
         GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
         go.name = "iconService";
         go.transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);

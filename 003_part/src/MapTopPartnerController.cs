@@ -152,10 +152,12 @@ public class MapTopPartnerController : MonoBehaviour {
 	public virtual IEnumerator ProfileIconLoad ( string url, Transform target ) {
 		WWW www = new WWW(url);
 		yield return www;
+		if (www.error != null) { www.Dispose(); yield break; }
 		Texture2D tex = null;
 		// The 50x50 size only sets up the texture; LoadImage resizes it to the downloaded image.
 		tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
+		www.Dispose();
 		GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex,
 			new Vector3((float)(0), (float)(0), (float)(-3)),
 			target.transform, "GUI");

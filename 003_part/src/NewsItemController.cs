@@ -227,13 +227,14 @@ public class NewsItemController : MonoBehaviour
 
     /// <summary>
     /// The 50x50 size is only a placeholder, because LoadImage resizes the texture to the decoded
-    /// image. The download's error state is not checked before the bytes are used.
+    /// image. A failed download leaves the icon out.
     /// </summary>
     public virtual IEnumerator ProfileIconLoad (string url, Transform target)
     {
         WWW www = new WWW(url);
 
         yield return www;
+        if (www.error != null) yield break;
 
         Texture2D tex = null;
         tex = new Texture2D(50, 50);

@@ -71,6 +71,7 @@ public class PartnerItemController : MonoBehaviour{
 		// The 50x50 size is a placeholder; LoadImage resizes the texture to the downloaded image.
 		tex = new Texture2D(50,50);
 		tex.LoadImage(www.bytes);
+		www.Dispose();
 		
 		GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
 		go.name = "iconService";

@@ -332,8 +332,9 @@ public class PartnerModel : ServerModel
                 // The running total includes this page before it is compared with the server's
                 // total, so the request that makes them equal is the last one.
                 count = count + partnersJson.Count;
-                // Paging stops only when the running total exactly equals the server's total.
-                if (_count != count)
+                // Paging stops when the running total reaches the server's total or a page comes
+                // back empty.
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
@@ -387,7 +388,7 @@ public class PartnerModel : ServerModel
                 int _count = JSonUtil.GetIntValue(data, "count");
                 ArrayList partnersJson = data["partners"] as ArrayList;
                 count = count + partnersJson.Count;
-                if (_count != count)
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
@@ -439,7 +440,7 @@ public class PartnerModel : ServerModel
                 int _count = JSonUtil.GetIntValue(data, "count");
                 ArrayList partnersJson = data["partners"] as ArrayList;
                 count = count + partnersJson.Count;
-                if (_count != count)
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
