@@ -176,6 +176,15 @@ public class GiftNewsTests
 	}
 
 	[Fact]
+	public void GiftsOfASpecialDecorationAreListedWithTheirSize()
+	{
+		using var w = new World();
+		Host.Server.SetReply("gift/list", Host.Server.GetReply("gift/list").Replace("\"decoration_id\":1,", "\"decoration_id\":101,").Replace("\"decoration_id\":2,", "\"decoration_id\":101,"));
+		var gift = EnterGiftScene();
+		Assert.Equal(1, Part<PackedSprite>(gift.giftListController.list, 2, "Size").CurrentFrame);
+	}
+
+	[Fact]
 	public void ShortCoinOpensTheCoinErrorAndLeavesThePartnersUnasked()
 	{
 		using var w = new World();
@@ -337,7 +346,14 @@ public class GiftNewsTests
 		Assert.Equal("po2", Sent("partner/accept")["offer"]);
 		Assert.Equal(new[] { "gift_offer", "gift_offer" }, StoredTypes());
 
-		int n = Engine.LoadedScenes.Count;
+		// A partner the server cannot give: the news stays, with nothing thrown.
+		int lines = Engine.LogLines.Count, n = Engine.LoadedScenes.Count;
+		Host.Server.SetReply("partner/get", "{\"status\":\"error\",\"message\":\"no such user\"}");
+		NewsItem(news, 3).GoMapButtonTap();
+		Assert.True(Host.Settle());
+		Assert.Equal(n, Engine.LoadedScenes.Count);
+		Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
+		Host.Server.ResetReplies();
 		ToMap(MapTests.BuildMapScene, null, NewsItem(news, 3).GoMapButtonTap);
 		Assert.Equal(new[] { "MapGUIScene", "MapScene" }, Engine.LoadedScenes.Skip(n));
 		Assert.Equal("u2001", Sent("partner/get")["partner"]);

@@ -120,8 +120,11 @@ public class MapTopPartnerController : MonoBehaviour {
 		if ( GameModels.partner_user == null ) return; 
 		// Stops quietly when the text fields are not set.
 		if( !(partnerNameText) ) return;
-		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new CallableAction<PartnerModel.Partner>(
-		delegate(PartnerModel.Partner partner) {
+		GameModels.partner.CallGet(GameModels.partner_user.UserId(), new CallableAction<object>(
+		delegate(object res) {
+			// A failed request hands over the raw response; the panel keeps what it shows.
+			PartnerModel.Partner partner = res as PartnerModel.Partner;
+			if (partner == null) return;
 			string name = partner.name;
 			int level = partner.level;
 			int credit = partner.credit;
@@ -149,10 +152,12 @@ public class MapTopPartnerController : MonoBehaviour {
 	public virtual IEnumerator ProfileIconLoad ( string url, Transform target ) {
 		WWW www = new WWW(url);
 		yield return www;
+		if (www.error != null) { www.Dispose(); yield break; }
 		Texture2D tex = null;
 		// The 50x50 size only sets up the texture; LoadImage resizes it to the downloaded image.
 		tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
+		www.Dispose();
 		GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex,
 			new Vector3((float)(0), (float)(0), (float)(-3)),
 			target.transform, "GUI");

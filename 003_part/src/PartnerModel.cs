@@ -92,7 +92,10 @@ public class PartnerModel : ServerModel
         // The partner's profile is fetched first, and their shipments are requested only after it
         // arrives, because the area lookup reads GameModels.partner_user, which is set inside this
         // callback.
-        CallGet(partner.id, new CallableAction<Partner>((obj) => {
+        // A failed request hands over the raw response instead of a Partner; then no map is made.
+        CallGet(partner.id, new CallableAction<object>((res) => {
+            Partner obj = res as Partner;
+            if (obj == null) return;
             _partnerUser.UserId(obj.id);
             _partnerUser.Name(obj.name);
             _partnerUser.Image(obj.image);
@@ -129,7 +132,9 @@ public class PartnerModel : ServerModel
 
         UserDataModel _partnerUser = new UserDataModel();
 
-        CallGet(partnerId, new CallableAction<Partner>((obj) => {
+        CallGet(partnerId, new CallableAction<object>((res) => {
+            Partner obj = res as Partner;
+            if (obj == null) return;
             _partnerUser.UserId(obj.id);
             _partnerUser.Name(obj.name);
             _partnerUser.Image(obj.image);
@@ -327,8 +332,9 @@ public class PartnerModel : ServerModel
                 // The running total includes this page before it is compared with the server's
                 // total, so the request that makes them equal is the last one.
                 count = count + partnersJson.Count;
-                // Paging stops only when the running total exactly equals the server's total.
-                if (_count != count)
+                // Paging stops when the running total reaches the server's total or a page comes
+                // back empty.
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
@@ -382,7 +388,7 @@ public class PartnerModel : ServerModel
                 int _count = JSonUtil.GetIntValue(data, "count");
                 ArrayList partnersJson = data["partners"] as ArrayList;
                 count = count + partnersJson.Count;
-                if (_count != count)
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
@@ -434,7 +440,7 @@ public class PartnerModel : ServerModel
                 int _count = JSonUtil.GetIntValue(data, "count");
                 ArrayList partnersJson = data["partners"] as ArrayList;
                 count = count + partnersJson.Count;
-                if (_count != count)
+                if (count < _count && partnersJson.Count > 0)
                 {
                     page++;
                     for (int i = 0; i < partnersJson.Count; i++)
