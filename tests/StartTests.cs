@@ -25,6 +25,23 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AScreensUiCamerasReplaceTheUiManagersSlotsEvenWhenItStartsBeforeTheManager()
+	{
+		// A scene whose camera controller comes before the UI manager's object: its Start runs first.
+		var camera = Scenes.Make(null, "ScreenCamera:Camera").GetComponent<Camera>();
+		var screen = Scenes.Make<UiCameraController>(null, "ScreenCameras:UiCameraController");
+		screen.uiCameras = new[] { new UiCameras { index = 1, camera = camera } };
+		var manager = Scenes.Make<UiCameraManager>(null, "CameraManager:UIManager:UiCameraManager");
+		foreach (var go in new[] { camera.gameObject, screen.gameObject, manager.gameObject }) go.active = true;
+		try {
+			Engine.Frame();
+			Assert.Same(camera, manager.GetComponent<UIManager>().uiCameras[1]);
+		} finally {
+			foreach (var go in new[] { screen.gameObject, manager.gameObject, camera.gameObject }) Host.Destroy(go);
+		}
+	}
+
+	[Fact]
 	public void RefusedLoginPutsTheButtonsBack()
 	{
 		Host.Start();

@@ -12,10 +12,6 @@ public class UiCameraManager : MonoBehaviour {
 	UIManager uiManager; 
  
 	public void Awake() { 
-	} 
-	 
-	// Use this for initialization 
-	public void Start () { 
 	 
 		// A second instance only logs an error and keeps no UIManager, so its SetReplace and
 		// FormatReplace calls would fail.
@@ -24,8 +20,8 @@ public class UiCameraManager : MonoBehaviour {
 		} else { 
 			instance = this; 
 			 
-			// The UIManager is fetched only by the first instance, in Start, so GetInstance
-			// callers must run after this Start.
+			// The UIManager is fetched only by the first instance, in Awake, so GetInstance
+			// callers must run after this Awake.
 			uiManager = GetComponent< UIManager >(); 
 		} 
 	} 
