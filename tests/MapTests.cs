@@ -105,6 +105,8 @@ public class MapTests
 			Assert.Equal(GameModels.master.area_spots[99].Count, area.spots.Count);
 			Assert.Equal(new[] { "ud3" }, area.decorations.Select(d => d.decoration.id));
 			Assert.Equal(new[] { "s1" }, area.vehicles.Keys);             // in transit
+			// its arrival-time balloon above the truck
+			Assert.Equal(new Vector3(0, 10, -1), area.vehicles["s1"].GetComponentInChildren<ArriveTimeBalloon>().transform.localPosition);
 			Assert.Equal("s2", ((ShippingModel.Shipping)area.spotsVehicles[5][0]).id);   // arrived, icon on its spot
 			Assert.True(Host.Run(() => Host.Methods().Contains("user/teaser_list")));
 			Assert.Contains("\"continent\":99", Host.Server.Requests.First(r => r.method == "continent/get").json);

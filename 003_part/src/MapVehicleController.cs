@@ -54,8 +54,7 @@ public class MapVehicleController : MapBaseController
 			}
 			
 			vehicleComponent.RemoveIcon();
-			// The icon_pos chosen above is not passed; an empty offset is used instead.
-			vehicleComponent.SetIcon(balloon, vehicle.transform, new Vector3() );
+			vehicleComponent.SetIcon(balloon, vehicle.transform, icon_pos );
 			
 			ShippingModel.Segment segment = ( shipping ).GetCurrentSegment();
 			// Air segments have their icon raised above the vehicle.
