@@ -156,7 +156,7 @@ public class MapMaker : MonoBehaviour
             }
         }
 
-		boxCollider = gameObject.AddComponent<BoxCollider>();
+		if (!boxCollider) boxCollider = gameObject.AddComponent<BoxCollider>();
 
         // コライダーを包含
         var size = boxCollider.size;
@@ -181,7 +181,7 @@ public class MapMaker : MonoBehaviour
         // after shrinking it to zero.
         this.colliderSize = boxCollider.size;
 
-        draggableCamera = gameObject.AddComponent<DraggableCamera>();
+        if (!draggableCamera) draggableCamera = gameObject.AddComponent<DraggableCamera>();
         // The scroll area is 90% of the tile extent, centred on the origin. For 5x4 this is
         // Rect(-288, -230.4, 576, 460.8).
         float w = width * MapMaker.MAP_WORLD_DIMENTION * 0.9f;
@@ -219,7 +219,7 @@ public class MapMaker : MonoBehaviour
 
         draggableCamera.SetInnerPolygons(polygons);
 
-        zoomableCamera = gameObject.AddComponent<ZoomableCamera>();
+        if (!zoomableCamera) zoomableCamera = gameObject.AddComponent<ZoomableCamera>();
         // Moving the map by minus the collider centre puts the middle of the map at the parent's
         // origin.
         var localPosition = transform.localPosition;
@@ -252,6 +252,7 @@ public class MapMaker : MonoBehaviour
         {
             Destroy(map);
         }
+        children.Clear();
     }
 
 
