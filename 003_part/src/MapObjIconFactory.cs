@@ -153,7 +153,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
     	GameObject obj = MakeQuestSummaryBalloon (questType, position);
 	    
 	    // オブジェクトを配置
-	    Transform parentTransform = ((GameObject)Object.Instantiate (map_parking_count_icon_prefab, pos, Quaternion.identity)).transform;
+	    Transform parentTransform = ((GameObject)Object.Instantiate (map_parking_count_icon_prefab, position + pos, Quaternion.identity)).transform;
 	    
         // 吹き出しに数字を表示(SpriteText)
 	    GameObject numObj = ((GameObject)Object.Instantiate (map_count_number_prefab));
