@@ -137,16 +137,15 @@ public partial class MapVehicleComponent : MonoBehaviour
     // elapsedまで早送りする
     public virtual void Cheer(double elapsed)
     {
-        _tweenTime = 0f;
-        _currentElapsed = shipping.GetElapsed();
-        Debug.Log ("[CHEER] current:" + _currentElapsed + " newtime:" + elapsed);
+        double currentElapsed = shipping.GetElapsed();
+        Debug.Log ("[CHEER] current:" + currentElapsed + " newtime:" + elapsed);
         if (mode == Mode.BOOST)
         {
             Debug.LogWarning("cheer canseled : now boosting");
         }
-        else if (elapsed < _currentElapsed)
+        else if (elapsed < currentElapsed)
         {
-            Debug.LogWarning("cheer canseled : elapsed:" + elapsed + " _currentElapsed:" + _currentElapsed);
+            Debug.LogWarning("cheer canseled : elapsed:" + elapsed + " _currentElapsed:" + currentElapsed);
         } else if (mode == Mode.CHEER && elapsed < _targetElapsed)
         {
             Debug.LogWarning("cheer canseled : elapsed:" + elapsed + " _targetElapsed:" + _targetElapsed);
@@ -154,6 +153,8 @@ public partial class MapVehicleComponent : MonoBehaviour
         else
         {
             mode = Mode.CHEER;
+            _tweenTime = 0f;
+            _currentElapsed = currentElapsed;
 
             if (IsInvoking()) CancelInvoke();
             _targetElapsed = elapsed;
