@@ -165,6 +165,7 @@ public class ZoomableCamera : MonoBehaviour
 	// 指定座標へZOOOM IN
 	public virtual void ZoomIn(Vector2 pos, float time)
 	{
+		currentZoom = 1;
 		Zoom(new Vector3(pos.x, pos.y, ZOOM_IN_CAMERA_SIZE), time);
 	}
 	public virtual void ZoomIn(Vector2 pos)
@@ -190,6 +191,7 @@ public class ZoomableCamera : MonoBehaviour
 	// 指定座標へZOOOM OUT
 	public virtual void ZoomOut(Vector2 pos, float time)
 	{
+		currentZoom = 0;
 		Zoom(new Vector3(pos.x, pos.y, ZOOM_OUT_CAMERA_SIZE), time);
 	}
 	
