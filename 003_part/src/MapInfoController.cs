@@ -92,6 +92,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
             int rank = city_level;
             var rankStarController = new RankStarController();
             rankStarController.SetStar(stars, rank);
+            this.upgradeCost = null;
             // At rank 5 and above the cost widgets move to z 10 and the max-rank marker to z 0,
             // which puts the marker in front; below rank 5 they move back.
             if (rank >= 5) {
@@ -220,7 +221,8 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
     public virtual void CushButtonTap() {
         SoundManager.SE("select");
         // This uses upgradeCost from the last SetInfo. That field is set only for cities below
-        // rank 5 that have costs.
+        // rank 5 that have costs; for others the tap does nothing.
+        if (this.upgradeCost == null) return;
         mapInfoAlertController.UseCash(this.spot, this.upgradeCost.cash);
     }
     public virtual IEnumerator Close() {
