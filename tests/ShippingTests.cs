@@ -452,6 +452,8 @@ public class ShippingTests : IDisposable
 			sh.mapPartnerDetailAlertController = Make<MapPartnerDetailAlertController>(t, "PartnerAlert:MapPartnerDetailAlertController");
 			return t;
 		});
+		var city = map.areaData.GetSpotObj(6).transform;
+		var grid = city.localPosition;
 		TapCity(map, 6);
 		Assert.True(Host.Run(() => sh.panels.CurrentPanelName == "MapPartnerDetailPanel"));
 		Assert.Equal(7, Convert.ToInt32(Sent("quest/select")["quest"]));
@@ -482,6 +484,8 @@ public class ShippingTests : IDisposable
 
 		s.OkButtonTap();
 		Assert.True(Host.Run(() => GameModels.user.AvailableQuests().Any(q => q.id == 8)));
+		// Left unhighlighted: Hilltown is back at its place on the grid.
+		Assert.Equal(grid, city.localPosition);
 		Host.Server.ClearRequests();
 		TapCity(map, 6);
 		Assert.True(Host.Run(() => Host.Methods().Contains("quest/select")));

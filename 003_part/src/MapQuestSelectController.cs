@@ -118,7 +118,7 @@ public class MapQuestSelectController
 		if(_spotPanel != null && _spotPanel.ContainsKey(spot.id))
 		{
 			GameObject panel = _spotPanel[spot.id];
-			this.SetHighlight(b, spot, panel.transform, city.transform);
+			this.SetHighlight(b, spot, city.transform, panel.transform);
 		}else{
 			this.SetHighlight(b, spot, city.transform, null);
 		}
