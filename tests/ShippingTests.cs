@@ -611,6 +611,10 @@ public class ShippingTests : IDisposable
 		Host.Server.SetReply("vehicle/available", "{\"status\":\"ok\",\"road\":[{\"id\":\"uv1\",\"master_id\":1,\"name\":\"Mini Truck\",\"capacity\":1,\"speed\":700,\"mileage\":100,\"remaining\":50}]}");
 		Host.Server.SetReply("shipping/create", Created("s21"));
 		var sh = QuestPicked(out var map);
+		// The picked city's balloon shows the quest's reward itself; the other quest cities' balloons (spots 3 and 7) get theirs.
+		var info = map.transform.parent.Find("Map/Info");
+		Assert.Equal(2, info.GetComponentsInChildren<QuestRewardPanel>().Length);
+		Assert.Empty(info.GetComponentInChildren<MapQuestSelectedPanel>().GetComponentsInChildren<QuestRewardPanel>());
 		var trucks = sh.mapMachineListShippingController;
 		Assert.True(Host.Run(() => trucks.list.Count == 3 && trucks.nameText.Text != ""));
 		Assert.Equal(new[] { "vehicle/list", "vehicle/available", "vehicle/inuse" }, Host.Methods().Skip(1));

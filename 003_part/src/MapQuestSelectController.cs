@@ -625,7 +625,7 @@ public class MapQuestSelectController
 				obj = c._spotPanel[spot_id];
 				// The chosen quest's balloon is skipped here; its reward is shown by the
 				// selected-quest balloon.
-				if(obj == this._selectedPanel)continue;
+				if(obj == this._selectedPanel.gameObject)continue;
 				//reward_coin
 				quest = this.cityQuests[spot_id];
 				float spot_reward_rate = this.getCityRewardRate(spot_id);
