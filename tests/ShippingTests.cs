@@ -288,6 +288,7 @@ public class ShippingTests : IDisposable
 			"\"reward_coin\":120,\"coin\":1620,\"level\":6,\"next_level_exp\":500,\"max_gas\":60,\"gas\":60,\"open_vehicle_ids\":[3]}");
 		MapScene();
 		var spot7 = GameModels.user.UserSpots()[7];
+		var areas = GameModels.user.OpenedAreas();
 		var parked = GameModels.area_data.spotsVehicles;
 		Assert.Contains(GameModels.user.Shippings()["s2"], parked[5].Cast<object>());
 		var r = Gui();
@@ -328,8 +329,24 @@ public class ShippingTests : IDisposable
 			s.OkButtonTap();
 			Assert.Equal(new object[] { 7, 101, "RESULTS" }, probe.seen.Skip(probe.seen.Count - 3));
 			Assert.Null(s.panels.CurrentPanelName);
+
+			// The next result on the same screen opens an area and no spot: its clear bonus shows the title, a tap leads to OK.
+			Host.Server.SetReply("shipping/finish", "{\"status\":\"ok\",\"is_quest_completed\":true,\"is_first_complete\":false,\"open_spots\":[],\"open_areas\":[1]," +
+				"\"normal_decorations\":[],\"special_decorations\":[],\"reward_help_tickets\":0,\"help_tickets\":4,\"reward_exp\":30,\"exp\":260,\"level\":-1}");
+			Assert.True(Host.Run(() => GameModels.area_data.GetSpotObj(7).GetComponent<SpotComponent>().spot.is_opened));
+			int lines = Engine.LogLines.Count;
+			EventDispatcher.dispatchEvent("MapResultsEvent", new Hashtable { { "actionType", "CallFinishShipping" }, { "value", u.Shippings()["s1"] } });
+			Assert.True(Host.Run(() => s.panels.CurrentPanelName == "MapResultPanel"));
+			s.ShieldButtonTap();
+			s.ShieldButtonTap();
+			Assert.True(Host.Run(() => clear.CurrentPanelName == "TitlePanel", 3));
+			Host.Run(() => false, 1.2f);
+			s.ShieldButtonTap();
+			Assert.Equal("ButtonPanel", s.naviPanels.CurrentPanelName);
+			Assert.DoesNotContain(Engine.LogLines.Skip(lines), l => l.Contains("Exception"));
 		} finally {
 			spot7.is_opened = false;
+			GameModels.user.OpenedAreas(areas);
 		}
 	}
 

@@ -159,6 +159,7 @@ public class MapResultsController : MonoBehaviour
         expText.Text = string.Empty;
 
         questChara.StopAnim();
+        clearBonusStartedFlag = false;
     }
 
     /// <summary>
@@ -584,8 +585,8 @@ public class MapResultsController : MonoBehaviour
     }
 
     /// <summary>
-    /// The flag makes repeated taps during the waits start this sequence only once per controller
-    /// instance. The 0.5 second wait lets the dismissed panel leave before ClearPanel is brought
+    /// The flag makes repeated taps during the waits start this sequence only once per result
+    /// (Format clears it). The 0.5 second wait lets the dismissed panel leave before ClearPanel is brought
     /// in, and the 1 second wait lets the title play before the first unlock.
     /// </summary>
     public virtual IEnumerator ClearBonus()
@@ -602,11 +603,13 @@ public class MapResultsController : MonoBehaviour
         clearController.OpenTitle();
         yield return new WaitForSeconds(1);
 
-        // Either unlock leads here, but only open_spots[0] is passed to the panel.
+        // Either unlock leads here, but only open_spots[0] is passed to the panel; an area with no
+        // spot leaves the title up until the next tap.
         if (UnlockSpotCheck() || UnlockAreaCheck())
         {
             state = "UnlockSpotArea";
-            clearController.OpenSpotArea(open_spots[0]);
+            if (UnlockSpotCheck())
+                clearController.OpenSpotArea(open_spots[0]);
         }
         else if (UnlockSpecialDecoCheck())
         {
