@@ -391,6 +391,7 @@ public class MapResultsController : MonoBehaviour
 
     public virtual void Retire()
     {
+        Format();
         state = "Retire";
         resultStampTF.gameObject.SetActiveRecursively(true);
         resultPic.PlayAnim("Retire");
