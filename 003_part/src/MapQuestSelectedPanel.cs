@@ -34,6 +34,7 @@ public class MapQuestSelectedPanel : MonoBehaviour
 	/// Stops the appeal and removes the finger for good; fingerAnim is optional.
 	/// </summary>
 	public virtual void Decide() {
+		CancelInvoke("_AppealPleaseSelect");
 		anim.Stop();
 		if( fingerAnim ) {
 			fingerAnim.Stop();
