@@ -285,12 +285,13 @@ public class MapRouteSelecter
     }
 		
 		public virtual List<Vector3> makeDebugParam(){
-			for(int i =0;i < _debug_pos.Count; i ++){
-				Vector3 tmpPos = _debug_pos[i];
+			List<Vector3> debugPos = new List<Vector3>(_debug_pos);
+			for(int i =0;i < debugPos.Count; i ++){
+				Vector3 tmpPos = debugPos[i];
 				tmpPos.z = tmpPos.z - 15;
-				_debug_pos[i] = tmpPos;
+				debugPos[i] = tmpPos;
 			}
-			return _debug_pos;
+			return debugPos;
 			
 		}
     
