@@ -376,7 +376,7 @@ public class MapDecorationController : MapBaseController
 				return  !( map_matrix[(int)index.x, (int)index.y] == ((int)enable_type) && !deco_matrix[(int)index.x, (int)index.y] )? false:true;
 			}else if ( decoSize.x==2 && decoSize.y==2 ) {
 				Vector2 lagesetIndex = index+decoSize;
-				return  !( lagesetIndex.x >= map_width || lagesetIndex.y >= map_height ) && ( isEnablePosition(index, enable_type)
+				return  !( lagesetIndex.x > map_width || lagesetIndex.y > map_height ) && ( isEnablePosition(index, enable_type)
 				&& isEnablePosition(new Vector2(index.x+1, index.y), enable_type)
 				&& isEnablePosition(new Vector2(index.x, index.y+1), enable_type)
 				&& isEnablePosition(new Vector2(index.x+1, index.y+1), enable_type) );	
@@ -599,6 +599,7 @@ public class MapDecorationController : MapBaseController
 			SoundManager.SE("select");
 			var p = selectedDecoComponent.decoration;
 			model.CallStash( p.id , new HashtableCallable(delegate(Hashtable data){
+				if ( Equals(data["status"], "error") ) { SoundManager.SE("cant_select"); return; }
 				c.areaData.RemoveDecoration(selectedDecoComponent);
 				DestroyPanel();
 				Destroy(selectedDeco.gameObject);
@@ -610,6 +611,7 @@ public class MapDecorationController : MapBaseController
 			SoundManager.SE("select");
 			var p = selectedDecoComponent.decoration;
 			model.CallDelete( p.id , new HashtableCallable(delegate(Hashtable data){
+				if ( Equals(data["status"], "error") ) { SoundManager.SE("cant_select"); return; }
 				c.areaData.RemoveDecoration(selectedDecoComponent);
 				DestroyPanel();
 				Destroy(selectedDeco.gameObject);
