@@ -541,8 +541,8 @@ public partial class MapUserComponent : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
-        if (www.error != null) LogUtil.LogA("www.error",www.error); 
-        // The placeholder sprite is replaced only once the download finishes.
+        if (www.error != null) { LogUtil.LogA("www.error",www.error); yield break; }
+        // The placeholder sprite is replaced only once the download succeeds.
         if (image) Destroy(image);
 
         Texture2D tex = null;
