@@ -50,6 +50,7 @@ public class MapListQuestItemController : UnityEngine.MonoBehaviour
         PackedSprite statusIcon = item.transform.Find("StatusIcon").GetComponent<PackedSprite>();
 		
 		SegmentType type = shipping.GetCurrentSegment().type;
+		icon.transform.gameObject.active = true;
         if(type == SegmentType.ROAD) {
 		    // Earlier track sprites are cleared first, because ItemSet runs again on re-enable and
 		    // when the countdown ends.
