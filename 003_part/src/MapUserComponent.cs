@@ -453,8 +453,8 @@ public partial class MapUserComponent : MonoBehaviour
 
         // 移動経路のオフセットを計算
         Vector2 origin = new Vector2(0,0);
-        // Past the target time the position is left where it was.
-        if (_currentElapsed < _targetElapsed)
+        // Past the target time, or on a one-tile path, the position is left where it was.
+        if (_currentElapsed < _targetElapsed && path.Count > 1)
         {
             Vector2 u = self.Interp(path, (float)(_currentElapsed / _targetElapsed));       // 移動経路の補完計算のためにそのイメージに振り分け
             transform.localPosition = MapUtil.IndexToPosition3D(u - origin);
