@@ -22,6 +22,11 @@ public class StartTests
 		Assert.Equal(new[] { "TutorialScene", "CommonGUIScene", "MapGUIScene", "MapScene" },
 			Engine.LoadedScenes.SkipWhile(s => s != "TutorialScene").Take(4));
 		Assert.Equal("Map", SceneController.currentScene);
+		// The connection takes the newest TLS both sides have, not TLS 1.0.
+		const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+		var worker = typeof(GameServer).GetField("headWorker", hidden).GetValue(null);
+		var tls = (System.Net.Security.SslStream)worker.GetType().GetField("sslStream", hidden).GetValue(worker);
+		Assert.True(tls.SslProtocol >= System.Security.Authentication.SslProtocols.Tls12, tls.SslProtocol.ToString());
 	}
 
 	[Fact]

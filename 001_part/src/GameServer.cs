@@ -74,7 +74,7 @@ public class GameServer : MonoBehaviour {
 		/// </summary>
 		/// <param name="callback">Invoked whenever a secure connection is available or an exception has been thrown</param>
 		public void setupTLS(SecureConnectionResultsCallback callback, RemoteCertificateValidationCallback certValidationCallback) {
-			setupTLS(callback, certValidationCallback, SslProtocols.Tls);
+			setupTLS(callback, certValidationCallback, SslProtocols.None);
 		}
 
 		/// <summary>
