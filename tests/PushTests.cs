@@ -127,6 +127,24 @@ public class PushTests
 	}
 
 	[Fact]
+	public void ManyPushesWhileFramesRunAreAllDelivered()
+	{
+		Host.Boot();
+		var probe = new GameObject("UpdateProbe").AddComponent<Scenes.Probe>();
+		EventDispatcher.addEventListener("update", probe, "On");
+		// The pushes arrive while the frames run, as a busy server's do.
+		var pusher = new Thread(() => { for (int i = 0; i < 20000; i++) Host.Server.Push("{\"type\":\"gas_added\"}"); });
+		try {
+			pusher.Start();
+			Assert.True(Host.Run(() => probe.seen.Count == 20000), probe.seen.Count + " of 20000");
+		} finally {
+			pusher.Join();
+			EventDispatcher.removeEventListener("update", probe, "On");
+			Host.Destroy(probe.gameObject);
+		}
+	}
+
+	[Fact]
 	public void MasterUpdatePushReloadsTheNamedMasters()
 	{
 		var listener = Listener();

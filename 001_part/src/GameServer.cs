@@ -199,10 +199,10 @@ public class GameServer : MonoBehaviour {
 							string captureId = m.Groups[1].Value;
 							if(captureId == "u") {
 								Debug.Log("[receive] " + captureIdStr + ":" + valueStr);
-								results.Add("u"+updateId, data);
+								lock (results) results.Add("u"+updateId, data);
 								waitForNextUpdate();
 							} else if(API_TIMEOUT >= 0) {
-								if(sendTimers.ContainsKey(captureId)) {
+								lock (results) if(sendTimers.ContainsKey(captureId)) {
 									Timer timer = sendTimers[captureId];
 									sendTimers.Remove(captureId);
 									Debug.Log("[receive] " + captureIdStr + ":" + valueStr);
@@ -212,7 +212,7 @@ public class GameServer : MonoBehaviour {
 								}
 							} else {
 								Debug.Log("[receive] " + captureIdStr + ":" + valueStr);
-								results.Add(captureId, data);
+								lock (results) results.Add(captureId, data);
 							}
 							int leftSize = tmpBytes.Length - bytesToSkip;
 							byte[] leftBytes = new byte[leftSize];
@@ -456,7 +456,7 @@ public class GameServer : MonoBehaviour {
 				}
 				System.GC.SuppressFinalize(this);
 			}
-			foreach(KeyValuePair<string, Timer> entry in sendTimers) {
+			lock (results) foreach(KeyValuePair<string, Timer> entry in sendTimers) {
 				string captureId = entry.Key;
 				if(!results.ContainsKey(captureId)) {
 					Hashtable result = new Hashtable();
@@ -473,7 +473,7 @@ public class GameServer : MonoBehaviour {
 					timer = null;
 				}
 			}
-			sendTimers.Clear();
+			lock (results) sendTimers.Clear();
 		}
 
 		private void ThreadProc(object state) {
@@ -572,8 +572,8 @@ public class GameServer : MonoBehaviour {
 			if(API_TIMEOUT >= 0) {
 				Timer timer = null;
 				timer = new Timer((state) => {
-					sendTimers.Remove(idStr);
-					if(!results.ContainsKey(idStr)) {
+					lock (results) sendTimers.Remove(idStr);
+					lock (results) if(!results.ContainsKey(idStr)) {
 						Hashtable result = new Hashtable();
 						result.Add("status", "error");
 						result.Add("message", "Request timed out");
@@ -592,7 +592,7 @@ public class GameServer : MonoBehaviour {
 						timer = null;
 					}
 				}, null, new TimeSpan(API_TIMEOUT) /*firstTime*/, new TimeSpan(-1) /*noNext*/);
-				sendTimers.Add(idStr, timer);
+				lock (results) sendTimers.Add(idStr, timer);
 			}
 
 			try {
@@ -609,11 +609,11 @@ public class GameServer : MonoBehaviour {
 		}
 
 		public IEnumerator waitForID(string id) {
-			while (!results.ContainsKey(id)) {
+			Hashtable result;
+			while (true) {
+				lock (results) if (results.TryGetValue(id, out result)) { results.Remove(id); break; }
 				yield return null;
 			}
-			Hashtable result = results[id];
-			results.Remove(id);
 
 			if(id[0] == 'u') {
 				string method = (string) result["method"];
@@ -660,22 +660,24 @@ public class GameServer : MonoBehaviour {
 
 	private void Update() {
 		while (coroutines.Count > 0) {
-			string id = (string) coroutines.Dequeue();
+			string id;
+			lock (coroutines) id = (string) coroutines.Dequeue();
 			StartCoroutine(headWorker.waitForID(id));
 		}
 		while (eventsToWake.Count > 0) {
-			EventToWake eventToWake = (EventToWake) eventsToWake.Dequeue();
+			EventToWake eventToWake;
+			lock (eventsToWake) eventToWake = (EventToWake) eventsToWake.Dequeue();
 			EventDispatcher.dispatchEvent<object>(eventToWake.method, eventToWake.val);
 			eventToWake = null;
 		}
 	}
 
 	public static void wakeEvent(string id, System.Object val = null) {
-		instance.eventsToWake.Enqueue(new EventToWake(id, val));
+		lock (instance.eventsToWake) instance.eventsToWake.Enqueue(new EventToWake(id, val));
 	}
 
 	public static void addCoroutine(string id) {
-		instance.coroutines.Enqueue(id);
+		lock (instance.coroutines) instance.coroutines.Enqueue(id);
 	}
 
 	public static void Login(Hashtable hash, MyDelegateMethod callback = null) {
