@@ -175,6 +175,8 @@ public class OfficeTests
 			Host.Server.Push("{\"type\":\"title\",\"title\":2}");
 			Assert.True(Host.Run(() => AndroidActivity.CallsNamed("openFeintReportAchievement").Length > before));
 			Assert.Equal(new object[] { "1232562", 100f }, AndroidActivity.CallsNamed("openFeintReportAchievement").Last().Args);
+			// The SDK was given its keys, even with no other OpenFeint call before.
+			Assert.NotEmpty(AndroidActivity.CallsNamed("openFeintInit"));
 			Assert.Contains(UIUpdateManager.InfoLog.Get(), u => u is UpdateModel.Title t && t.title == 2);
 		} finally {
 			UIUpdateManager.InfoLog.Get().RemoveAll(u => u is UpdateModel.Title);

@@ -129,6 +129,7 @@ public class OpenFeint : MonoBehaviour
 	
 	public static void reportAchievement(string id, float percentComplete)
 	{
+		lazyInit();
 		
 		using (var actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
