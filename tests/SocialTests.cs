@@ -168,6 +168,12 @@ public class SocialTests
 			Assert.True(Host.Run(() => friends != null && image != null));
 			Assert.Equal("Ann", ((Hashtable)((ArrayList)friends)[0])["name"]);
 			Assert.Equal("https://localhost/images/facebook-profile.png", image);
+			// A plain error, with no nested response, is answered with its message.
+			Host.Server.SetReply("facebook/friends", "{\"status\":\"error\",\"error\":\"Limit\",\"message\":\"too many requests\"}");
+			string error = null;
+			Facebook.getFriends((err, data) => error = err);
+			Assert.True(Host.Run(() => error != null));
+			Assert.Equal("too many requests", error);
 		} finally { Reset(); }
 	}
 

@@ -324,10 +324,10 @@ public class Facebook : MonoBehaviour
 				if ((string)data["status"] != "ok")
 				{
 					// Failure is classified by the nested response.error.type rather than the
-					// top-level error field used elsewhere; a missing "response" makes this throw.
+					// top-level error field used elsewhere; a plain error is passed on with its message.
 					Hashtable response = (Hashtable)data["response"];
-					Hashtable errorData = (Hashtable)response["error"];
-					if ((string)errorData["type"] == "OAuthException")
+					Hashtable errorData = response == null ? null : (Hashtable)response["error"];
+					if (errorData != null && (string)errorData["type"] == "OAuthException")
 					{
 						Debug.Log("OAuthException detected");
 						// Clears native data instead of calling logout before signing in again.
