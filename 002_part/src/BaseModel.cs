@@ -5,7 +5,7 @@ public class BaseModel : Object
 {
     private List<MonoBehaviour> observers;
 
-    private BaseModel()
+    protected BaseModel()
     {
         observers = new List<MonoBehaviour>();
     }
