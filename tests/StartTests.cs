@@ -22,11 +22,6 @@ public class StartTests
 		Assert.Equal(new[] { "TutorialScene", "CommonGUIScene", "MapGUIScene", "MapScene" },
 			Engine.LoadedScenes.SkipWhile(s => s != "TutorialScene").Take(4));
 		Assert.Equal("Map", SceneController.currentScene);
-		// The connection takes the newest TLS both sides have, not TLS 1.0.
-		const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-		var worker = typeof(GameServer).GetField("headWorker", hidden).GetValue(null);
-		var tls = (System.Net.Security.SslStream)worker.GetType().GetField("sslStream", hidden).GetValue(worker);
-		Assert.True(tls.SslProtocol >= System.Security.Authentication.SslProtocols.Tls12, tls.SslProtocol.ToString());
 	}
 
 	[Fact]
@@ -35,12 +30,19 @@ public class StartTests
 		Host.Start();
 		HostScenes.SignedIn("player1", "wrong");
 		Host.Server.SetReply("auth/login", "{\"status\":\"error\",\"error\":\"LoginFailed\"}");
+		var said = new System.Collections.Generic.List<string>();
+		Host.Server.Log = line => { lock (said) said.Add(line); };
+		Host.Server.Verbose = true;
 		var login = HostScenes.LoginScene(true, "TestLoginScene");
 		try {
 			Host.Run(() => !login.loginButton.active);
 			Assert.True(Host.Run(() => login.loginButton.active && login.signupButton.active));
 			Assert.Equal("auth/login", Host.Methods().Last());
+			// The connection takes the newest TLS both sides have, not TLS 1.0.
+			lock (said) Assert.Matches(@"client connected \(Tls1[23]\)", string.Join("\n", said));
 		} finally {
+			Host.Server.Verbose = false;
+			Host.Server.Log = line => { };
 			Host.Server.ResetReplies();
 			Host.Destroy(login.gameObject);
 		}
