@@ -1,7 +1,6 @@
 // A plain stand-in for the game's server, written for this project: run it as a program with
 // `dotnet run --project stubs/GameServerStandIn -- [port]` (default 10443). It prints each request
-// and reply and runs until killed. Start it with OPENSSL_CONF set to openssl.cnf (beside it) so that
-// TLS 1.0, which the client pins, is allowed.
+// and reply and runs until killed.
 using System;
 using System.Threading;
 
@@ -11,8 +10,6 @@ public static class Program {
 	public static int Main(string[] args) {
 		int port = Server.DefaultPort;
 		if (args.Length > 0 && !int.TryParse(args[0], out port)) { Console.Error.WriteLine("usage: GameServerStandIn [port]"); return 2; }
-		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("OPENSSL_CONF")))
-			Console.Error.WriteLine("[server] warning: OPENSSL_CONF is not set; set it to " + Server.OpenSslConfigPath + " or TLS 1.0 clients fail");
 		var server = new Server(port) { Verbose = true };
 		server.Start();
 		Console.WriteLine("[server] certificate " + Server.CertificatePath);

@@ -27,11 +27,10 @@ public class Server {
 	public const int DeflateThreshold = 300;
 	public const string UnknownMethodReply = "{\"status\":\"error\",\"error\":\"UnknownMethod\"}";
 
-	/// <summary>The data files, copied beside the assembly. Runs set SSL_CERT_FILE to CertificatePath and OPENSSL_CONF to OpenSslConfigPath.</summary>
+	/// <summary>The data files, copied beside the assembly. Runs set SSL_CERT_FILE to CertificatePath.</summary>
 	public static string Dir => AppContext.BaseDirectory;
 	public static string CertificatePath => Path.Combine(Dir, "localhost.pem");
 	public static string KeyPath => Path.Combine(Dir, "localhost.key");
-	public static string OpenSslConfigPath => Path.Combine(Dir, "openssl.cnf");
 	public static string RepliesPath => Path.Combine(Dir, "replies.json");
 
 	readonly object gate = new object();
