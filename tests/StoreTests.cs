@@ -332,9 +332,8 @@ public class StoreTests : IDisposable
 		Host.Server.SetReply("company/list_gas", "{\"status\":\"error\",\"error\":\"ServerError\",\"message\":\"Try again later\"}");
 		Host.Server.ClearRequests();
 		hud.GasStoreButtonTap();
-		try {
-			Assert.True(Host.Run(() => Host.Methods().Contains("company/list_gas")) && Host.Settle());
-		} finally { UIManager.instance.UnlockInput(); } // the list's lock, which a failed list does not undo
+		Assert.True(Host.Run(() => Host.Methods().Contains("company/list_gas")) && Host.Settle());
+		Assert.False(UIManager.instance.InputLocked);
 		Host.Server.ResetReplies();
 		hud.GasCloseButtonTap();
 		float end = Time.time + 0.6f;

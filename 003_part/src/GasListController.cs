@@ -16,9 +16,9 @@ public class GasListController : BaseList
 
         GameModels.company.CallListGas(new CallableAction<Hashtable>((Hashtable data) =>
         {
-            // Items come back as an ArrayList of tables; a missing "items" key leaves listParam
-            // null and the loop throws.
-            ArrayList listParam = data["items"] as ArrayList;
+            // Items come back as an ArrayList of tables; a failed reply has no "items" and lists
+            // none, so the input is allowed again and the store can be closed and asked again.
+            ArrayList listParam = (data["items"] as ArrayList) ?? new ArrayList();
 
             for (int i = 0; i < listParam.Count; i++)
             {
