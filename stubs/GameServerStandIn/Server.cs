@@ -1,5 +1,5 @@
 // A plain stand-in for the game's server, written for this project. It speaks the client's protocol
-// (001_part/src/GameServer.cs) over TLS on localhost: "spec:deflate", "ping"/"pong",
+// (src/GameServer.cs) over TLS on localhost: "spec:deflate", "ping"/"pong",
 // "<seq>:<method>[:<json>]" lines and "<seq>:z<len>:<zlib>" frames both ways, "u:<json>" pushes.
 // Each method is answered with the reply kept for it in replies.json; tests can replace replies,
 // read the requests received, push updates and drop or refuse connections.
