@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 [System.Serializable]
 public partial class MapBaseController : MonoBehaviour
