@@ -5,7 +5,7 @@ using System.Collections;
 /// Screenshot helper; keeps running while the app is in the background.
 /// </summary>
 [System.Serializable]
-public class gs : MonoBehaviour {
+public class ScreenshotHelper : MonoBehaviour {
 	
 	// Use this for initialization
 	public virtual void  Start (){
