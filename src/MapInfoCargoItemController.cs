@@ -30,20 +30,19 @@ public class MapInfoCargoItemController : MonoBehaviour
 	{
 		itemData = cargo;
 		cargoCard = transform.parent.transform;
-		image = cargoCard.transform.Find("Image") as Transform;
+		image = cargoCard.transform.Find("Image");
 		int id = cargo.id;
-		string name = cargo.name;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(image.transform);
 		while (enumerator.MoveNext())
 		{
-			Transform transform = (Transform)enumerator.Current;
-			UnityEngine.Object.Destroy(transform.gameObject);
-			UnityRuntimeServices.Update(enumerator, transform);
+			Transform child = (Transform)enumerator.Current;
+			UnityEngine.Object.Destroy(child.gameObject);
+			UnityRuntimeServices.Update(enumerator, child);
 		}
 		// Sprites load from "Images/Cargoes/" plus the cargo id. For example, id 12 loads
 		// "Images/Cargoes/12".
-		GameObject gameObject = GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + id, new Vector3(0f, 0f, 0f), image.transform, "GUI");
-		gameObject.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+		GameObject sprite = GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + id, new Vector3(0f, 0f, 0f), image.transform, "GUI");
+		sprite.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
 	}
 
 	public virtual void SelectButtonTap()
