@@ -26,13 +26,13 @@ public class MapInfoCargoListController : BaseList {
                     item = ((UIListItemContainer)(list.CreateItem(listItem)));
                     cargoCard0 = item.transform.Find("CargoCard0");
                     cargoCard0.transform.localPosition = new UnityEngine.Vector3(0, 7.5f, 0);
-                    cargo = (CargoModel.Cargo)cargos[i];
+                    cargo = cargos[i];
                     mapInfoCargoItemController = (MapInfoCargoItemController)cargoCard0.transform.Find("MapInfoCargoItemController").GetComponent("MapInfoCargoItemController");
                     mapInfoCargoItemController.ItemSet(cargo);
                     cargoCard1 = item.transform.Find("CargoCard1");
                     cargoCard1.transform.localPosition = new UnityEngine.Vector3(0, -7.5f, 0);
                     // i + 1
-                    cargo = (CargoModel.Cargo)cargos[i + 1];
+                    cargo = cargos[i + 1];
                     mapInfoCargoItemController = (MapInfoCargoItemController)cargoCard1.transform.Find("MapInfoCargoItemController").GetComponent("MapInfoCargoItemController");
                     mapInfoCargoItemController.ItemSet(cargo);
                 }
@@ -43,7 +43,7 @@ public class MapInfoCargoListController : BaseList {
                     // i + 0
                     cargoCard0 = item.transform.Find("CargoCard0");
                     cargoCard0.transform.localPosition = new UnityEngine.Vector3(0, 7.5f, 0);
-                    cargo = (CargoModel.Cargo)cargos[i];
+                    cargo = cargos[i];
                     mapInfoCargoItemController = (MapInfoCargoItemController)cargoCard0.transform.Find("MapInfoCargoItemController").GetComponent("MapInfoCargoItemController");
                     mapInfoCargoItemController.ItemSet(cargo);
                     cargoCard1 = item.transform.Find("CargoCard1");
