@@ -37,9 +37,9 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         this.cashText = (SpriteText)this.cityPanel.transform.Find("Text/CashText").GetComponent("SpriteText");
         this.trustText = (SpriteText)this.cityPanel.transform.Find("Text/TrustText").GetComponent("SpriteText");
         this.stars = this.cityPanel.transform.Find("Stars");
-        this.buttons = (UnityEngine.Transform)this.cityPanel.transform.Find("Buttons");
+        this.buttons = this.cityPanel.transform.Find("Buttons");
         this.updateButton = (UIButton)this.buttons.transform.Find("UpdateButton").GetComponent("UIButton");
-        this.maxRank = (UnityEngine.Transform)this.cityPanel.transform.Find("MaxRank");
+        this.maxRank = this.cityPanel.transform.Find("MaxRank");
         // Must stay paired with the removal in OnDestroy so a destroyed panel gets no upgrade
         // events.
         EventDispatcher.addEventListener("MapSpotUpgradeEvent", this, "MapSpotUpgrade");
@@ -63,13 +63,9 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
         SetInfo();
     }
     public virtual void SetInfo() {
-        var id = spot.id;
         var type = spot.type;
         var name = spot.name;
         var cityType = spot.cityType;
-        var loc = spot.loc;
-        var local_loc = spot.local_loc;
-        var is_opened = spot.is_opened;
         var city_level = spot.city_level;
         switch (type) {
         case SpotModel.Type.CITY:
@@ -78,15 +74,15 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
             categoryText = (SpriteText)this.cityPanel.transform.Find("Text/CategoryText").GetComponent("SpriteText");
             TutorialController.OnceState("TutorialCity");
             this.panels.BringIn("CityPanel");
-            var masterSpot = (SpotModel.MasterSpot)GameModels.master.spots[spot.id];
-            var upgradeCosts = (System.Collections.Generic.List<SpotModel.UpgradeCost>)masterSpot.upgradeCosts;
+            var masterSpot = GameModels.master.spots[spot.id];
+            var upgradeCosts = masterSpot.upgradeCosts;
             categoryIcon.PlayAnim(cityType.ToString(), 0);
             nameText.Text = name;
             categoryText.Text = GetCategoryText(cityType);
             // rewardBonusText
-            float currentMultiple = (float)((float)(GameModels.master.city_level_bonuses[city_level - 1]));
+            float currentMultiple = (float)(GameModels.master.city_level_bonuses[city_level - 1]);
             // A multiplier of 1.25 shows as +25%; the int cast drops any fraction.
-            int currentMultipleOfOnePercent = ((int)((((float)(currentMultiple - 1)) * 100)));
+            int currentMultipleOfOnePercent = (int)((currentMultiple - 1) * 100);
             rewardBonusText.Text = ("+" + FormatterUtil.comma(currentMultipleOfOnePercent)) + "%";
             // stars
             int rank = city_level;
@@ -114,7 +110,7 @@ public class MapInfoController : UnityEngine.MonoBehaviour {
                 if (upgradeCosts != null && upgradeCosts.Count > 0) {
                     // The cost to reach the next rank is also indexed by city_level - 1. It is
                     // stored here for the cash button.
-                    this.upgradeCost = (SpotModel.UpgradeCost)upgradeCosts[city_level - 1];
+                    this.upgradeCost = upgradeCosts[city_level - 1];
                     credit = upgradeCost.credit;
                     cash = upgradeCost.cash;
                 }
