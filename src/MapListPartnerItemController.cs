@@ -48,11 +48,11 @@ public class MapListPartnerItemController : MonoBehaviour
         // 各対象objのアタッチ
         partnerText = item.transform.Find("PartnerText").GetComponent<SpriteText>();
         trustText = item.transform.Find("TrustText").GetComponent<SpriteText>();
-        imageBox = item.transform.Find("ImageBox") as Transform;
-        usedBack = item.transform.Find("UsedBack") as Transform;
-        selectButton = item.transform.Find("SelectButton") as Transform;
+        imageBox = item.transform.Find("ImageBox");
+        usedBack = item.transform.Find("UsedBack");
+        selectButton = item.transform.Find("SelectButton");
         notSelectLabel = item.transform.Find("NotSelectLabel").GetComponent<SpriteText>();
-        onlineLabel = item.transform.Find("Online") as Transform;
+        onlineLabel = item.transform.Find("Online");
 
         // 各テキスト要素
         partnerText.Text = name;
@@ -68,7 +68,7 @@ public class MapListPartnerItemController : MonoBehaviour
         if (image.Length > 1) {
             StartCoroutine_Auto(ProfileIconLoad(image, imageBox.transform));
         } else {
-            GameObject c = GameObjectUtil.InstantiateSpriteFromPath(
+            GameObjectUtil.InstantiateSpriteFromPath(
                 "Images/Status/" + image,
                 new Vector3(0, 0, 0),
                 imageBox,
@@ -103,8 +103,7 @@ public class MapListPartnerItemController : MonoBehaviour
     {
         var www = new WWW(url);
         yield return www;
-        Texture2D tex = null;
-        tex = new Texture2D(50, 50);
+        Texture2D tex = new Texture2D(50, 50);
         tex.LoadImage(www.bytes);
         www.Dispose();
         GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
@@ -122,7 +121,7 @@ public class MapListPartnerItemController : MonoBehaviour
         Partner data = this.itemData;
         GameObject parent = transform.parent.gameObject;
         var selectButton = (UIStateToggleBtn)parent.transform.Find("SelectButton").GetComponent("UIStateToggleBtn");
-        Hashtable param = (Hashtable)new Hash();
+        Hashtable param = new Hash();
         param.Add("partner", data);
         param.Add("stateName", selectButton.StateName);
         EventDispatcher.dispatchEvent<Hashtable>("MapPartnerSelectedEvent", param);
@@ -142,7 +141,7 @@ public class MapListPartnerItemController : MonoBehaviour
         // right state.
         if (!selectButton.gameObject.active) selectButton.gameObject.active = true;
         selectButton.SetToggleState("On");
-        Hashtable param = (Hashtable)new Hash();
+        Hashtable param = new Hash();
         param.Add("partner", data);
         param.Add("stateName", selectButton.StateName);
         EventDispatcher.dispatchEvent<Hashtable>("MapPartnerSelectedEvent", param);
@@ -160,7 +159,7 @@ public class MapListPartnerItemController : MonoBehaviour
         if (selectButton.StateName == "Off") return;
         if (!selectButton.gameObject.active) selectButton.gameObject.active = true;
         selectButton.SetToggleState("Off");
-        Hashtable param = (Hashtable)new Hash();
+        Hashtable param = new Hash();
         param.Add("partner", data);
         param.Add("stateName", selectButton.StateName);
         EventDispatcher.dispatchEvent<Hashtable>("MapPartnerSelectedEvent", param);
