@@ -51,16 +51,13 @@ public class MapListPartnerQuestItemController : UnityEngine.MonoBehaviour
 		
         QuestType questType = relay.quest.type;
         if(questType == QuestType.NORMAL) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "QUEST";
+            questTypeText.Text = "QUEST";
         }
         else if(questType == QuestType.EXPANSION) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "EXPANSION QUEST";
+            questTypeText.Text = "EXPANSION QUEST";
         }
         else if(questType == QuestType.PARTNER) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "PARTNER QUEST";
+            questTypeText.Text = "PARTNER QUEST";
         }
 
 		// Z order decides which overlapping child shows: -2 brings a child forward, 1 sends it
@@ -95,11 +92,9 @@ public class MapListPartnerQuestItemController : UnityEngine.MonoBehaviour
     public virtual void SelectButtonTap() 
     {
         SoundManager.SE("select");
-        Claimable item = itemData as Claimable;
 		Hashtable table = new Boo.Lang.Hash();
-		table.Add("value", item);
-        ListType type = listType;
-        switch(type) {
+		table.Add("value", itemData);
+        switch(listType) {
             case ListType.WIP:
                 EventDispatcher.dispatchEvent("WipListSelectedEvent", table);
                 break;
