@@ -74,16 +74,13 @@ public class MapListQuestItemController : UnityEngine.MonoBehaviour
 
         QuestType questType = shipping.GetQuestType();
         if(questType == QuestType.NORMAL) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "QUEST";
+            questTypeText.Text = "QUEST";
         }
         else if(questType == QuestType.EXPANSION) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "EXPANSION QUEST";
+            questTypeText.Text = "EXPANSION QUEST";
         }
         else if(questType == QuestType.PARTNER) {
-            SpriteText spriteText = questTypeText as SpriteText;
-            spriteText.Text = "PARTNER QUEST";
+            questTypeText.Text = "PARTNER QUEST";
         }
         
         // Finished or transferred shippings show the completed state and get no countdown.
@@ -136,11 +133,9 @@ public class MapListQuestItemController : UnityEngine.MonoBehaviour
     public virtual void SelectButtonTap() 
     {
         SoundManager.SE("select");
-        Shipping item = itemData as Shipping;
 		Hashtable table = new Boo.Lang.Hash();
-		table.Add("value", item);
-        ListType type = listType;
-        switch(type) {
+		table.Add("value", itemData);
+        switch(listType) {
             case ListType.WIP:
                 EventDispatcher.dispatchEvent("WipListSelectedEvent", table);
                 break;
