@@ -12,7 +12,7 @@ using static VehicleModel;
 [Serializable]
 public class MapMachineListShippingController : BaseList
 {
-	public UnityEngine.Transform machineWindow = null;
+	public Transform machineWindow = null;
 	public SpriteText nameText;
 	public PackedSprite speedLevel;
 	public SpriteText maxLoadText;
@@ -72,13 +72,13 @@ public class MapMachineListShippingController : BaseList
         // row.
         GameModels.vehicle.CallList(new VehicleCallback<Dictionary<int, MasterVehicle>>(delegate(Dictionary<int, MasterVehicle> data) 
         {
-            masterVehicleDict = data as Dictionary<int, MasterVehicle>;
-            GameModels.vehicle.CallAvailable(new VehicleCallback<Dictionary<string, List<Vehicle>>>(delegate(Dictionary<string, List<Vehicle>> data2) {
+            masterVehicleDict = data;
+            GameModels.vehicle.CallAvailable(new VehicleCallback<Dictionary<string, List<Vehicle>>>(delegate(Dictionary<string, List<Vehicle>> available) {
                 // Adding free vehicles before busy ones sets the row order, and so the index
                 // order.
-                ItemSet(data2, false);
-                GameModels.vehicle.CallInuse(new VehicleCallback<Dictionary<string, List<Vehicle>>>(delegate(Dictionary<string, List<Vehicle>> data3) {
-                    ItemSet(data3, true);
+                ItemSet(available, false);
+                GameModels.vehicle.CallInuse(new VehicleCallback<Dictionary<string, List<Vehicle>>>(delegate(Dictionary<string, List<Vehicle>> inUse) {
+                    ItemSet(inUse, true);
                     
                     // With no vehicles at all, both the nothing and all-busy events fire and the
                     // window stays hidden.
@@ -124,8 +124,8 @@ public class MapMachineListShippingController : BaseList
 	{
 	    bool allUseing = true;
 	    for(int i=0; i<useingFlagArr.Count; i++) {
-	        bool flag = System.Convert.ToBoolean(useingFlagArr[i]);
-	        if(!flag) {
+	        bool inUse = Convert.ToBoolean(useingFlagArr[i]);
+	        if(!inUse) {
 	            allUseing = false;
 	            break;
 	        }
@@ -142,7 +142,7 @@ public class MapMachineListShippingController : BaseList
 			int numberOfElements = vehicleArr.Count;
 			// The index is derived from the scroll fraction, e.g. scroll 0.6 over 5 vehicles gives
 			// Round(0.6*4) = 2.
-			int index = System.Convert.ToInt32(Tick(numberOfElements, currentScrollPosition));
+			int index = Convert.ToInt32(Tick(numberOfElements, currentScrollPosition));
 			
 			if(numberOfElements <= 0) {
 				return;
@@ -154,12 +154,12 @@ public class MapMachineListShippingController : BaseList
 				SetWindow(curSelectdata);
 
                 item = itemArr[index] as UIListItemContainer;
-				UnityEngine.Transform itemBox = item.transform.Find("ItemBox") as UnityEngine.Transform;
-				UnityEngine.Transform SelectButton = item.transform.Find("SelectButton") as UnityEngine.Transform;
+				Transform itemBox = item.transform.Find("ItemBox");
+				Transform selectButton = item.transform.Find("SelectButton");
 				//
-				if(System.Convert.ToBoolean(useingFlagArr[index])) {
+				if(Convert.ToBoolean(useingFlagArr[index])) {
                     // Busy rows lose their select button once they have been centred.
-                    SelectButton.gameObject.active = false;
+                    selectButton.gameObject.active = false;
                 }
 				// 今回で選択されたインデックスを記憶する
 				beforeIndex = index;
