@@ -61,7 +61,7 @@ public class MapMachineListShippingItemController : UnityEngine.MonoBehaviour
     	foreach(UnityEngine.Transform tran in itemBox.transform) {
             UnityEngine.Object.Destroy(tran.gameObject);
         }
-        UnityEngine.GameObject trackObj = GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + master_id.ToString(), new UnityEngine.Vector3(0,0,0), itemBox, "GUI");
+        GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + master_id.ToString(), new UnityEngine.Vector3(0,0,0), itemBox, "GUI");
 	}
 
 	public virtual void SelectButtonTap() 
@@ -69,8 +69,7 @@ public class MapMachineListShippingItemController : UnityEngine.MonoBehaviour
 	    // Busy vehicles cannot be picked.
 	    if(!this.useingFlag) {
 	        SoundManager.SE("select");
-            Vehicle sendData = this.itemData;
-		    EventDispatcher.dispatchEvent<Vehicle>("MapMachineListSelectedEvent", sendData);
+		    EventDispatcher.dispatchEvent<Vehicle>("MapMachineListSelectedEvent", this.itemData);
 		}
 	}
 	
