@@ -68,9 +68,8 @@ public class MapMaker : MonoBehaviour
 
         Gizmos.color = Color.magenta;
 
-        var start = new Vector3();
         // The same centring offset as in MakeArea, so the outline matches the collider layout.
-        start = new Vector3((this.tileWidth - 1) * MapMaker.MAP_WORLD_DIMENTION / 2, (0 - (this.tileHeight - 1)) * MapMaker.MAP_WORLD_DIMENTION / 2, 0);
+        var start = new Vector3((this.tileWidth - 1) * MapMaker.MAP_WORLD_DIMENTION / 2, (0 - (this.tileHeight - 1)) * MapMaker.MAP_WORLD_DIMENTION / 2, 0);
 
         var corner0 = MapUtil.IndexToPosition(0, 0 - 0.5f) - (Vector2)start;
         var corner1 = MapUtil.IndexToPosition(0, GRID_SIZE - 0.5f) - (Vector2)start;
@@ -148,10 +147,10 @@ public class MapMaker : MonoBehaviour
             {
    				// Sprites are numbered row-major. For width 5, tile (j=2, i=1) loads index 7.
    				var path = "Map/Area/" + areaID + "/" + (j + i * width);
-                var obj = MakeTile(path, j, i, parent);
+                var tile = MakeTile(path, j, i, parent);
                 // Tiles whose sprite cannot be made are skipped and not tracked.
-                if(obj)
-                	children.Add(obj);
+                if(tile)
+                	children.Add(tile);
             }
         }
 
@@ -187,10 +186,9 @@ public class MapMaker : MonoBehaviour
         float h = height * MapMaker.MAP_WORLD_DIMENTION * 0.9f;
         draggableCamera.scrollArea = new Rect(-w * 0.5f, -h * 0.5f, w, h);
 
-        var start = new Vector2();
         // The same offset as the collider centre, so the polygons line up with the tiles after the
         // transform shift below.
-        start = new Vector2((this.tileWidth - 1) * MapMaker.MAP_WORLD_DIMENTION / 2, (0 - (this.tileHeight - 1)) * MapMaker.MAP_WORLD_DIMENTION / 2);
+        var start = new Vector2((this.tileWidth - 1) * MapMaker.MAP_WORLD_DIMENTION / 2, (0 - (this.tileHeight - 1)) * MapMaker.MAP_WORLD_DIMENTION / 2);
 
         // ズームできる領域
 
@@ -271,7 +269,6 @@ public class MapMaker : MonoBehaviour
 
     public virtual void OnMouseUp()
     {
-        var self = this;
         // The controller is told about every release, before any click checks.
         mapController.OnMapUp();
 
@@ -293,15 +290,15 @@ public class MapMaker : MonoBehaviour
             return;
 
         mapController.OnMapClick();
-        self.logText("OnMapClick : " + d.magnitude);
+        logText("OnMapClick : " + d.magnitude);
     }
 
-    private void logText(String str)
+    private void logText(String message)
     {
         if (guiDevelopMode)
         {
-            _logText = str;
-            Debug.Log(str);
+            _logText = message;
+            Debug.Log(message);
         }
     }
 
