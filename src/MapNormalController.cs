@@ -92,8 +92,8 @@ public class MapNormalController : MapBaseController
 			if (hitVehicle != null)
 			{
 				Debug.Log("hitVehicle : "+hitVehicle);
-				ArrayList tmpar = new ArrayList();
-				tmpar.Add(hitVehicle);
+				ArrayList hitVehicles = new ArrayList();
+				hitVehicles.Add(hitVehicle);
 				if( isPartner )
 				{
 					// On a partner's map only a confirmed partner may cheer; anyone else's click
@@ -108,7 +108,7 @@ public class MapNormalController : MapBaseController
 					cheerPartner(hitVehicle);
 				}
 				else
-					EventDispatcher.dispatchEvent<ArrayList>("MapCarryingEvent", tmpar);
+					EventDispatcher.dispatchEvent<ArrayList>("MapCarryingEvent", hitVehicles);
 					
 				// Only the vehicle hit reaches this line; the click sound follows the current
 				// segment's type.
@@ -145,10 +145,10 @@ public class MapNormalController : MapBaseController
 					// don't affect it.
 					if (areaData.spotsVehicles.ContainsKey(hitSpot.id))
 					{
-						ArrayList tmp_arr = areaData.spotsVehicles[hitSpot.id] as ArrayList;
-						if (tmp_arr != null && tmp_arr.Count > 0)
+						ArrayList spotVehicles = areaData.spotsVehicles[hitSpot.id];
+						if (spotVehicles != null && spotVehicles.Count > 0)
 						{
-							EventDispatcher.dispatchEvent("MapSpotClickEvent", new ArrayList(tmp_arr));
+							EventDispatcher.dispatchEvent("MapSpotClickEvent", new ArrayList(spotVehicles));
 							SoundManager.SE( "select" );
 							return;
 						}
