@@ -66,7 +66,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
 	    Vector3 pos = new Vector3(6, 6, -1.5f);
 	    
 	    // アイコンを作る
-    	GameObject obj = getIcon (type);
+    	GameObject icon = getIcon (type);
 	    
 	    // オブジェクトを配置
 	    Transform parentTransform = ((GameObject)Object.Instantiate (map_parking_count_icon_prefab, pos, Quaternion.identity)).transform;
@@ -76,7 +76,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
         SpriteText numText = numObj.GetComponent<SpriteText>();
        
 	    numObj.transform.parent = parentTransform;
-	    parentTransform.parent = obj.transform;
+	    parentTransform.parent = icon.transform;
 	    // The local z of -2 puts the digits in front of the badge face.
 	    numObj.transform.localPosition = new Vector3(0, 0, -2);
         // Concatenating with an empty string writes the number as plain decimal text, for example
@@ -84,15 +84,14 @@ public partial class MapObjIconFactory : MonoBehaviour{
         numText.Text =  string.Empty+ number ;
     	
         
-        return obj;
+        return icon;
     }
 
     /// <summary>
     /// SetShipping runs on the clone, so the prefab asset is never changed.
     /// </summary>
     public virtual GameObject MakeArriveTimeBalloon(ShippingModel.Shipping shipping, Vector3 position) {
-	    ArriveTimeBalloon clone;
-	    clone = ((GameObject)Object.Instantiate (arriveTimeBalloon, position, Quaternion.identity)).GetComponent<ArriveTimeBalloon>();
+	    ArriveTimeBalloon clone = ((GameObject)Object.Instantiate (arriveTimeBalloon, position, Quaternion.identity)).GetComponent<ArriveTimeBalloon>();
 	    clone.SetShipping(shipping);
 	    return clone.gameObject;	
     }
@@ -150,7 +149,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
 	    Vector3 pos = new Vector3(6, 40, -12);
 	    
 	    // 吹き出しを作る
-    	GameObject obj = MakeQuestSummaryBalloon (questType, position);
+    	GameObject balloon = MakeQuestSummaryBalloon (questType, position);
 	    
 	    // オブジェクトを配置
 	    Transform parentTransform = ((GameObject)Object.Instantiate (map_parking_count_icon_prefab, position + pos, Quaternion.identity)).transform;
@@ -160,13 +159,13 @@ public partial class MapObjIconFactory : MonoBehaviour{
         SpriteText numText = numObj.GetComponent<SpriteText>();
         
 	    numText.transform.parent = parentTransform;
-	    parentTransform.parent = obj.transform;
+	    parentTransform.parent = balloon.transform;
         // Setting localPosition after parenting makes the -2 relative to the badge, which keeps
         // the digits in front of it.
         numText.transform.localPosition = new Vector3(0, 0, -2);
         numText.Text =  string.Empty+ number ;
 
-        return obj;
+        return balloon;
     }
 
     /// <summary>
@@ -187,16 +186,15 @@ public partial class MapObjIconFactory : MonoBehaviour{
 
     public virtual GameObject MakeQuestSelectedBalloon(int reward_coin, Vector3 position)
     {
-        MapQuestSelectedPanel obj = ((GameObject)Object.Instantiate(questSelectedPanel, position, Quaternion.identity)).GetComponent <MapQuestSelectedPanel>();
+        MapQuestSelectedPanel panel = ((GameObject)Object.Instantiate(questSelectedPanel, position, Quaternion.identity)).GetComponent <MapQuestSelectedPanel>();
         // The coin amount is shown as decimal text.
-        obj.SetLabel(reward_coin + string.Empty);
-        return obj.gameObject;
+        panel.SetLabel(reward_coin + string.Empty);
+        return panel.gameObject;
     }
 
     public virtual MapQuestHubCargoBalloon MakeCargoBalloon(int master_id, Vector3 position) {
 	    
-	    MapQuestHubCargoBalloon balloonInstance = null;
-        balloonInstance = ((GameObject)Object.Instantiate(cargoBalloon, position, Quaternion.identity)).GetComponent<MapQuestHubCargoBalloon>();
+	    MapQuestHubCargoBalloon balloonInstance = ((GameObject)Object.Instantiate(cargoBalloon, position, Quaternion.identity)).GetComponent<MapQuestHubCargoBalloon>();
 
 	    balloonInstance.SetCargo (master_id);
 	    return balloonInstance;	
@@ -206,8 +204,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
     /// Same pattern as MakeCargoBalloon: spawn the prefab, then fill it from the master id.
     /// </summary>
     public virtual MapQuestHubDecoBalloon MakeDocoBalloon(int master_id, Vector3 position) {
-	    MapQuestHubDecoBalloon balloonInstance = null;
-        balloonInstance = ((GameObject)Object.Instantiate(decoBalloon, position, Quaternion.identity)).GetComponent<MapQuestHubDecoBalloon>();
+	    MapQuestHubDecoBalloon balloonInstance = ((GameObject)Object.Instantiate(decoBalloon, position, Quaternion.identity)).GetComponent<MapQuestHubDecoBalloon>();
 	    balloonInstance.SetDeco (master_id);
 	    return balloonInstance;	
     }
@@ -236,8 +233,7 @@ public partial class MapObjIconFactory : MonoBehaviour{
 	    balloonInstance.transform.localPosition -= new Vector3(0.0f, 0.0f, 10f);
 	
 	    // 外側に表示される報酬パネルの数値をセット
-	    uint v = (uint)(bonus);
-	    balloonInstance.SetNumber(v);	
+	    balloonInstance.SetNumber((uint)bonus);	
 	    
 	    return panel;
     }	
