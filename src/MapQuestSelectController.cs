@@ -40,7 +40,7 @@ public class MapQuestSelectController
 	//----------
 	// ステート変更
 	//----------
-	public virtual MapQuestSelectController.IQuestSelectState CreateState(MapQuestSelectController.IQuestSelectState s)
+	public virtual IQuestSelectState CreateState(IQuestSelectState s)
 	{
 		// Setup runs before the state is returned. Callers also assign the result to state, so
 		// state is set twice.
@@ -231,15 +231,15 @@ public class MapQuestSelectController
 	public virtual void onQuestGUISelectEvent(Hashtable data)
 	{
 		string type = JSonUtil.GetValue<string>(data, "type");		
-		object obj = data["value"];
+		object value = data["value"];
 
 		switch(type)
 		{
 			case "VehicleSelect":
 			// A null or false value sends the player back to quest selection.
-			if(Boo.Lang.Runtime.RuntimeServices.ToBool(obj))
+			if(Boo.Lang.Runtime.RuntimeServices.ToBool(value))
 			{
-				_selectedVehicle = obj as VehicleModel.Vehicle;
+				_selectedVehicle = value as VehicleModel.Vehicle;
 				state = CreateState(new RouteSelectState());
 			}else{
 				state = CreateState(new QuestSelectState());
@@ -248,7 +248,7 @@ public class MapQuestSelectController
 			break;
 			
 			case "RouteSelect":
-			if(Boo.Lang.Runtime.RuntimeServices.ToBool(obj))
+			if(Boo.Lang.Runtime.RuntimeServices.ToBool(value))
 			{
 				//この先みんな待ちです
 				state = CreateState(new LoadingState());
@@ -397,8 +397,8 @@ public class MapQuestSelectController
 			// ignored.
 			GameModels.quest.CallActive
 			(
-				new CallableAction<System.Collections.Generic.List<QuestModel.ActiveQuest>>(
-				delegate(System.Collections.Generic.List<QuestModel.ActiveQuest> actives)
+				new CallableAction<List<QuestModel.ActiveQuest>>(
+				delegate(List<QuestModel.ActiveQuest> actives)
 				{
 					GameModels.quest.CallAvailable
 					(
@@ -618,20 +618,20 @@ public class MapQuestSelectController
 		
 		protected virtual void AddRewards()
 		{
-			GameObject obj = null;
+			GameObject panel = null;
 			QuestModel.Quest quest = null;
 			foreach(int spot_id in c._spotPanel.Keys)
 			{
-				obj = c._spotPanel[spot_id];
+				panel = c._spotPanel[spot_id];
 				// The chosen quest's balloon is skipped here; its reward is shown by the
 				// selected-quest balloon.
-				if(obj == this._selectedPanel.gameObject)continue;
+				if(panel == this._selectedPanel.gameObject)continue;
 				//reward_coin
 				quest = this.cityQuests[spot_id];
 				float spot_reward_rate = this.getCityRewardRate(spot_id);
 				// The cast truncates. For example, a reward of 125 at rate 1.1 gives 137.5, which
 				// shows as 137.
-				c.iconFactory.addRewardPanel((int)(quest.reward_coin * spot_reward_rate), obj);
+				c.iconFactory.addRewardPanel((int)(quest.reward_coin * spot_reward_rate), panel);
 			}
 		}
 
@@ -954,8 +954,7 @@ public class MapQuestSelectController
 			QuestModel.Quest quest = this.GetSelectedQuest(c._selectedQuest.id);
 			
 			//配送先種類別に才能を分ける
-			Dictionary<SpotModel.CityType, List<CargoModel.Cargo>> quests_cargos = null;
-			quests_cargos = this.MakeQuestCargoDict(quest, c._available_cargos);
+			Dictionary<SpotModel.CityType, List<CargoModel.Cargo>> quests_cargos = this.MakeQuestCargoDict(quest, c._available_cargos);
 			
 			for(int i = 0; i < spots.Count; i++)
 			{
@@ -1059,8 +1058,7 @@ public class MapQuestSelectController
 					Vector3 pos = city.transform.position;
 					pos.y += 15;
 					pos.z -= 500;
-					MapQuestHubBalloon icon = null;
-					icon = c.iconFactory.MakeCargoBalloon(cargo.id, pos);
+					MapQuestHubBalloon icon = c.iconFactory.MakeCargoBalloon(cargo.id, pos);
 					icon.transform.parent = c.infoLayer;
 					icon.BallonAnimation(true);
 					icon.ShowArrow(false);
@@ -1321,9 +1319,7 @@ public class MapQuestSelectController
 			MakeQuestCargoDict(QuestModel.Quest quest, Dictionary<int, CargoModel.Cargo> cargoes)
 		{
 			Dictionary<int, int> questCargoIDs = quest.cargoes;
-			Dictionary<SpotModel.CityType, List<CargoModel.Cargo>> quests_cargos = null;
-			
-			quests_cargos = new Dictionary<SpotModel.CityType, List<CargoModel.Cargo>>();
+			Dictionary<SpotModel.CityType, List<CargoModel.Cargo>> quests_cargos = new Dictionary<SpotModel.CityType, List<CargoModel.Cargo>>();
 			
 			foreach(int id in questCargoIDs.Keys)
 			{
