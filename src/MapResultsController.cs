@@ -53,17 +53,17 @@ public class MapResultsController : MonoBehaviour
 
     public virtual void Awake()
     {
-        Transform mapResultPanel = panels.transform.Find("MapResultPanel/GameObject") as Transform;
-        resultPicTF = mapResultPanel.Find("ResultPic") as Transform;
-        resultStampTF = mapResultPanel.Find("ResultStamp") as Transform;
-        targetQuest = mapResultPanel.Find("TargetQuest") as Transform;
-        questCharaTF = mapResultPanel.Find("QuestChara") as Transform;
-        itemGetTF = mapResultPanel.Find("ItemGet") as Transform;
+        Transform mapResultPanel = panels.transform.Find("MapResultPanel/GameObject");
+        resultPicTF = mapResultPanel.Find("ResultPic");
+        resultStampTF = mapResultPanel.Find("ResultStamp");
+        targetQuest = mapResultPanel.Find("TargetQuest");
+        questCharaTF = mapResultPanel.Find("QuestChara");
+        itemGetTF = mapResultPanel.Find("ItemGet");
 
         resultPic = resultPicTF.GetComponent<PackedSprite>();
         resultStamp = resultStampTF.GetComponent<PackedSprite>();
-        coinIcon = mapResultPanel.Find("CoinIcon") as Transform;
-        expIcon = mapResultPanel.Find("ExpIcon") as Transform;
+        coinIcon = mapResultPanel.Find("CoinIcon");
+        expIcon = mapResultPanel.Find("ExpIcon");
         coinText = mapResultPanel.Find("CoinText").GetComponent<SpriteText>();
         expText = mapResultPanel.Find("ExpText").GetComponent<SpriteText>();
         questChara = questCharaTF.GetComponent<PackedSprite>();
@@ -190,7 +190,7 @@ public class MapResultsController : MonoBehaviour
             else
             {
                 GameModels.quest.CallGet(shipping.quest_id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest quest) {
-                    this.quest = quest as QuestModel.Quest;
+                    this.quest = quest;
                     Response(response);
                 }));
             }
@@ -201,7 +201,7 @@ public class MapResultsController : MonoBehaviour
     {
         GameModels.relay.CallFinish(relay.id, new CallableAction<FinishResponse>(delegate(FinishResponse response) {
             GameModels.quest.CallGet(relay.quest_id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest quest) {
-                this.quest = quest as QuestModel.Quest;
+                this.quest = quest;
                 Response(response);
             }));
         }));
@@ -211,7 +211,7 @@ public class MapResultsController : MonoBehaviour
     {
         GameModels.quest.CallBuyBouquet(quest, new CallableAction<QuestModel.BouquetFinishResponse>(delegate(QuestModel.BouquetFinishResponse response) {
             GameModels.quest.CallGet(quest.id, new CallableAction<QuestModel.Quest>(delegate(QuestModel.Quest loadedQuest) {
-                this.quest = loadedQuest as QuestModel.Quest;
+                this.quest = loadedQuest;
                 Response(response);
             }));
         }));
