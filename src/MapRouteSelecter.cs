@@ -62,7 +62,7 @@ public class MapRouteSelecter
             return null;
         }
         
-        List<int> tmpList = new List<int>();
+        List<int> removedIds = new List<int>();
         
         int idx;
         if(_routeSpots.Count == 0){
@@ -81,7 +81,7 @@ public class MapRouteSelecter
             // gives [A,B] and returns C's id, and picking C gives [A,B] and returns C's id.
             if(idx != _routeSpots.Count-1) idx = idx+1;
             for(int i = idx;i < _routeSpots.Count;i++){
-                tmpList.Add(_routeSpots[i].id);
+                removedIds.Add(_routeSpots[i].id);
             }
             
             _routeSpots.RemoveRange(idx ,_routeSpots.Count - idx);
@@ -92,7 +92,7 @@ public class MapRouteSelecter
         SendRouteAPI();
         
         // Holds the ids of the removed spots, and is empty when a spot was added.
-        return tmpList;
+        return removedIds;
         
     }
 		
@@ -115,7 +115,6 @@ public class MapRouteSelecter
 			
 			List<Vector3> vertexList = new List<Vector3>();
 			
-			searchResult = null;
 			searchResult = data;
 			
 			ArrayList segments = data["segments"] as ArrayList;
@@ -183,11 +182,7 @@ public class MapRouteSelecter
 			Vector3 from3D = MapUtil.IndexToPosition3D(from);
 			Vector3 to3D = MapUtil.IndexToPosition3D(to);
 			
-			Vector2 curveCenter = new Vector2();
-			Vector3 tmpVec = new Vector3();
-			
-			tmpVec = getCurvePos(from3D ,to3D);
-			curveCenter = MapUtil.PositionToIndex(tmpVec);
+			Vector2 curveCenter = MapUtil.PositionToIndex(getCurvePos(from3D ,to3D));
 			Debug.LogWarning("from:"+from +" curve:"+curveCenter+" to:"+to);
 			float all_dist = Vector2.Distance(from ,to);
 			
@@ -244,9 +239,7 @@ public class MapRouteSelecter
 		}
 
     void SendRouteAPI(){
-        RouteModel Route = GameModels.route;
-			
-        Route.CallSearch(makeAPIParam() ,_selectedVehicle.master_id ,new RouteSearchCallback(this.OnRouteSearch));
+        GameModels.route.CallSearch(makeAPIParam() ,_selectedVehicle.master_id ,new RouteSearchCallback(this.OnRouteSearch));
     }
 
 		
@@ -271,17 +264,17 @@ public class MapRouteSelecter
     /// Order sent is start, stopovers in the order chosen, then goal.
     /// </summary>
     public virtual ArrayList makeAPIParam(){
-        ArrayList retArr = new ArrayList();
+        ArrayList spotIds = new ArrayList();
         
-        retArr.Add(_startSpot.id);
+        spotIds.Add(_startSpot.id);
 
         foreach(SpotModel.Spot spot in _routeSpots){
-            retArr.Add(spot.id);
+            spotIds.Add(spot.id);
         }
         
-        retArr.Add(_goalSpot.id);
+        spotIds.Add(_goalSpot.id);
         
-        return retArr;
+        return spotIds;
     }
 		
 		public virtual List<Vector3> makeDebugParam(){
