@@ -41,7 +41,7 @@ public class MapQuestDetailPanel : MonoBehaviour
 				containerPos.y += ITEM_HEIGHT * 0.5f;
 				itemContainer.localPosition = containerPos;
 			}
-			var item = GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + itemIDs[i], new Vector3( posX, posY, 0 ), itemContainer);
+			GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + itemIDs[i], new Vector3( posX, posY, 0 ), itemContainer);
 			// checks needs at least as many entries as itemIDs.
 			if( checks[i] ) {
 				var check = (Transform)Instantiate(checkIconPrefab, Vector3.zero, Quaternion.identity);

@@ -15,7 +15,7 @@ public class MapQuestHubSpotPanel : MonoBehaviour
 		float posX = (0 - (count - 1)) * 0.5f * ITEM_WIDTH;
 		
 		for( int i = 0; i < count; i++ ) {
-			GameObject item = GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + itemIDs[i], new Vector3( posX, 0, 0 ), itemContainer);
+			GameObjectUtil.InstantiateSpriteFromPath("Images/Cargoes/" + itemIDs[i], new Vector3( posX, 0, 0 ), itemContainer);
 			posX += ITEM_WIDTH;
 		}
 	}
