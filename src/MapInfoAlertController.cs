@@ -19,8 +19,7 @@ public class MapInfoAlertController : UnityEngine.MonoBehaviour {
     public virtual void UseCash(SpotModel.Spot spot, int cash) {
         this.spot = spot;
         this.cash = cash;
-        Hashtable data = null;
-        data = new Boo.Lang.Hash
+        Hashtable data = new Boo.Lang.Hash
             {
                 {"message", WordManager.W15[GameModels.user.Language()]},
                 {"cash", cash}
