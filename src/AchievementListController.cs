@@ -21,10 +21,10 @@ public class AchievementListController : BaseList {
 		base.ListSet();
 		UIManager.instance.LockInput();
 		titles = GameModels.master.titles;
-		int num = titles.Count;
+		int titleCount = titles.Count;
 		// Pages needed for all titles, rounded up. For example, 30 titles give 4 pages.
-		int num_page = (int)Mathf.Ceil(num / (float)NUM_PER_PAGE);
-		int remaindar = num % NUM_PER_PAGE;
+		int num_page = (int)Mathf.Ceil(titleCount / (float)NUM_PER_PAGE);
+		int remaindar = titleCount % NUM_PER_PAGE;
 		// The top container always covers titles from 1, even when there are fewer than
 		// NUM_PER_PAGE titles.
 		CreateAchivementItem( listItemTop, 1 );
