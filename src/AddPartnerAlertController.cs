@@ -10,9 +10,8 @@ public class AddPartnerAlertController : MonoBehaviour
 	
 	public virtual void Error (string message)
 	{
-		Hashtable hashtable = new Hashtable();
-        hashtable.Add("message", message);
-        var data = hashtable;
+		Hashtable data = new Hashtable();
+        data.Add("message", message);
         wishErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, data);
 	   	
 	}
