@@ -84,9 +84,9 @@ public class AddPartnerController : MonoBehaviour
 	/// Stores 1 or 0 under the type name joined with the user ID, e.g. "ConnectTwitter" and user 42
 	/// give the key "ConnectTwitter42".
 	/// </summary>
-	private void setSocialSetting(string type, bool b)
+	private void setSocialSetting(string type, bool isConnected)
 	{
-		int value = b ? 1 : 0;
+		int value = isConnected ? 1 : 0;
 		
 		PlayerPrefs.SetInt(RuntimeServices.op_Addition(type, GameModels.user.UserId()), value);
 	}
