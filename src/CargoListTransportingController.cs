@@ -21,7 +21,7 @@ public class CargoListTransportingController : BaseList
 		ShippingToQuest.GetActiveQuest(shipping, new CallableAction<QuestModel.ActiveQuest>(delegate(QuestModel.ActiveQuest activeQuest)
 		{
 			List<Hashtable> cargoes = new List<Hashtable>();
-			int cnt = checked((int) activeQuest.cargoes_task.Count);
+			int cnt = activeQuest.cargoes_task.Count;
 			int i = 0;
 			while(i < cnt)
 			{
@@ -35,16 +35,16 @@ public class CargoListTransportingController : BaseList
 				int spot = 0;
 				int num = 0;
 				int weight = 0;
-				List<ShippingModel.ShippingCargo> temp = shipping.cargoes;
+				List<ShippingModel.ShippingCargo> shippingCargoes = shipping.cargoes;
 				// Amounts of shipping cargo sharing an ID are summed, while spot and weight take
 				// the last match; two entries of 2 and 3 give num 5.
-				for(int k=0; k < temp.Count; k = checked(k+1))
+				for(int k=0; k < shippingCargoes.Count; k = checked(k+1))
 				{
-					if(id == temp[k].id)
+					if(id == shippingCargoes[k].id)
 					{
-						spot = temp[k].spot;
-						num = checked(num + temp[k].num);
-						weight = temp[k].weight;
+						spot = shippingCargoes[k].spot;
+						num = checked(num + shippingCargoes[k].num);
+						weight = shippingCargoes[k].weight;
 					}
 				}
 				// Quest tasks with no matching cargo in this shipment are left out of the list.
@@ -59,7 +59,7 @@ public class CargoListTransportingController : BaseList
 			{
 				item = list.CreateItem(listItem) as UIListItemContainer;
 				detailCargoItemController = item.transform.Find("DetailCargoItemController").GetComponent("DetailCargoItemController") as DetailCargoItemController;
-				detailCargoItemController.ItemSet(cargoes[k] as Hashtable);
+				detailCargoItemController.ItemSet(cargoes[k]);
 			}
 			UIManager.instance.UnlockInput();
 		}));
