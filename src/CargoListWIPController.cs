@@ -29,7 +29,7 @@ public class CargoListWIPController : BaseList
             shipping,
             new CallableAction<QuestModel.ActiveQuest>(delegate(QuestModel.ActiveQuest activeQuest)
             {
-                List<Hashtable> hashtables = new List<Hashtable>();
+                List<Hashtable> rows = new List<Hashtable>();
 
                 int count = activeQuest.cargoes_task.Count;
                 for (var i = 0; i < count; i = checked(i + 1))
@@ -63,25 +63,24 @@ public class CargoListWIPController : BaseList
                     // Cargo types the shipping does not carry (num 0) get no row, so the list can
                     // be shorter than cargoes_task.
                     if (num > 0) {
-                        var tmp = new Hash();
-                        tmp.Add("spot", spot);
-                        tmp.Add("id", cargoId);
-                        tmp.Add("num", num);
-                        tmp.Add("weight", weight);
-                        Hashtable item = tmp;
-                        hashtables.Add(item);
+                        var row = new Hash();
+                        row.Add("spot", spot);
+                        row.Add("id", cargoId);
+                        row.Add("num", num);
+                        row.Add("weight", weight);
+                        rows.Add(row);
                     }
                 }
 
-                int count2 = hashtables.Count;
-                for (var i = 0; i < count2; i = checked(i + 1))
+                int rowCount = rows.Count;
+                for (var i = 0; i < rowCount; i = checked(i + 1))
                 {
                     // Rows are created in cargoes_task order after all sums are known, so each
                     // cargo id yields at most one row.
                     this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
                     Transform item = this.item.transform.Find("DetailCargoItemController");
                     detailCargoItemController = (DetailCargoItemController)item.GetComponent("DetailCargoItemController");
-                    detailCargoItemController.ItemSet(hashtables[i]);
+                    detailCargoItemController.ItemSet(rows[i]);
                 }
 
                 UIManager.instance.UnlockInput();
