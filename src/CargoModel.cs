@@ -100,8 +100,7 @@ public class CargoModel : ServerModel
             }
             else
             {
-                System.Collections.Generic.Dictionary<int, CargoModel.Cargo> available_cargo = null;
-                available_cargo = new System.Collections.Generic.Dictionary<int, CargoModel.Cargo>();
+                System.Collections.Generic.Dictionary<int, CargoModel.Cargo> available_cargo = new System.Collections.Generic.Dictionary<int, CargoModel.Cargo>();
                 // This assumes "cargoes" is a table from a city type name to a list of cargo
                 // tables. If it is missing, reading its Keys throws before any callback runs.
                 System.Collections.Hashtable cargoes = JSonUtil.GetValue<System.Collections.Hashtable>(data, "cargoes");
@@ -111,7 +110,7 @@ public class CargoModel : ServerModel
                     object cargo_key = keyEnumerator.Current;
                     UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, cargo_key);
                     // Non-string keys become null here, and null is then passed to GetCityType.
-                    string str = cargo_key as string;
+                    string city_type_name = cargo_key as string;
                     System.Collections.ArrayList t_cargoes = cargoes[cargo_key] as System.Collections.ArrayList;
                     UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, cargo_key);
                     int i = 0;
@@ -120,7 +119,7 @@ public class CargoModel : ServerModel
                         System.Collections.Hashtable t_cargo = t_cargoes[i] as System.Collections.Hashtable;
                         // Any non-table entry in the list becomes null and is passed to the Cargo
                         // constructor.
-                        CargoModel.Cargo cargo = new CargoModel.Cargo(t_cargo, SpotModel.GetCityType(str));
+                        CargoModel.Cargo cargo = new CargoModel.Cargo(t_cargo, SpotModel.GetCityType(city_type_name));
                         // Add throws if the same cargo id appears twice, including across
                         // different city types. That exception stops the user update and the
                         // callback.
@@ -170,30 +169,29 @@ public class CargoModel : ServerModel
             }
             else
             {
-                System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo>> all_cargo = null;
-                all_cargo = new System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo>>();
+                System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo>> all_cargo = new System.Collections.Generic.Dictionary<SpotModel.CityType, System.Collections.Generic.List<CargoModel.Cargo>>();
                 System.Collections.Hashtable cargoes = JSonUtil.GetValue<System.Collections.Hashtable>(data, "cargoes");
                 System.Collections.IEnumerator keyEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(cargoes.Keys);
                 while (keyEnumerator.MoveNext())
                 {
                     object cargo_key = keyEnumerator.Current;
                     UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, cargo_key);
-                    string str = cargo_key as string;
+                    string city_type_name = cargo_key as string;
                     System.Collections.ArrayList t_cargoes = cargoes[cargo_key] as System.Collections.ArrayList;
                     UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, cargo_key);
                     // The type is resolved once per key, and every cargo under that key shares it.
-                    SpotModel.CityType type_critter = SpotModel.GetCityType(str);
+                    SpotModel.CityType city_type = SpotModel.GetCityType(city_type_name);
                     System.Collections.Generic.List<CargoModel.Cargo> cargoes_per_type = new System.Collections.Generic.List<CargoModel.Cargo>();
                     int i = 0;
                     while (i < t_cargoes.Count)
                     {
                         System.Collections.Hashtable t_cargo = t_cargoes[i] as System.Collections.Hashtable;
-                        CargoModel.Cargo cargo = new CargoModel.Cargo(t_cargo, type_critter);
+                        CargoModel.Cargo cargo = new CargoModel.Cargo(t_cargo, city_type);
                         cargoes_per_type.Add(cargo);
                         i = i + 1;
                     }
                     // Add throws if two response keys map to the same city type.
-                    all_cargo.Add(type_critter, cargoes_per_type);
+                    all_cargo.Add(city_type, cargoes_per_type);
                 }
                 this.state.callback.Call(new object[]{all_cargo});
             }
