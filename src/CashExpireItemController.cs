@@ -9,8 +9,8 @@ public class CashExpireItemController : MonoBehaviour
 
     public virtual void OnEnable()
     {
-        GameObject gm = transform.parent.gameObject;
-        item = (UIListItemContainer)(gm.GetComponent("UIListItemContainer"));
+        GameObject parent = transform.parent.gameObject;
+        item = (UIListItemContainer)(parent.GetComponent("UIListItemContainer"));
 
         // When re-enabled after a set, the stored data is reapplied; before the first ItemSet only
         // the container is looked up.
