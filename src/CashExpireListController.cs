@@ -28,14 +28,14 @@ public class CashExpireListController : BaseList
                 cashExpireItemController.ItemSet(data[i]);
 
                 DateTime date = data[i].date;
-                string m = date.Month.ToString();
+                string month = date.Month.ToString();
 
                 // With one entry both the from and to texts get the same date; with none, neither
                 // text changes.
                 if (i == 0)
-                    fromText.Text = MonthUtil.ConvertName(m) + date.ToString(".dd,yyyy");
+                    fromText.Text = MonthUtil.ConvertName(month) + date.ToString(".dd,yyyy");
                 if (i == length - 1)
-                    toText.Text = MonthUtil.ConvertName(m) + date.ToString(".dd,yyyy");
+                    toText.Text = MonthUtil.ConvertName(month) + date.ToString(".dd,yyyy");
             }
             
             // 操作許可
