@@ -22,8 +22,8 @@ public class CashItemController : MonoBehaviour
 	/// </summary>
 	public virtual void OnEnable()
 	{
-		GameObject gameObject = transform.parent.gameObject;
-		item = (UIListItemContainer)gameObject.GetComponent("UIListItemContainer");
+		GameObject parent = transform.parent.gameObject;
+		item = (UIListItemContainer)parent.GetComponent("UIListItemContainer");
 		if (!RuntimeServices.EqualityOperator(itemData, null))
 		{
 			ItemSet(itemData);
