@@ -41,7 +41,7 @@ public class ChangeProfileController : MonoBehaviour
 		
 		// Assumes at least six preset buttons; icon i loads image "Images/Status/i".
 		for(int i = 0; i < 6; i ++) {
-			UIButton button = buttons [i] as UIButton;
+			UIButton button = buttons [i];
 			button.SetValueChangedDelegate (OnButtonClick);
 			
 			setAvater(i, button.transform);
@@ -62,7 +62,7 @@ public class ChangeProfileController : MonoBehaviour
 	public virtual void OnDestroy()
 	{
 		for(int i = 0; i < buttons.Length; i ++) {
-			UIButton button = buttons [i] as UIButton;
+			UIButton button = buttons [i];
 			button.RemoveValueChangedDelegate (OnButtonClick);
 		}
 		
@@ -147,9 +147,7 @@ public class ChangeProfileController : MonoBehaviour
 		
 		yield return www;
 		
-		Texture2D tex = null;
-		
-		tex = new Texture2D(50, 50);
+		Texture2D tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
 		www.Dispose();
 		
@@ -241,7 +239,7 @@ public class ChangeProfileController : MonoBehaviour
 	
 	void SetCheckMark (int index)
 	{
-		checkMark.localPosition = (buttons[index] as UIButton).transform.localPosition;
+		checkMark.localPosition = buttons[index].transform.localPosition;
 	}
 
 	void SetCheckMark (string image)
