@@ -35,8 +35,6 @@ public class CheerListTransportingController : BaseList
         List<ShippingCheer> cheers = shipping.cheers;
         // Exactly one of the arrows or the "no cheering" object ends up visible.
         if (cheers.Count > 0) {
-            var i = 0;
-
             foreach (ShippingCheer cheer in cheers)
             {
                 this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
