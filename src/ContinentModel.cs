@@ -77,9 +77,9 @@ public class ContinentModel : ServerModel
         System.Collections.IEnumerator keyEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(data_decorations.Keys);
         while (keyEnumerator.MoveNext())
         {
-            object max_key = keyEnumerator.Current;
-            UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, max_key);
-            string str = max_key as string;
+            object owner_key = keyEnumerator.Current;
+            UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, owner_key);
+            string str = owner_key as string;
             int owner_id = UnityScript.Lang.UnityBuiltins.parseInt(str);
             System.Collections.Generic.List<DecorationModel.UserDecoration> arr = new System.Collections.Generic.List<DecorationModel.UserDecoration>();
             // Each value is expected to be a list. A missing one makes reading Count throw.
@@ -87,8 +87,8 @@ public class ContinentModel : ServerModel
             int i = 0;
             while (i < t_arr.Count)
             {
-                System.Collections.Hashtable data_o_a = t_arr[i] as System.Collections.Hashtable;
-                arr.Add(new DecorationModel.UserDecoration(data_o_a));
+                System.Collections.Hashtable data_deco = t_arr[i] as System.Collections.Hashtable;
+                arr.Add(new DecorationModel.UserDecoration(data_deco));
                 i = i + 1;
             }
             JSonUtil.AddDict<int, System.Collections.Generic.List<DecorationModel.UserDecoration>>(user_decorations, owner_id, arr);
@@ -102,16 +102,16 @@ public class ContinentModel : ServerModel
     /// </summary>
     private void setUserSpots (System.Collections.Generic.Dictionary<int, SpotModel.UserSpot> user_spots, System.Collections.Hashtable data)
     {
-        System.Collections.Hashtable t_areas = data["spots"] as System.Collections.Hashtable;
-        System.Collections.IEnumerator keyEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(t_areas.Keys);
+        System.Collections.Hashtable t_spots = data["spots"] as System.Collections.Hashtable;
+        System.Collections.IEnumerator keyEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(t_spots.Keys);
         while (keyEnumerator.MoveNext())
         {
-            object i_key = keyEnumerator.Current;
-            UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, i_key);
-            string str = i_key as string;
+            object owner_key = keyEnumerator.Current;
+            UnityScript.Lang.UnityRuntimeServices.Update(keyEnumerator, owner_key);
+            string str = owner_key as string;
             int owner_id = UnityScript.Lang.UnityBuiltins.parseInt(str);
-            System.Collections.Hashtable data_o_a = JSonUtil.GetValue<System.Collections.Hashtable>(t_areas, str);
-            JSonUtil.AddDict<int, SpotModel.UserSpot>(user_spots, owner_id, new SpotModel.UserSpot(data_o_a));
+            System.Collections.Hashtable data_spot = JSonUtil.GetValue<System.Collections.Hashtable>(t_spots, str);
+            JSonUtil.AddDict<int, SpotModel.UserSpot>(user_spots, owner_id, new SpotModel.UserSpot(data_spot));
         }
         return;
     }
