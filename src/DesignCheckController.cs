@@ -210,15 +210,14 @@ public class DesignCheckController:MapBaseController {
 	void MakeSpots(int level)
 	{
 		var spots = GameModels.user.UserSpots();
-		var mSpots = GameModels.master.spots;
+		var masterSpots = GameModels.master.spots;
 		
 		
 		Debug.Log("test/area/99::::::" + JSON.JsonEncode(data["spots"]));
 		
-		var _city_level = level;
 		var templates = new Hash{
 			{"is_opened", true},
-			{"city_level", _city_level}
+			{"city_level", level}
 		};
 		
 		// data comes from the area button, so this runs only after an area was picked; origin_loc
@@ -226,16 +225,16 @@ public class DesignCheckController:MapBaseController {
 		var loc = (ArrayList)data["origin_loc"];
 		var spotTable = (Hashtable)data["spots"];
 		
-		foreach( var spotId in mSpots.Keys )
+		foreach( var spotId in masterSpots.Keys )
 		{
 			// Each master spot id must also exist among the user spots, or this lookup fails.
-			var us = spots[(int)spotId];
+			var userSpot = spots[spotId];
 			// Overwrites the user spot's level, so every spot shows the chosen level whatever its
 			// real one is.
-			us.city_level = (short)_city_level;
+			userSpot.city_level = (short)level;
 			
-			var s = SpotModel.Convert((int)spotId, mSpots[(int)spotId], us, new Vector2(Convert.ToSingle(loc[0]), Convert.ToSingle(loc[1])));
-			var mapSpot = SpotFactory.Create( s, map );
+			var spot = SpotModel.Convert(spotId, masterSpots[spotId], userSpot, new Vector2(Convert.ToSingle(loc[0]), Convert.ToSingle(loc[1])));
+			var mapSpot = SpotFactory.Create( spot, map );
 			
 			mapSpot.transform.localScale = mapSpot.transform.localScale * _scale;
 		}
