@@ -66,13 +66,13 @@ public class DetailCargoItemController : MonoBehaviour
             Destroy(previousObject.gameObject);
         }
 
-        GameObject c = GameObjectUtil.InstantiateSpriteFromPath(
+        GameObject cargoImage = GameObjectUtil.InstantiateSpriteFromPath(
             "Images/Cargoes/" + id,
             new Vector3(0, 0, 0),
             image.transform,
             "GUI"
         );
-        c.transform.localScale = new Vector3(0.7f,0.7f,0.7f);
+        cargoImage.transform.localScale = new Vector3(0.7f,0.7f,0.7f);
 
         // Example: num 12000 is shown as "x" plus the comma-formatted number, such as "x12,000".
         countText.Text = "x" + FormatterUtil.comma(num);
