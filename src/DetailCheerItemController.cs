@@ -34,7 +34,7 @@ public class DetailCheerItemController : MonoBehaviour
         double time = itemData.time;
 
         // 各対象objのアタッチ
-        imageBox = item.transform.Find("ImageBox") as Transform;
+        imageBox = item.transform.Find("ImageBox");
         nameText = (SpriteText)item.transform.Find("NameText").GetComponent("SpriteText");
 
         // 画像
@@ -48,7 +48,7 @@ public class DetailCheerItemController : MonoBehaviour
             if (image.Length > 1) {
                 StartCoroutine_Auto(ProfileIconLoad(image, imageBox.transform));
             } else {
-                GameObject c = GameObjectUtil.InstantiateSpriteFromPath(
+                GameObjectUtil.InstantiateSpriteFromPath(
                     "Images/Status/" + image,
                     new Vector3(0, 0, 0),
                     imageBox,
@@ -72,8 +72,7 @@ public class DetailCheerItemController : MonoBehaviour
         yield return www;
         // The 50x50 size is only a starting size; LoadImage resizes the texture to the downloaded
         // image. The sprite is placed at z -1, in front of the row.
-        Texture2D tex = null;
-        tex = new Texture2D(50, 50);
+        Texture2D tex = new Texture2D(50, 50);
         tex.LoadImage(www.bytes);
         GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -1), target.transform, "GUI");
         go.name = "iconService";
