@@ -126,7 +126,7 @@ public class DebugCheatUI : MonoBehaviour {
 		{
 			GameServer.CallApi( "user/stat", null , delegate(Hashtable data) {
 				this.seconds_since_registration = 
-					(int)JSonUtil.GetIntValue(data,"seconds_since_registration");
+					JSonUtil.GetIntValue(data,"seconds_since_registration");
 				// Records when the server figure was taken so Draw can add the seconds elapsed
 				// since, e.g. 3600 at time 10 shown at time 70 gives 3660.
 				this.state_init_time = (int)Time.time;
@@ -201,14 +201,14 @@ public class DebugCheatUI : MonoBehaviour {
 				string apiName = "notify/master_update";
 				// Asks the server to push a master-data update for these categories, which arrives
 				// back through the update listener.
-				object args = new Hash() {
+				Hashtable args = new Hash() {
 					{"data", new string[] { "decoration", 
 											"cargo",
 											"vehicle", 
 											"gift", 
 											"spots" } }
 				};
-				GameServer.CallApi( apiName, args as Hashtable , delegate(Hashtable val) {
+				GameServer.CallApi( apiName, args , delegate(Hashtable val) {
 					
 				});
 			}
