@@ -14,8 +14,8 @@ public class DummyAPI : MonoBehaviour {
 	public static string GetDummyAPIString( string resourcePath )
 	{
 		// A missing resource makes the cast yield null and the next line throw.
-		TextAsset tes = (TextAsset)Resources.Load("dummyapi/" + resourcePath );
-		return tes.text;
+		TextAsset asset = (TextAsset)Resources.Load("dummyapi/" + resourcePath );
+		return asset.text;
 	}
 
 	public static object GetDummyAPIJSonData( string resourcePath )
