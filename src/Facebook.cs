@@ -179,7 +179,7 @@ public class Facebook : MonoBehaviour
 	{
 		Debug.Log("Facebook.postActivity() message=" + message);
 
-		GameServer.MyDelegateMethod callback1 = delegate(Hashtable data) {
+		GameServer.MyDelegateMethod shareCallback = delegate(Hashtable data) {
 			if ((string)data["status"] != "ok")
 			{
 				//failed
@@ -192,10 +192,10 @@ public class Facebook : MonoBehaviour
 					Debug.Log("AuthorizationError detected");
 					logout();
 
-					Callback cb = delegate(string err, object dat) {
+					Callback retryCallback = delegate(string err, object dat) {
 						postActivity(message, callback);
 					};
-					login(cb);
+					login(retryCallback);
 				}
 				else
 				{
@@ -218,7 +218,7 @@ public class Facebook : MonoBehaviour
 		{
 			Hashtable data = new Hashtable();
 			data.Add("message", message);
-			GameServer.CallApi("facebook/share", data, callback1);
+			GameServer.CallApi("facebook/share", data, shareCallback);
 		}
 	}
 	
@@ -242,10 +242,10 @@ public class Facebook : MonoBehaviour
 
 					// The retry is not limited in count, so persistent auth errors repeat logout,
 					// login and share.
-					Callback callback1 = delegate(string err, object dat) {
+					Callback retryCallback = delegate(string err, object dat) {
 						sharePost(string.Empty);
 					};
-					login(callback1);
+					login(retryCallback);
 				}
 				else
 				{
@@ -285,10 +285,10 @@ public class Facebook : MonoBehaviour
 					Debug.Log("AuthorizationError detected");
 					logout();
 
-					Callback callback1 = delegate(string err, object dat) {
+					Callback retryCallback = delegate(string err, object dat) {
 						inviteFriend(userId);
 					};
-					login(callback1);
+					login(retryCallback);
 				}
 				else
 				{
