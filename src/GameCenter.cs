@@ -150,12 +150,12 @@ public class GameCenter : MonoBehaviour
 	{
 		// The error argument is ignored; on failure data is null and is passed on as a null
 		// string.
-		Callback callback1 = delegate(string error, object data) {
+		Callback openFriends = delegate(string error, object data) {
 			Debug.Log("got friends data: " + data);
 			WebView.openGameCenterFriends((string)data, callback);
 		};
 		
-		getFriends(callback1);
+		getFriends(openFriends);
 	}
 	
 	public static void getFriends(Callback callback)
