@@ -57,7 +57,7 @@ public class ClearController : UnityEngine.MonoBehaviour {
         SoundManager.SE("popup_get_score");
         FormatPanel();
         int stampNo = 0;
-        var masterSpot = (SpotModel.MasterSpot)GameModels.master.spots[spot_id];
+        var masterSpot = GameModels.master.spots[spot_id];
         switch (masterSpot.type) {
         case SpotModel.Type.BRANCH:
             // The frame order here differs from the one in MapInfoController: a branch is 1 here
