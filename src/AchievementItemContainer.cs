@@ -90,10 +90,10 @@ public class AchievementItemContainer : UIListItemContainer
 		{
 			SoundManager.SE ("select");
 			Debug.Log("openWindow" + index);
-			AchievementWindow ac = Instantiate(window, new Vector3(0, 0, -2), Quaternion.identity) as AchievementWindow;
+			AchievementWindow achievementWindow = Instantiate(window, new Vector3(0, 0, -2), Quaternion.identity) as AchievementWindow;
             // The master titles list is indexed directly by the achievement index.
             TitleModel.Title title = GameModels.master.titles[index];
-			ac.SetTitle(title);
+			achievementWindow.SetTitle(title);
 		}
 		else
 		{
