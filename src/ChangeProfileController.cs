@@ -88,16 +88,16 @@ public class ChangeProfileController : MonoBehaviour
 	{
 		GameObject image;
 		
-		Transform adiTrans = iconTwitter.transform.Find("image");
+		Transform imageTrans = iconTwitter.transform.Find("image");
 		
 		// The loading sprite sits at z -1, the blank at -2 and the downloaded picture at -3, so
 		// later layers draw in front.
-		image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/loading", new Vector3(0, 0, -1), adiTrans.transform, "GUI");
+		image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/loading", new Vector3(0, 0, -1), imageTrans.transform, "GUI");
 		image.name = "iconTwitter";
 		image.transform.localScale *= ICON_SCALE;
 		
 		if (twitterStateIndex == 0) {
-			image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/blank", new Vector3(0, 0, -2), adiTrans.transform, "GUI");
+			image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/blank", new Vector3(0, 0, -2), imageTrans.transform, "GUI");
 			image.transform.localScale *= ICON_SCALE;
 		} else {
 			// The check mark moves here only if the current profile image equals the fetched URL,
@@ -105,7 +105,7 @@ public class ChangeProfileController : MonoBehaviour
 			Twitter.getProfileImage ((data) => {
 				if (object.Equals(data["status"], "ok")) {
 					twitterImage = data["image"] as string;
-					StartCoroutine( ProfileIconLoad(twitterImage, adiTrans.transform));
+					StartCoroutine( ProfileIconLoad(twitterImage, imageTrans.transform));
 					
 					if (twitterImage == GameModels.user.Image()) {
 						checkMark.localPosition = iconTwitter.transform.localPosition;
@@ -119,20 +119,20 @@ public class ChangeProfileController : MonoBehaviour
 	{
 		GameObject image;
 		
-		Transform adiTrans = iconFacebook.transform.Find("image");
+		Transform imageTrans = iconFacebook.transform.Find("image");
 		
-		image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/loading", new Vector3(0, 0, -1), adiTrans.transform, "GUI");
+		image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/loading", new Vector3(0, 0, -1), imageTrans.transform, "GUI");
 		image.name = "iconFacebook";
 		image.transform.localScale *= ICON_SCALE;
 		
 		if (facebookStateIndex == 0) {
-			image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/blank", new Vector3(0, 0, -2), adiTrans.transform, "GUI");
+			image = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/blank", new Vector3(0, 0, -2), imageTrans.transform, "GUI");
 			image.transform.localScale *= ICON_SCALE;
 		} else { 
 			Facebook.getProfileImage ((data) => {
 				if (object.Equals(data["status"], "ok")) {
 					facebookImage = data["image"] as string;
-					StartCoroutine( ProfileIconLoad(facebookImage, adiTrans.transform));
+					StartCoroutine( ProfileIconLoad(facebookImage, imageTrans.transform));
 					if (facebookImage == GameModels.user.Image()) {
 						checkMark.localPosition = iconFacebook.transform.localPosition;
 					}
