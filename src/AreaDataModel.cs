@@ -48,7 +48,7 @@ public class AreaDataModel : ModelBase {
 		spots = new List<SpotModel.Spot>();
 		cities = new List<GameObject>();
 		decorations = new List<MapDecorationComponent>();
-		// The matrix is indexed [x, y], matching the SetValue(b, j, i) call in setDecoMatrix,
+		// The matrix is indexed [x, y], matching the SetValue(occupied, j, i) call in setDecoMatrix,
 		// where j walks x and i walks y.
 		decoMatrix = (bool[,])Array.CreateInstance(typeof(bool), new int[] { master_area.width, master_area.height });
 		vehicles = new Dictionary<string, GameObject>();
@@ -215,10 +215,10 @@ public class AreaDataModel : ModelBase {
 	/// Cells are marked only when the whole rect lies inside the area; a rect that reaches or
 	/// passes the far edge is skipped entirely and leaves the matrix unchanged.
 	/// </summary>
-	private void setDecoMatrix(Rect r, bool b) {
+	private void setDecoMatrix(Rect r, bool occupied) {
 		if (r.xMax >= master_area.width || r.yMax >= master_area.height) return;
 		for (var i = (int)r.y; i < r.yMax; ++i) {
-			for (var j = (int)r.x; j < r.xMax; ++j) decoMatrix.SetValue(b, j, i);
+			for (var j = (int)r.x; j < r.xMax; ++j) decoMatrix.SetValue(occupied, j, i);
 		}
 	}
 	
