@@ -43,9 +43,9 @@ public class AreaButton : MonoBehaviour
 	/// <summary>
 	/// True opens the area; false only adds a lock mark.
 	/// </summary>
-	public virtual void SetOpened(bool b)
+	public virtual void SetOpened(bool opened)
 	{
-		if(b) SetOpened();
+		if(opened) SetOpened();
 		else SetLocked();
 	}
 	
