@@ -59,22 +59,22 @@ public class NewsListController : BaseList
 	public virtual void SetItems()
 	{
 		LogUtil.LogA("Start Index", startIndex);
-		int num;
+		int endIndex;
 		// Index one past the last notification shown in this page: at most ten rows per call.
 		// Example: startIndex 10, notifyCount 25 gives 20; startIndex 20 gives 25.
-		num = default(int);
+		endIndex = default(int);
 		if (checked(startIndex + 10) <= notifyCount)
 		{
-			num = checked(startIndex + 10);
+			endIndex = checked(startIndex + 10);
 		}
 		else
 		{
-			num = notifyCount;
+			endIndex = notifyCount;
 		}
 		LogUtil.LogA("GameModels.user.Notifications count", GameModels.user.Notifications().Count);
 		LogUtil.LogA("notifications", notifications.Count);
-		int num2 = startIndex;
-		for (; num2 < num; num2 = checked(num2 + 1))
+		int notificationIndex = startIndex;
+		for (; notificationIndex < endIndex; notificationIndex = checked(notificationIndex + 1))
 		{
 			int index = 0;
 			// On the first page rows are appended at the end; on later pages the "more" row is
@@ -87,14 +87,14 @@ public class NewsListController : BaseList
 			{
 				index = checked(this.ListCount() - 1);
 			}
-			UpdateModel.BaseUpdate baseUpdate = notifications[num2];
+			UpdateModel.BaseUpdate baseUpdate = notifications[notificationIndex];
 			UpdateModel.Type type = baseUpdate.type;
 			Hashtable raw = baseUpdate.raw;
 			Hashtable hashtable = null;
 			string value = null;
 			this.itemData = null;
-			int num3;
-			num3 = default(int);
+			int cash;
+			cash = default(int);
 			LogUtil.LogA("type", type);
 			UpdateModel.Type type2 = type;
 			if (type2 != UpdateModel.Type.GAS_ADDED)
@@ -268,8 +268,8 @@ public class NewsListController : BaseList
 									// The gas icon is the 1-based position of the matching gas
 									// amount in arrGas; if no entry matches it stays 1. Example:
 									// amount equal to the third entry gives icon 3.
-									int num4 = 1;
-									int num5 = RuntimeServices.UnboxInt32(hashtable2["gas"]);
+									int gasIconIndex = 1;
+									int giftGas = RuntimeServices.UnboxInt32(hashtable2["gas"]);
 									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
 									{
 										object obj11 = arrGas[i];
@@ -278,9 +278,9 @@ public class NewsListController : BaseList
 											obj11 = RuntimeServices.Coerce(obj11, typeof(Hashtable));
 										}
 										Hashtable hashtable3 = (Hashtable)obj11;
-										if (RuntimeServices.EqualityOperator(num5, hashtable3["gas"]))
+										if (RuntimeServices.EqualityOperator(giftGas, hashtable3["gas"]))
 										{
-											num4 = checked(i + 1);
+											gasIconIndex = checked(i + 1);
 											break;
 										}
 									}
@@ -289,7 +289,7 @@ public class NewsListController : BaseList
 										{ "id", value },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
-										{ "iconIndex", num4 },
+										{ "iconIndex", gasIconIndex },
 										{
 											"title",
 											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
@@ -329,10 +329,10 @@ public class NewsListController : BaseList
 							{
 								// Refunded coins are credited to the user right here and the
 								// notice is removed, so it never shows as a row.
-								int num6 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
-								LogUtil.LogA("refunded_coin", num6);
-								int num7 = GameModels.user.Coin();
-								GameModels.user.Coin(checked(num7 + num6));
+								int refundedCoin = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+								LogUtil.LogA("refunded_coin", refundedCoin);
+								int coin = GameModels.user.Coin();
+								GameModels.user.Coin(checked(coin + refundedCoin));
 								GameModels.user.RemoveNotification(baseUpdate);
 								this.notifyCount = checked(this.notifyCount - 1);
 								this.bugDelta = checked(this.bugDelta + 1);
@@ -417,9 +417,9 @@ public class NewsListController : BaseList
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									cash = RuntimeServices.UnboxInt32(raw["cash"]);
 									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(num3);
+									UnityEngine.Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -428,7 +428,7 @@ public class NewsListController : BaseList
 										{ "iconIndex", 10 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processing '", FormatterUtil.comma(num3)), " Cash' purchase.")
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processing '", FormatterUtil.comma(cash)), " Cash' purchase.")
 										},
 										{ "name", string.Empty },
 										{ "image", string.Empty },
@@ -440,9 +440,9 @@ public class NewsListController : BaseList
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									cash = RuntimeServices.UnboxInt32(raw["cash"]);
 									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(num3);
+									UnityEngine.Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -451,7 +451,7 @@ public class NewsListController : BaseList
 										{ "iconIndex", 10 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition("'", FormatterUtil.comma(num3)), " Cash' purchase completed successfully.")
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("'", FormatterUtil.comma(cash)), " Cash' purchase completed successfully.")
 										},
 										{ "name", string.Empty },
 										{ "image", string.Empty },
@@ -492,7 +492,7 @@ public class NewsListController : BaseList
 		}
 		// Once the loop has reached the end of the original list (current count plus skipped
 		// rows), the "more" row is removed.
-		if (num2 >= checked(notifyCount + bugDelta))
+		if (notificationIndex >= checked(notifyCount + bugDelta))
 		{
 			LogUtil.LogA("Remove More Button", string.Empty);
 			if ((bool)this.moreButton)
@@ -512,7 +512,7 @@ public class NewsListController : BaseList
 			this.list.ScrollToItem(0, 0f);
 		}
 		// The next call continues from where this loop stopped.
-		startIndex = num2;
+		startIndex = notificationIndex;
 		UIManager.instance.UnlockInput();
 	}
 
