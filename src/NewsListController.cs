@@ -240,8 +240,8 @@ public class NewsListController : BaseList
 								UnityEngine.Debug.Log(hashtable["id"]);
 								UnityEngine.Debug.Log(hashtable["name"]);
 								UnityEngine.Debug.Log(hashtable["image"]);
-								object obj10 = hashtable2["type"];
-								if (RuntimeServices.EqualityOperator(obj10, "decoration"))
+								object giftType = hashtable2["type"];
+								if (RuntimeServices.EqualityOperator(giftType, "decoration"))
 								{
 									LogUtil.LogA("decoration", string.Empty);
 									this.itemData = new Hashtable
@@ -262,7 +262,7 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (RuntimeServices.EqualityOperator(obj10, "gas"))
+								else if (RuntimeServices.EqualityOperator(giftType, "gas"))
 								{
 									LogUtil.LogA("gas", string.Empty);
 									// The gas icon is the 1-based position of the matching gas
@@ -272,13 +272,13 @@ public class NewsListController : BaseList
 									int giftGas = RuntimeServices.UnboxInt32(hashtable2["gas"]);
 									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
 									{
-										object obj11 = arrGas[i];
-										if (!(obj11 is Hashtable))
+										object gasItemValue = arrGas[i];
+										if (!(gasItemValue is Hashtable))
 										{
-											obj11 = RuntimeServices.Coerce(obj11, typeof(Hashtable));
+											gasItemValue = RuntimeServices.Coerce(gasItemValue, typeof(Hashtable));
 										}
-										Hashtable hashtable3 = (Hashtable)obj11;
-										if (RuntimeServices.EqualityOperator(giftGas, hashtable3["gas"]))
+										Hashtable gasItem = (Hashtable)gasItemValue;
+										if (RuntimeServices.EqualityOperator(giftGas, gasItem["gas"]))
 										{
 											gasIconIndex = checked(i + 1);
 											break;
@@ -301,7 +301,7 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (RuntimeServices.EqualityOperator(obj10, "help_ticket"))
+								else if (RuntimeServices.EqualityOperator(giftType, "help_ticket"))
 								{
 									LogUtil.LogA("help_ticket", string.Empty);
 									this.itemData = new Hashtable
@@ -545,8 +545,8 @@ public class NewsListController : BaseList
 			GameModels.gift.CallInbox(new Callback<Dictionary<string, Hashtable>>(delegate(Dictionary<string, Hashtable> _giftDict)
 			{
 				giftDict = _giftDict;
-				float time2 = Time.time;
-				List<string> list = new List<string>();
+				float startTime = Time.time;
+				List<string> offerIds = new List<string>();
 				// Only the first notifyCount entries of the snapshot are checked. Removals change
 				// the user's live list, not this snapshot.
 				for (int m = 0; m < notifyCount; m = checked(m + 1))
@@ -559,12 +559,12 @@ public class NewsListController : BaseList
 					{
 					case UpdateModel.Type.GIFT_OFFER:
 					{
-						object obj = raw["offer_id"];
-						if (!(obj is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj = RuntimeServices.Coerce(obj, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						key = (string)obj;
+						key = (string)offerIdValue;
 						if (!this.giftDict.ContainsKey(key))
 						{
 							GameModels.user.RemoveNotification(baseUpdate);
@@ -572,14 +572,14 @@ public class NewsListController : BaseList
 						}
 						else
 						{
-							list.Add(key);
+							offerIds.Add(key);
 						}
 						break;
 					}
 					case UpdateModel.Type.GIFT_REFUNDED:
 					{
-						int num2 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
-						LogUtil.LogA("Refunded_Coin", num2);
+						int refundedCoin = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+						LogUtil.LogA("Refunded_Coin", refundedCoin);
 						// The notice is kept for SetItems, which credits the coins and removes it.
 						break;
 					}
@@ -589,15 +589,15 @@ public class NewsListController : BaseList
 				}
 				foreach (KeyValuePair<string, Hashtable> keyValuePair in giftDict)
 				{
-					object obj2 = keyValuePair.Value["id"];
-					if (!(obj2 is string))
+					object giftIdValue = keyValuePair.Value["id"];
+					if (!(giftIdValue is string))
 					{
-						obj2 = RuntimeServices.Coerce(obj2, typeof(string));
+						giftIdValue = RuntimeServices.Coerce(giftIdValue, typeof(string));
 					}
-					string text2 = (string)obj2;
+					string giftId = (string)giftIdValue;
 					// Inbox gifts with no matching notice get a new gift_offer notice built from
 					// the inbox entry. It is added only if its show mode is NEWS.
-					if (!list.Contains(text2))
+					if (!offerIds.Contains(giftId))
 					{
 						Hashtable hashtable2 = new Hashtable();
 						hashtable2.Add("type", "gift_offer");
@@ -616,8 +616,8 @@ public class NewsListController : BaseList
 						}
 					}
 				}
-				list = null;
-				LogUtil.LogA("time clear gift & refund", Time.time - time2);
+				offerIds = null;
+				LogUtil.LogA("time clear gift & refund", Time.time - startTime);
 				// The snapshot and count are taken again after the removals and additions, so
 				// paging follows the updated notifications.
 				notifications = new List<UpdateModel.BaseUpdate>(GameModels.user.Notifications());
