@@ -144,8 +144,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		// May be null, in which case MapShieldActive, GoToEvents and BackToEvents quietly do
 		// nothing.
 		mapScene = global::UnityEngine.GameObject.Find("/TempScenes/MapScene");
-		global::UnityEngine.Transform transform = headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel");
-		routeInfoPanel = transform.GetComponent<global::UIInteractivePanel>();
+		global::UnityEngine.Transform routeInfoTransform = headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel");
+		routeInfoPanel = routeInfoTransform.GetComponent<global::UIInteractivePanel>();
 		// The ready event is sent only after routeInfoPanel is cached, because a select event
 		// arriving earlier would dereference it.
 		EventDispatcher.dispatchEvent("MapShippingReadyEvent", true);
@@ -208,14 +208,13 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		{
 			typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
 		}
-		string text = (string)typeValue;
+		string type = (string)typeValue;
 		object value = data["value"];
-		string text2 = text;
-		if (!(text2 == "QuestSelect"))
+		if (!(type == "QuestSelect"))
 		{
-			if (!(text2 == "RouteSelect"))
+			if (!(type == "RouteSelect"))
 			{
-				if (text2 == "RequestGet")
+				if (type == "RequestGet")
 				{
 					// For RequestGet, a status of "ok" starts the animation, a RequestTimeout is
 					// ignored here, and any other failure shows the server error.
@@ -248,49 +247,49 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				{
 					cargoesValue = RuntimeServices.Coerce(cargoesValue, typeof(int[]));
 				}
-				int[] array = (int[])cargoesValue;
-				targetQuestController.SetCargoes(quest, array);
-				global::UnityEngine.Transform transform = routeInfoPanel.transform.Find("GameObject");
-				global::UnityEngine.Transform transform2 = transform.transform.Find("GasBar");
-				global::UnityEngine.Transform transform3 = transform.transform.Find("GasUseBar");
-				global::SpriteText spriteText = (global::SpriteText)(object)transform.transform.Find("Text/TimeText").GetComponent("SpriteText");
-				global::SpriteText spriteText2 = (global::SpriteText)(object)transform.transform.Find("Text/CargoText").GetComponent("SpriteText");
+				int[] cargoes = (int[])cargoesValue;
+				targetQuestController.SetCargoes(quest, cargoes);
+				global::UnityEngine.Transform routeInfo = routeInfoPanel.transform.Find("GameObject");
+				global::UnityEngine.Transform gasBar = routeInfo.transform.Find("GasBar");
+				global::UnityEngine.Transform gasUseBar = routeInfo.transform.Find("GasUseBar");
+				global::SpriteText timeText = (global::SpriteText)(object)routeInfo.transform.Find("Text/TimeText").GetComponent("SpriteText");
+				global::SpriteText cargoText = (global::SpriteText)(object)routeInfo.transform.Find("Text/CargoText").GetComponent("SpriteText");
 				// Current gas is capped at the maximum before the bar fractions are taken, and a
 				// maximum of zero leaves both bars empty. Example: gas 80, max 100, route 30 gives
 				// a full-bar scale of 0.8 and a use-bar scale of 0.5.
-				float num = GameModels.user.Gas();
-				float num2 = GameModels.user.MaxGas();
-				float num3 = 0f;
-				float num4 = 0f;
-				if (!(num2 <= 0f))
+				float gas = GameModels.user.Gas();
+				float maxGas = GameModels.user.MaxGas();
+				float gasScale = 0f;
+				float gasUseScale = 0f;
+				if (!(maxGas <= 0f))
 				{
-					float num5 = num;
-					if (!(num5 <= num2))
+					float cappedGas = gas;
+					if (!(cappedGas <= maxGas))
 					{
-						num5 = num2;
+						cappedGas = maxGas;
 					}
-					num3 = num5 / num2;
-					num4 = (num5 - (float)routeGas) / num2;
+					gasScale = cappedGas / maxGas;
+					gasUseScale = (cappedGas - (float)routeGas) / maxGas;
 				}
 				// A route costing more than the current gas would make this negative, so it is
 				// floored at an empty bar.
-				if (!(num4 >= 0f))
+				if (!(gasUseScale >= 0f))
 				{
-					num4 = 0f;
+					gasUseScale = 0f;
 				}
-				transform2.transform.localScale = new global::UnityEngine.Vector3(num3, 1f, 1f);
-				global::UnityEngine.GameObject gameObject = transform3.gameObject;
+				gasBar.transform.localScale = new global::UnityEngine.Vector3(gasScale, 1f, 1f);
+				global::UnityEngine.GameObject gasUseBarObject = gasUseBar.gameObject;
 				global::Boo.Lang.Hash hash = new global::Boo.Lang.Hash();
-				hash.Add("x", num4);
+				hash.Add("x", gasUseScale);
 				hash.Add("time", 1);
-				global::iTween.ScaleTo(gameObject, (global::System.Collections.Hashtable)hash);
-				spriteText.Text = TimeUtil.SecondsToString((long)routeTime);
-				spriteText2.Text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(FormatterUtil.comma(routeCount), "/"), FormatterUtil.comma(vehicleItem.capacity));
+				global::iTween.ScaleTo(gasUseBarObject, hash);
+				timeText.Text = TimeUtil.SecondsToString((long)routeTime);
+				cargoText.Text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(FormatterUtil.comma(routeCount), "/"), FormatterUtil.comma(vehicleItem.capacity));
 				TutorialController.ShippingState("5");
 				UnityEngine.Debug.Log(routeInfoFlag);
-				UnityEngine.Debug.Log(array.Length);
+				UnityEngine.Debug.Log(cargoes.Length);
 				// The info panel stays up only while the route carries at least one cargo.
-				if (array.Length > 0)
+				if (cargoes.Length > 0)
 				{
 					routeInfoPanel.BringIn();
 					routeInfoFlag = true;
