@@ -334,15 +334,14 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			quest = value as global::QuestModel.Quest;
 		}
 		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
-		int num6 = GameModels.user.HelpTickets();
-		helpTicketNoText.Text = FormatterUtil.comma(num6);
-		global::SpriteText spriteText3 = helpTicketText;
+		int helpTickets = GameModels.user.HelpTickets();
+		helpTicketNoText.Text = FormatterUtil.comma(helpTickets);
 		object obj = WordManager.W88[GameModels.user.Language()];
 		if (!(obj is string))
 		{
 			obj = RuntimeServices.Coerce(obj, typeof(string));
 		}
-		spriteText3.Text = (string)obj;
+		helpTicketText.Text = (string)obj;
 		// Partner quests go to the detail panel; every other type goes to vehicle selection.
 		if (quest.type != global::QuestModel.QuestType.PARTNER)
 		{
@@ -622,9 +621,9 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	public virtual void HelpTicketSelectedEvent(bool flag)
 	{
 		SoundManager.SE("select");
-		int num = GameModels.user.HelpTickets();
+		int helpTickets = GameModels.user.HelpTickets();
 		// With no tickets left, an error is shown and the partner list never opens.
-		if (num <= 0)
+		if (helpTickets <= 0)
 		{
 			mapShippingAlertController.PartnerError();
 		}
@@ -677,19 +676,19 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		{
 			stateNameValue = RuntimeServices.Coerce(stateNameValue, typeof(string));
 		}
-		string text = (string)stateNameValue;
+		string stateName = (string)stateNameValue;
 		string id = partner.id;
 		// Acts as a toggle: an id is added only once, when it is "On" and absent, and removed only
 		// when it is "Off" and present.
 		int partnerIndex = GetPartnerIndex(id);
 		if (partnerIndex == -1)
 		{
-			if (text == "On")
+			if (stateName == "On")
 			{
 				partnerIDList.Add(id);
 			}
 		}
-		else if (text == "Off")
+		else if (stateName == "Off")
 		{
 			partnerIDList.Remove(id);
 		}
@@ -697,16 +696,16 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	public virtual int GetPartnerIndex(object checkid)
 	{
-		int num = 0;
+		int index = 0;
 		while (true)
 		{
-			if (num < partnerIDList.Count)
+			if (index < partnerIDList.Count)
 			{
-				if (RuntimeServices.EqualityOperator(partnerIDList[num], checkid))
+				if (RuntimeServices.EqualityOperator(partnerIDList[index], checkid))
 				{
-					return num;
+					return index;
 				}
-				num = checked(num + 1);
+				index = checked(index + 1);
 				continue;
 			}
 			return -1;
@@ -757,8 +756,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		{
 			state = "SendTicket";
 			// Refreshes the ticket count from the server reply instead of decrementing it locally.
-			int num = RuntimeServices.UnboxInt32(data["help_tickets"]);
-			helpTicketNoText.Text = FormatterUtil.comma(num);
+			int helpTickets = RuntimeServices.UnboxInt32(data["help_tickets"]);
+			helpTicketNoText.Text = FormatterUtil.comma(helpTickets);
 			panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
 			naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
 			GoToEvents(state);
