@@ -54,7 +54,7 @@ public class MapRuinController : MapBaseController
 		Debug.Log("Closed all aleat");
 		// The flag is cleared and the animation starts only inside the recover callback. Gas is
 		// updated only when the response holds a positive value; -1 means the value is absent.
-		GameModels.company.CallRecover( new HashtableCallable(delegate( System.Collections.Hashtable data )
+		GameModels.company.CallRecover( new HashtableCallable(delegate( Hashtable data )
 		{
 			Debug.Log("Ruin fixed");
 			GameModels.user.IsRuined(false);

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class MapShippingHelpTicket : global::UnityEngine.MonoBehaviour
+public class MapShippingHelpTicket : MonoBehaviour
 {
 	public MapShippingHelpTicket()
 	{

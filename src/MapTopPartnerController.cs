@@ -85,7 +85,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		}
 	
 	public virtual void FindAndOffer () {
-		GameModels.partner.CallOffer(GameModels.partner_user.UserId(), new HashtableCallable(delegate(System.Collections.Hashtable data_offer) {
+		GameModels.partner.CallOffer(GameModels.partner_user.UserId(), new HashtableCallable(delegate(Hashtable data_offer) {
 			// Any status other than "ok" is dropped without a message and the button stays.
 			if ( System.Object.Equals(data_offer["status"], "ok") ) {
 				LogUtil.LogA("Add sucessful", string.Empty);

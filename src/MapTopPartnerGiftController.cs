@@ -34,7 +34,7 @@ public class MapTopPartnerGiftController : MonoBehaviour {
 		}
 	
 	public virtual void GiftStart ( Hashtable hash ) {
-		GameModels.gift.CallList(new HashtableCallable(delegate(System.Collections.Hashtable data) {
+		GameModels.gift.CallList(new HashtableCallable(delegate(Hashtable data) {
 			ArrayList gifts = (ArrayList)data["gifts"];
 			giftListController.ListSet(gifts, hash);
 			}));
@@ -67,7 +67,7 @@ public class MapTopPartnerGiftController : MonoBehaviour {
 	
 	public virtual void GiftItemDecideEvent ( Hashtable hash ) {
 		// Sending needs a selection first, or giftHash is still null here.
-		GameModels.gift.CallSend(System.Convert.ToInt32(giftHash["id"]), GameModels.partner_user.UserId(), new HashtableCallable(delegate(System.Collections.Hashtable data) {
+		GameModels.gift.CallSend(System.Convert.ToInt32(giftHash["id"]), GameModels.partner_user.UserId(), new HashtableCallable(delegate(Hashtable data) {
 			GoToAnime();
 			}));
 		}
