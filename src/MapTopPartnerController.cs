@@ -36,7 +36,7 @@ public class MapTopPartnerController : MonoBehaviour {
 	public virtual IEnumerator Start () {
 		EventDispatcher.addEventListener ( "MapPartnerGiftEvent", this, "MapPartnerGiftEvent" );
 		// The bar starts empty so the tween in My grows it from zero to the current rate.
-		expBar.transform.localScale = new Vector3((float)(0), (float)(1), (float)(1));
+		expBar.transform.localScale = new Vector3(0, 1, 1);
 		PartnerUpdate();
 		MyUpdate();
 		// The half-second wait holds the panel and buttons back until the first refresh has been
@@ -139,8 +139,8 @@ public class MapTopPartnerController : MonoBehaviour {
 			if ( 1 < image.Length ) StartCoroutine_Auto(ProfileIconLoad(image, imageBox.transform));
 			else {
 				GameObject icon = GameObjectUtil.InstantiateSpriteFromPath("Images/Status/" + image,
-					new Vector3((float)(0), (float)(0), (float)(0)),
-					(Transform)imageBox, "GUI");
+					new Vector3(0, 0, 0),
+					imageBox, "GUI");
 				icon.transform.localScale = new Vector3(0.75f , 0.75f , 0.75f  );
 				}
 			if( name != null ) partnerNameText.Text = name;
@@ -159,7 +159,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		tex.LoadImage(www.bytes);
 		www.Dispose();
 		GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex,
-			new Vector3((float)(0), (float)(0), (float)(-3)),
+			new Vector3(0, 0, -3),
 			target.transform, "GUI");
 		go.name = "iconService";
 		}
@@ -176,7 +176,7 @@ public class MapTopPartnerController : MonoBehaviour {
 		int cheer = checked(Globals.MaxCheerEachDay - GameModels.user.CheerCount());
 		cheerText.Text = FormatterUtil.comma(cheer) + " / " + Globals.MaxCheerEachDay;
 		
-		float width = (float)(0);
+		float width = 0;
 		// The exp rate is used directly as the bar's x scale, so 0.4 fills 40% of the bar.
 		width = (float)GameModels.user.GetExpRate();
 		if ( expBar == null ) return;

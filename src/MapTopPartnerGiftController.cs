@@ -19,7 +19,7 @@ public class MapTopPartnerGiftController : MonoBehaviour {
 		EventDispatcher.addEventListener ( "GiftItemDecideEvent", this, "GiftItemDecideEvent" );
 		EventDispatcher.addEventListener ( "GiftUpdate", this, "GiftUpdate" );
 		// A null hash loads the list with no item given along with it.
-		GiftStart((Hashtable) ( null ));
+		GiftStart(null);
 		}
 	
 	public virtual void OnDestroy () {

@@ -48,7 +48,7 @@ public partial class MapUserComponent : MonoBehaviour
     /// </summary>
     public static GameObject InstantiateFromUser(UserModel.User _user, Transform parent, AreaDataModel _areaData, int index)
     {
-         GameObject go = new GameObject() as GameObject;
+         GameObject go = new GameObject();
          go.name = "User" + index;
 
          string resourcePath = "Map/Users/User" + index;

@@ -34,7 +34,7 @@ public partial class MapVehicleComponent : MonoBehaviour
 
     public static GameObject InstantiateFromShipping(ShippingModel.Shipping shipping)
     {
-        GameObject go = new GameObject() as GameObject;
+        GameObject go = new GameObject();
         go.name = shipping.id;
 
         ShippingModel.Segment segment = shipping.GetCurrentSegment();

@@ -26,7 +26,7 @@ public class MapVehicleController : MapBaseController
 	{
 		GameObject vehicle = MapVehicleComponent.InstantiateFromShipping(shipping);
 		
-		ShippingModel.Segment firstSegment = ( shipping).GetCurrentSegment();
+		ShippingModel.Segment firstSegment = shipping.GetCurrentSegment();
 		Vector3 pos = MapUtil.IndexToPosition3D( firstSegment.from.x, firstSegment.from.y );
 		
 		vehicle.transform.parent = map.Find("Vehicles");
@@ -56,7 +56,7 @@ public class MapVehicleController : MapBaseController
 			vehicleComponent.RemoveIcon();
 			vehicleComponent.SetIcon(balloon, vehicle.transform, icon_pos );
 			
-			ShippingModel.Segment segment = ( shipping ).GetCurrentSegment();
+			ShippingModel.Segment segment = shipping.GetCurrentSegment();
 			// Air segments have their icon raised above the vehicle.
 			if( segment.type == ShippingModel.SegmentType.AIR )
 				vehicleComponent.UpIcon();
@@ -90,7 +90,7 @@ public class MapVehicleController : MapBaseController
 			return;
 		}
 		GameObject vehicle = areaData.vehicles[shipping_id] as GameObject;
-		MapVehicleComponent vehicleComponent = vehicle.GetComponent<MapVehicleComponent>() as MapVehicleComponent;
+		MapVehicleComponent vehicleComponent = vehicle.GetComponent<MapVehicleComponent>();
 		vehicleComponent.Cheer(elapsed);
 	}
 	

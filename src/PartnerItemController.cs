@@ -31,11 +31,11 @@ public class PartnerItemController : MonoBehaviour{
 		// All label and image lookups are relative to the parent card, so this component must sit
 		// directly under the card.
 		partnerCard = transform.parent.transform;
-		imageBox = partnerCard.transform.Find("ImageBox") as Transform;
+		imageBox = partnerCard.transform.Find("ImageBox");
 		nameText = partnerCard.transform.Find("NameText").GetComponent(typeof(SpriteText)) as SpriteText;
 		levelText = partnerCard.transform.Find("LevelText").GetComponent(typeof(SpriteText)) as SpriteText;  
 		trustText = partnerCard.transform.Find("TrustText").GetComponent(typeof(SpriteText)) as SpriteText;
-		onlineLabel = partnerCard.transform.Find("Online") as Transform;;
+		onlineLabel = partnerCard.transform.Find("Online");
 
 		// Old icons are removed first so a reused card never shows two images.
 		foreach (Transform child in imageBox.transform) {
@@ -79,7 +79,7 @@ public class PartnerItemController : MonoBehaviour{
 
 	public virtual void SelectButtonTap(){
 		SoundManager.SE("select");
-		PartnerModel.Partner data = itemData as PartnerModel.Partner;
+		PartnerModel.Partner data = itemData;
 		GameModels.partner.MakePartnerMap(data, new CallableAction(delegate(){
 			SceneController.OfficeToPartnerMap();
 		}));
