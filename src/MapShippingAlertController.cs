@@ -25,7 +25,7 @@ public class MapShippingAlertController : MonoBehaviour
 
 	public virtual void LastShippingNow()
 	{
-		Hashtable hashtable = new Boo.Lang.Hash
+		Hashtable data = new Boo.Lang.Hash
 		{
 			{
 				"message",
@@ -33,7 +33,6 @@ public class MapShippingAlertController : MonoBehaviour
 			}
 		};
 
-		Hashtable data = hashtable;
 		// Uses the server error slot, so "ok" on this alert returns to the shipping view as well.
 		serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, data);
 	}
@@ -51,7 +50,7 @@ public class MapShippingAlertController : MonoBehaviour
 			message = (string)RuntimeServices.Coerce(WordManager.W98[GameModels.user.Language()], typeof(string));
 		}
 
-		Hashtable hashtable = new Boo.Lang.Hash
+		Hashtable data = new Boo.Lang.Hash
 		{
 			{
 				"message",
@@ -59,13 +58,12 @@ public class MapShippingAlertController : MonoBehaviour
 			}
 		};
 
-		Hashtable data = hashtable;
 		serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, data);
 	}
 
 	public virtual void GasError()
 	{
-		Hashtable hashtable = new Boo.Lang.Hash
+		Hashtable data = new Boo.Lang.Hash
 		{
 			{
 				"message",
@@ -73,13 +71,12 @@ public class MapShippingAlertController : MonoBehaviour
 			}
 		};
 
-		Hashtable data = hashtable;
 		gasErrorData = AlertController.GetInstance().OpenAlert("GasError", this, data);
 	}
 
 	public virtual void PartnerError()
 	{
-		Hashtable hashtable = new Boo.Lang.Hash
+		Hashtable data = new Boo.Lang.Hash
 		{
 			{
 				"message",
@@ -87,7 +84,6 @@ public class MapShippingAlertController : MonoBehaviour
 			}
 		};
 
-		Hashtable data = hashtable;
 		partnerErrorData = AlertController.GetInstance().OpenAlert("PartnerError", this, data);
 	}
 

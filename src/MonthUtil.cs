@@ -13,7 +13,6 @@ public class MonthUtil
 	/// </summary>
 	public static string ConvertName(string month)
 	{
-		string empty = string.Empty;
 		switch (month)
 		{
 		case "1":
@@ -41,7 +40,7 @@ public class MonthUtil
 		case "12":
 			return "Dec";
 		default:
-			return empty;
+			return string.Empty;
 		}
 	}
 

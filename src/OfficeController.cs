@@ -25,16 +25,15 @@ public class OfficeController : MonoBehaviour{
 
 		int backNo = 1;
 		int level = GameModels.user.Level();
-		bool condition = true;
 		// Checks from the highest level down; level 45, for example, gets background 3 and level
 		// 10 gets 1.
-		if(condition == level >= 80 ){ 
+		if(level >= 80 ){ 
 			backNo = 4;
-		}else if(condition == level >= 40 ){
+		}else if(level >= 40 ){
 			backNo = 3;
-		}else if(condition == level >= 20){
+		}else if(level >= 20){
 			backNo = 2;
-		}else if(condition == level < 20){
+		}else if(level < 20){
 			backNo = 1;
 		}
 		GameObject officeBackGO = GameObjectUtil.InstantiateSpriteFromPath("Images/Office/office_back_" + backNo.ToString(), new Vector3(0,0,0), officeBack.transform, "GUI");
