@@ -170,23 +170,23 @@ public class MapTopController : MonoBehaviour {
 	/// </summary>
 	public virtual void QuestButtonTap () {
 		SoundManager.SE("select");
-		bool flag = false;
+		bool showQuest = false;
 		switch(questStateName) {
 			case "On":
 				questStateName = "Off";
-				flag = false;
+				showQuest = false;
 				TutorialController.ShippingState("0a");
 				break;
 			case "Off":
 				questStateName = "On";
-				flag = true;
+				showQuest = true;
 				TutorialController.ShippingState("1");
 				break;
 		}
 		// The saved value is the button's state index, which Start reads back as 0 for Off.
 		int questStateIndex = questButton.GetStateIndex(questStateName);
 		PlayerPrefs.SetInt("QuestPlaying" + GameModels.user.UserId(), questStateIndex);
-		EventDispatcher.dispatchEvent<bool>("QuestShowEvent", flag);
+		EventDispatcher.dispatchEvent<bool>("QuestShowEvent", showQuest);
 		}
 	
 	public virtual void WIPButtonTap () {

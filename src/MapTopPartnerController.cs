@@ -131,8 +131,8 @@ public class MapTopPartnerController : MonoBehaviour {
 			string image = partner.image;
 			
 			// Old icons are removed first so a refresh never stacks a second icon.
-			foreach (Transform i in imageBox.transform) {
-				GameObject.Destroy(i.gameObject);
+			foreach (Transform child in imageBox.transform) {
+				GameObject.Destroy(child.gameObject);
 				}
 			// A name longer than one character is loaded as a URL; a shorter one names a sprite
 			// under Images/Status.

@@ -125,8 +125,8 @@ public partial class MapVehicleComponent : MonoBehaviour
         // Truncated to whole units before placing the vehicle.
         int segment_elapsed = (int)currentSegment.GetSegmentElapsed(shipping.GetElapsed());
         // 移動経路のオフセットを計算
-        int segmentIndex = shipping.from.area;
-        AreaModel.Area area = GameModels.master.areas[segmentIndex];
+        int areaId = shipping.from.area;
+        AreaModel.Area area = GameModels.master.areas[areaId];
         origin = new Vector2(area.origin_x, area.origin_y);
         SetPosition(currentSegment, segment_elapsed);
 

@@ -11,10 +11,10 @@ public class OnOffController : MonoBehaviour
     /// Snaps the thumb with no tween and no event, so it can set the state without notifying
     /// listeners.
     /// </summary>
-    public virtual void Slide(bool flag)
+    public virtual void Slide(bool isOn)
     {
         //ON
-        if (flag)
+        if (isOn)
         {
             float x = 7.7f;
             Vector3 pos = thumb.transform.localPosition;
@@ -29,7 +29,7 @@ public class OnOffController : MonoBehaviour
             thumb.transform.localPosition = pos;
         }
 
-        onFlag = flag;
+        onFlag = isOn;
     }
     public virtual void ButtonTap()
     {
