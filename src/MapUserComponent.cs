@@ -100,8 +100,8 @@ public partial class MapUserComponent : MonoBehaviour
             for (int j = 0; j < areaData.master_area.height; j++)
             {
                 // Only tiles whose matrix value is 7 or 8 count as start cities.
-                if ((byte)areaData.master_area.matrix.GetValue(i, j) == 7
-                 || (byte)areaData.master_area.matrix.GetValue(i, j) == 8)
+                if ((byte)areaData.master_area.matrix.GetValue(i, j) == (byte)AreaModel.MatrixType.CITY
+                 || (byte)areaData.master_area.matrix.GetValue(i, j) == (byte)AreaModel.MatrixType.BRANCH)
                 {
                     cities.Add(new Vector2(i, j));
                     blackCities.Add(false);
@@ -118,8 +118,8 @@ public partial class MapUserComponent : MonoBehaviour
         {
             for (int j = 0; j < _areaData.master_area.height; j++)
             {
-                if ((byte)_areaData.master_area.matrix.GetValue(i, j) == 7
-                 || (byte)_areaData.master_area.matrix.GetValue(i, j) == 8)
+                if ((byte)_areaData.master_area.matrix.GetValue(i, j) == (byte)AreaModel.MatrixType.CITY
+                 || (byte)_areaData.master_area.matrix.GetValue(i, j) == (byte)AreaModel.MatrixType.BRANCH)
                 {
                     result++;
                 }
