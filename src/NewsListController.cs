@@ -59,22 +59,22 @@ public class NewsListController : BaseList
 	public virtual void SetItems()
 	{
 		LogUtil.LogA("Start Index", startIndex);
-		int num;
+		int endIndex;
 		// Index one past the last notification shown in this page: at most ten rows per call.
 		// Example: startIndex 10, notifyCount 25 gives 20; startIndex 20 gives 25.
-		num = default(int);
+		endIndex = default(int);
 		if (checked(startIndex + 10) <= notifyCount)
 		{
-			num = checked(startIndex + 10);
+			endIndex = checked(startIndex + 10);
 		}
 		else
 		{
-			num = notifyCount;
+			endIndex = notifyCount;
 		}
 		LogUtil.LogA("GameModels.user.Notifications count", GameModels.user.Notifications().Count);
 		LogUtil.LogA("notifications", notifications.Count);
-		int num2 = startIndex;
-		for (; num2 < num; num2 = checked(num2 + 1))
+		int notificationIndex = startIndex;
+		for (; notificationIndex < endIndex; notificationIndex = checked(notificationIndex + 1))
 		{
 			int index = 0;
 			// On the first page rows are appended at the end; on later pages the "more" row is
@@ -87,14 +87,14 @@ public class NewsListController : BaseList
 			{
 				index = checked(this.ListCount() - 1);
 			}
-			UpdateModel.BaseUpdate baseUpdate = notifications[num2];
+			UpdateModel.BaseUpdate baseUpdate = notifications[notificationIndex];
 			UpdateModel.Type type = baseUpdate.type;
 			Hashtable raw = baseUpdate.raw;
 			Hashtable hashtable = null;
 			string value = null;
 			this.itemData = null;
-			int num3;
-			num3 = default(int);
+			int cash;
+			cash = default(int);
 			LogUtil.LogA("type", type);
 			UpdateModel.Type type2 = type;
 			if (type2 != UpdateModel.Type.GAS_ADDED)
@@ -240,8 +240,8 @@ public class NewsListController : BaseList
 								UnityEngine.Debug.Log(hashtable["id"]);
 								UnityEngine.Debug.Log(hashtable["name"]);
 								UnityEngine.Debug.Log(hashtable["image"]);
-								object obj10 = hashtable2["type"];
-								if (RuntimeServices.EqualityOperator(obj10, "decoration"))
+								object giftType = hashtable2["type"];
+								if (RuntimeServices.EqualityOperator(giftType, "decoration"))
 								{
 									LogUtil.LogA("decoration", string.Empty);
 									this.itemData = new Hashtable
@@ -262,25 +262,25 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (RuntimeServices.EqualityOperator(obj10, "gas"))
+								else if (RuntimeServices.EqualityOperator(giftType, "gas"))
 								{
 									LogUtil.LogA("gas", string.Empty);
 									// The gas icon is the 1-based position of the matching gas
 									// amount in arrGas; if no entry matches it stays 1. Example:
 									// amount equal to the third entry gives icon 3.
-									int num4 = 1;
-									int num5 = RuntimeServices.UnboxInt32(hashtable2["gas"]);
+									int gasIconIndex = 1;
+									int giftGas = RuntimeServices.UnboxInt32(hashtable2["gas"]);
 									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
 									{
-										object obj11 = arrGas[i];
-										if (!(obj11 is Hashtable))
+										object gasItemValue = arrGas[i];
+										if (!(gasItemValue is Hashtable))
 										{
-											obj11 = RuntimeServices.Coerce(obj11, typeof(Hashtable));
+											gasItemValue = RuntimeServices.Coerce(gasItemValue, typeof(Hashtable));
 										}
-										Hashtable hashtable3 = (Hashtable)obj11;
-										if (RuntimeServices.EqualityOperator(num5, hashtable3["gas"]))
+										Hashtable gasItem = (Hashtable)gasItemValue;
+										if (RuntimeServices.EqualityOperator(giftGas, gasItem["gas"]))
 										{
-											num4 = checked(i + 1);
+											gasIconIndex = checked(i + 1);
 											break;
 										}
 									}
@@ -289,7 +289,7 @@ public class NewsListController : BaseList
 										{ "id", value },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
-										{ "iconIndex", num4 },
+										{ "iconIndex", gasIconIndex },
 										{
 											"title",
 											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
@@ -301,7 +301,7 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (RuntimeServices.EqualityOperator(obj10, "help_ticket"))
+								else if (RuntimeServices.EqualityOperator(giftType, "help_ticket"))
 								{
 									LogUtil.LogA("help_ticket", string.Empty);
 									this.itemData = new Hashtable
@@ -329,10 +329,10 @@ public class NewsListController : BaseList
 							{
 								// Refunded coins are credited to the user right here and the
 								// notice is removed, so it never shows as a row.
-								int num6 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
-								LogUtil.LogA("refunded_coin", num6);
-								int num7 = GameModels.user.Coin();
-								GameModels.user.Coin(checked(num7 + num6));
+								int refundedCoin = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+								LogUtil.LogA("refunded_coin", refundedCoin);
+								int coin = GameModels.user.Coin();
+								GameModels.user.Coin(checked(coin + refundedCoin));
 								GameModels.user.RemoveNotification(baseUpdate);
 								this.notifyCount = checked(this.notifyCount - 1);
 								this.bugDelta = checked(this.bugDelta + 1);
@@ -417,9 +417,9 @@ public class NewsListController : BaseList
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									cash = RuntimeServices.UnboxInt32(raw["cash"]);
 									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(num3);
+									UnityEngine.Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -428,7 +428,7 @@ public class NewsListController : BaseList
 										{ "iconIndex", 10 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processing '", FormatterUtil.comma(num3)), " Cash' purchase.")
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processing '", FormatterUtil.comma(cash)), " Cash' purchase.")
 										},
 										{ "name", string.Empty },
 										{ "image", string.Empty },
@@ -440,9 +440,9 @@ public class NewsListController : BaseList
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-									num3 = RuntimeServices.UnboxInt32(raw["cash"]);
+									cash = RuntimeServices.UnboxInt32(raw["cash"]);
 									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(num3);
+									UnityEngine.Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -451,7 +451,7 @@ public class NewsListController : BaseList
 										{ "iconIndex", 10 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition("'", FormatterUtil.comma(num3)), " Cash' purchase completed successfully.")
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition("'", FormatterUtil.comma(cash)), " Cash' purchase completed successfully.")
 										},
 										{ "name", string.Empty },
 										{ "image", string.Empty },
@@ -492,7 +492,7 @@ public class NewsListController : BaseList
 		}
 		// Once the loop has reached the end of the original list (current count plus skipped
 		// rows), the "more" row is removed.
-		if (num2 >= checked(notifyCount + bugDelta))
+		if (notificationIndex >= checked(notifyCount + bugDelta))
 		{
 			LogUtil.LogA("Remove More Button", string.Empty);
 			if ((bool)this.moreButton)
@@ -512,7 +512,7 @@ public class NewsListController : BaseList
 			this.list.ScrollToItem(0, 0f);
 		}
 		// The next call continues from where this loop stopped.
-		startIndex = num2;
+		startIndex = notificationIndex;
 		UIManager.instance.UnlockInput();
 	}
 
@@ -545,8 +545,8 @@ public class NewsListController : BaseList
 			GameModels.gift.CallInbox(new Callback<Dictionary<string, Hashtable>>(delegate(Dictionary<string, Hashtable> _giftDict)
 			{
 				giftDict = _giftDict;
-				float time2 = Time.time;
-				List<string> list = new List<string>();
+				float startTime = Time.time;
+				List<string> offerIds = new List<string>();
 				// Only the first notifyCount entries of the snapshot are checked. Removals change
 				// the user's live list, not this snapshot.
 				for (int m = 0; m < notifyCount; m = checked(m + 1))
@@ -559,12 +559,12 @@ public class NewsListController : BaseList
 					{
 					case UpdateModel.Type.GIFT_OFFER:
 					{
-						object obj = raw["offer_id"];
-						if (!(obj is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj = RuntimeServices.Coerce(obj, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						key = (string)obj;
+						key = (string)offerIdValue;
 						if (!this.giftDict.ContainsKey(key))
 						{
 							GameModels.user.RemoveNotification(baseUpdate);
@@ -572,14 +572,14 @@ public class NewsListController : BaseList
 						}
 						else
 						{
-							list.Add(key);
+							offerIds.Add(key);
 						}
 						break;
 					}
 					case UpdateModel.Type.GIFT_REFUNDED:
 					{
-						int num2 = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
-						LogUtil.LogA("Refunded_Coin", num2);
+						int refundedCoin = RuntimeServices.UnboxInt32(raw["refunded_coin"]);
+						LogUtil.LogA("Refunded_Coin", refundedCoin);
 						// The notice is kept for SetItems, which credits the coins and removes it.
 						break;
 					}
@@ -589,15 +589,15 @@ public class NewsListController : BaseList
 				}
 				foreach (KeyValuePair<string, Hashtable> keyValuePair in giftDict)
 				{
-					object obj2 = keyValuePair.Value["id"];
-					if (!(obj2 is string))
+					object giftIdValue = keyValuePair.Value["id"];
+					if (!(giftIdValue is string))
 					{
-						obj2 = RuntimeServices.Coerce(obj2, typeof(string));
+						giftIdValue = RuntimeServices.Coerce(giftIdValue, typeof(string));
 					}
-					string text2 = (string)obj2;
+					string giftId = (string)giftIdValue;
 					// Inbox gifts with no matching notice get a new gift_offer notice built from
 					// the inbox entry. It is added only if its show mode is NEWS.
-					if (!list.Contains(text2))
+					if (!offerIds.Contains(giftId))
 					{
 						Hashtable hashtable2 = new Hashtable();
 						hashtable2.Add("type", "gift_offer");
@@ -616,8 +616,8 @@ public class NewsListController : BaseList
 						}
 					}
 				}
-				list = null;
-				LogUtil.LogA("time clear gift & refund", Time.time - time2);
+				offerIds = null;
+				LogUtil.LogA("time clear gift & refund", Time.time - startTime);
 				// The snapshot and count are taken again after the removals and additions, so
 				// paging follows the updated notifications.
 				notifications = new List<UpdateModel.BaseUpdate>(GameModels.user.Notifications());
