@@ -636,7 +636,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner> partnerList = new global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner>();
 			// The result arrives in a callback, so the list shows empty until partners load, and
 			// stays empty if the count is zero.
-			GameModels.partner.CallAllListByQuest(quest.id, 0, 1, partnerList, new global::CompilerGenerated.qs(delegate(int count, global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner> partners)
+			GameModels.partner.CallAllListByQuest(quest.id, 0, 1, partnerList, new CallableAction<int, List<PartnerModel.HelpablePartner>>(delegate(int count, List<PartnerModel.HelpablePartner> partners)
 			{
 				if (count > 0)
 				{

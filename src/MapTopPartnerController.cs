@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Boo.Lang;
-using CompilerGenerated;
 
 [System.Serializable]
 public class MapTopPartnerController : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CompilerGenerated;
 
 [System.Serializable]
 public class MapTopPartnerGiftController : MonoBehaviour {
