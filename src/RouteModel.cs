@@ -13,20 +13,15 @@ public class RouteModel : ServerModel
 /// </summary>
 public virtual void CallSearch(ArrayList spots, int vehicle_master_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("spots", spots);
-((IDictionary)haship).Add("vehicle", vehicle_master_id);
-CallApi("route/search", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("spots", spots);
+reqData.Add("vehicle", vehicle_master_id);
+CallApi("route/search", reqData, delegate(Hashtable data)
 {
-Hashtable ht;
-ht = data;
 LoadingShield.Off();
-if (CheckStatus(ht))
+if (CheckStatus(data))
 {
-Hashtable none;
-none = ht;
-callback.Call(new object[] { ht });
+callback.Call(new object[] { data });
 }
 });
 }
