@@ -117,10 +117,9 @@ class ActiveQuestsCallable : ICallable
 /// </summary>
 public virtual void CallAccept(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/accept", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/accept", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -138,10 +137,9 @@ callback.Call(new object[] { null, data });
 
 public virtual void CallCancel(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/cancel", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/cancel", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -223,10 +221,9 @@ CallFinish(claimable, callback);
 
 public virtual void CallFinish(Claimable claimable, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", claimable.id);
-CallApi("relay/finish", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", claimable.id);
+CallApi("relay/finish", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -279,11 +276,10 @@ callback.Call(new object[] { list });
 /// </summary>
 public virtual void CallOffer(int quest_id, ArrayList partners, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("quest", quest_id);
-((IDictionary)haship).Add("partners", partners);
-CallApi("relay/offer", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("quest", quest_id);
+reqData.Add("partners", partners);
+CallApi("relay/offer", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -301,10 +297,9 @@ callback.Call(new object[] { data });
 
 public virtual void CallReject(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/reject", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/reject", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))

@@ -159,11 +159,10 @@ callback.Call(new object[] { data });
 public virtual void CallFriends(int count, int page, ICallable callback)
 {
 tmp_request_page = page;
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("count", count);
-((IDictionary)haship).Add("page", page);
-CallApi(url_friends, haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("count", count);
+reqData.Add("page", page);
+CallApi(url_friends, reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -186,10 +185,9 @@ callback.Call(new object[] { data });
 /// </summary>
 public virtual void CallInvite(int friend_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add(invite_param_name, friend_id);
-CallApi(url_invite, haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add(invite_param_name, friend_id);
+CallApi(url_invite, reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 bool is_success = CheckStatus(data);
