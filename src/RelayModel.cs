@@ -157,12 +157,10 @@ callback.Call(new object[] { data });
 /// </summary>
 List<Claimable> updateClaimableOffers(ArrayList arr, Dictionary<string, Claimable> claimableOffers, List<QuestModel.ActiveQuest> quests)
 {
-List<Claimable> list;
-list = new List<Claimable>();
+List<Claimable> list = new List<Claimable>();
 for (int i = 0; i < arr.Count; i++)
 {
-Claimable claimable;
-claimable = new Claimable(arr[i] as Hashtable);
+Claimable claimable = new Claimable(arr[i] as Hashtable);
 for (int j = 0; j < quests.Count; j++)
 {
 if (claimable.quest_id == quests[j].id)
@@ -181,27 +179,22 @@ public virtual void CallClaimable(ICallable callback)
 {
 CallApi("relay/claimable", null, delegate(Hashtable data)
 {
-Hashtable ht;
-ht = data;
 LoadingShield.Off();
-if (CheckStatus(ht))
+if (CheckStatus(data))
 {
 // Active quests are fetched first, so each claimable is linked to its quest before the callback
 // sees the reply.
 GameModels.quest.CallActive(new ActiveQuestsCallable(delegate(List<QuestModel.ActiveQuest> quests)
 {
-Dictionary<string, Claimable> claimableOffers;
-claimableOffers = GameModels.user.ClaimableOffers();
-ArrayList arr;
-arr = ht["offers"] as ArrayList;
-List<Claimable> list;
-list = updateClaimableOffers(arr, claimableOffers, quests);
-callback.Call(new object[] { ht });
+Dictionary<string, Claimable> claimableOffers = GameModels.user.ClaimableOffers();
+ArrayList arr = data["offers"] as ArrayList;
+List<Claimable> list = updateClaimableOffers(arr, claimableOffers, quests);
+callback.Call(new object[] { data });
 }));
 }
 else
 {
-callback.Call(new object[] { ht });
+callback.Call(new object[] { data });
 }
 });
 }
@@ -212,10 +205,8 @@ callback.Call(new object[] { ht });
 /// </summary>
 public virtual void CallFinish(string offer_id, ICallable callback)
 {
-Dictionary<string, Claimable> offers;
-offers = GameModels.user.ClaimableOffers();
-Claimable claimable;
-claimable = offers[offer_id];
+Dictionary<string, Claimable> offers = GameModels.user.ClaimableOffers();
+Claimable claimable = offers[offer_id];
 CallFinish(claimable, callback);
 }
 
@@ -257,10 +248,8 @@ CallApi("relay/inbox", null, delegate(Hashtable data)
 LoadingShield.Off();
 if (CheckStatus(data))
 {
-ArrayList ary;
-ary = data["offers"] as ArrayList;
-List<Offer> list;
-list = new List<Offer>();
+ArrayList ary = data["offers"] as ArrayList;
+List<Offer> list = new List<Offer>();
 for (int i = 0; i < ary.Count; i++)
 {
 list.Add(new Offer(ary[i] as Hashtable));
@@ -317,8 +306,7 @@ CallApi("relay/sent", null, delegate(Hashtable data)
 LoadingShield.Off();
 if (CheckStatus(data))
 {
-ArrayList ary;
-ary = data["offers"] as ArrayList;
+ArrayList ary = data["offers"] as ArrayList;
 callback.Call(new object[] { data });
 }
 });
