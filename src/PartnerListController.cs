@@ -26,13 +26,13 @@ public class PartnerListController : BaseList{
 				item = (UIListItemContainer)list.CreateItem(listItem);
 				partnerCard0 = item.transform.Find("PartnerCard0");
 				partnerCard0.transform.localPosition = new Vector3(-29, 0, 0);
-				partner = partners[i] as PartnerModel.Partner;
+				partner = partners[i];
 				partnerItemController = (PartnerItemController)partnerCard0.transform.Find("PartnerItemController").GetComponent("PartnerItemController");
 				partnerItemController.ItemSet(partner);
 
 				partnerCard1 = item.transform.Find("PartnerCard1");
 				partnerCard1.transform.localPosition = new Vector3(29, 0, 0);
-				partner = partners[i+1] as PartnerModel.Partner;
+				partner = partners[i+1];
 				partnerItemController = (PartnerItemController)partnerCard1.transform.Find("PartnerItemController").GetComponent("PartnerItemController");
 				partnerItemController.ItemSet(partner);
 			}
@@ -41,7 +41,7 @@ public class PartnerListController : BaseList{
 				item = (UIListItemContainer)list.CreateItem(listItem);
 				partnerCard0 = item.transform.Find("PartnerCard0");
 				partnerCard0.transform.localPosition = new Vector3(-29, 0, 0);
-				partner = partners[i] as PartnerModel.Partner;
+				partner = partners[i];
 				partnerItemController = (PartnerItemController)partnerCard0.transform.Find("PartnerItemController").GetComponent("PartnerItemController");
 				partnerItemController.ItemSet(partner);
 

@@ -11,9 +11,9 @@ public class RankStarController
 		// Expects children Star1 to Star5; a starCount of 0 or less shows five empty stars, and
 		// above 5 shows five full ones.
 		for(int i = 1; i <= 5; i++){
-			Transform star = stars.transform.Find("Star" + i) as Transform;
-			Transform starIcon = star.transform.Find("StarIcon") as Transform;
-			Transform starEmptyIcon = star.transform.Find("StarEmptyIcon") as Transform;
+			Transform star = stars.transform.Find("Star" + i);
+			Transform starIcon = star.transform.Find("StarIcon");
+			Transform starEmptyIcon = star.transform.Find("StarEmptyIcon");
 			//オブジェクト初期化
 			starIcon.gameObject.active=false;
 			starEmptyIcon.gameObject.active=false;

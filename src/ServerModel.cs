@@ -42,7 +42,7 @@ public class ServerModel : ModelBase {
 		}
 		// Only an ok reply is cached, so a failed one is asked of the server again on the next call.
 		CallApi(url, param, delegate(Hashtable data) {
-			List<CacheData> list = api_cache[url] as List<CacheData>;
+			List<CacheData> list = api_cache[url];
 			CacheData cache = new CacheData();
 			cache.param = (param == null) ? null : param;
 			cache.data = data;
@@ -85,7 +85,7 @@ public class ServerModel : ModelBase {
 
 	virtual protected Hashtable GetCache(string url, Hashtable param) {
 		if (api_cache.ContainsKey(url)) {
-			List<CacheData> list = api_cache[url] as List<CacheData>;
+			List<CacheData> list = api_cache[url];
 			for (int i=0; i<list.Count; i++) {
 				CacheData cache = list[i];
 				// Params are compared by reference, so only the same Hashtable instance hits. A

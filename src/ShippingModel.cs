@@ -327,7 +327,7 @@ public class ShippingModel : ServerModel
 			QuestModel.ActiveQuest quest = null;
 			for(int i = 0; i < quests.Count; i++)
 			{
-				QuestModel.ActiveQuest q = quests[i] as QuestModel.ActiveQuest;
+				QuestModel.ActiveQuest q = quests[i];
 				if (q.id != this.quest_id) continue;
 				quest = q;
 				break;

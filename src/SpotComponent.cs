@@ -28,7 +28,7 @@ public class SpotComponent : MonoBehaviour
 			city.animation.Play( "spot_open" );
 			@lock.animation.Play();
 			@lock = null;
-			Animation[] anims = city.GetComponentsInChildren<Animation>() as Animation[];
+			Animation[] anims = city.GetComponentsInChildren<Animation>();
 			for(var i = 0; i < anims.Length; ++i)
 			{
 				anims[i].Play();

@@ -23,13 +23,13 @@ public class TestDecoration : TestGUIDrawer
     {
         // The loading state is set before the inventory call so OnGUI has a state to draw even if
         // the callback is not immediate.
-        state = (new LoadingState() as ITestDecorationState);
+        state = new LoadingState();
         state.Setup(this);
         // The inventory data is ignored here; the call only gates the switch to ShowState.
         // ListState fetches the inventory again on its own.
         GameModels.decoration.CallInventory(new CallableAction<List<DecorationModel.Decoration>>(delegate(List<DecorationModel.Decoration> data)
                 { 
-                state = (new ShowState() as ITestDecorationState);
+                state = new ShowState();
                 state.Setup(this);} ));
         EventDispatcher.addEventListener("DecorationMapEvent", this,"OnDecorationMapEvent"); 
         // Tells the map that decoration mode is on; BackSceneDelegate sends false to turn it off
@@ -61,7 +61,7 @@ public class TestDecoration : TestGUIDrawer
         {
             // Any current state, including Edit or List, is replaced by ShowState before the flag
             // is applied.
-            state = (new ShowState() as ITestDecorationState);
+            state = new ShowState();
             state.Setup(this);
             state.ButtonEnable(JSonUtil.GetValue<bool>(data, "value"));
         }
