@@ -40,7 +40,7 @@ public class QuestModel : ServerModel {
         public int reward_coin;
         public int reward_exp;
         public int[] reward_decorations;		// レアなDecorationの報酬
-        public System.Collections.ArrayList expansion_rewards;		// EXPANSION引継ぎの報酬
+        public ArrayList expansion_rewards;		// EXPANSION引継ぎの報酬
 
         public SpotModel.CityType city_type;
 
@@ -77,14 +77,14 @@ public class QuestModel : ServerModel {
             reward_exp = data.GetIntValue("reward_exp");
             // Rare decoration rewards are optional; when absent the field stays null, not an empty
             // array.
-            System.Collections.ArrayList reward_decorations_ins = data.GetValue<System.Collections.ArrayList>("reward_decorations", null);
+            ArrayList reward_decorations_ins = data.GetValue<ArrayList>("reward_decorations", null);
             if (reward_decorations_ins != null) {
                 reward_decorations = JSonUtil.ArrayListToIntArr(reward_decorations_ins);
             }
             else {
                 reward_decorations = null;
             }
-            this.expansion_rewards = data.GetValue<System.Collections.ArrayList>("expansion_rewards", null);
+            this.expansion_rewards = data.GetValue<ArrayList>("expansion_rewards", null);
             // Looks the destination spot up in the master data; a spot id that is not there fails
             // the whole quest build.
             this.city_type = GameModels.master.spots[this.to].cityType;
@@ -243,7 +243,7 @@ public class QuestModel : ServerModel {
         public Dictionary<int, int> clainmable_cargoes;
 
         public QuestDetail(Hashtable data) {
-            System.Collections.ArrayList bonus_ins = data.GetValue<System.Collections.ArrayList>("bonuses");
+            ArrayList bonus_ins = data.GetValue<ArrayList>("bonuses");
             this.bonuses = new List<Bonus>();
             for (int i = 0; i < bonus_ins.Count; i++) {
                 bonuses.Add(new Bonus(bonus_ins[i] as Hashtable));
@@ -305,7 +305,7 @@ public class QuestModel : ServerModel {
             // The loading shield is turned off before the status check, so it clears on success
             // and on failure alike.
             if (CheckStatus(data)) {
-                System.Collections.ArrayList al_quest = data.GetValue<System.Collections.ArrayList>("quests");
+                ArrayList al_quest = data.GetValue<ArrayList>("quests");
                 List<ActiveQuest> quests = new List<ActiveQuest>();
                 for (int i = 0; i < al_quest.Count; i++) {
                     quests.Add(new ActiveQuest(al_quest[i] as Hashtable));
@@ -332,7 +332,7 @@ public class QuestModel : ServerModel {
             LoadingShield.Off();
             if (CheckStatus(data)) {
                 List<Quest> quests = new List<Quest>();
-                System.Collections.ArrayList a_quests = data.GetValue<System.Collections.ArrayList>("quests");
+                ArrayList a_quests = data.GetValue<ArrayList>("quests");
                 for (int i = 0; i < a_quests.Count; i++) {
                     Hashtable h = a_quests[i] as Hashtable;
                     quests.Add(new Quest(h));

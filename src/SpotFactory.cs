@@ -13,8 +13,8 @@ public class SpotFactory : ScriptableObject
 
     public static void Init()
     {
-        lockPrefab = UnityEngine.Resources.Load("Map/Spots/lock") as GameObject;
-        openAnimClip = UnityEngine.Resources.Load("Map/Spots/spot_open") as AnimationClip;
+        lockPrefab = Resources.Load("Map/Spots/lock") as GameObject;
+        openAnimClip = Resources.Load("Map/Spots/spot_open") as AnimationClip;
     }
 
     public static GameObject Create(SpotModel.Spot spot, Transform parent)

@@ -113,7 +113,7 @@ public class StatusPanelViewController : MonoBehaviour
 		this.icon = icon;		
 	}
 
-	public virtual void UpdateView (System.Collections.Hashtable data)
+	public virtual void UpdateView (Hashtable data)
 	{
 		var clearedQuest = JSonUtil.GetIntValue(data, "quests");
  		var blanches = JSonUtil.GetIntValue(data, "branches");
