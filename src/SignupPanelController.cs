@@ -8,18 +8,18 @@ using Boo.Lang;
 /// animation before passing on the login result.
 /// </summary>
 [Serializable]
-public class @SignupPanelController : MonoBehaviour
+public class SignupPanelController : MonoBehaviour
 {
-	public UITextField @gameName;
-	public UITextField @password;
-	public UITextField @email;
+	public UITextField gameName;
+	public UITextField password;
+	public UITextField email;
 	[NonSerialized]
-	public LoginSceneController @loginSceneController;
+	public LoginSceneController loginSceneController;
 	[NonSerialized]
-	public UIPanelManager @topPanelManager;
+	public UIPanelManager topPanelManager;
 	[NonSerialized]
-	public OpeningController @openingAnimationPrefab;
-	private Hashtable @loginResult;
+	public OpeningController openingAnimationPrefab;
+	private Hashtable loginResult;
 
 	public virtual void OnDestroy ()
 	{
@@ -40,20 +40,20 @@ public class @SignupPanelController : MonoBehaviour
 	
 	public virtual void OnTermsOfServiceButtonClick ()
 	{
-		var @self = this;
-		@self.gotoWebView ("http://game-site.example/terms/", "Terms of Service");
+		var self = this;
+		self.gotoWebView ("http://game-site.example/terms/", "Terms of Service");
 	}
 	
 	public virtual void OnPrivacyPolicyButtonClick ()
 	{
-		var @self = this;
-		@self.gotoWebView ("http://game-site.example/privacy/", "Privacy Policy");
+		var self = this;
+		self.gotoWebView ("http://game-site.example/privacy/", "Privacy Policy");
 	}
 	
 	private void gotoWebView (string url, string title)
 	{
 		Debug.Log ("goto webview:" + url + " title:" + title);
-		WebView.@get (url, title, (error, message) =>  {
+		WebView.get (url, title, (error, message) =>  {
 			Debug.Log ("WebView closed with message: " + message);
 			
 		});
@@ -61,9 +61,9 @@ public class @SignupPanelController : MonoBehaviour
 	
 	protected virtual void signup ()
 	{
-		String @hashed = @GameServer.MakeHashedPassword (@gameName.Text, @password.Text);
-		@GameModels.user_setting.CallRegister (@gameName.Text, @hashed, @email.Text, new HashtableCallable ((Hashtable data) =>  {
-			if (@ServerModel.CheckStatus (data)) {
+		String hashed = GameServer.MakeHashedPassword (gameName.Text, password.Text);
+		GameModels.user_setting.CallRegister (gameName.Text, hashed, email.Text, new HashtableCallable ((Hashtable data) =>  {
+			if (ServerModel.CheckStatus (data)) {
 				// After a successful registration the same nickname and password are used for a
 				// normal login.
 				Login ();
@@ -83,9 +83,9 @@ public class @SignupPanelController : MonoBehaviour
 					GetTFUtil (email).ShowError ("Email already registered");
 				}else{
 					Debug.LogWarning ("OTHER ERROR:" + error);
-					@GetTFUtil (@gameName).ShowError (message);
-					@GetTFUtil (@password).ShowError (message);
-					@GetTFUtil (@email).ShowError (message);
+					GetTFUtil (gameName).ShowError (message);
+					GetTFUtil (password).ShowError (message);
+					GetTFUtil (email).ShowError (message);
 				}
 			}
 		}));
@@ -93,15 +93,15 @@ public class @SignupPanelController : MonoBehaviour
 
 	protected virtual void Login ()
 	{
-		String @hashed = @GameServer.MakeHashedPassword (@gameName.Text, @password.Text);
-		@GameModels.auth.CallLogin (@gameName.Text, @hashed, new HashtableCallable ((Hashtable data) => {
-			if (@ServerModel.CheckStatus (data)) {
-				@topPanelManager.BringIn ("TopPanel");
-				@loginSceneController.ActiveButtons (false);
+		String hashed = GameServer.MakeHashedPassword (gameName.Text, password.Text);
+		GameModels.auth.CallLogin (gameName.Text, hashed, new HashtableCallable ((Hashtable data) => {
+			if (ServerModel.CheckStatus (data)) {
+				topPanelManager.BringIn ("TopPanel");
+				loginSceneController.ActiveButtons (false);
 				StartOpening ();
 			} else {
-				@GetTFUtil (@gameName).ShowError ("Nickname or password mismatch");
-				@GetTFUtil (@password).ShowError ("Nickname or password mismatch");
+				GetTFUtil (gameName).ShowError ("Nickname or password mismatch");
+				GetTFUtil (password).ShowError ("Nickname or password mismatch");
 			}
 			// Saved for OnAnimationFinish; on a failed login no animation starts, so the scene
 			// controller never receives this result.
@@ -113,7 +113,7 @@ public class @SignupPanelController : MonoBehaviour
 	{
 		// Placed at z -100, which puts it in front of the panel.
 		OpeningController opening = UnityEngine.Object.Instantiate (
-				this.@openingAnimationPrefab,
+				this.openingAnimationPrefab,
 				new Vector3 (0, 0, -100), Quaternion.identity) as OpeningController;
 		// The animation calls OnAnimationFinish when it ends; that call is the only place input is
 		// unlocked again.
@@ -135,33 +135,33 @@ public class @SignupPanelController : MonoBehaviour
 	{
 		bool isOk = true;
 		// Is-5-to-12-etxt
-		if (!@TextVaridateUtil.Is5to12Text (@gameName.Text)) {
+		if (!TextVaridateUtil.Is5to12Text (gameName.Text)) {
 			Debug.Log ("name is error");
-			@GetTFUtil (@gameName).ShowError ("5-12 characters");
+			GetTFUtil (gameName).ShowError ("5-12 characters");
 			isOk = false;
 		}
 		// Is-6-to-128-etxt
-		if (!@TextVaridateUtil.Is6to128Text (@password.Text)) {
+		if (!TextVaridateUtil.Is6to128Text (password.Text)) {
 			Debug.Log ("password is error");
-			@GetTFUtil (@password).ShowError ("6+ characters");
+			GetTFUtil (password).ShowError ("6+ characters");
 			isOk = false;
 		}
 		// Is-mal-address
-		if (@email.Text.CompareTo(string.Empty) == 0) {
+		if (email.Text.CompareTo(string.Empty) == 0) {
 			LogUtil.LogA("Skip Email Address", string.Empty);
 		} else {
-			if (!@TextVaridateUtil.IsMailAddress (@email.Text)) {
+			if (!TextVaridateUtil.IsMailAddress (email.Text)) {
 				Debug.Log ("mail is fail");
-				@GetTFUtil (@email).ShowError ("Invalid email address");
+				GetTFUtil (email).ShowError ("Invalid email address");
 				isOk = false;
 			}
 		}
 
 		// NG ワードがあるか
-		var @nickname_ng_var = TextVaridateUtil.IsMatchErrorName(@gameName.Text);
+		var nickname_ng_var = TextVaridateUtil.IsMatchErrorName(gameName.Text);
 		// An empty result means no blocked word was found in the nickname.
 		if (nickname_ng_var != string.Empty) {
-			@GetTFUtil (@gameName).ShowError ("can't use " + "\"" + nickname_ng_var + "\"");
+			GetTFUtil (gameName).ShowError ("can't use " + "\"" + nickname_ng_var + "\"");
 			isOk = false;
 		}
 
