@@ -40,14 +40,12 @@ public class SignupPanelController : MonoBehaviour
 	
 	public virtual void OnTermsOfServiceButtonClick ()
 	{
-		var self = this;
-		self.gotoWebView ("http://game-site.example/terms/", "Terms of Service");
+		gotoWebView ("http://game-site.example/terms/", "Terms of Service");
 	}
 	
 	public virtual void OnPrivacyPolicyButtonClick ()
 	{
-		var self = this;
-		self.gotoWebView ("http://game-site.example/privacy/", "Privacy Policy");
+		gotoWebView ("http://game-site.example/privacy/", "Privacy Policy");
 	}
 	
 	private void gotoWebView (string url, string title)

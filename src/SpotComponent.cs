@@ -79,9 +79,8 @@ public class SpotComponent : MonoBehaviour
 	// 上空から拡大（ダウン）完了時に都市を入れ替える
 	protected virtual void lateLevelUpSpot()
 	{
-		var self = this;
 		Destroy( city );
-		city = self.InstantiateCity();
+		city = InstantiateCity();
 		
 		// 上空に移動
 		city.animation["spot_open"].time = DOWN_ANIM_TIME;
