@@ -61,12 +61,12 @@ public class PushNotification : MonoBehaviour {
 		data.Add("device_type", "android");
 		data.Add("token", token);
 		
-		var callback = new GameServer.MyDelegateMethod(delegate(Hashtable data2) {
-			if ((string)data2["status"] == "ok") {
+		var callback = new GameServer.MyDelegateMethod(delegate(Hashtable response) {
+			if ((string)response["status"] == "ok") {
 				Debug.Log("[PushNotification] token successfully sent to server: " + token);
 				PlayerPrefs.SetString(SAVED_TOKEN_KEY, token);
 			} else {
-				Debug.Log("[PushNotification] could not send token to server: " + token + ", response: " + data2.ToString());
+				Debug.Log("[PushNotification] could not send token to server: " + token + ", response: " + response.ToString());
 			}
 		});
 		

@@ -156,10 +156,10 @@ public class SignupPanelController : MonoBehaviour
 		}
 
 		// NG ワードがあるか
-		var nickname_ng_var = TextVaridateUtil.IsMatchErrorName(gameName.Text);
+		var ngWord = TextVaridateUtil.IsMatchErrorName(gameName.Text);
 		// An empty result means no blocked word was found in the nickname.
-		if (nickname_ng_var != string.Empty) {
-			GetTFUtil (gameName).ShowError ("can't use " + "\"" + nickname_ng_var + "\"");
+		if (ngWord != string.Empty) {
+			GetTFUtil (gameName).ShowError ("can't use " + "\"" + ngWord + "\"");
 			isOk = false;
 		}
 

@@ -70,9 +70,9 @@ public class SpotComponent : MonoBehaviour
 			// エフェクト
 			var loc = transform.position;
 			loc.z -= 10;
-			var k = Resources.Load("Map/Spots/levelup") as GameObject;
-			GameObject g = Instantiate(k, loc, Quaternion.identity) as GameObject;
-			g.transform.parent = transform;
+			var effectPrefab = Resources.Load("Map/Spots/levelup") as GameObject;
+			GameObject effect = Instantiate(effectPrefab, loc, Quaternion.identity) as GameObject;
+			effect.transform.parent = transform;
 		}		
 	}
 	
