@@ -103,9 +103,7 @@ public class StatusPanelViewController : MonoBehaviour
 		
 		yield return www;
 		
-		Texture2D tex = null;
-		
-		tex = new Texture2D(50, 50);
+		Texture2D tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
 		
 		var icon = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
