@@ -114,15 +114,15 @@ public class SpotComponent : MonoBehaviour
 				path += "branch";
 				break;
 		}
-		GameObject g = Instantiate(Resources.Load(path), transform.position, Quaternion.identity) as GameObject;
-		g.transform.parent = transform;
+		GameObject cityObject = Instantiate(Resources.Load(path), transform.position, Quaternion.identity) as GameObject;
+		cityObject.transform.parent = transform;
 		
 		
-		var anim = g.AddComponent<Animation>();
+		var anim = cityObject.AddComponent<Animation>();
 		var clip = Resources.Load("Map/Spots/spot_open") as AnimationClip;
 		anim.AddClip(clip, "spot_open");
 		
-		return g;
+		return cityObject;
 	}
 	
 	

@@ -208,11 +208,11 @@ public class SpotModel : ServerModel
             string idStr = _spid as string;
             int id = int.Parse(idStr);
             Hashtable _spot = JSonUtil.GetValue<Hashtable>(spots, idStr);
-            MasterSpot _sp = new MasterSpot(id, _spot);
+            MasterSpot masterSpot = new MasterSpot(id, _spot);
             // Dictionary.Add throws on a duplicate id, so every spot key must be unique and parse
             // as an int.
-            dictSpot.Add(id, _sp);
-            dictAreaSpot[_sp.area].Add(id, _sp);
+            dictSpot.Add(id, masterSpot);
+            dictAreaSpot[masterSpot.area].Add(id, masterSpot);
         }
     }
 
