@@ -117,10 +117,9 @@ class ActiveQuestsCallable : ICallable
 /// </summary>
 public virtual void CallAccept(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/accept", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/accept", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -138,10 +137,9 @@ callback.Call(new object[] { null, data });
 
 public virtual void CallCancel(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/cancel", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/cancel", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -159,12 +157,10 @@ callback.Call(new object[] { data });
 /// </summary>
 List<Claimable> updateClaimableOffers(ArrayList arr, Dictionary<string, Claimable> claimableOffers, List<QuestModel.ActiveQuest> quests)
 {
-List<Claimable> list;
-list = new List<Claimable>();
+List<Claimable> list = new List<Claimable>();
 for (int i = 0; i < arr.Count; i++)
 {
-Claimable claimable;
-claimable = new Claimable(arr[i] as Hashtable);
+Claimable claimable = new Claimable(arr[i] as Hashtable);
 for (int j = 0; j < quests.Count; j++)
 {
 if (claimable.quest_id == quests[j].id)
@@ -183,27 +179,22 @@ public virtual void CallClaimable(ICallable callback)
 {
 CallApi("relay/claimable", null, delegate(Hashtable data)
 {
-Hashtable ht;
-ht = data;
 LoadingShield.Off();
-if (CheckStatus(ht))
+if (CheckStatus(data))
 {
 // Active quests are fetched first, so each claimable is linked to its quest before the callback
 // sees the reply.
 GameModels.quest.CallActive(new ActiveQuestsCallable(delegate(List<QuestModel.ActiveQuest> quests)
 {
-Dictionary<string, Claimable> claimableOffers;
-claimableOffers = GameModels.user.ClaimableOffers();
-ArrayList arr;
-arr = ht["offers"] as ArrayList;
-List<Claimable> list;
-list = updateClaimableOffers(arr, claimableOffers, quests);
-callback.Call(new object[] { ht });
+Dictionary<string, Claimable> claimableOffers = GameModels.user.ClaimableOffers();
+ArrayList arr = data["offers"] as ArrayList;
+List<Claimable> list = updateClaimableOffers(arr, claimableOffers, quests);
+callback.Call(new object[] { data });
 }));
 }
 else
 {
-callback.Call(new object[] { ht });
+callback.Call(new object[] { data });
 }
 });
 }
@@ -214,19 +205,16 @@ callback.Call(new object[] { ht });
 /// </summary>
 public virtual void CallFinish(string offer_id, ICallable callback)
 {
-Dictionary<string, Claimable> offers;
-offers = GameModels.user.ClaimableOffers();
-Claimable claimable;
-claimable = offers[offer_id];
+Dictionary<string, Claimable> offers = GameModels.user.ClaimableOffers();
+Claimable claimable = offers[offer_id];
 CallFinish(claimable, callback);
 }
 
 public virtual void CallFinish(Claimable claimable, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", claimable.id);
-CallApi("relay/finish", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", claimable.id);
+CallApi("relay/finish", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -260,10 +248,8 @@ CallApi("relay/inbox", null, delegate(Hashtable data)
 LoadingShield.Off();
 if (CheckStatus(data))
 {
-ArrayList ary;
-ary = data["offers"] as ArrayList;
-List<Offer> list;
-list = new List<Offer>();
+ArrayList ary = data["offers"] as ArrayList;
+List<Offer> list = new List<Offer>();
 for (int i = 0; i < ary.Count; i++)
 {
 list.Add(new Offer(ary[i] as Hashtable));
@@ -279,11 +265,10 @@ callback.Call(new object[] { list });
 /// </summary>
 public virtual void CallOffer(int quest_id, ArrayList partners, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("quest", quest_id);
-((IDictionary)haship).Add("partners", partners);
-CallApi("relay/offer", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("quest", quest_id);
+reqData.Add("partners", partners);
+CallApi("relay/offer", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -301,10 +286,9 @@ callback.Call(new object[] { data });
 
 public virtual void CallReject(string offer_id, ICallable callback)
 {
-Hashtable haship;
-haship = new Hash();
-((IDictionary)haship).Add("offer", offer_id);
-CallApi("relay/reject", haship, delegate(Hashtable data)
+Hashtable reqData = new Hash();
+reqData.Add("offer", offer_id);
+CallApi("relay/reject", reqData, delegate(Hashtable data)
 {
 LoadingShield.Off();
 if (CheckStatus(data))
@@ -322,8 +306,7 @@ CallApi("relay/sent", null, delegate(Hashtable data)
 LoadingShield.Off();
 if (CheckStatus(data))
 {
-ArrayList ary;
-ary = data["offers"] as ArrayList;
+ArrayList ary = data["offers"] as ArrayList;
 callback.Call(new object[] { data });
 }
 });

@@ -28,7 +28,7 @@ public class SpotComponent : MonoBehaviour
 			city.animation.Play( "spot_open" );
 			@lock.animation.Play();
 			@lock = null;
-			Animation[] anims = city.GetComponentsInChildren<Animation>() as Animation[];
+			Animation[] anims = city.GetComponentsInChildren<Animation>();
 			for(var i = 0; i < anims.Length; ++i)
 			{
 				anims[i].Play();
@@ -70,18 +70,17 @@ public class SpotComponent : MonoBehaviour
 			// エフェクト
 			var loc = transform.position;
 			loc.z -= 10;
-			var k = Resources.Load("Map/Spots/levelup") as GameObject;
-			GameObject g = Instantiate(k, loc, Quaternion.identity) as GameObject;
-			g.transform.parent = transform;
+			var effectPrefab = Resources.Load("Map/Spots/levelup") as GameObject;
+			GameObject effect = Instantiate(effectPrefab, loc, Quaternion.identity) as GameObject;
+			effect.transform.parent = transform;
 		}		
 	}
 	
 	// 上空から拡大（ダウン）完了時に都市を入れ替える
 	protected virtual void lateLevelUpSpot()
 	{
-		var self = this;
 		Destroy( city );
-		city = self.InstantiateCity();
+		city = InstantiateCity();
 		
 		// 上空に移動
 		city.animation["spot_open"].time = DOWN_ANIM_TIME;
@@ -115,15 +114,15 @@ public class SpotComponent : MonoBehaviour
 				path += "branch";
 				break;
 		}
-		GameObject g = Instantiate(Resources.Load(path), transform.position, Quaternion.identity) as GameObject;
-		g.transform.parent = transform;
+		GameObject cityObject = Instantiate(Resources.Load(path), transform.position, Quaternion.identity) as GameObject;
+		cityObject.transform.parent = transform;
 		
 		
-		var anim = g.AddComponent<Animation>();
+		var anim = cityObject.AddComponent<Animation>();
 		var clip = Resources.Load("Map/Spots/spot_open") as AnimationClip;
 		anim.AddClip(clip, "spot_open");
 		
-		return g;
+		return cityObject;
 	}
 	
 	

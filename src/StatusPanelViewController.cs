@@ -103,9 +103,7 @@ public class StatusPanelViewController : MonoBehaviour
 		
 		yield return www;
 		
-		Texture2D tex = null;
-		
-		tex = new Texture2D(50, 50);
+		Texture2D tex = new Texture2D(50, 50);
 		tex.LoadImage(www.bytes);
 		
 		var icon = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target.transform, "GUI");
@@ -113,7 +111,7 @@ public class StatusPanelViewController : MonoBehaviour
 		this.icon = icon;		
 	}
 
-	public virtual void UpdateView (System.Collections.Hashtable data)
+	public virtual void UpdateView (Hashtable data)
 	{
 		var clearedQuest = JSonUtil.GetIntValue(data, "quests");
  		var blanches = JSonUtil.GetIntValue(data, "branches");
