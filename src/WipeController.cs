@@ -22,7 +22,7 @@ public class WipeController : MonoBehaviour
 	{
 		// Only the first instance registers and hides the shield; later copies leave the static
 		// reference alone.
-		if( ! (bool)instance )
+		if( ! instance )
 		{
 			instance = this;
 			shield.gameObject.active = false;
@@ -66,7 +66,7 @@ public class WipeController : MonoBehaviour
 	
 	public static void On()
 	{
-		if( ! (bool)instance ) return;
+		if( ! instance ) return;
 		
 		instance.WipeOn();
 	}
@@ -82,7 +82,7 @@ public class WipeController : MonoBehaviour
 	
 	public static void Off()
 	{
-		if( ! (bool)instance ) return;
+		if( ! instance ) return;
 		
 		instance.WipeOff();
 	}
@@ -101,6 +101,6 @@ public class WipeController : MonoBehaviour
 	
 	public static bool GetWipeingFlag()
 	{
-		return ( (bool)instance ) ? instance.wipeingFlag : false;
+		return ( instance ) ? instance.wipeingFlag : false;
 	}
 }
