@@ -117,10 +117,10 @@ public class VehicleModel : ServerModel {
 				UserDataModel user = GameModels.user;
 				// Balances are overwritten only when the response carries them; -1 means absent,
 				// and the cached value is kept.
-				int c = JSonUtil.GetIntValue(data, "coin", -1);
-				int h = JSonUtil.GetIntValue(data, "cash", -1);
-				if(c >= 0) user.Coin(c);
-				if(h >= 0) user.Cash(h);
+				int coin = JSonUtil.GetIntValue(data, "coin", -1);
+				int cash = JSonUtil.GetIntValue(data, "cash", -1);
+				if(coin >= 0) user.Coin(coin);
+				if(cash >= 0) user.Cash(cash);
 				callback.Call(new object[]{data});
 			} else {
 				callback.Call(new object[]{data});
@@ -229,8 +229,8 @@ public class VehicleModel : ServerModel {
 			// The callback fires only on success, so a failed sale never notifies the caller.
 			if(CheckStatus(data)){
 				UserDataModel user = GameModels.user;
-				int c = JSonUtil.GetIntValue(data, "coin", -1);
-				if(c >= 0) user.Coin(c);
+				int coin = JSonUtil.GetIntValue(data, "coin", -1);
+				if(coin >= 0) user.Coin(coin);
 				callback.Call(new object[]{data});
 			}
 		});
