@@ -22,11 +22,11 @@ public class VersionModel : ServerModel {
 		CallApi("version/latest", null, delegate (Hashtable data) {
 			LoadingShield.Off();
 			if (CheckStatus(data) == false) {
-				callback.Call(new System.Object[]{data});
+				callback.Call(new object[]{data});
 				return;
 			}
 			var version = data["version"] as string;
-			callback.Call(new System.Object[]{version});
+			callback.Call(new object[]{version});
 		});
 	}
 	
@@ -55,7 +55,7 @@ public class VersionModel : ServerModel {
 		},delegate (Hashtable data) {
 			LoadingShield.Off();
 			if (CheckStatus(data) == false) {
-				callback.Call(new System.Object[]{false});
+				callback.Call(new object[]{false});
 				return;
 			}
 			string host = data["host"] as string;
@@ -65,9 +65,9 @@ public class VersionModel : ServerModel {
 			if ((GameServer.host != host) || (GameServer.port != port)) {
 				GameServer.host = host;
 				GameServer.port = port;
-				callback.Call(new System.Object[]{false});
+				callback.Call(new object[]{false});
 			} else {
-				callback.Call(new System.Object[]{true});
+				callback.Call(new object[]{true});
 			}
 		});
 	}
