@@ -39,14 +39,14 @@ public class VersionModel : ServerModel {
 		// device
 		var api_version  = GameModels.api_version;
 		string dev  = null;
-		RuntimePlatform t = Application.platform;
-		if (t == RuntimePlatform.IPhonePlayer) {
+		RuntimePlatform platform = Application.platform;
+		if (platform == RuntimePlatform.IPhonePlayer) {
 			dev = "ios";
-		} else if (t == RuntimePlatform.Android) {
+		} else if (platform == RuntimePlatform.Android) {
 			dev = "android";
-		} else 	if (t == RuntimePlatform.OSXEditor) {
+		} else 	if (platform == RuntimePlatform.OSXEditor) {
 			dev = "ios";
-		} else 	if (t == RuntimePlatform.WindowsEditor) {
+		} else 	if (platform == RuntimePlatform.WindowsEditor) {
 			dev = "ios";
 		}
 		
