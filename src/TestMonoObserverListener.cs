@@ -5,7 +5,7 @@ public class TestMonoObserverListener : MonoBehaviour
 {
 	public virtual void Start() {
 		// Needs a TestMonoObserver on the same GameObject; otherwise mo is null.
-		TestMonoObserver mo = GetComponent<TestMonoObserver>() as TestMonoObserver;
+		TestMonoObserver mo = GetComponent<TestMonoObserver>();
 		mo.AddObserver(this);
 	}
 	

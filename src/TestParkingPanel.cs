@@ -129,7 +129,7 @@ public class TestParkingPanel : TestGUIDrawer
                     // even though the state swaps in the callback.
                     GameModels.shipping.CallFinish(shipping, new CallableAction<FinishResponse>(delegate(FinishResponse response) 
                     { 
-                        c.state = (new ResultState(c, response, shipping) as IState);
+                        c.state = new ResultState(c, response, shipping);
                     }
                     ));
                 }
@@ -143,7 +143,7 @@ public class TestParkingPanel : TestGUIDrawer
                 SoundManager.SE("cheer");
                 GameModels.relay.CallFinish(claimable.id,new CallableAction<FinishResponse, Hashtable>(delegate(FinishResponse response, Hashtable error) 
                 { 
-                    c.state = (new ResultState(c, response, claimable) as IState);
+                    c.state = new ResultState(c, response, claimable);
                 }));
 
             }   

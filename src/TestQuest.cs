@@ -19,7 +19,7 @@ public class TestQuest : TestGUIDrawer
     public TestQuest()
     {
         // A no-op state, so OnGUI is safe before OnEnable builds the real one.
-        state = (new DefaultState() as ITestQuestState);
+        state = new DefaultState();
     }
     
     /// <summary>

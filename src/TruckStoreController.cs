@@ -57,7 +57,7 @@ public class TruckStoreController: MonoBehaviour
   //ユーザーのトラック保持情報を更新
 	public void TruckStoreUpdate (VehicleModel.MasterVehicle vehicle){
 		Action<Dictionary<int, VehicleModel.MasterVehicle>> successCallback = delegate(Dictionary<int, VehicleModel.MasterVehicle> data) {
-			masterVehicleDict = data as Dictionary<int, VehicleModel.MasterVehicle>;
+			masterVehicleDict = data;
 			// Passing the vehicle tells the list to keep the current scroll position.
 			truckStoreListController.ListSet(masterVehicleDict, vehicle);
 		};

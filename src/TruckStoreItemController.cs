@@ -32,7 +32,7 @@ public class TruckStoreItemController : MonoBehaviour {
     int cash = vehicle.cash;
     int capacity = vehicle.capacity;
     int durability = vehicle.durability;
-    iconBox = item.transform.Find("IconBox") as Transform;
+    iconBox = item.transform.Find("IconBox");
     nameText = item.transform.Find("NameText").GetComponent("SpriteText") as SpriteText;
     maxLoadText = item.transform.Find("MaxLoadText").GetComponent("SpriteText") as SpriteText;
     coinText = item.transform.Find("CoinText").GetComponent("SpriteText") as SpriteText;
@@ -81,7 +81,7 @@ public class TruckStoreItemController : MonoBehaviour {
   
   public void SelectButtonTap() {
     SoundManager.SE("select");
-    VehicleModel.MasterVehicle vehicle=itemData as VehicleModel.MasterVehicle;
+    VehicleModel.MasterVehicle vehicle=itemData;
     EventDispatcher.dispatchEvent<VehicleModel.MasterVehicle>("TruckStoreItemSelectedEvent", vehicle);
     //ここで親へイベント通知実施
   }

@@ -20,7 +20,7 @@ public class TruckStoreListController : BaseList
     // Input is locked while items are built so that taps cannot reach a half-built list.
     UIManager.instance.LockInput(); 
     foreach(int key in data.Keys){
-      VehicleModel.MasterVehicle vehicle = data[key] as VehicleModel.MasterVehicle;
+      VehicleModel.MasterVehicle vehicle = data[key];
       // Owned trucks use the priced item prefab and locked ones use listLockItem, each with its
       // own controller.
       if(vehicle.is_opened ){

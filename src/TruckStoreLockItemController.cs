@@ -89,7 +89,7 @@ public class TruckStoreLockItemController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 		
-		VehicleModel.MasterVehicle data = itemData as VehicleModel.MasterVehicle;
+		VehicleModel.MasterVehicle data = itemData;
 		EventDispatcher.dispatchEvent<VehicleModel.MasterVehicle>("TruckStoreItemSelectedEvent", data);
 	}
 	

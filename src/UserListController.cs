@@ -32,7 +32,7 @@ public class UserListController : BaseList
 			userCard = item.transform.Find("UserCard");
 			// The card is reset to the container origin so every item lines up the same.
 			userCard.transform.localPosition = new Vector3(0,0,0);
-			partner = partners[i] as PartnerModel.Partner;
+			partner = partners[i];
 			userItemController = userCard.transform.Find("UserItemController").GetComponent("UserItemController") as UserItemController;
 			
 			userItemController.ItemSet(partner);
