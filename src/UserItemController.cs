@@ -88,8 +88,6 @@ public class UserItemController : MonoBehaviour
 	public virtual void SelectButtonTap()
 	{
 		SoundManager.SE("select");
-		
-		PartnerModel.Partner data = itemData as PartnerModel.Partner;
 	}
 	
 }
