@@ -7,7 +7,7 @@ public class TestRequest : TestGUIDrawer {
 	public interface IState{
 		void Draw();
 	}
-	private TestRequest.IState state;
+	private IState state;
 	public TestRequest() : base() { }
 	/// <summary>
 	/// Throws if state is null, which is the case after OnDisable until the next OnEnable.
@@ -19,11 +19,11 @@ public class TestRequest : TestGUIDrawer {
 		// Clearing first means OnGUI draws a plain back-button state until the inbox reply arrives
 		// and swaps in the offer list.
 		state = null;
-		state = new TestRequest.BaseState(this);
+		state = new BaseState(this);
 		// The callback replaces whatever state is current, so a reply after a later OnEnable still
 		// overwrites that newer state.
 		GameModels.relay.CallInbox(new CallableAction<List<RelayModel.Offer>>(delegate(List<RelayModel.Offer> offers) {
-			this.state = new TestRequest.AcceptListState(this, offers);
+			this.state = new AcceptListState(this, offers);
 		}));
 	}
 	public virtual void OnDisable() {
@@ -31,7 +31,7 @@ public class TestRequest : TestGUIDrawer {
 	}
 	public override void Main() { }
 	[System.Serializable]
-	public class BaseState : TestRequest.IState {
+	public class BaseState : IState {
 		protected Rect backButtonRect;
 		protected TestRequest c;
 		public BaseState(TestRequest controller){
@@ -49,7 +49,7 @@ public class TestRequest : TestGUIDrawer {
 		
 	}
 	[System.Serializable]
-	public class AcceptListState : TestRequest.BaseState {
+	public class AcceptListState : BaseState {
 		private List<RelayModel.Offer> _offers;
 		public AcceptListState(TestRequest controller, List<RelayModel.Offer> offers) : base(controller){
 			_offers = offers;

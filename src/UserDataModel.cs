@@ -273,7 +273,7 @@ public class UserDataModel : ModelBase {
 		}
     }
 
-	public UnityEngine.MonoBehaviour mapVehicleController;
+	public MonoBehaviour mapVehicleController;
 
 	/// <summary>
 	/// The vehicle message is sent even when the id is not among the shipments.
