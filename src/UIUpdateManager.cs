@@ -29,15 +29,15 @@ public class UIUpdateManager : MonoBehaviour {
 
 		// 重複チェック
 		static public bool DuplicationCheck(BaseUpdate data) {
-			bool flag = false;
+			bool isDuplicate = false;
 			if (log.Count > 0) {
 				BaseUpdate oldData = log[log.Count-1];
 				if (oldData.type == Type.ARRIVE && data.type == Type.ARRIVE)
-					flag = true;
+					isDuplicate = true;
 	        } else {
-            	flag = false;
+            	isDuplicate = false;
         	}
-            return flag;
+            return isDuplicate;
 		}
 	}
 
