@@ -78,15 +78,15 @@ public class TutorialController : MonoBehaviour
 	
 	public static bool TotalFinishCheck()
 	{
-		bool flag = true;
+		bool allFinished = true;
 		foreach( string tutorial in tutorials )
 		{
 			if( ! FinishCheck(tutorial) ) {
-				flag = false;
+				allFinished = false;
 				break;
 			}
 		}
-		return flag;
+		return allFinished;
 	}
 	
 	/// <summary>
