@@ -142,7 +142,7 @@ public class Twitter : MonoBehaviour
 	{
 		Debug.Log("Twitter.postActivity() message=" + message);
 
-		GameServer.MyDelegateMethod callback1 = delegate(Hashtable data) {
+		GameServer.MyDelegateMethod onShareReply = delegate(Hashtable data) {
 			if ((string)data["status"] != "ok")
 			{
 				//failed
@@ -176,7 +176,7 @@ public class Twitter : MonoBehaviour
 
 		Hashtable param = new Hashtable();
 		param.Add("message", message);
-		GameServer.CallApi("twitter/share", param, callback1);
+		GameServer.CallApi("twitter/share", param, onShareReply);
 	}
 
 	/// <summary>
