@@ -15,10 +15,10 @@ public class TruckStoreItemController : MonoBehaviour {
   private VehicleModel.MasterVehicle itemData;
   
   public void OnEnable() {
-    GameObject obj = transform.parent.gameObject;
+    GameObject parent = transform.parent.gameObject;
     // The parent's list container is fetched here, because ItemSet looks up its children through
     // item.
-    item = (UIListItemContainer)obj.GetComponent("UIListItemContainer");
+    item = (UIListItemContainer)parent.GetComponent("UIListItemContainer");
     // Re-enabling a list item redraws it from the last data it was given.
     if(itemData==null) return;
     ItemSet(itemData);
@@ -43,12 +43,12 @@ public class TruckStoreItemController : MonoBehaviour {
     speedLevel.PlayAnim("Normal",vehicle.SpeedRank());
     
    	// Old icons are cleared so that a reused item does not stack truck images.
-   	foreach(Transform _obj in iconBox.transform){
-   		GameObject.Destroy(_obj.gameObject);
+   	foreach(Transform child in iconBox.transform){
+   		GameObject.Destroy(child.gameObject);
    	}      
 		//画像表示
-		GameObject obj = GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + id, Vector3.zero, iconBox.transform, "GUI");
-		obj.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+		GameObject imageObject = GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + id, Vector3.zero, iconBox.transform, "GUI");
+		imageObject.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
 		
 		//耐久ここでセット
 		string durabilityComma = FormatterUtil.comma(durability);
