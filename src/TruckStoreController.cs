@@ -43,11 +43,10 @@ public class TruckStoreController: MonoBehaviour
   public void TruckStoreItemSelectedEvent(VehicleModel.MasterVehicle vehicle){
     masterVehicle = vehicle;
     if(vehicle.is_opened){
-      bool updateProc = true;
       // A truck priced in coins (coin not -1) is bought with coins; cash is tried only when there
       // is no coin price, and a truck with neither gets no dialog.
-      if(updateProc == (vehicle.coin!=-1)) truckStoreAlertController.UseCoin(vehicle);
-      else if(updateProc == (vehicle.cash!=-1)) truckStoreAlertController.UseCash(vehicle);
+      if(vehicle.coin!=-1) truckStoreAlertController.UseCoin(vehicle);
+      else if(vehicle.cash!=-1) truckStoreAlertController.UseCash(vehicle);
     }else{
       // Locked trucks always go through the cash unlock, whatever their coin price.
       truckStoreAlertController.UnlockCash(vehicle);

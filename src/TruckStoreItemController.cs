@@ -64,14 +64,13 @@ public class TruckStoreItemController : MonoBehaviour {
 		ChangeZ(cashIcon.transform,1);
 		
 		//コインキャッシュ設定
-		bool updateProc=true;
 		// Coin takes priority when both prices exist; with both at -1 no price is shown.
-		if(updateProc == (coin!=-1)){
+		if(coin!=-1){
 			coinText.Text = FormatterUtil.comma(coin);
 			//通貨類表示
 			ChangeZ(coinText.transform,-1);
 			ChangeZ(coinIcon.transform,-1);
-		}else if(updateProc == (cash!=-1)){
+		}else if(cash!=-1){
 			cashText.Text = FormatterUtil.comma(cash);
 			//通貨類表示
 			ChangeZ(cashText.transform,-1);
