@@ -46,13 +46,13 @@ public class UserModel : PartnerModel
 		
 		public User (string s)
 		{
-			var array = s.Split (',');
-			id = array[0];
-			name = array[1];
-			image = array[2];
-			is_partner = bool.Parse(array[3]);
-			level = int.Parse(array[4]);
-			credit = int.Parse(array[5]);
+			var fields = s.Split (',');
+			id = fields[0];
+			name = fields[1];
+			image = fields[2];
+			is_partner = bool.Parse(fields[3]);
+			level = int.Parse(fields[4]);
+			credit = int.Parse(fields[5]);
 		}
 	}
 
