@@ -127,15 +127,15 @@ public class UserModel : PartnerModel
 			LoadingShield.Off();
 			if (ServerModel.CheckStatus (data)) {
 				int count = JSonUtil.GetIntValue (data, "count");
-				var array = data["users"] as ArrayList;
-				List<User> arr = new List<User> ();
-				for (int i = 0; i < array.Count; i++) {
-					var user = new User (array [i] as Hashtable);
-					arr.Add (user);
+				var usersData = data["users"] as ArrayList;
+				List<User> users = new List<User> ();
+				for (int i = 0; i < usersData.Count; i++) {
+					var user = new User (usersData [i] as Hashtable);
+					users.Add (user);
 				}
 				// On success the callback gets two arguments, count and the list; on failure it
 				// gets one, the raw response.
-				callback.Call (new object[] { count, arr });
+				callback.Call (new object[] { count, users });
 			} else {
 				callback.Call (new object[] { data });
 			}
