@@ -123,22 +123,20 @@ public class ZoomableCamera : MonoBehaviour
 		targetCamera.orthographicSize = v.z;
 		
 		// cameraのx,yを更新
-		var x = v.x;
-		Vector3 _mv3 = targetCamera.transform.position;
-		_mv3.x = x;
-		targetCamera.transform.position = _mv3;
+		Vector3 xMoved = targetCamera.transform.position;
+		xMoved.x = v.x;
+		targetCamera.transform.position = xMoved;
 		
-		var y = v.y;
-		Vector3 _mv32 = targetCamera.transform.position;
-		_mv32.y = y;
-		targetCamera.transform.position = _mv32;
+		Vector3 yMoved = targetCamera.transform.position;
+		yMoved.y = v.y;
+		targetCamera.transform.position = yMoved;
 	}
 	
     private void Zoom(Vector3 pos, float time)
     {
 		float x = targetCamera.transform.position.x;
-		Vector3 _val = targetCamera.transform.position;
-		var from = new Vector3(x, _val.y, targetCamera.orthographicSize);
+		Vector3 position = targetCamera.transform.position;
+		var from = new Vector3(x, position.y, targetCamera.orthographicSize);
 		iTween.ValueTo(this.gameObject
 			,iTween.Hash(
 			    "from", from
