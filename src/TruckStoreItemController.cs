@@ -15,10 +15,10 @@ public class TruckStoreItemController : MonoBehaviour {
   private VehicleModel.MasterVehicle itemData;
   
   public void OnEnable() {
-    GameObject obj = transform.parent.gameObject;
+    GameObject parent = transform.parent.gameObject;
     // The parent's list container is fetched here, because ItemSet looks up its children through
     // item.
-    item = (UIListItemContainer)obj.GetComponent("UIListItemContainer");
+    item = (UIListItemContainer)parent.GetComponent("UIListItemContainer");
     // Re-enabling a list item redraws it from the last data it was given.
     if(itemData==null) return;
     ItemSet(itemData);
@@ -32,7 +32,7 @@ public class TruckStoreItemController : MonoBehaviour {
     int cash = vehicle.cash;
     int capacity = vehicle.capacity;
     int durability = vehicle.durability;
-    iconBox = item.transform.Find("IconBox") as Transform;
+    iconBox = item.transform.Find("IconBox");
     nameText = item.transform.Find("NameText").GetComponent("SpriteText") as SpriteText;
     maxLoadText = item.transform.Find("MaxLoadText").GetComponent("SpriteText") as SpriteText;
     coinText = item.transform.Find("CoinText").GetComponent("SpriteText") as SpriteText;
@@ -43,12 +43,12 @@ public class TruckStoreItemController : MonoBehaviour {
     speedLevel.PlayAnim("Normal",vehicle.SpeedRank());
     
    	// Old icons are cleared so that a reused item does not stack truck images.
-   	foreach(Transform _obj in iconBox.transform){
-   		GameObject.Destroy(_obj.gameObject);
+   	foreach(Transform child in iconBox.transform){
+   		GameObject.Destroy(child.gameObject);
    	}      
 		//画像表示
-		GameObject obj = GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + id, Vector3.zero, iconBox.transform, "GUI");
-		obj.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+		GameObject imageObject = GameObjectUtil.InstantiateSpriteFromPath("Images/Vehicles/Track/" + id, Vector3.zero, iconBox.transform, "GUI");
+		imageObject.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
 		
 		//耐久ここでセット
 		string durabilityComma = FormatterUtil.comma(durability);
@@ -64,14 +64,13 @@ public class TruckStoreItemController : MonoBehaviour {
 		ChangeZ(cashIcon.transform,1);
 		
 		//コインキャッシュ設定
-		bool updateProc=true;
 		// Coin takes priority when both prices exist; with both at -1 no price is shown.
-		if(updateProc == (coin!=-1)){
+		if(coin!=-1){
 			coinText.Text = FormatterUtil.comma(coin);
 			//通貨類表示
 			ChangeZ(coinText.transform,-1);
 			ChangeZ(coinIcon.transform,-1);
-		}else if(updateProc == (cash!=-1)){
+		}else if(cash!=-1){
 			cashText.Text = FormatterUtil.comma(cash);
 			//通貨類表示
 			ChangeZ(cashText.transform,-1);
@@ -81,7 +80,7 @@ public class TruckStoreItemController : MonoBehaviour {
   
   public void SelectButtonTap() {
     SoundManager.SE("select");
-    VehicleModel.MasterVehicle vehicle=itemData as VehicleModel.MasterVehicle;
+    VehicleModel.MasterVehicle vehicle=itemData;
     EventDispatcher.dispatchEvent<VehicleModel.MasterVehicle>("TruckStoreItemSelectedEvent", vehicle);
     //ここで親へイベント通知実施
   }

@@ -22,11 +22,11 @@ public class VersionModel : ServerModel {
 		CallApi("version/latest", null, delegate (Hashtable data) {
 			LoadingShield.Off();
 			if (CheckStatus(data) == false) {
-				callback.Call(new System.Object[]{data});
+				callback.Call(new object[]{data});
 				return;
 			}
 			var version = data["version"] as string;
-			callback.Call(new System.Object[]{version});
+			callback.Call(new object[]{version});
 		});
 	}
 	
@@ -39,14 +39,14 @@ public class VersionModel : ServerModel {
 		// device
 		var api_version  = GameModels.api_version;
 		string dev  = null;
-		RuntimePlatform t = Application.platform;
-		if (t == RuntimePlatform.IPhonePlayer) {
+		RuntimePlatform platform = Application.platform;
+		if (platform == RuntimePlatform.IPhonePlayer) {
 			dev = "ios";
-		} else if (t == RuntimePlatform.Android) {
+		} else if (platform == RuntimePlatform.Android) {
 			dev = "android";
-		} else 	if (t == RuntimePlatform.OSXEditor) {
+		} else 	if (platform == RuntimePlatform.OSXEditor) {
 			dev = "ios";
-		} else 	if (t == RuntimePlatform.WindowsEditor) {
+		} else 	if (platform == RuntimePlatform.WindowsEditor) {
 			dev = "ios";
 		}
 		
@@ -55,7 +55,7 @@ public class VersionModel : ServerModel {
 		},delegate (Hashtable data) {
 			LoadingShield.Off();
 			if (CheckStatus(data) == false) {
-				callback.Call(new System.Object[]{false});
+				callback.Call(new object[]{false});
 				return;
 			}
 			string host = data["host"] as string;
@@ -65,9 +65,9 @@ public class VersionModel : ServerModel {
 			if ((GameServer.host != host) || (GameServer.port != port)) {
 				GameServer.host = host;
 				GameServer.port = port;
-				callback.Call(new System.Object[]{false});
+				callback.Call(new object[]{false});
 			} else {
-				callback.Call(new System.Object[]{true});
+				callback.Call(new object[]{true});
 			}
 		});
 	}
