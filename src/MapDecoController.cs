@@ -92,26 +92,26 @@ public class MapDecoController : MonoBehaviour
 	/// </summary>
 	public virtual Dictionary<int, List<DecorationModel.Decoration>> DecorationSameIdDict(List<DecorationModel.Decoration> data)
 	{
-		Dictionary<int, List<DecorationModel.Decoration>> dictionary = new Dictionary<int, List<DecorationModel.Decoration>>();
+		Dictionary<int, List<DecorationModel.Decoration>> groups = new Dictionary<int, List<DecorationModel.Decoration>>();
 		if (data.Count > 0)
 		{
 			for (int i = 0; i < data.Count; i++)
 			{
 				DecorationModel.Decoration decoration = data[i];
-				List<DecorationModel.Decoration> list = new List<DecorationModel.Decoration>();
-				if (dictionary.ContainsKey(decoration.decoration_id) && dictionary[decoration.decoration_id] != null)
+				List<DecorationModel.Decoration> group = new List<DecorationModel.Decoration>();
+				if (groups.ContainsKey(decoration.decoration_id) && groups[decoration.decoration_id] != null)
 				{
-					list = dictionary[decoration.decoration_id];
-					list.Add(decoration);
+					group = groups[decoration.decoration_id];
+					group.Add(decoration);
 				}
 				else
 				{
-					list.Add(decoration);
-					dictionary.Add(decoration.decoration_id, list);
+					group.Add(decoration);
+					groups.Add(decoration.decoration_id, group);
 				}
 			}
 		}
-		return dictionary;
+		return groups;
 	}
 
 	/// <summary>
@@ -120,15 +120,14 @@ public class MapDecoController : MonoBehaviour
 	/// </summary>
 	public virtual void DecorationMapEvent(Hashtable data)
 	{
-		object obj = data["type"];
-		string text = (string)RuntimeServices.Coerce(obj, typeof(string));
-		object item = data["value"];
-		string text2 = text;
-		if (!(text2 == "ButtonEnable"))
+		object typeValue = data["type"];
+		string type = (string)RuntimeServices.Coerce(typeValue, typeof(string));
+		object value = data["value"];
+		if (!(type == "ButtonEnable"))
 		{
 			return;
 		}
-		if (RuntimeServices.ToBool(item))
+		if (RuntimeServices.ToBool(value))
 		{
 			AnimeUtil.Play(naviBackButton, "BackButtonAnime");
 			AnimeUtil.Play(naviDecoButton, "NextButtonAnime");
@@ -153,7 +152,7 @@ public class MapDecoController : MonoBehaviour
 		SoundManager.SE("cancel_back");
 		TutorialController.DecoState("17");
 		EventDispatcher.dispatchEvent<bool>("MapDecoFormatEvent", true);
-		Hashtable item = new Hashtable { 
+		Hashtable data = new Hashtable { 
 		{
 			"type",
 			"Save"
@@ -162,7 +161,6 @@ public class MapDecoController : MonoBehaviour
 			"value",
 			0
 		} };
-		Hashtable data = item;
 		EventDispatcher.dispatchEvent<Hashtable>("DecorationGUIEvent", data);
 		EventDispatcher.dispatchEvent<string>("MapTopEvent", "DECO");
 	}
@@ -213,11 +211,11 @@ public class MapDecoController : MonoBehaviour
 	/// </summary>
 	internal void InventoryLoaded(List<DecorationModel.Decoration> data)
 	{
-		Dictionary<int, List<DecorationModel.Decoration>> dictionary = DecorationSameIdDict(data);
+		Dictionary<int, List<DecorationModel.Decoration>> groups = DecorationSameIdDict(data);
 		if (data.Count > 0)
 		{
 			empty.gameObject.active = false;
-			mapDecoListController.SendMessage("ListSet", dictionary);
+			mapDecoListController.SendMessage("ListSet", groups);
 		}
 		else
 		{
