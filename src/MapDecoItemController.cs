@@ -22,8 +22,8 @@ public class MapDecoItemController : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		GameObject gameObject = transform.parent.gameObject;
-		item = (UIListItemContainer)gameObject.GetComponent("UIListItemContainer");
+		GameObject parentObject = transform.parent.gameObject;
+		item = (UIListItemContainer)parentObject.GetComponent("UIListItemContainer");
 		if (!RuntimeServices.EqualityOperator(itemData, null))
 		{
 			ItemSet(itemData);
@@ -39,31 +39,30 @@ public class MapDecoItemController : MonoBehaviour
 		itemData = list;
 		DecorationModel.Decoration dec = list[0];
 		int count = list.Count;
-		img = item.transform.Find("Img") as Transform;
-		decoNameText = (item.transform.Find("DecoNameText").GetComponent<SpriteText>() as SpriteText);
-		decoCountText = (item.transform.Find("DecoCountText").GetComponent<SpriteText>() as SpriteText);
-		size = (item.transform.Find("Size").GetComponent<PackedSprite>() as PackedSprite);
+		img = item.transform.Find("Img");
+		decoNameText = item.transform.Find("DecoNameText").GetComponent<SpriteText>();
+		decoCountText = item.transform.Find("DecoCountText").GetComponent<SpriteText>();
+		size = item.transform.Find("Size").GetComponent<PackedSprite>();
 		// Old images are removed before the new one is added. Destroy takes effect at the end of
 		// the frame, so the old child still exists during this call.
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(img.transform);
 		while (enumerator.MoveNext())
 		{
-			Transform transform = (Transform)enumerator.Current;
-			UnityEngine.Object.Destroy(transform.gameObject);
-			UnityRuntimeServices.Update(enumerator, transform);
+			Transform child = (Transform)enumerator.Current;
+			UnityEngine.Object.Destroy(child.gameObject);
+			UnityRuntimeServices.Update(enumerator, child);
 		}
-		GameObject gameObject = GameObjectUtil.InstantiateSpriteFromPath("Images/Decorations/" + dec.decoration_id, new Vector3(0f, 0f, 0f), img.transform, "GUI");
-		gameObject.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+		GameObject icon = GameObjectUtil.InstantiateSpriteFromPath("Images/Decorations/" + dec.decoration_id, new Vector3(0f, 0f, 0f), img.transform, "GUI");
+		icon.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
 		decoNameText.Text = dec.name;
 		decoCountText.Text = FormatterUtil.comma(count);
-		bool flag = true;
 		// A width of 1 shows size state 0 and a width of 2 shows state 1. Any other width leaves
 		// the previous state unchanged.
-		if (flag == (dec.width == 1))
+		if (dec.width == 1)
 		{
 			size.PlayAnim("State", 0);
 		}
-		else if (flag == (dec.width == 2))
+		else if (dec.width == 2)
 		{
 			size.PlayAnim("State", 1);
 		}
@@ -74,18 +73,17 @@ public class MapDecoItemController : MonoBehaviour
 		SoundManager.SE("select");
 		TutorialController.DecoState("15");
 		// The first decoration of the group stands in for the whole group in both events.
-		DecorationModel.Decoration arg = itemData[0];
-		EventDispatcher.dispatchEvent<DecorationModel.Decoration>("DecoListSelectedEvent", arg);
-		Hashtable item = new Hashtable { 
+		DecorationModel.Decoration decoration = itemData[0];
+		EventDispatcher.dispatchEvent<DecorationModel.Decoration>("DecoListSelectedEvent", decoration);
+		Hashtable data = new Hashtable { 
 		{
 			"type",
 			"NewDeco"
 		}, 
 		{
 			"value",
-			arg
+			decoration
 		} };
-		Hashtable data = item;
 		EventDispatcher.dispatchEvent<Hashtable>("DecorationGUIEvent", data);
 	}
 
