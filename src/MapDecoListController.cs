@@ -22,9 +22,9 @@ public class MapDecoListController : BaseList
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(data.Keys);
 		while (enumerator.MoveNext())
 		{
-			int num = RuntimeServices.UnboxInt32(enumerator.Current);
-			List<DecorationModel.Decoration> itemData = data[num];
-			UnityRuntimeServices.Update(enumerator, num);
+			int decorationId = RuntimeServices.UnboxInt32(enumerator.Current);
+			List<DecorationModel.Decoration> itemData = data[decorationId];
+			UnityRuntimeServices.Update(enumerator, decorationId);
 			item = (UIListItemContainer)list.CreateItem(listItem);
 			mapDecoItemController = (MapDecoItemController)item.transform.Find("MapDecoItemController").GetComponent("MapDecoItemController");
 			mapDecoItemController.ItemSet(itemData);
