@@ -23,8 +23,8 @@ public class GasItemController : MonoBehaviour
 	/// </summary>
 	public virtual void OnEnable()
 	{
-		GameObject gameObject = transform.parent.gameObject;
-		item = (UIListItemContainer)gameObject.GetComponent("UIListItemContainer");
+		GameObject parentObject = transform.parent.gameObject;
+		item = (UIListItemContainer)parentObject.GetComponent("UIListItemContainer");
 		if (!RuntimeServices.EqualityOperator(itemData, null))
 		{
 			ItemSet(itemData);
