@@ -19,10 +19,10 @@ public class GiftController : MonoBehaviour {
     /// IDs of partners ticked on the partner panel. Replaced with a new empty list each time the
     /// partner panel opens.
     /// </summary>
-    private System.Collections.Generic.List<System.String> partnerIDList;
+    private List<string> partnerIDList;
 
     public GiftController() {
-        partnerIDList = new System.Collections.Generic.List<System.String>();
+        partnerIDList = new List<string>();
     }
 
     public void Start() {
@@ -113,7 +113,7 @@ public class GiftController : MonoBehaviour {
         if (!(typeValue is string)) {
             typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
         }
-        System.String type = (System.String)typeValue;
+        string type = (string)typeValue;
         if (type == "decoration") {
             if (!RuntimeServices.UnboxBoolean(hash["is_opened"])) {
                 giftAlertController.UnlockCash(hash);
@@ -138,13 +138,13 @@ public class GiftController : MonoBehaviour {
         LogUtil.LogA("Cash", cash);
         giftListController.ListFormat();
         int id = RuntimeServices.UnboxInt32(hash["id"]);
-        System.Collections.Generic.List<PartnerModel.HelpablePartner> onlinePartners = new System.Collections.Generic.List<PartnerModel.HelpablePartner>();
+        List<PartnerModel.HelpablePartner> onlinePartners = new List<PartnerModel.HelpablePartner>();
         // The call fills the partner list asynchronously, so GoToPartner below runs before the
         // partners arrive.
-        GameModels.partner.CallAllListByGift(0, 1, onlinePartners, new CallableAction<System.Int32, System.Collections.Generic.List<PartnerModel.HelpablePartner>>(delegate(System.Int32 count, System.Collections.Generic.List<PartnerModel.HelpablePartner> partners) {
+        GameModels.partner.CallAllListByGift(0, 1, onlinePartners, new CallableAction<int, List<PartnerModel.HelpablePartner>>(delegate(int count, List<PartnerModel.HelpablePartner> partners) {
             // With zero partners the empty-list placeholder is shown instead of rows.
             if (count > 0) {
-                MapGlobalController.CheckOnline(new System.Collections.Generic.List<PartnerModel.Partner>(partners));
+                MapGlobalController.CheckOnline(new List<PartnerModel.Partner>(partners));
                 partners.Sort((System.Comparison<PartnerModel.HelpablePartner>)(MapGlobalController.alphabetical));
                 giftPartnerListController.StartCoroutine_Auto(giftPartnerListController.ListSet(hash, partners));
             }
@@ -204,7 +204,7 @@ public class GiftController : MonoBehaviour {
         int responseCount = 0;
         int partnersCount = partnerIDList.Count;
 
-        foreach (System.String partnerID in partnerIDList) {
+        foreach (string partnerID in partnerIDList) {
             // The gift id is read from the hash stored at item selection; this needs
             // GiftItemSelectedEvent to have run first.
             GameModels.gift.CallSend(RuntimeServices.UnboxInt32(giftHash["id"]), partnerID, new HashtableCallable(delegate(Hashtable data) {
@@ -236,7 +236,7 @@ public class GiftController : MonoBehaviour {
     }
 
     public void GoToPartner() {
-        partnerIDList = new System.Collections.Generic.List<System.String>();
+        partnerIDList = new List<string>();
         panels.BringIn("GiftPartnerPanel");
         naviPanels.BringIn("NaviGiftPartnerPanel");
     }
@@ -261,20 +261,20 @@ public class GiftController : MonoBehaviour {
         naviPanels.BringIn("NaviGiftPanel", UIPanelManager.MENU_DIRECTION.Backwards);
     }
 
-    public void GiftPartnerSelectedEvent(Hashtable obj) {
-        object partnerValue = obj["partner"];
+    public void GiftPartnerSelectedEvent(Hashtable hash) {
+        object partnerValue = hash["partner"];
         if (!(partnerValue is PartnerModel.Partner)) {
             partnerValue = RuntimeServices.Coerce(partnerValue, typeof(PartnerModel.Partner));
         }
         PartnerModel.Partner partner = (PartnerModel.Partner)partnerValue;
-        object stateValue = obj["stateName"];
+        object stateValue = hash["stateName"];
         if (!(stateValue is string)) {
             stateValue = RuntimeServices.Coerce(stateValue, typeof(string));
         }
-        System.String stateName = (System.String)stateValue;
-        System.String id = partner.id;
-        System.String name = partner.name;
-        System.String image = partner.image;
+        string stateName = (string)stateValue;
+        string id = partner.id;
+        string name = partner.name;
+        string image = partner.image;
         int level = partner.level;
         int credit = partner.credit;
         int cheer_count = partner.remaining_cheer_count;
@@ -296,7 +296,7 @@ public class GiftController : MonoBehaviour {
     /// Returns the position of checkid by ordinal string comparison, or -1 when it is not in the
     /// list.
     /// </summary>
-    public int GetPartnerIndex(System.String checkid) {
+    public int GetPartnerIndex(string checkid) {
         var index = 0;
         foreach (string partnerID in partnerIDList) {
             if (partnerID.CompareTo(checkid) == 0) {
