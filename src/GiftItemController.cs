@@ -30,15 +30,15 @@ public class GiftItemController : MonoBehaviour {
         if (!(typeValue is string)) {
             typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
         }
-        System.String type = (System.String)typeValue;
+        string type = (string)typeValue;
         object nameValue = hash["name"];
         if (!(nameValue is string)) {
             nameValue = RuntimeServices.Coerce(nameValue, typeof(string));
         }
-        System.String name = (System.String)nameValue;
+        string name = (string)nameValue;
         int coin = RuntimeServices.UnboxInt32(hash["coin"]);
         bool is_opened = RuntimeServices.UnboxBoolean(hash["is_opened"]);
-        this.iconBox = (this.item.transform.Find("IconBox") as UnityEngine.Transform);
+        this.iconBox = this.item.transform.Find("IconBox");
         this.nameText = (this.item.transform.Find("NameText").GetComponent("SpriteText") as SpriteText);
         this.coinText = (this.item.transform.Find("CoinText").GetComponent("SpriteText") as SpriteText);
         this.size = (this.item.transform.Find("Size").GetComponent("PackedSprite") as PackedSprite);
@@ -57,7 +57,7 @@ public class GiftItemController : MonoBehaviour {
         // Decoration
         if (type == "decoration") {
             int decorationId = RuntimeServices.UnboxInt32(hash["decoration_id"]);
-            System.Collections.Generic.Dictionary<System.Int32, DecorationModel.Decoration> normalDecos = GameModels.master.normal_decos;
+            System.Collections.Generic.Dictionary<int, DecorationModel.Decoration> normalDecos = GameModels.master.normal_decos;
             // When no decoration master data is loaded, the icon and size badge are left
             // unchanged.
             if (normalDecos.Count > 0) {
@@ -65,8 +65,8 @@ public class GiftItemController : MonoBehaviour {
                 DecorationModel.Decoration deco = normalDecos.ContainsKey(decorationId) ? normalDecos[decorationId] : GameModels.master.special_decos[decorationId];
                 // Old icons are removed before the new one is added, so a refreshed item never
                 // shows two icons.
-                foreach (UnityEngine.Transform t in iconBox.transform) {
-                    UnityEngine.Object.Destroy(t.gameObject);
+                foreach (Transform t in iconBox.transform) {
+                    Object.Destroy(t.gameObject);
                 }
                 sprite = GameObjectUtil.InstantiateSpriteFromPath("Images/Decorations/" + decorationId, new Vector3(0, 0, 0), this.iconBox.transform, "GUI");
                 sprite.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
@@ -83,8 +83,8 @@ public class GiftItemController : MonoBehaviour {
         // HelpTicket
         else if (type == "help_ticket") {
             int help_tickets = RuntimeServices.UnboxInt32(hash["help_tickets"]);
-            foreach (UnityEngine.Transform t in iconBox.transform) {
-                UnityEngine.Object.Destroy(t.gameObject);
+            foreach (Transform t in iconBox.transform) {
+                Object.Destroy(t.gameObject);
             }
             sprite = GameObjectUtil.InstantiateSpriteFromPath("Images/HelpTickets/gift_helpticket_icon", new Vector3(0, 0, 0), this.iconBox.transform, "GUI");
             sprite.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
@@ -104,15 +104,15 @@ public class GiftItemController : MonoBehaviour {
         if (!(typeValue is string)) {
             typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
         }
-        System.String type = (System.String)typeValue;
+        string type = (string)typeValue;
         object nameValue = hash["name"];
         if (!(nameValue is string)) {
             nameValue = RuntimeServices.Coerce(nameValue, typeof(string));
         }
-        System.String name = (System.String)nameValue;
+        string name = (string)nameValue;
         int coin = RuntimeServices.UnboxInt32(hash["coin"]);
         bool is_opened = RuntimeServices.UnboxBoolean(hash["is_opened"]);
-        this.iconBox = (this.item.transform.Find("IconBox") as UnityEngine.Transform);
+        this.iconBox = this.item.transform.Find("IconBox");
         this.nameText = (this.item.transform.Find("NameText").GetComponent("SpriteText") as SpriteText);
         this.coinText = (this.item.transform.Find("CoinText").GetComponent("SpriteText") as SpriteText);
         this.size = (this.item.transform.Find("Size").GetComponent("PackedSprite") as PackedSprite);
@@ -130,8 +130,8 @@ public class GiftItemController : MonoBehaviour {
         if (gasCount > 2) {
             gasCount = 2;
         }
-        foreach (UnityEngine.Transform t in iconBox.transform) {
-            UnityEngine.Object.Destroy(t.gameObject);
+        foreach (Transform t in iconBox.transform) {
+            Object.Destroy(t.gameObject);
         }
         sprite = GameObjectUtil.InstantiateSpriteFromPath("Images/Gas/gift_gas_" + gasCount + "_icon", new Vector3(0, 0, 0), this.iconBox.transform, "GUI");
         sprite.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
@@ -140,8 +140,7 @@ public class GiftItemController : MonoBehaviour {
 
     public void SelectButtonTap() {
         SoundManager.SE("select");
-        Hashtable hash = (this.itemData as Hashtable);
-        EventDispatcher.dispatchEvent<Hashtable>("GiftItemSelectedEvent", hash);
+        EventDispatcher.dispatchEvent<Hashtable>("GiftItemSelectedEvent", this.itemData);
     }
 
     public void ChangeZ(Transform target, int z) {
