@@ -24,7 +24,7 @@ public class GiftListController : BaseList {
             if (!(typeValue is string)) {
                 typeValue = RuntimeServices.Coerce(typeValue, typeof(string));
             }
-            System.String type = (System.String)typeValue;
+            string type = (string)typeValue;
             if (type == "decoration") {
                 if (!RuntimeServices.UnboxBoolean(hash["is_opened"])) {
                     // Closed decorations are listed only in the Gift scene; elsewhere they are
