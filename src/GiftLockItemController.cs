@@ -18,8 +18,8 @@ public class GiftLockItemController : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		GameObject obj = transform.parent.gameObject;
-		item = (UIListItemContainer)obj.GetComponent("UIListItemContainer");
+		GameObject parentObject = transform.parent.gameObject;
+		item = (UIListItemContainer)parentObject.GetComponent("UIListItemContainer");
 
 		// A re-enabled list row redraws from its stored data; rows never filled have nothing to
 		// redraw.
@@ -41,7 +41,7 @@ public class GiftLockItemController : MonoBehaviour
 		int level_to_open     = System.Convert.ToInt32(hash["level_to_open"]);
 		bool is_opened        = (bool)hash["is_opened"];
 
-		iconBox          = item.transform.Find("IconBox") as Transform;
+		iconBox          = item.transform.Find("IconBox");
 		nameText         = (SpriteText)item.transform.Find("NameText").GetComponent("SpriteText");
 		coinCashText     = (SpriteText)item.transform.Find("CoinCashText").GetComponent("SpriteText");
 		requiresLevelText= (SpriteText)item.transform.Find("RequiresLevelText").GetComponent("SpriteText");
@@ -74,9 +74,7 @@ public class GiftLockItemController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 
-		var giftHashtable = itemData as Hashtable;
-
-		EventDispatcher.dispatchEvent<Hashtable>("GiftItemSelectedEvent", giftHashtable);
+		EventDispatcher.dispatchEvent<Hashtable>("GiftItemSelectedEvent", itemData);
 	}
 
 
