@@ -19,8 +19,8 @@ public class GiftPartnerItemController : MonoBehaviour {
 	{
 		// Cached from the parent container; ItemSet reads it, so this must happen before any
 		// redraw.
-		GameObject obj = transform.parent.gameObject;
-		item = (UIListItemContainer)obj.GetComponent("UIListItemContainer");
+		GameObject parentObject = transform.parent.gameObject;
+		item = (UIListItemContainer)parentObject.GetComponent("UIListItemContainer");
 		
 		if (itemData == null) return;
 		ItemSet(itemData);
@@ -39,13 +39,13 @@ public class GiftPartnerItemController : MonoBehaviour {
 		int[] opened_areas      = partner.opened_areas;
 		bool is_available       = partner.is_available;
 		
-		partnerText = (SpriteText)item.transform.Find("PartnerText").GetComponent<SpriteText>();
-		imageBox = (Transform)item.transform.Find("ImageBox");
-		usedBack = (Transform)item.transform.Find("UsedBack");
-		selectButton = (Transform)item.transform.Find("SelectButton");
-		notSelectLabel = (SpriteText)item.transform.Find("NotSelectLabel").GetComponent<SpriteText>();
+		partnerText = item.transform.Find("PartnerText").GetComponent<SpriteText>();
+		imageBox = item.transform.Find("ImageBox");
+		usedBack = item.transform.Find("UsedBack");
+		selectButton = item.transform.Find("SelectButton");
+		notSelectLabel = item.transform.Find("NotSelectLabel").GetComponent<SpriteText>();
 		onlineLabel
-			= ( Transform )item.transform.Find( "Online" );
+			= item.transform.Find( "Online" );
 		
 		
 		partnerText.Text = name;
@@ -132,10 +132,10 @@ public class GiftPartnerItemController : MonoBehaviour {
 
 		PartnerModel.Partner partner = itemData;
 
-		GameObject item = transform.parent.gameObject;
+		GameObject parentObject = transform.parent.gameObject;
 		// The toggle's current state name goes out with the partner so the listener knows which
 		// state was tapped.
-		var uiStateToggleBtn = (UIStateToggleBtn)item.transform.Find("SelectButton").GetComponent("UIStateToggleBtn");
+		var uiStateToggleBtn = (UIStateToggleBtn)parentObject.transform.Find("SelectButton").GetComponent("UIStateToggleBtn");
 
 		Hashtable requestHash = new Hashtable
 		{
