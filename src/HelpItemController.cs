@@ -10,8 +10,8 @@ public class HelpItemController : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		GameObject obj = transform.parent.gameObject;
-		item = (UIListItemContainer)obj.GetComponent("UIListItemContainer");
+		GameObject parentObject = transform.parent.gameObject;
+		item = (UIListItemContainer)parentObject.GetComponent("UIListItemContainer");
 
 		if (itemData == null) return;
 		ItemSet(itemData);
@@ -25,7 +25,7 @@ public class HelpItemController : MonoBehaviour
 		int id            = itemData.id;
 
 		image
-			= ( Transform )item.transform.Find( "Image" );
+			= item.transform.Find( "Image" );
 		
 		//		Set icon
 		foreach ( Transform child
