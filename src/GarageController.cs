@@ -63,7 +63,7 @@ public class GarageController : MonoBehaviour {
 		TruckStoreController truckStoreController = GameObject.Find("TruckStoreController").GetComponent<TruckStoreController>();
 		// The store slides in only after the master vehicle list arrives.
 		GameModels.vehicle.CallList( new CallableAction<Dictionary<int, MasterVehicle>>(delegate ( Dictionary<int, MasterVehicle> data ) {
-			this.masterVehicleDict = data as Dictionary<int, MasterVehicle>;
+			this.masterVehicleDict = data;
 			truckStoreController.masterVehicleDict = this.masterVehicleDict;
 			truckStoreController.StartCoroutine( truckStoreController.Slide() );
 		}));

@@ -34,7 +34,7 @@ public class GarageItemController : MonoBehaviour {
 		int mileage = vehicle.mileage;
 		int remaining = vehicle.remaining;
 		
-		itemBox = item.transform.Find("ItemBox") as Transform;
+		itemBox = item.transform.Find("ItemBox");
 		banner = item.transform.Find("Banner").GetComponent("PackedSprite") as PackedSprite;
 		
 		// Banner state is 1 for an in-use truck with nothing remaining and 0 for one still

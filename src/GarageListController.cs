@@ -64,8 +64,7 @@ public class GarageListController : BaseList {
 	/// Only the "road" entry of the response is listed. A missing key throws.
 	/// </summary>
 	public virtual void ItemSet ( Dictionary<string, List<Vehicle>> data, bool useingFlag ) {
-		Dictionary<string, List<Vehicle>> roadData = data as Dictionary<string, List<Vehicle>>;
-		List<Vehicle> vehicleList = roadData["road"] as List<Vehicle>;
+		List<Vehicle> vehicleList = data["road"];
 		for ( int i = 0 ; i < vehicleList.Count ; i ++ ) {
 			item = list.CreateItem( this.listItem ) as UIListItemContainer;
 			garageItemController = item.transform.Find("GarageItemController").GetComponent("GarageItemController") as GarageItemController;
