@@ -12,14 +12,14 @@ public class ListItemGetController : BaseList {
         // An empty id array with no tickets gives an empty list; duplicate ids each get their own
         // row.
         for (int i = 0; i < data.Length; i++) {
-            int deco_id = (int)data[i];
-            DecorationModel.Decoration deco = (DecorationModel.Decoration)GameModels.master.normal_decos[deco_id];
+            int deco_id = data[i];
+            DecorationModel.Decoration deco = GameModels.master.normal_decos[deco_id];
             item = (UIListItemContainer)list.CreateItem(listItem);
             item.Data = deco;
             itemImg = (PackedSprite)item.transform.Find("ItemImg").GetComponent("PackedSprite");
             itemImg.PlayAnim("State", 0);
             nameText = (SpriteText)item.transform.Find("NameText").GetComponent("SpriteText");
-            nameText.Text = (string)deco.name;
+            nameText.Text = deco.name;
         }
         if (reward_help_tickets > 0) {
             item = (UIListItemContainer)list.CreateItem(listItem);
