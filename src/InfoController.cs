@@ -147,7 +147,7 @@ public class InfoController : MonoBehaviour
 			icon.PlayAnim("State", 1);
 			// raw["title"] is the index into the master title list. A missing entry makes title
 			// null.
-			TitleModel.Title title = GameModels.master.titles[RuntimeServices.UnboxInt32(raw["title"])] as TitleModel.Title;
+			TitleModel.Title title = GameModels.master.titles[RuntimeServices.UnboxInt32(raw["title"])];
 			infoText.Text = "Get " + title.name;
 			On();
 			break;
