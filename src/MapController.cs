@@ -58,23 +58,23 @@ public class MapController : MapBaseController
 		var maker = map.gameObject.GetComponent<MapMaker>();
 		if (maker) {
 			var mapsTransform = maker.transform.Find("Maps");
-			var grid = 6;
-			var grid2 = 5;
+			var tileWidth = 6;
+			var tileHeight = 5;
 
 			var areaId = AreaDataModel.GetAreaID();
 			// Any area other than 99 uses the 10 by 6 grid and the 30x30 zero position; area 99
 			// uses 6 by 5 and 20x20. The zero position has to be set before MakeArea places tiles.
 			if(areaId != 99){
-				grid = 10;
-				grid2 = 6;
+				tileWidth = 10;
+				tileHeight = 6;
 				MapUtil.SetZeroPosition(MapUtil.MapSize.SIZE_30x30);
 			}
 			else {
-				grid = 6;
-				grid2 = 5;
+				tileWidth = 6;
+				tileHeight = 5;
 				MapUtil.SetZeroPosition(MapUtil.MapSize.SIZE_20x20);
 			}
-			maker.MakeArea(areaId, grid, grid2, mapsTransform);
+			maker.MakeArea(areaId, tileWidth, tileHeight, mapsTransform);
 		}
 		else Debug.LogWarning("404 MapMaker not found.");
 
@@ -90,9 +90,9 @@ public class MapController : MapBaseController
 		if (GameModels.partner_user != null) 
 		{
 			partner_id = GameModels.partner_user.UserId();
-			UnityEngine.Debug.LogWarning("partner_id:"+partner_id);
+			Debug.LogWarning("partner_id:"+partner_id);
 		}
-		else UnityEngine.Debug.LogWarning("partner_id?:"+partner_id);
+		else Debug.LogWarning("partner_id?:"+partner_id);
 
 		EventDispatcher.addEventListener("MapShippingEvent", this, "OnMapShippingEvent");
 		EventDispatcher.addEventListener("MapDecoEvent", this, "OnMapDecoEvent");
@@ -430,7 +430,7 @@ public class MapController : MapBaseController
 		// above zero.
 		MapGlobalController.CurrentTime = Time.time;
 		LogUtil.LogA("Get from server", "");
-		GameModels.teaser_user.CallList(100, new CallableAction<int, System.Collections.Generic.List<UserModel.User>>((count, users)=>{
+		GameModels.teaser_user.CallList(100, new CallableAction<int, List<UserModel.User>>((count, users)=>{
 			if(count > 0)
 			{
 				var size = users.Count;
