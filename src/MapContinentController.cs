@@ -45,11 +45,10 @@ public class MapContinentController : MonoBehaviour
 	
 	protected virtual void AnimateDropPin()
 	{
-		var self = this;
 		Debug.LogWarning("areaID:"	+ AreaDataModel.GetAreaID() );
-		Debug.LogWarning("GetAreaButton:"	+ self.GetAreaButton(AreaDataModel.GetAreaID()) );
+		Debug.LogWarning("GetAreaButton:"	+ GetAreaButton(AreaDataModel.GetAreaID()) );
 		// GetAreaButton returns null for an unknown id, which would throw here.
-		pin.position = self.GetAreaButton(AreaDataModel.GetAreaID()).position;
+		pin.position = GetAreaButton(AreaDataModel.GetAreaID()).position;
 
    	 	var animation = pin.GetComponentInChildren<Animation>();
 		animation.Play();
@@ -109,16 +108,15 @@ public class MapContinentController : MonoBehaviour
 	// Use this for initialization
 	public virtual void Start()
 	{
-		var self = this;
 		// Load the previous record before saving the current one, otherwise newly opened areas
 		// could not be told apart.
-		old_opened_areas = self.LoadOpenedAreas();
+		old_opened_areas = LoadOpenedAreas();
 		
 		foreach(AreaButton areaButton in areaButtons)
 		{
-			if(self.isOpenArea( areaButton.areaID ))
+			if(isOpenArea( areaButton.areaID ))
 			{
-				if(self.isOldOpendArea( areaButton.areaID ))
+				if(isOldOpendArea( areaButton.areaID ))
 				{
 					Debug.Log("old opend area:"+areaButton.areaID);
 					areaButton.SetOpened();
@@ -142,7 +140,7 @@ public class MapContinentController : MonoBehaviour
 		CommonGUIController.GasCashSwitch(false);
 		
 		// Saving last makes the areas animated now count as seen on the next visit.
-		self.SaveOpenedAreas();
+		SaveOpenedAreas();
 	}
 
 	public virtual void OnDestroy()
