@@ -51,13 +51,12 @@ public class MapDecorationController : MapBaseController
 		return deco_component;
     }
     public virtual void  AddDecoration ( int master_id  ){
-		var self = this;
 		var specials = GameModels.master.special_decos;
 		if ( specials.ContainsKey(master_id) ) {
 			DecorationModel.SpecialDecoration value = specials[master_id];
 			if ( value.GetAreaID() != AreaDataModel.GetAreaID() ) return;
 			DecorationModel.UserDecoration deco = new DecorationModel.UserDecoration("hoge", value.loc_x, value.loc_y, master_id);
-			self.removeSpecialDecoBase(value.loc_x, value.loc_y);
+			removeSpecialDecoBase(value.loc_x, value.loc_y);
 			MapDecorationComponent component = AddDecoration(deco);
 			ZoomableCamera.GetInstance().Move( component.transform.position );
 			component.AddAnimation();
@@ -92,7 +91,7 @@ public class MapDecorationController : MapBaseController
 			
 			AddTiles();
 			if ( _putted_decorations != null ) _putted_decorations.Clear();
-			else _putted_decorations = new System.Collections.Generic.List<string>();
+			else _putted_decorations = new List<string>();
 			break;
 			
 			case "NewDeco":
@@ -135,7 +134,7 @@ public class MapDecorationController : MapBaseController
 
     private Transform container;
 
-    private System.Collections.Generic.List<string> _putted_decorations;
+    private List<string> _putted_decorations;
 
     void  dummyEvent ( ){
 	    EventDispatcher.addEventListener("DecorationMapEvent", this, "onDummyEvent");
