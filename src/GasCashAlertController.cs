@@ -22,12 +22,12 @@ public class GasCashAlertController : MonoBehaviour
 
     public virtual void MoreDetails()
     {
-        Hashtable obj = new Hashtable();
-        obj.Add("message", WordManager.W33[GameModels.user.Language()]);
+        Hashtable alertData = new Hashtable();
+        alertData.Add("message", WordManager.W33[GameModels.user.Language()]);
 
         // The returned data is kept so later AlertYes/AlertNo calls can tell which alert was
         // answered by comparing its "id".
-        cautionData = AlertController.GetInstance().OpenAlert("Caution", this, obj);
+        cautionData = AlertController.GetInstance().OpenAlert("Caution", this, alertData);
     }
 
     public virtual void BuyGas(Hashtable itemData)
@@ -40,11 +40,11 @@ public class GasCashAlertController : MonoBehaviour
         gas = RuntimeServices.UnboxInt32(itemData["gas"]);
         cash = RuntimeServices.UnboxInt32(itemData["cash"]);
 
-        Hashtable obj = new Hashtable();
-        obj.Add("message", WordManager.W13[GameModels.user.Language()]);
-        obj.Add("cash", cash);
+        Hashtable alertData = new Hashtable();
+        alertData.Add("message", WordManager.W13[GameModels.user.Language()]);
+        alertData.Add("cash", cash);
 
-        cashCautionData = AlertController.GetInstance().OpenAlert("CashCaution", this, obj);
+        cashCautionData = AlertController.GetInstance().OpenAlert("CashCaution", this, alertData);
     }
 
     public virtual void AlertNo(Hashtable alert)
@@ -89,10 +89,10 @@ public class GasCashAlertController : MonoBehaviour
                             // the server's own message.
                             if (RuntimeServices.EqualityOperator(data["error"], "RequestTimeout"))
                                 return;
-                            Hashtable obj = new Hashtable();
-                            obj.Add("message", data["message"]);
+                            Hashtable alertData = new Hashtable();
+                            alertData.Add("message", data["message"]);
 
-                            this.serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, obj);
+                            this.serverErrorData = AlertController.GetInstance().OpenAlert("ServerError", this, alertData);
                         }
                     })
                 );
@@ -100,10 +100,10 @@ public class GasCashAlertController : MonoBehaviour
             else
             {
                 // ガソリン追加・エラー(キャッシュ不足)
-                Hashtable obj = new Hashtable();
-                obj.Add("message", WordManager.W28[GameModels.user.Language()]);
+                Hashtable alertData = new Hashtable();
+                alertData.Add("message", WordManager.W28[GameModels.user.Language()]);
 
-                this.cashErrorData = AlertController.GetInstance().OpenAlert("CashError", this, obj);
+                this.cashErrorData = AlertController.GetInstance().OpenAlert("CashError", this, alertData);
             }
         }
 
