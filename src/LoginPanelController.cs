@@ -35,7 +35,7 @@ public class @LoginPanelController : MonoBehaviour
 
 	public virtual void OnForgotOkButtonClick ()
 	{
-		UnityEngine.Debug.Log ("OnForgotOkButtonClick");
+		Debug.Log ("OnForgotOkButtonClick");
 		if (@TextVaridateUtil.IsMailAddress (@email.Text)) {
 			// The reset request is sent only for a well-formed address; any failed status is shown
 			// as an unregistered e-mail.
