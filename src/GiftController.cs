@@ -145,7 +145,7 @@ public class GiftController : MonoBehaviour {
             // With zero partners the empty-list placeholder is shown instead of rows.
             if (count > 0) {
                 MapGlobalController.CheckOnline(new List<PartnerModel.Partner>(partners));
-                partners.Sort((System.Comparison<PartnerModel.HelpablePartner>)(MapGlobalController.alphabetical));
+                partners.Sort(MapGlobalController.alphabetical);
                 giftPartnerListController.StartCoroutine_Auto(giftPartnerListController.ListSet(hash, partners));
             }
             else {
