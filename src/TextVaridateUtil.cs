@@ -21,8 +21,8 @@ public static class TextVaridateUtil
 	}
 
 	/// <summary>
-	/// The blocked word found in the nickname, or string.Empty. The sources name no blocked words,
-	/// so none is found.
+	/// The blocked word found in the nickname, or string.Empty. No blocked word is listed, so none
+	/// is found.
 	/// </summary>
 	public static string IsMatchErrorName(string nickname)
 	{
