@@ -125,22 +125,22 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		EventDispatcher.addEventListener("ShieldEvent", (object)this, "ShieldEvent");
-		EventDispatcher.addEventListener("AddPartnerEvent", (object)this, "AddPartnerEvent");
-		EventDispatcher.addEventListener("QuestMapSelectEvent", (object)this, "QuestMapSelectEvent");
-		EventDispatcher.addEventListener("HelpTicketSelectedEvent", (object)this, "HelpTicketSelectedEvent");
-		EventDispatcher.addEventListener("PartnerQuestFinishSelectedEvent", (object)this, "PartnerQuestFinishSelectedEvent");
-		EventDispatcher.addEventListener("MapPartnerSelectedEvent", (object)this, "MapPartnerSelectedEvent");
-		EventDispatcher.addEventListener("MapMachineListSelectedEvent", (object)this, "MapMachineListSelectedEvent");
-		EventDispatcher.addEventListener("SendTicketEvent", (object)this, "SendTicketEvent");
-		EventDispatcher.addEventListener("MapPartnerDetailAlertEvent", (object)this, "MapPartnerDetailAlertEvent");
-		EventDispatcher.addEventListener("VehicleNothingEvent", (object)this, "VehicleNothingEvent");
-		EventDispatcher.addEventListener("VehicleAllUseingEvent", (object)this, "VehicleAllUseingEvent");
-		EventDispatcher.addEventListener("MapShippingFormatEvent", (object)this, "MapShippingFormatEvent");
-		EventDispatcher.addEventListener("TruckStoreOpenEvent", (object)this, "TruckStoreOpenEvent");
-		EventDispatcher.addEventListener("GarageUpdate", (object)this, "GarageUpdate");
-		EventDispatcher.addEventListener("TruckStoreFormatEvent", (object)this, "TruckStoreFormatEvent");
-		EventDispatcher.addEventListener("SelectAllEvent", (object)this, "SelectAllEvent");
+		EventDispatcher.addEventListener("ShieldEvent", this, "ShieldEvent");
+		EventDispatcher.addEventListener("AddPartnerEvent", this, "AddPartnerEvent");
+		EventDispatcher.addEventListener("QuestMapSelectEvent", this, "QuestMapSelectEvent");
+		EventDispatcher.addEventListener("HelpTicketSelectedEvent", this, "HelpTicketSelectedEvent");
+		EventDispatcher.addEventListener("PartnerQuestFinishSelectedEvent", this, "PartnerQuestFinishSelectedEvent");
+		EventDispatcher.addEventListener("MapPartnerSelectedEvent", this, "MapPartnerSelectedEvent");
+		EventDispatcher.addEventListener("MapMachineListSelectedEvent", this, "MapMachineListSelectedEvent");
+		EventDispatcher.addEventListener("SendTicketEvent", this, "SendTicketEvent");
+		EventDispatcher.addEventListener("MapPartnerDetailAlertEvent", this, "MapPartnerDetailAlertEvent");
+		EventDispatcher.addEventListener("VehicleNothingEvent", this, "VehicleNothingEvent");
+		EventDispatcher.addEventListener("VehicleAllUseingEvent", this, "VehicleAllUseingEvent");
+		EventDispatcher.addEventListener("MapShippingFormatEvent", this, "MapShippingFormatEvent");
+		EventDispatcher.addEventListener("TruckStoreOpenEvent", this, "TruckStoreOpenEvent");
+		EventDispatcher.addEventListener("GarageUpdate", this, "GarageUpdate");
+		EventDispatcher.addEventListener("TruckStoreFormatEvent", this, "TruckStoreFormatEvent");
+		EventDispatcher.addEventListener("SelectAllEvent", this, "SelectAllEvent");
 		// May be null, in which case MapShieldActive, GoToEvents and BackToEvents quietly do
 		// nothing.
 		mapScene = global::UnityEngine.GameObject.Find("/TempScenes/MapScene");
@@ -154,22 +154,22 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	public virtual void OnDestroy()
 	{
-		EventDispatcher.removeEventListener("ShieldEvent", (object)this, "ShieldEvent");
-		EventDispatcher.removeEventListener("AddPartnerEvent", (object)this, "AddPartnerEvent");
-		EventDispatcher.removeEventListener("QuestMapSelectEvent", (object)this, "QuestMapSelectEvent");
-		EventDispatcher.removeEventListener("HelpTicketSelectedEvent", (object)this, "HelpTicketSelectedEvent");
-		EventDispatcher.removeEventListener("PartnerQuestFinishSelectedEvent", (object)this, "PartnerQuestFinishSelectedEvent");
-		EventDispatcher.removeEventListener("MapPartnerSelectedEvent", (object)this, "MapPartnerSelectedEvent");
-		EventDispatcher.removeEventListener("MapMachineListSelectedEvent", (object)this, "MapMachineListSelectedEvent");
-		EventDispatcher.removeEventListener("SendTicketEvent", (object)this, "SendTicketEvent");
-		EventDispatcher.removeEventListener("MapPartnerDetailAlertEvent", (object)this, "MapPartnerDetailAlertEvent");
-		EventDispatcher.removeEventListener("VehicleNothingEvent", (object)this, "VehicleNothingEvent");
-		EventDispatcher.removeEventListener("VehicleAllUseingEvent", (object)this, "VehicleAllUseingEvent");
-		EventDispatcher.removeEventListener("MapShippingFormatEvent", (object)this, "MapShippingFormatEvent");
-		EventDispatcher.removeEventListener("TruckStoreOpenEvent", (object)this, "TruckStoreOpenEvent");
-		EventDispatcher.removeEventListener("GarageUpdate", (object)this, "GarageUpdate");
-		EventDispatcher.removeEventListener("TruckStoreFormatEvent", (object)this, "TruckStoreFormatEvent");
-		EventDispatcher.removeEventListener("SelectAllEvent", (object)this, "SelectAllEvent");
+		EventDispatcher.removeEventListener("ShieldEvent", this, "ShieldEvent");
+		EventDispatcher.removeEventListener("AddPartnerEvent", this, "AddPartnerEvent");
+		EventDispatcher.removeEventListener("QuestMapSelectEvent", this, "QuestMapSelectEvent");
+		EventDispatcher.removeEventListener("HelpTicketSelectedEvent", this, "HelpTicketSelectedEvent");
+		EventDispatcher.removeEventListener("PartnerQuestFinishSelectedEvent", this, "PartnerQuestFinishSelectedEvent");
+		EventDispatcher.removeEventListener("MapPartnerSelectedEvent", this, "MapPartnerSelectedEvent");
+		EventDispatcher.removeEventListener("MapMachineListSelectedEvent", this, "MapMachineListSelectedEvent");
+		EventDispatcher.removeEventListener("SendTicketEvent", this, "SendTicketEvent");
+		EventDispatcher.removeEventListener("MapPartnerDetailAlertEvent", this, "MapPartnerDetailAlertEvent");
+		EventDispatcher.removeEventListener("VehicleNothingEvent", this, "VehicleNothingEvent");
+		EventDispatcher.removeEventListener("VehicleAllUseingEvent", this, "VehicleAllUseingEvent");
+		EventDispatcher.removeEventListener("MapShippingFormatEvent", this, "MapShippingFormatEvent");
+		EventDispatcher.removeEventListener("TruckStoreOpenEvent", this, "TruckStoreOpenEvent");
+		EventDispatcher.removeEventListener("GarageUpdate", this, "GarageUpdate");
+		EventDispatcher.removeEventListener("TruckStoreFormatEvent", this, "TruckStoreFormatEvent");
+		EventDispatcher.removeEventListener("SelectAllEvent", this, "SelectAllEvent");
 	}
 
 	public virtual void ShieldEvent(bool flag)
