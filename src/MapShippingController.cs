@@ -11,63 +11,63 @@ using UnityScript.Lang;
 /// animation.
 /// </summary>
 [Serializable]
-public class MapShippingController : global::UnityEngine.MonoBehaviour
+public class MapShippingController : MonoBehaviour
 {
-	public global::UnityEngine.Transform shield;
+	public Transform shield;
 
-	public global::UIPanelManager headerPanels;
+	public UIPanelManager headerPanels;
 
-	public global::UIPanelManager panels;
+	public UIPanelManager panels;
 
-	public global::UIPanelManager naviPanels;
+	public UIPanelManager naviPanels;
 
-	public global::MapListPartnerController mapListPartnerController;
+	public MapListPartnerController mapListPartnerController;
 
-	public global::MapMachineListShippingController mapMachineListShippingController;
+	public MapMachineListShippingController mapMachineListShippingController;
 
-	public global::MapPartnerDetailController mapPartnerDetailController;
+	public MapPartnerDetailController mapPartnerDetailController;
 
-	public global::UnityEngine.GameObject questBackButton;
+	public GameObject questBackButton;
 
-	public global::UnityEngine.GameObject questNextButton;
+	public GameObject questNextButton;
 
-	public global::UnityEngine.GameObject machineBackButton;
+	public GameObject machineBackButton;
 
-	public global::UnityEngine.GameObject machineNextButton;
+	public GameObject machineNextButton;
 
-	public global::UnityEngine.GameObject machineBuyButton;
+	public GameObject machineBuyButton;
 
-	public global::UnityEngine.GameObject branchBackButton;
+	public GameObject branchBackButton;
 
-	public global::UnityEngine.GameObject branchNextButton;
+	public GameObject branchNextButton;
 
-	public global::UnityEngine.GameObject routeBackButton;
+	public GameObject routeBackButton;
 
-	public global::UnityEngine.GameObject routeOkButton;
+	public GameObject routeOkButton;
 
-	public global::UnityEngine.GameObject listBackButton;
+	public GameObject listBackButton;
 
-	public global::TargetQuestController targetQuestController;
+	public TargetQuestController targetQuestController;
 
-	public global::PackedSprite mapQuestWindow;
+	public PackedSprite mapQuestWindow;
 
-	public global::SpriteText helpTicketNoText;
+	public SpriteText helpTicketNoText;
 
-	public global::SpriteText helpTicketText;
+	public SpriteText helpTicketText;
 
-	public global::ShippingAnimationController shippingAnimationController;
+	public ShippingAnimationController shippingAnimationController;
 
-	public global::MapShippingAlertController mapShippingAlertController;
+	public MapShippingAlertController mapShippingAlertController;
 
-	public global::MapPartnerDetailAlertController mapPartnerDetailAlertController;
+	public MapPartnerDetailAlertController mapPartnerDetailAlertController;
 
-	public global::MapMachineAlertController mapMachineAlertController;
+	public MapMachineAlertController mapMachineAlertController;
 
-	public global::ObjectClone truckStoreClone;
+	public ObjectClone truckStoreClone;
 
-	private global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> masterVehicleDict;
+	private Dictionary<int, VehicleModel.MasterVehicle> masterVehicleDict;
 
-	private global::UnityEngine.GameObject mapScene;
+	private GameObject mapScene;
 
 	/// <summary>
 	/// One of "PartnerDetail", "Machine", "Route", "ShippingStartCheck", "End", "Finish" or
@@ -75,7 +75,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	private string state;
 
-	private global::VehicleModel.Vehicle vehicleItem;
+	private VehicleModel.Vehicle vehicleItem;
 
 	/// <summary>
 	/// Set by CancelButtonTap just before a Back method runs, so that Back method skips
@@ -90,15 +90,15 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	private int routeTime;
 
-	private global::QuestModel.Quest quest;
+	private QuestModel.Quest quest;
 
 	/// <summary>
 	/// Holds the ids of partners ticked in the help-ticket list; it is rebuilt empty every time the
 	/// list opens, and SendTicketEvent does nothing while it is empty.
 	/// </summary>
-	private global::System.Collections.ArrayList partnerIDList;
+	private ArrayList partnerIDList;
 
-	private global::UIInteractivePanel routeInfoPanel;
+	private UIInteractivePanel routeInfoPanel;
 
 	/// <summary>
 	/// Tracks whether routeInfoPanel is currently shown, so that Dismiss and the dismiss animation
@@ -112,7 +112,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	public MapShippingController()
 	{
-		partnerIDList = new global::System.Collections.ArrayList();
+		partnerIDList = new ArrayList();
 	}
 
 	public virtual void Awake()
@@ -143,9 +143,9 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		EventDispatcher.addEventListener("SelectAllEvent", this, "SelectAllEvent");
 		// May be null, in which case MapShieldActive, GoToEvents and BackToEvents quietly do
 		// nothing.
-		mapScene = global::UnityEngine.GameObject.Find("/TempScenes/MapScene");
-		global::UnityEngine.Transform routeInfoTransform = headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel");
-		routeInfoPanel = routeInfoTransform.GetComponent<global::UIInteractivePanel>();
+		mapScene = GameObject.Find("/TempScenes/MapScene");
+		Transform routeInfoTransform = headerPanels.transform.Find("MapQuestPanel/RouteInfoPanel");
+		routeInfoPanel = routeInfoTransform.GetComponent<UIInteractivePanel>();
 		// The ready event is sent only after routeInfoPanel is cached, because a select event
 		// arriving earlier would dereference it.
 		EventDispatcher.dispatchEvent("MapShippingReadyEvent", true);
@@ -179,7 +179,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	public virtual void AddPartnerEvent(bool flag)
 	{
-		global::CommonGUIController.AddPartner(flag);
+		CommonGUIController.AddPartner(flag);
 	}
 
 	public virtual void MapShippingFormatEvent(bool flag)
@@ -201,7 +201,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	/// Takes a Hashtable with "type" (QuestSelect, RouteSelect or RequestGet) and "value"; the
 	/// value's meaning depends on the type.
 	/// </summary>
-	public virtual void QuestMapSelectEvent(global::System.Collections.Hashtable data)
+	public virtual void QuestMapSelectEvent(Hashtable data)
 	{
 		object typeValue = data["type"];
 		if (!(typeValue is string))
@@ -218,7 +218,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				{
 					// For RequestGet, a status of "ok" starts the animation, a RequestTimeout is
 					// ignored here, and any other failure shows the server error.
-					global::System.Collections.Hashtable response = value as global::System.Collections.Hashtable;
+					Hashtable response = value as Hashtable;
 					if (RuntimeServices.EqualityOperator(response["status"], "ok"))
 					{
 						GoToAnime();
@@ -238,7 +238,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			// info panel is hidden.
 			if (RuntimeServices.ToBool(value))
 			{
-				global::System.Collections.Hashtable hashtable = value as global::System.Collections.Hashtable;
+				Hashtable hashtable = value as Hashtable;
 				routeCount = RuntimeServices.UnboxInt32(hashtable["count"]);
 				routeGas = RuntimeServices.UnboxInt32(hashtable["gas"]);
 				routeTime = RuntimeServices.UnboxInt32(hashtable["time"]);
@@ -249,11 +249,11 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				}
 				int[] cargoes = (int[])cargoesValue;
 				targetQuestController.SetCargoes(quest, cargoes);
-				global::UnityEngine.Transform routeInfo = routeInfoPanel.transform.Find("GameObject");
-				global::UnityEngine.Transform gasBar = routeInfo.transform.Find("GasBar");
-				global::UnityEngine.Transform gasUseBar = routeInfo.transform.Find("GasUseBar");
-				global::SpriteText timeText = (global::SpriteText)(object)routeInfo.transform.Find("Text/TimeText").GetComponent("SpriteText");
-				global::SpriteText cargoText = (global::SpriteText)(object)routeInfo.transform.Find("Text/CargoText").GetComponent("SpriteText");
+				Transform routeInfo = routeInfoPanel.transform.Find("GameObject");
+				Transform gasBar = routeInfo.transform.Find("GasBar");
+				Transform gasUseBar = routeInfo.transform.Find("GasUseBar");
+				SpriteText timeText = (SpriteText)(object)routeInfo.transform.Find("Text/TimeText").GetComponent("SpriteText");
+				SpriteText cargoText = (SpriteText)(object)routeInfo.transform.Find("Text/CargoText").GetComponent("SpriteText");
 				// Current gas is capped at the maximum before the bar fractions are taken, and a
 				// maximum of zero leaves both bars empty. Example: gas 80, max 100, route 30 gives
 				// a full-bar scale of 0.8 and a use-bar scale of 0.5.
@@ -277,17 +277,17 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 				{
 					gasUseScale = 0f;
 				}
-				gasBar.transform.localScale = new global::UnityEngine.Vector3(gasScale, 1f, 1f);
-				global::UnityEngine.GameObject gasUseBarObject = gasUseBar.gameObject;
-				global::Boo.Lang.Hash hash = new global::Boo.Lang.Hash();
+				gasBar.transform.localScale = new Vector3(gasScale, 1f, 1f);
+				GameObject gasUseBarObject = gasUseBar.gameObject;
+				Boo.Lang.Hash hash = new Boo.Lang.Hash();
 				hash.Add("x", gasUseScale);
 				hash.Add("time", 1);
-				global::iTween.ScaleTo(gasUseBarObject, hash);
+				iTween.ScaleTo(gasUseBarObject, hash);
 				timeText.Text = TimeUtil.SecondsToString((long)routeTime);
 				cargoText.Text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(FormatterUtil.comma(routeCount), "/"), FormatterUtil.comma(vehicleItem.capacity));
 				TutorialController.ShippingState("5");
-				UnityEngine.Debug.Log(routeInfoFlag);
-				UnityEngine.Debug.Log(cargoes.Length);
+				Debug.Log(routeInfoFlag);
+				Debug.Log(cargoes.Length);
 				// The info panel stays up only while the route carries at least one cargo.
 				if (cargoes.Length > 0)
 				{
@@ -314,26 +314,26 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			}
 			return;
 		}
-		global::QuestModel.ActiveQuest activeQuest;
-		global::System.Collections.Generic.Dictionary<int, int> remainingCargoes;
+		QuestModel.ActiveQuest activeQuest;
+		Dictionary<int, int> remainingCargoes;
 		// An ActiveQuest with no remaining cargo cannot be shipped, so only an alert is shown and
 		// the quest field keeps its previous value.
-		if (RuntimeServices.EqualityOperator(value.GetType(), typeof(global::QuestModel.ActiveQuest)))
+		if (RuntimeServices.EqualityOperator(value.GetType(), typeof(QuestModel.ActiveQuest)))
 		{
-			activeQuest = value as global::QuestModel.ActiveQuest;
+			activeQuest = value as QuestModel.ActiveQuest;
 			remainingCargoes = activeQuest.remaining_cargoes;
 			if (RuntimeServices.EqualityOperator(remainingCargoes, null) || remainingCargoes.Count <= 0)
 			{
 				mapShippingAlertController.LastShippingNow();
 				return;
 			}
-			quest = activeQuest as global::QuestModel.Quest;
+			quest = activeQuest as QuestModel.Quest;
 		}
 		else
 		{
-			quest = value as global::QuestModel.Quest;
+			quest = value as QuestModel.Quest;
 		}
-		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		headerPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		int helpTickets = GameModels.user.HelpTickets();
 		helpTicketNoText.Text = FormatterUtil.comma(helpTickets);
 		object obj = WordManager.W88[GameModels.user.Language()];
@@ -343,16 +343,16 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 		helpTicketText.Text = (string)obj;
 		// Partner quests go to the detail panel; every other type goes to vehicle selection.
-		if (quest.type != global::QuestModel.QuestType.PARTNER)
+		if (quest.type != QuestModel.QuestType.PARTNER)
 		{
 			targetQuestController.SetQuest(quest);
 			targetQuestController.SetCargoes(quest, null);
 			switch (quest.type)
 			{
-			case global::QuestModel.QuestType.NORMAL:
+			case QuestModel.QuestType.NORMAL:
 				mapQuestWindow.PlayAnim("Normal", 0);
 				break;
-			case global::QuestModel.QuestType.EXPANSION:
+			case QuestModel.QuestType.EXPANSION:
 				mapQuestWindow.PlayAnim("Expansion", 0);
 				break;
 			}
@@ -394,11 +394,11 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("select");
 		TutorialController.ShippingState("4");
-		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("Format");
-		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("DismissWindow");
-		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("ListFormat");
+		((Component)mapMachineListShippingController).SendMessage("Format");
+		((Component)mapMachineListShippingController).SendMessage("DismissWindow");
+		((Component)mapMachineListShippingController).SendMessage("ListFormat");
 		state = "Route";
-		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		naviPanels.BringIn("NaviRoutePanel");
 		AnimeUtil.Play(routeBackButton, "BackButtonAnime");
 		GoToEvents(state);
@@ -409,8 +409,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("select");
 		TutorialController.OnceState("TutorialHelpTicket");
-		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("Format");
-		((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("DismissWindow");
+		((Component)mapMachineListShippingController).SendMessage("Format");
+		((Component)mapMachineListShippingController).SendMessage("DismissWindow");
 		panels.BringIn("MapPartnerListPanel");
 		naviPanels.BringIn("NaviListPanel");
 		AnimeUtil.Play(listBackButton, "BackButtonAnime");
@@ -421,14 +421,14 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("select");
 		TutorialController.EmptyState();
-		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		headerPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		panels.BringIn("MapAnimePanel");
-		naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		naviPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
 		// Instantiates a new copy from the prefab on each call; GoToEnd is passed in and runs when
 		// the animation finishes.
-		global::ShippingAnimationController shippingAnimationController = (global::ShippingAnimationController)global::UnityEngine.Object.Instantiate(this.shippingAnimationController, global::UnityEngine.Vector3.zero, global::UnityEngine.Quaternion.identity);
-		shippingAnimationController.SetDelegate(new global::CallableAction(this.GoToEnd), vehicleItem.master_id);
+		ShippingAnimationController shippingAnimationController = (ShippingAnimationController)UnityEngine.Object.Instantiate(this.shippingAnimationController, Vector3.zero, Quaternion.identity);
+		shippingAnimationController.SetDelegate(new CallableAction(this.GoToEnd), vehicleItem.master_id);
 	}
 
 	public virtual void GoToEnd()
@@ -443,7 +443,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			TutorialController.ShippingContinueState("6");
 		}
 		state = "End";
-		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		GoToEvents(state);
 	}
 
@@ -451,7 +451,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("select");
 		state = "Finish";
-		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		GoToEvents(state);
 	}
 
@@ -459,9 +459,9 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("cancel_back");
 		state = "PartnerDetail";
-		headerPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
-		panels.BringIn("MapPartnerDetailPanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
-		naviPanels.BringIn("NaviQuestPanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		headerPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
+		panels.BringIn("MapPartnerDetailPanel", UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviQuestPanel", UIPanelManager.MENU_DIRECTION.Backwards);
 		if (helpTicketFlag)
 		{
 			helpTicketFlag = false;
@@ -479,8 +479,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		MapShieldActive(true);
 		targetQuestController.SetCargoes(quest, null);
 		state = "Machine";
-		panels.BringIn("MapMachinePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
-		naviPanels.BringIn("NaviMachinePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		panels.BringIn("MapMachinePanel", UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviMachinePanel", UIPanelManager.MENU_DIRECTION.Backwards);
 		if (helpTicketFlag)
 		{
 			headerPanels.BringIn("MapQuestPanel");
@@ -504,8 +504,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("cancel_back");
 		state = "Route";
-		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
-		naviPanels.BringIn("NaviRoutePanel", global::UIPanelManager.MENU_DIRECTION.Backwards);
+		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.BringIn("NaviRoutePanel", UIPanelManager.MENU_DIRECTION.Backwards);
 		if (helpTicketFlag)
 		{
 			headerPanels.BringIn("MapQuestPanel");
@@ -527,8 +527,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 	{
 		SoundManager.SE("cancel_back");
 		state = "End";
-		panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
-		naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Backwards);
+		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Backwards);
+		naviPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Backwards);
 		BackToEvents(state);
 	}
 
@@ -541,14 +541,14 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
+		Hashtable hashtable = new Hashtable();
 		switch (state)
 		{
 		case "Machine":
 			break;
 		case "Route":
 		{
-			global::System.Collections.Hashtable hashtable2 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			Hashtable hashtable2 = (Hashtable)new Boo.Lang.Hash();
 			hashtable2.Add("type", "VehicleSelect");
 			hashtable2.Add("value", vehicleItem);
 			hashtable = hashtable2;
@@ -557,7 +557,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 		case "ShippingStartCheck":
 		{
-			global::System.Collections.Hashtable hashtable3 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			Hashtable hashtable3 = (Hashtable)new Boo.Lang.Hash();
 			hashtable3.Add("type", "RouteSelect");
 			hashtable3.Add("value", true);
 			hashtable = hashtable3;
@@ -587,7 +587,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
+		Hashtable hashtable = new Hashtable();
 		string obj = state;
 		if (!(obj == "Machine"))
 		{
@@ -601,7 +601,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				global::System.Collections.Hashtable hashtable2 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+				Hashtable hashtable2 = (Hashtable)new Boo.Lang.Hash();
 				hashtable2.Add("type", "RouteSelect");
 				hashtable2.Add("value", false);
 				hashtable = hashtable2;
@@ -610,7 +610,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			global::System.Collections.Hashtable hashtable3 = (global::System.Collections.Hashtable)new global::Boo.Lang.Hash();
+			Hashtable hashtable3 = (Hashtable)new Boo.Lang.Hash();
 			hashtable3.Add("type", "RouteSelect");
 			hashtable3.Add("value", false);
 			hashtable = hashtable3;
@@ -629,24 +629,24 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			((global::UnityEngine.Component)mapMachineListShippingController).SendMessage("ListFormat");
+			((Component)mapMachineListShippingController).SendMessage("ListFormat");
 			headerPanels.BringIn("HelpTicketPanel");
-			partnerIDList = new global::System.Collections.ArrayList();
-			((global::UnityEngine.Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(false);
-			global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner> partnerList = new global::System.Collections.Generic.List<global::PartnerModel.HelpablePartner>();
+			partnerIDList = new ArrayList();
+			((Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(false);
+			List<PartnerModel.HelpablePartner> partnerList = new List<PartnerModel.HelpablePartner>();
 			// The result arrives in a callback, so the list shows empty until partners load, and
 			// stays empty if the count is zero.
 			GameModels.partner.CallAllListByQuest(quest.id, 0, 1, partnerList, new CallableAction<int, List<PartnerModel.HelpablePartner>>(delegate(int count, List<PartnerModel.HelpablePartner> partners)
 			{
 				if (count > 0)
 				{
-					MapGlobalController.CheckOnline(new global::System.Collections.Generic.List<global::PartnerModel.Partner>(partners));
-					partners.Sort(global::MapGlobalController.alphabetical);
+					MapGlobalController.CheckOnline(new List<PartnerModel.Partner>(partners));
+					partners.Sort(MapGlobalController.alphabetical);
 					mapListPartnerController.StartCoroutine_Auto(mapListPartnerController.ListSet(quest, partners));
 				}
 				else
 				{
-					((global::UnityEngine.Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(true);
+					((Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(true);
 				}
 			}));
 			GoToList();
@@ -657,20 +657,20 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 	}
 
-	public virtual void PartnerQuestFinishSelectedEvent(global::QuestModel.Quest quest)
+	public virtual void PartnerQuestFinishSelectedEvent(QuestModel.Quest quest)
 	{
 		SoundManager.SE("select");
 		mapPartnerDetailAlertController.Finish(quest);
 	}
 
-	public virtual void MapPartnerSelectedEvent(global::System.Collections.Hashtable obj)
+	public virtual void MapPartnerSelectedEvent(Hashtable obj)
 	{
 		object partnerValue = obj["partner"];
-		if (!(partnerValue is global::PartnerModel.Partner))
+		if (!(partnerValue is PartnerModel.Partner))
 		{
-			partnerValue = RuntimeServices.Coerce(partnerValue, typeof(global::PartnerModel.Partner));
+			partnerValue = RuntimeServices.Coerce(partnerValue, typeof(PartnerModel.Partner));
 		}
-		global::PartnerModel.Partner partner = (global::PartnerModel.Partner)partnerValue;
+		PartnerModel.Partner partner = (PartnerModel.Partner)partnerValue;
 		object stateNameValue = obj["stateName"];
 		if (!(stateNameValue is string))
 		{
@@ -712,7 +712,7 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		}
 	}
 
-	public virtual void MapMachineListSelectedEvent(global::VehicleModel.Vehicle vehicle)
+	public virtual void MapMachineListSelectedEvent(VehicleModel.Vehicle vehicle)
 	{
 		vehicleItem = vehicle;
 		GoToRoute();
@@ -752,14 +752,14 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 			return;
 		}
 		SoundManager.SE("decide");
-		GameModels.relay.CallOffer(quest.id, partnerIDList, new global::HashtableCallable(delegate(global::System.Collections.Hashtable data)
+		GameModels.relay.CallOffer(quest.id, partnerIDList, new HashtableCallable(delegate(Hashtable data)
 		{
 			state = "SendTicket";
 			// Refreshes the ticket count from the server reply instead of decrementing it locally.
 			int helpTickets = RuntimeServices.UnboxInt32(data["help_tickets"]);
 			helpTicketNoText.Text = FormatterUtil.comma(helpTickets);
-			panels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
-			naviPanels.Dismiss(global::UIPanelManager.MENU_DIRECTION.Forwards);
+			panels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
+			naviPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 			GoToEvents(state);
 		}));
 	}
@@ -769,8 +769,8 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		LogUtil.LogA("Event", "Select All");
 		for (int i = 0; i < mapListPartnerController.list.Count; i = checked(i + 1))
 		{
-			global::UIListItemContainer uIListItemContainer = (global::UIListItemContainer)(object)mapListPartnerController.list.GetItem(i);
-			global::MapListPartnerItemController mapListPartnerItemController = (global::MapListPartnerItemController)(object)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
+			UIListItemContainer uIListItemContainer = (UIListItemContainer)(object)mapListPartnerController.list.GetItem(i);
+			MapListPartnerItemController mapListPartnerItemController = (MapListPartnerItemController)(object)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
 			// Every item follows the same direction, and then the flag flips, so repeated taps
 			// alternate between selecting all and clearing all.
 			if (!selectAllFlag)
@@ -837,16 +837,16 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 		// The store clone has to exist before TruckStore looks up TruckStoreController by name.
 		truckStoreClone.Add();
 		TruckStore();
-		global::CommonGUIController.GasCashSwitch(true);
+		CommonGUIController.GasCashSwitch(true);
 	}
 
 	public virtual void TruckStore()
 	{
-		global::UnityEngine.GameObject gameObject = global::UnityEngine.GameObject.Find("TruckStoreController");
-		global::TruckStoreController truckStoreController = gameObject.GetComponent<global::TruckStoreController>();
-		GameModels.vehicle.CallList(new global::CallableAction<global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle>>((global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle> data) =>
+		GameObject gameObject = GameObject.Find("TruckStoreController");
+		TruckStoreController truckStoreController = gameObject.GetComponent<TruckStoreController>();
+		GameModels.vehicle.CallList(new CallableAction<Dictionary<int, VehicleModel.MasterVehicle>>((Dictionary<int, VehicleModel.MasterVehicle> data) =>
 		{
-			masterVehicleDict = data as global::System.Collections.Generic.Dictionary<int, global::VehicleModel.MasterVehicle>;
+			masterVehicleDict = data as Dictionary<int, VehicleModel.MasterVehicle>;
 			truckStoreController.masterVehicleDict = masterVehicleDict;
 			truckStoreController.StartCoroutine_Auto(truckStoreController.Slide());
 		}));
@@ -854,14 +854,14 @@ public class MapShippingController : global::UnityEngine.MonoBehaviour
 
 	public virtual void TruckStoreFormatEvent(bool flag)
 	{
-		global::CommonGUIController.GasCashSwitch(false);
+		CommonGUIController.GasCashSwitch(false);
 	}
 
 	public virtual void GarageUpdate(object vehicle)
 	{
 		mapMachineListShippingController.ListFormat();
 		mapMachineListShippingController.Invoke("ListSet", 0f);
-		global::CommonGUIController.GasCashSwitch(false);
+		CommonGUIController.GasCashSwitch(false);
 	}
 
 	public virtual void Main()
