@@ -252,8 +252,8 @@ public class MapShippingController : MonoBehaviour
 				Transform routeInfo = routeInfoPanel.transform.Find("GameObject");
 				Transform gasBar = routeInfo.transform.Find("GasBar");
 				Transform gasUseBar = routeInfo.transform.Find("GasUseBar");
-				SpriteText timeText = (SpriteText)(object)routeInfo.transform.Find("Text/TimeText").GetComponent("SpriteText");
-				SpriteText cargoText = (SpriteText)(object)routeInfo.transform.Find("Text/CargoText").GetComponent("SpriteText");
+				SpriteText timeText = (SpriteText)routeInfo.transform.Find("Text/TimeText").GetComponent("SpriteText");
+				SpriteText cargoText = (SpriteText)routeInfo.transform.Find("Text/CargoText").GetComponent("SpriteText");
 				// Current gas is capped at the maximum before the bar fractions are taken, and a
 				// maximum of zero leaves both bars empty. Example: gas 80, max 100, route 30 gives
 				// a full-bar scale of 0.8 and a use-bar scale of 0.5.
@@ -327,7 +327,7 @@ public class MapShippingController : MonoBehaviour
 				mapShippingAlertController.LastShippingNow();
 				return;
 			}
-			quest = activeQuest as QuestModel.Quest;
+			quest = activeQuest;
 		}
 		else
 		{
@@ -394,9 +394,9 @@ public class MapShippingController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 		TutorialController.ShippingState("4");
-		((Component)mapMachineListShippingController).SendMessage("Format");
-		((Component)mapMachineListShippingController).SendMessage("DismissWindow");
-		((Component)mapMachineListShippingController).SendMessage("ListFormat");
+		mapMachineListShippingController.SendMessage("Format");
+		mapMachineListShippingController.SendMessage("DismissWindow");
+		mapMachineListShippingController.SendMessage("ListFormat");
 		state = "Route";
 		panels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		naviPanels.BringIn("NaviRoutePanel");
@@ -409,8 +409,8 @@ public class MapShippingController : MonoBehaviour
 	{
 		SoundManager.SE("select");
 		TutorialController.OnceState("TutorialHelpTicket");
-		((Component)mapMachineListShippingController).SendMessage("Format");
-		((Component)mapMachineListShippingController).SendMessage("DismissWindow");
+		mapMachineListShippingController.SendMessage("Format");
+		mapMachineListShippingController.SendMessage("DismissWindow");
 		panels.BringIn("MapPartnerListPanel");
 		naviPanels.BringIn("NaviListPanel");
 		AnimeUtil.Play(listBackButton, "BackButtonAnime");
@@ -629,10 +629,10 @@ public class MapShippingController : MonoBehaviour
 		}
 		else
 		{
-			((Component)mapMachineListShippingController).SendMessage("ListFormat");
+			mapMachineListShippingController.SendMessage("ListFormat");
 			headerPanels.BringIn("HelpTicketPanel");
 			partnerIDList = new ArrayList();
-			((Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(false);
+			mapListPartnerController.emptyListObject.gameObject.SetActiveRecursively(false);
 			List<PartnerModel.HelpablePartner> partnerList = new List<PartnerModel.HelpablePartner>();
 			// The result arrives in a callback, so the list shows empty until partners load, and
 			// stays empty if the count is zero.
@@ -646,7 +646,7 @@ public class MapShippingController : MonoBehaviour
 				}
 				else
 				{
-					((Component)(object)mapListPartnerController.emptyListObject).gameObject.SetActiveRecursively(true);
+					mapListPartnerController.emptyListObject.gameObject.SetActiveRecursively(true);
 				}
 			}));
 			GoToList();
@@ -769,8 +769,8 @@ public class MapShippingController : MonoBehaviour
 		LogUtil.LogA("Event", "Select All");
 		for (int i = 0; i < mapListPartnerController.list.Count; i = checked(i + 1))
 		{
-			UIListItemContainer uIListItemContainer = (UIListItemContainer)(object)mapListPartnerController.list.GetItem(i);
-			MapListPartnerItemController mapListPartnerItemController = (MapListPartnerItemController)(object)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
+			UIListItemContainer uIListItemContainer = (UIListItemContainer)mapListPartnerController.list.GetItem(i);
+			MapListPartnerItemController mapListPartnerItemController = (MapListPartnerItemController)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
 			// Every item follows the same direction, and then the flag flips, so repeated taps
 			// alternate between selecting all and clearing all.
 			if (!selectAllFlag)
@@ -846,7 +846,7 @@ public class MapShippingController : MonoBehaviour
 		TruckStoreController truckStoreController = gameObject.GetComponent<TruckStoreController>();
 		GameModels.vehicle.CallList(new CallableAction<Dictionary<int, VehicleModel.MasterVehicle>>((Dictionary<int, VehicleModel.MasterVehicle> data) =>
 		{
-			masterVehicleDict = data as Dictionary<int, VehicleModel.MasterVehicle>;
+			masterVehicleDict = data;
 			truckStoreController.masterVehicleDict = masterVehicleDict;
 			truckStoreController.StartCoroutine_Auto(truckStoreController.Slide());
 		}));
