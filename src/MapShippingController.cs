@@ -548,19 +548,17 @@ public class MapShippingController : MonoBehaviour
 			break;
 		case "Route":
 		{
-			Hashtable hashtable2 = (Hashtable)new Boo.Lang.Hash();
-			hashtable2.Add("type", "VehicleSelect");
-			hashtable2.Add("value", vehicleItem);
-			hashtable = hashtable2;
+			hashtable = new Boo.Lang.Hash();
+			hashtable.Add("type", "VehicleSelect");
+			hashtable.Add("value", vehicleItem);
 			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
 			break;
 		}
 		case "ShippingStartCheck":
 		{
-			Hashtable hashtable3 = (Hashtable)new Boo.Lang.Hash();
-			hashtable3.Add("type", "RouteSelect");
-			hashtable3.Add("value", true);
-			hashtable = hashtable3;
+			hashtable = new Boo.Lang.Hash();
+			hashtable.Add("type", "RouteSelect");
+			hashtable.Add("value", true);
 			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
 			break;
 		}
@@ -588,12 +586,11 @@ public class MapShippingController : MonoBehaviour
 			return;
 		}
 		Hashtable hashtable = new Hashtable();
-		string obj = state;
-		if (!(obj == "Machine"))
+		if (!(state == "Machine"))
 		{
-			if (!(obj == "Route"))
+			if (!(state == "Route"))
 			{
-				if (obj == "End")
+				if (state == "End")
 				{
 					EventDispatcher.dispatchEvent("MapShippingFormatEvent", true);
 					EventDispatcher.dispatchEvent("MapTopEvent", "SHIPPING");
@@ -601,19 +598,17 @@ public class MapShippingController : MonoBehaviour
 			}
 			else
 			{
-				Hashtable hashtable2 = (Hashtable)new Boo.Lang.Hash();
-				hashtable2.Add("type", "RouteSelect");
-				hashtable2.Add("value", false);
-				hashtable = hashtable2;
+				hashtable = new Boo.Lang.Hash();
+				hashtable.Add("type", "RouteSelect");
+				hashtable.Add("value", false);
 				EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
 			}
 		}
 		else
 		{
-			Hashtable hashtable3 = (Hashtable)new Boo.Lang.Hash();
-			hashtable3.Add("type", "RouteSelect");
-			hashtable3.Add("value", false);
-			hashtable = hashtable3;
+			hashtable = new Boo.Lang.Hash();
+			hashtable.Add("type", "RouteSelect");
+			hashtable.Add("value", false);
 			EventDispatcher.dispatchEvent("QuestGUISelectEvent", hashtable);
 		}
 	}
@@ -724,12 +719,11 @@ public class MapShippingController : MonoBehaviour
 	public virtual void CancelButtonTap()
 	{
 		helpTicketFlag = true;
-		string text = state;
-		if (!(text == "PartnerDetail"))
+		if (!(state == "PartnerDetail"))
 		{
-			if (!(text == "Machine"))
+			if (!(state == "Machine"))
 			{
-				if (text == "Route")
+				if (state == "Route")
 				{
 					BackToRoute();
 				}
