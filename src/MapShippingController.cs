@@ -238,11 +238,11 @@ public class MapShippingController : MonoBehaviour
 			// info panel is hidden.
 			if (RuntimeServices.ToBool(value))
 			{
-				Hashtable hashtable = value as Hashtable;
-				routeCount = RuntimeServices.UnboxInt32(hashtable["count"]);
-				routeGas = RuntimeServices.UnboxInt32(hashtable["gas"]);
-				routeTime = RuntimeServices.UnboxInt32(hashtable["time"]);
-				object cargoesValue = hashtable["cargoes"];
+				Hashtable route = value as Hashtable;
+				routeCount = RuntimeServices.UnboxInt32(route["count"]);
+				routeGas = RuntimeServices.UnboxInt32(route["gas"]);
+				routeTime = RuntimeServices.UnboxInt32(route["time"]);
+				object cargoesValue = route["cargoes"];
 				if (!(cargoesValue is int[]))
 				{
 					cargoesValue = RuntimeServices.Coerce(cargoesValue, typeof(int[]));
@@ -427,8 +427,8 @@ public class MapShippingController : MonoBehaviour
 		AnimeUtil.Play(routeOkButton, "NextButtonAnimeDismiss");
 		// Instantiates a new copy from the prefab on each call; GoToEnd is passed in and runs when
 		// the animation finishes.
-		ShippingAnimationController shippingAnimationController = (ShippingAnimationController)UnityEngine.Object.Instantiate(this.shippingAnimationController, Vector3.zero, Quaternion.identity);
-		shippingAnimationController.SetDelegate(new CallableAction(this.GoToEnd), vehicleItem.master_id);
+		ShippingAnimationController shippingAnimation = (ShippingAnimationController)UnityEngine.Object.Instantiate(shippingAnimationController, Vector3.zero, Quaternion.identity);
+		shippingAnimation.SetDelegate(new CallableAction(this.GoToEnd), vehicleItem.master_id);
 	}
 
 	public virtual void GoToEnd()
@@ -763,8 +763,8 @@ public class MapShippingController : MonoBehaviour
 		LogUtil.LogA("Event", "Select All");
 		for (int i = 0; i < mapListPartnerController.list.Count; i = checked(i + 1))
 		{
-			UIListItemContainer uIListItemContainer = (UIListItemContainer)mapListPartnerController.list.GetItem(i);
-			MapListPartnerItemController mapListPartnerItemController = (MapListPartnerItemController)uIListItemContainer.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
+			UIListItemContainer listItem = (UIListItemContainer)mapListPartnerController.list.GetItem(i);
+			MapListPartnerItemController mapListPartnerItemController = (MapListPartnerItemController)listItem.transform.Find("MapListPartnerItemController").GetComponent("MapListPartnerItemController");
 			// Every item follows the same direction, and then the flag flips, so repeated taps
 			// alternate between selecting all and clearing all.
 			if (!selectAllFlag)
@@ -836,8 +836,8 @@ public class MapShippingController : MonoBehaviour
 
 	public virtual void TruckStore()
 	{
-		GameObject gameObject = GameObject.Find("TruckStoreController");
-		TruckStoreController truckStoreController = gameObject.GetComponent<TruckStoreController>();
+		GameObject truckStoreObject = GameObject.Find("TruckStoreController");
+		TruckStoreController truckStoreController = truckStoreObject.GetComponent<TruckStoreController>();
 		GameModels.vehicle.CallList(new CallableAction<Dictionary<int, VehicleModel.MasterVehicle>>((Dictionary<int, VehicleModel.MasterVehicle> data) =>
 		{
 			masterVehicleDict = data;
