@@ -336,12 +336,12 @@ public class MapShippingController : MonoBehaviour
 		headerPanels.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		int helpTickets = GameModels.user.HelpTickets();
 		helpTicketNoText.Text = FormatterUtil.comma(helpTickets);
-		object obj = WordManager.W88[GameModels.user.Language()];
-		if (!(obj is string))
+		object helpTextValue = WordManager.W88[GameModels.user.Language()];
+		if (!(helpTextValue is string))
 		{
-			obj = RuntimeServices.Coerce(obj, typeof(string));
+			helpTextValue = RuntimeServices.Coerce(helpTextValue, typeof(string));
 		}
-		helpTicketText.Text = (string)obj;
+		helpTicketText.Text = (string)helpTextValue;
 		// Partner quests go to the detail panel; every other type goes to vehicle selection.
 		if (quest.type != QuestModel.QuestType.PARTNER)
 		{
@@ -658,15 +658,15 @@ public class MapShippingController : MonoBehaviour
 		mapPartnerDetailAlertController.Finish(quest);
 	}
 
-	public virtual void MapPartnerSelectedEvent(Hashtable obj)
+	public virtual void MapPartnerSelectedEvent(Hashtable data)
 	{
-		object partnerValue = obj["partner"];
+		object partnerValue = data["partner"];
 		if (!(partnerValue is PartnerModel.Partner))
 		{
 			partnerValue = RuntimeServices.Coerce(partnerValue, typeof(PartnerModel.Partner));
 		}
 		PartnerModel.Partner partner = (PartnerModel.Partner)partnerValue;
-		object stateNameValue = obj["stateName"];
+		object stateNameValue = data["stateName"];
 		if (!(stateNameValue is string))
 		{
 			stateNameValue = RuntimeServices.Coerce(stateNameValue, typeof(string));
