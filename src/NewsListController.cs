@@ -96,10 +96,9 @@ public class NewsListController : BaseList
 			int cash;
 			cash = default(int);
 			LogUtil.LogA("type", type);
-			UpdateModel.Type type2 = type;
-			if (type2 != UpdateModel.Type.GAS_ADDED)
+			if (type != UpdateModel.Type.GAS_ADDED)
 			{
-				switch (type2)
+				switch (type)
 				{
 				case UpdateModel.Type.ARRIVE:
 					break;
@@ -108,7 +107,7 @@ public class NewsListController : BaseList
 				case UpdateModel.Type.OWN_CHEER:
 					break;
 				default:
-					switch (type2)
+					switch (type)
 					{
 					case UpdateModel.Type.RELAY_OFFER:
 					{
@@ -181,11 +180,11 @@ public class NewsListController : BaseList
 						break;
 					}
 					default:
-						if (type2 == UpdateModel.Type.CASH_ABOUT_TO_EXPIRE)
+						if (type == UpdateModel.Type.CASH_ABOUT_TO_EXPIRE)
 						{
 							break;
 						}
-						if (type2 == UpdateModel.Type.GIFT_OFFER)
+						if (type == UpdateModel.Type.GIFT_OFFER)
 						{
 							LogUtil.LogA("GIFT_OFFER", string.Empty);
 							object obj7 = raw["offer_id"];
@@ -325,7 +324,7 @@ public class NewsListController : BaseList
 						}
 						else
 						{
-							if (type2 == UpdateModel.Type.GIFT_REFUNDED)
+							if (type == UpdateModel.Type.GIFT_REFUNDED)
 							{
 								// Refunded coins are credited to the user right here and the
 								// notice is removed, so it never shows as a row.
@@ -339,7 +338,7 @@ public class NewsListController : BaseList
 								NewsController.Instance().countText.Text = this.notifyCount.ToString();
 								continue;
 							}
-							if (type2 == UpdateModel.Type.PARTNER_OFFER)
+							if (type == UpdateModel.Type.PARTNER_OFFER)
 							{
 								LogUtil.LogA("PARTNER_OFFER", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
@@ -373,7 +372,7 @@ public class NewsListController : BaseList
 								};
 								this.newsItemController.ItemSet(itemData, baseUpdate);
 							}
-							else if (type2 == UpdateModel.Type.PARTNER_ACCEPTED)
+							else if (type == UpdateModel.Type.PARTNER_ACCEPTED)
 							{
 								LogUtil.LogA("PARTNER_ACCEPTED", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
@@ -409,11 +408,11 @@ public class NewsListController : BaseList
 							}
 							else
 							{
-								if (type2 == UpdateModel.Type.TITLE)
+								if (type == UpdateModel.Type.TITLE)
 								{
 									break;
 								}
-								if (type2 == UpdateModel.Type.NATIVE_PURCHASE_COMPLETED)
+								if (type == UpdateModel.Type.NATIVE_PURCHASE_COMPLETED)
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
@@ -436,7 +435,7 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (type2 == UpdateModel.Type.NATIVE_CASH_ADDED)
+								else if (type == UpdateModel.Type.NATIVE_CASH_ADDED)
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
