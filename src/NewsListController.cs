@@ -114,18 +114,18 @@ public class NewsListController : BaseList
 						LogUtil.LogA("RELAY_OFFER", string.Empty);
 						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-						object obj3 = raw["offer_id"];
-						if (!(obj3 is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj3 = RuntimeServices.Coerce(obj3, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)obj3;
-						object obj4 = raw["user"];
-						if (!(obj4 is Hashtable))
+						value = (string)offerIdValue;
+						object userValue = raw["user"];
+						if (!(userValue is Hashtable))
 						{
-							obj4 = RuntimeServices.Coerce(obj4, typeof(Hashtable));
+							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)obj4;
+						hashtable = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
 							{ "id", value },
@@ -149,18 +149,18 @@ public class NewsListController : BaseList
 						LogUtil.LogA("RELAY_ACCEPTED", string.Empty);
 						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-						object obj5 = raw["offer_id"];
-						if (!(obj5 is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj5 = RuntimeServices.Coerce(obj5, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)obj5;
-						object obj6 = raw["user"];
-						if (!(obj6 is Hashtable))
+						value = (string)offerIdValue;
+						object userValue = raw["user"];
+						if (!(userValue is Hashtable))
 						{
-							obj6 = RuntimeServices.Coerce(obj6, typeof(Hashtable));
+							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)obj6;
+						hashtable = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
 							{ "id", value },
@@ -187,18 +187,18 @@ public class NewsListController : BaseList
 						if (type == UpdateModel.Type.GIFT_OFFER)
 						{
 							LogUtil.LogA("GIFT_OFFER", string.Empty);
-							object obj7 = raw["offer_id"];
-							if (!(obj7 is string))
+							object offerIdValue = raw["offer_id"];
+							if (!(offerIdValue is string))
 							{
-								obj7 = RuntimeServices.Coerce(obj7, typeof(string));
+								offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 							}
-							value = (string)obj7;
-							object obj8 = raw["user"];
-							if (!(obj8 is Hashtable))
+							value = (string)offerIdValue;
+							object userValue = raw["user"];
+							if (!(userValue is Hashtable))
 							{
-								obj8 = RuntimeServices.Coerce(obj8, typeof(Hashtable));
+								userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 							}
-							hashtable = (Hashtable)obj8;
+							hashtable = (Hashtable)userValue;
 							// A gift notice whose offer is no longer in the inbox gets no row; it
 							// is dropped from the user's notifications and the visible count
 							// shrinks by one.
@@ -221,12 +221,12 @@ public class NewsListController : BaseList
 							else
 							{
 								Hashtable hashtable2 = this.giftDict[value];
-								object obj9 = hashtable2["user"];
-								if (!(obj9 is Hashtable))
+								object giftUserValue = hashtable2["user"];
+								if (!(giftUserValue is Hashtable))
 								{
-									obj9 = RuntimeServices.Coerce(obj9, typeof(Hashtable));
+									giftUserValue = RuntimeServices.Coerce(giftUserValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj9;
+								hashtable = (Hashtable)giftUserValue;
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
 								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", value));
@@ -343,18 +343,18 @@ public class NewsListController : BaseList
 								LogUtil.LogA("PARTNER_OFFER", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								object obj12 = raw["offer_id"];
-								if (!(obj12 is string))
+								object offerIdValue = raw["offer_id"];
+								if (!(offerIdValue is string))
 								{
-									obj12 = RuntimeServices.Coerce(obj12, typeof(string));
+									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)obj12;
-								object obj13 = raw["user"];
-								if (!(obj13 is Hashtable))
+								value = (string)offerIdValue;
+								object userValue = raw["user"];
+								if (!(userValue is Hashtable))
 								{
-									obj13 = RuntimeServices.Coerce(obj13, typeof(Hashtable));
+									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj13;
+								hashtable = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
 									{ "id", value },
@@ -377,18 +377,18 @@ public class NewsListController : BaseList
 								LogUtil.LogA("PARTNER_ACCEPTED", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								object obj14 = raw["offer_id"];
-								if (!(obj14 is string))
+								object offerIdValue = raw["offer_id"];
+								if (!(offerIdValue is string))
 								{
-									obj14 = RuntimeServices.Coerce(obj14, typeof(string));
+									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)obj14;
-								object obj15 = raw["user"];
-								if (!(obj15 is Hashtable))
+								value = (string)offerIdValue;
+								object userValue = raw["user"];
+								if (!(userValue is Hashtable))
 								{
-									obj15 = RuntimeServices.Coerce(obj15, typeof(Hashtable));
+									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj15;
+								hashtable = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
 									{ "id", value },
