@@ -90,8 +90,8 @@ public class NewsListController : BaseList
 			UpdateModel.BaseUpdate baseUpdate = notifications[notificationIndex];
 			UpdateModel.Type type = baseUpdate.type;
 			Hashtable raw = baseUpdate.raw;
-			Hashtable hashtable = null;
-			string value = null;
+			Hashtable user = null;
+			string offerId = null;
 			this.itemData = null;
 			int cash;
 			cash = default(int);
@@ -119,16 +119,16 @@ public class NewsListController : BaseList
 						{
 							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)offerIdValue;
+						offerId = (string)offerIdValue;
 						object userValue = raw["user"];
 						if (!(userValue is Hashtable))
 						{
 							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)userValue;
+						user = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
-							{ "id", value },
+							{ "id", offerId },
 							{ "type", type },
 							{ "giftBackActiveFlag", false },
 							{ "iconIndex", 5 },
@@ -136,9 +136,9 @@ public class NewsListController : BaseList
 								"title",
 								RuntimeServices.op_Addition("[#333333]", WordManager.W76[GameModels.user.Language()])
 							},
-							{ "userId", hashtable["id"] },
-							{ "name", hashtable["name"] },
-							{ "image", hashtable["image"] },
+							{ "userId", user["id"] },
+							{ "name", user["name"] },
+							{ "image", user["image"] },
 							{ "rejectButtonActiveFlag", false }
 						};
 						this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -154,16 +154,16 @@ public class NewsListController : BaseList
 						{
 							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)offerIdValue;
+						offerId = (string)offerIdValue;
 						object userValue = raw["user"];
 						if (!(userValue is Hashtable))
 						{
 							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)userValue;
+						user = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
-							{ "id", value },
+							{ "id", offerId },
 							{ "type", type },
 							{ "giftBackActiveFlag", false },
 							{ "iconIndex", 8 },
@@ -171,9 +171,9 @@ public class NewsListController : BaseList
 								"title",
 								RuntimeServices.op_Addition("[#333333]", WordManager.W77[GameModels.user.Language()])
 							},
-							{ "userId", hashtable["id"] },
-							{ "name", hashtable["name"] },
-							{ "image", hashtable["image"] },
+							{ "userId", user["id"] },
+							{ "name", user["name"] },
+							{ "image", user["image"] },
 							{ "rejectButtonActiveFlag", false }
 						};
 						this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -192,17 +192,17 @@ public class NewsListController : BaseList
 							{
 								offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 							}
-							value = (string)offerIdValue;
+							offerId = (string)offerIdValue;
 							object userValue = raw["user"];
 							if (!(userValue is Hashtable))
 							{
 								userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 							}
-							hashtable = (Hashtable)userValue;
+							user = (Hashtable)userValue;
 							// A gift notice whose offer is no longer in the inbox gets no row; it
 							// is dropped from the user's notifications and the visible count
 							// shrinks by one.
-							if (!this.giftDict.ContainsKey(value))
+							if (!this.giftDict.ContainsKey(offerId))
 							{
 								GameModels.user.RemoveNotification(baseUpdate);
 								this.notifyCount = checked(this.notifyCount - 1);
@@ -211,7 +211,7 @@ public class NewsListController : BaseList
 								// scroll checks add it back to compare against the original list
 								// positions.
 								this.bugDelta = checked(this.bugDelta + 1);
-								LogUtil.LogA("GIFT_OFFER Missing key", value);
+								LogUtil.LogA("GIFT_OFFER Missing key", offerId);
 								NewsController.Instance().countText.Text = this.notifyCount.ToString();
 								// Skipping to the next notification also skips the controller
 								// wiring below, which would otherwise act on the previous row's
@@ -220,44 +220,44 @@ public class NewsListController : BaseList
 							}
 							else
 							{
-								Hashtable hashtable2 = this.giftDict[value];
-								object giftUserValue = hashtable2["user"];
+								Hashtable gift = this.giftDict[offerId];
+								object giftUserValue = gift["user"];
 								if (!(giftUserValue is Hashtable))
 								{
 									giftUserValue = RuntimeServices.Coerce(giftUserValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)giftUserValue;
+								user = (Hashtable)giftUserValue;
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", value));
-								UnityEngine.Debug.Log(hashtable2["type"]);
-								UnityEngine.Debug.Log(hashtable2["decoration_id"]);
-								UnityEngine.Debug.Log(hashtable2["id"]);
-								UnityEngine.Debug.Log(hashtable2["gift_id"]);
-								UnityEngine.Debug.Log(hashtable2["offered_at"]);
-								UnityEngine.Debug.Log(hashtable2["name"]);
-								UnityEngine.Debug.Log(hashtable["id"]);
-								UnityEngine.Debug.Log(hashtable["name"]);
-								UnityEngine.Debug.Log(hashtable["image"]);
-								object giftType = hashtable2["type"];
+								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", offerId));
+								UnityEngine.Debug.Log(gift["type"]);
+								UnityEngine.Debug.Log(gift["decoration_id"]);
+								UnityEngine.Debug.Log(gift["id"]);
+								UnityEngine.Debug.Log(gift["gift_id"]);
+								UnityEngine.Debug.Log(gift["offered_at"]);
+								UnityEngine.Debug.Log(gift["name"]);
+								UnityEngine.Debug.Log(user["id"]);
+								UnityEngine.Debug.Log(user["name"]);
+								UnityEngine.Debug.Log(user["image"]);
+								object giftType = gift["type"];
 								if (RuntimeServices.EqualityOperator(giftType, "decoration"))
 								{
 									LogUtil.LogA("decoration", string.Empty);
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", -1 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true },
-										{ "decoration_id", hashtable2["decoration_id"] }
+										{ "decoration_id", gift["decoration_id"] }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
@@ -268,7 +268,7 @@ public class NewsListController : BaseList
 									// amount in arrGas; if no entry matches it stays 1. Example:
 									// amount equal to the third entry gives icon 3.
 									int gasIconIndex = 1;
-									int giftGas = RuntimeServices.UnboxInt32(hashtable2["gas"]);
+									int giftGas = RuntimeServices.UnboxInt32(gift["gas"]);
 									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
 									{
 										object gasItemValue = arrGas[i];
@@ -285,17 +285,17 @@ public class NewsListController : BaseList
 									}
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", gasIconIndex },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -305,17 +305,17 @@ public class NewsListController : BaseList
 									LogUtil.LogA("help_ticket", string.Empty);
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", 0 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -348,16 +348,16 @@ public class NewsListController : BaseList
 								{
 									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)offerIdValue;
+								offerId = (string)offerIdValue;
 								object userValue = raw["user"];
 								if (!(userValue is Hashtable))
 								{
 									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)userValue;
+								user = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
-									{ "id", value },
+									{ "id", offerId },
 									{ "type", type },
 									{ "giftBackActiveFlag", false },
 									{ "iconIndex", 4 },
@@ -365,9 +365,9 @@ public class NewsListController : BaseList
 										"title",
 										RuntimeServices.op_Addition("[#333333]", WordManager.W80[GameModels.user.Language()])
 									},
-									{ "userId", hashtable["id"] },
-									{ "name", hashtable["name"] },
-									{ "image", hashtable["image"] },
+									{ "userId", user["id"] },
+									{ "name", user["name"] },
+									{ "image", user["image"] },
 									{ "rejectButtonActiveFlag", true }
 								};
 								this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -382,16 +382,16 @@ public class NewsListController : BaseList
 								{
 									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)offerIdValue;
+								offerId = (string)offerIdValue;
 								object userValue = raw["user"];
 								if (!(userValue is Hashtable))
 								{
 									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)userValue;
+								user = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
-									{ "id", value },
+									{ "id", offerId },
 									{ "type", type },
 									{ "giftBackActiveFlag", false },
 									{ "iconIndex", 7 },
@@ -399,9 +399,9 @@ public class NewsListController : BaseList
 										"title",
 										RuntimeServices.op_Addition("[#333333]", WordManager.W81[GameModels.user.Language()])
 									},
-									{ "userId", hashtable["id"] },
-									{ "name", hashtable["name"] },
-									{ "image", hashtable["image"] },
+									{ "userId", user["id"] },
+									{ "name", user["name"] },
+									{ "image", user["image"] },
 									{ "rejectButtonActiveFlag", false }
 								};
 								this.newsItemController.ItemSet(itemData, baseUpdate);
