@@ -598,15 +598,15 @@ public class NewsListController : BaseList
 					// the inbox entry. It is added only if its show mode is NEWS.
 					if (!offerIds.Contains(giftId))
 					{
-						Hashtable hashtable2 = new Hashtable();
-						hashtable2.Add("type", "gift_offer");
-						hashtable2.Add("offer_id", keyValuePair.Value["id"]);
-						hashtable2.Add("user", keyValuePair.Value["user"]);
-						hashtable2.Add("time", keyValuePair.Value["offered_at"]);
-						UpdateModel.BaseUpdate baseUpdate2 = UpdateModel.Create(hashtable2);
-						if (baseUpdate2.showMode == UpdateModel.ShowMode.NEWS)
+						Hashtable noticeData = new Hashtable();
+						noticeData.Add("type", "gift_offer");
+						noticeData.Add("offer_id", keyValuePair.Value["id"]);
+						noticeData.Add("user", keyValuePair.Value["user"]);
+						noticeData.Add("time", keyValuePair.Value["offered_at"]);
+						UpdateModel.BaseUpdate notice = UpdateModel.Create(noticeData);
+						if (notice.showMode == UpdateModel.ShowMode.NEWS)
 						{
-							GameModels.user.AddNotification(baseUpdate2);
+							GameModels.user.AddNotification(notice);
 							LogUtil.LogA("news came", string.Empty);
 						}
 						else
