@@ -91,8 +91,8 @@ public class NewsItemController : MonoBehaviour
         // it.
         SetChild();
 
-        if(giftBackActiveFlag) ChangeZ(((Component)giftBack).transform, -1);
-        else ChangeZ(((Component)giftBack).transform, 1);
+        if(giftBackActiveFlag) ChangeZ(giftBack, -1);
+        else ChangeZ(giftBack, 1);
 
         // An iconIndex of -1 means the icon comes from a decoration prefab path built from
         // decoration_id, not from a frame of the "Item" animation. Earlier decoration children are
@@ -102,10 +102,10 @@ public class NewsItemController : MonoBehaviour
         }else{
             int decoration_id = System.Convert.ToInt32(itemData["decoration_id"]);
             print(decoration_id);
-            foreach(Transform t in ((Component)icon).transform){
+            foreach(Transform t in icon.transform){
                 Destroy(t.gameObject);
             }
-            GameObject spriteObj = GameObjectUtil.InstantiateSpriteFromPath("Images/Decorations/" + decoration_id.ToString() ,new Vector3(0, 0, -1), ((Component)icon).transform, "GUI");
+            GameObject spriteObj = GameObjectUtil.InstantiateSpriteFromPath("Images/Decorations/" + decoration_id.ToString() ,new Vector3(0, 0, -1), icon.transform, "GUI");
             spriteObj.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         }
         if(title != null) titleText.Text = title;
@@ -113,12 +113,12 @@ public class NewsItemController : MonoBehaviour
         // moves them to -1. nameText keeps its z in the empty case, but its text is cleared.
         if(name != null && name != string.Empty){
             nameText.Text = name;
-            ChangeZ(((Component)fromLabel).transform, -1);
-            ChangeZ(((Component)nameText).transform, -1);
+            ChangeZ(fromLabel.transform, -1);
+            ChangeZ(nameText.transform, -1);
             ChangeZ(goMapButton, -1);
         }else{
             nameText.Text = string.Empty;
-            ChangeZ(((Component)fromLabel).transform, 1);
+            ChangeZ(fromLabel.transform, 1);
             ChangeZ(goMapButton, 1);
         }
 
@@ -126,33 +126,33 @@ public class NewsItemController : MonoBehaviour
         // button row's place. The button layout below is applied only while actionLabelFlag is
         // still false.
         if(actionLabelFlag){
-            ChangeZ(((Component)actionLabel).transform, -1);
+            ChangeZ(actionLabel.transform, -1);
         }else{
-            ChangeZ(((Component)actionLabel).transform, 1);
+            ChangeZ(actionLabel.transform, 1);
             if(rejectButtonActiveFlag){
-                ChangeZ(((Component)rejectButton).transform, -1);
-                ChangeZ(((Component)acceptButton).transform, -1);
-                ChangeZ(((Component)okButton).transform, 1);
+                ChangeZ(rejectButton, -1);
+                ChangeZ(acceptButton, -1);
+                ChangeZ(okButton, 1);
             }else{
-                ChangeZ(((Component)rejectButton).transform, 1);
-                ChangeZ(((Component)acceptButton).transform , 1);
-                ChangeZ(((Component)okButton).transform, -1);
+                ChangeZ(rejectButton, 1);
+                ChangeZ(acceptButton , 1);
+                ChangeZ(okButton, -1);
             }
         }
 
         // Destroy takes effect at the end of the frame, so old images are still children while the
         // new one is added below.
-        foreach(Transform t in 	((Component)imageBox).transform){
-            Destroy(((Component)t).gameObject);
+        foreach(Transform t in 	imageBox){
+            Destroy(t.gameObject);
         }
 
         // An image string longer than one character is treated as a URL and downloaded. A single
         // character names a sprite under Images/Status. For example, "3" loads Images/Status/3.
         if(image != null && image != string.Empty){
             if (image.Length > 1) {
-                StartCoroutine (ProfileIconLoad (image, ((Component)imageBox).transform));
+                StartCoroutine (ProfileIconLoad (image, imageBox));
             } else {
-                GameObject go = GameObjectUtil.InstantiateSpriteFromPath ("Images/Status/" + image, new Vector3 (0, 0, 0), ((Component)imageBox).transform, "GUI");
+                GameObject go = GameObjectUtil.InstantiateSpriteFromPath ("Images/Status/" + image, new Vector3 (0, 0, 0), imageBox, "GUI");
                 go.transform.localScale = new Vector3 (0.7f, 0.7f, 0.7f);
             }
         }
@@ -164,21 +164,21 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void SetChild ()
     {
-        giftBack = ((Component)item).transform.Find("GiftBack") as Transform;
-        icon = ((Component)((Component)item).transform.Find("Icon")).GetComponent("PackedSprite") as PackedSprite;
-        titleText = ((Component)((Component)item).transform.Find("TitleText")).GetComponent("SpriteText") as SpriteText;
-        nameText = ((Component)((Component)item).transform.Find("NameText")).GetComponent("SpriteText") as SpriteText;
-        fromLabel = ((Component)((Component)item).transform.Find("FromLabel")).GetComponent("SpriteText") as SpriteText;
-        acceptButton = ((Component)item).transform.Find("AcceptButton") as Transform;
-        rejectButton = ((Component)item).transform.Find("RejectButton") as Transform;
-        okButton = ((Component)item).transform.Find("OkButton") as Transform;
-        moreButton = ((Component)item).transform.Find("MoreButton") as Transform;
-        goMapButton = ((Component)item).transform.Find("GoMapButton") as Transform;
-        actionLabel = ((Component)((Component)item).transform.Find("ActionLabel")).GetComponent("PackedSprite") as PackedSprite;
-        getPoint = ((Component)item).transform.Find("GetPoint") as Transform;
-        expText = ((Component)((Component)getPoint).transform.Find("ExpText")).GetComponent("SpriteText") as SpriteText;
-        trustText = ((Component)((Component)getPoint).transform.Find("TrustText")).GetComponent("SpriteText") as SpriteText;
-        imageBox = ((Component)item).transform.Find("ImageBox") as Transform;
+        giftBack = item.transform.Find("GiftBack");
+        icon = item.transform.Find("Icon").GetComponent("PackedSprite") as PackedSprite;
+        titleText = item.transform.Find("TitleText").GetComponent("SpriteText") as SpriteText;
+        nameText = item.transform.Find("NameText").GetComponent("SpriteText") as SpriteText;
+        fromLabel = item.transform.Find("FromLabel").GetComponent("SpriteText") as SpriteText;
+        acceptButton = item.transform.Find("AcceptButton");
+        rejectButton = item.transform.Find("RejectButton");
+        okButton = item.transform.Find("OkButton");
+        moreButton = item.transform.Find("MoreButton");
+        goMapButton = item.transform.Find("GoMapButton");
+        actionLabel = item.transform.Find("ActionLabel").GetComponent("PackedSprite") as PackedSprite;
+        getPoint = item.transform.Find("GetPoint");
+        expText = getPoint.Find("ExpText").GetComponent("SpriteText") as SpriteText;
+        trustText = getPoint.Find("TrustText").GetComponent("SpriteText") as SpriteText;
+        imageBox = item.transform.Find("ImageBox");
     }
 
     public virtual void SetNewsListController (NewsListController _newsListController)
@@ -194,19 +194,19 @@ public class NewsItemController : MonoBehaviour
         SetChild();
         newsListController = _newsListController;
         ChangeZ(giftBack, 1);
-        ChangeZ(((Component)icon).transform, 1);
-        ChangeZ(((Component)titleText).transform, 1);
-        ChangeZ(((Component)nameText).transform, 1);
-        ChangeZ(((Component)fromLabel).transform, 1);
+        ChangeZ(icon.transform, 1);
+        ChangeZ(titleText.transform, 1);
+        ChangeZ(nameText.transform, 1);
+        ChangeZ(fromLabel.transform, 1);
         ChangeZ(acceptButton, 1);
         ChangeZ(rejectButton, 1);
         ChangeZ(okButton, 1);
         ChangeZ(moreButton, -1);
         ChangeZ(goMapButton, 1);
-        ChangeZ(((Component)actionLabel).transform, 1);
+        ChangeZ(actionLabel.transform, 1);
         ChangeZ(getPoint, 1);
-        ChangeZ(((Component)expText).transform, 1);
-        ChangeZ(((Component)trustText).transform, 1);
+        ChangeZ(expText.transform, 1);
+        ChangeZ(trustText.transform, 1);
         ChangeZ(imageBox, 1);
     }
 
@@ -240,7 +240,7 @@ public class NewsItemController : MonoBehaviour
         tex = new Texture2D(50, 50);
         tex.LoadImage(www.bytes);
 
-        GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), ((Component)target).transform, "GUI");
+        GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target, "GUI");
         go.name = "iconService";
     }
 
@@ -310,7 +310,7 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void AcceptCommon ()
     {
-        ChangeZ(((Component)actionLabel).transform , -1);
+        ChangeZ(actionLabel.transform , -1);
         ((AutoSpriteBase)actionLabel).PlayAnim("Label", 0);
         ChangeZ(rejectButton, 1);
         ChangeZ(acceptButton, 1);
@@ -376,7 +376,7 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void RejectCommon ()
     {
-        ChangeZ(((Component)actionLabel).transform , -1);
+        ChangeZ(actionLabel.transform , -1);
         ((AutoSpriteBase)actionLabel).PlayAnim("Label", 1);
         ChangeZ(rejectButton, 1);
         ChangeZ(acceptButton, 1);
@@ -430,16 +430,16 @@ public class NewsItemController : MonoBehaviour
                 // outside an OK-all pass. OkCommon runs in both cases.
                 GameModels.relay.CallAccept((string)itemData["id"],  ToCallable((LevelUpResponse response, Hashtable data) =>{
                     if(response != null){
-                        if(!((Component)expText).gameObject.active) ((Component)expText).gameObject.active = true;
+                        if(!expText.gameObject.active) expText.gameObject.active = true;
                         expText.Text = "+" + FormatterUtil.comma(response.reward_exp);
-                        if(!((Component)trustText).gameObject.active) ((Component)trustText).gameObject.active = true;
+                        if(!trustText.gameObject.active) trustText.gameObject.active = true;
                         trustText.Text = "+" + FormatterUtil.comma(response.reward_credit);
 
                         // Only z changes, to -2, to bring the reward display forward before its
                         // animation plays.
-                        Vector3 v = ((Component)getPoint).transform.position;
-                        ((Component)getPoint).transform.position = new Vector3(v.x, v.y, -2);
-                        AnimeUtil.Play(((Component)getPoint).gameObject, "GetPointAnime");
+                        Vector3 v = getPoint.position;
+                        getPoint.position = new Vector3(v.x, v.y, -2);
+                        AnimeUtil.Play(getPoint.gameObject, "GetPointAnime");
 
                         // A level of -1 means the player did not level up, so no level-up event is
                         // sent.
@@ -495,8 +495,8 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void OkCommon ()
     {
-        ChangeZ(((Component)actionLabel).transform , -1);
-        if(!((Component)actionLabel).gameObject.active) ((Component)actionLabel).gameObject.active = true;
+        ChangeZ(actionLabel.transform , -1);
+        if(!actionLabel.gameObject.active) actionLabel.gameObject.active = true;
         ((AutoSpriteBase)actionLabel).PlayAnim("Label", 2);
         ChangeZ(okButton, 1);
         actionLabelFlag = true;
@@ -508,12 +508,12 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void ChangeZ (Transform target, int z)
     {
-        ((Component)target).transform.localPosition = new Vector3(((Component)target).transform.localPosition.x, ((Component)target).transform.localPosition.y, z);
+        target.localPosition = new Vector3(target.localPosition.x, target.localPosition.y, z);
     }
 
     public virtual void ChangeX (Transform target, int x)
     {
-        ((Component)target).transform.localPosition = new Vector3(x, ((Component)target).transform.localPosition.y, ((Component)target).transform.localPosition.z);
+        target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z);
     }
 
     /// <summary>
