@@ -61,8 +61,8 @@ public class NewsItemController : MonoBehaviour
     /// </summary>
     public virtual void OnEnable()
     {
-        GameObject p = transform.parent.gameObject;
-        item = (UIListItemContainer)p.GetComponent("UIListItemContainer");
+        GameObject parent = transform.parent.gameObject;
+        item = (UIListItemContainer)parent.GetComponent("UIListItemContainer");
 
         if (itemData == null) return;
 
