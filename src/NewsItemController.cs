@@ -98,7 +98,7 @@ public class NewsItemController : MonoBehaviour
         // decoration_id, not from a frame of the "Item" animation. Earlier decoration children are
         // destroyed first so a reused item never stacks two icons.
         if(iconIndex != -1){
-            ((AutoSpriteBase)icon).PlayAnim("Item", iconIndex);
+            icon.PlayAnim("Item", iconIndex);
         }else{
             int decoration_id = System.Convert.ToInt32(itemData["decoration_id"]);
             print(decoration_id);
@@ -311,7 +311,7 @@ public class NewsItemController : MonoBehaviour
     public virtual void AcceptCommon ()
     {
         ChangeZ(actionLabel.transform , -1);
-        ((AutoSpriteBase)actionLabel).PlayAnim("Label", 0);
+        actionLabel.PlayAnim("Label", 0);
         ChangeZ(rejectButton, 1);
         ChangeZ(acceptButton, 1);
         actionLabelFlag = true;
@@ -377,7 +377,7 @@ public class NewsItemController : MonoBehaviour
     public virtual void RejectCommon ()
     {
         ChangeZ(actionLabel.transform , -1);
-        ((AutoSpriteBase)actionLabel).PlayAnim("Label", 1);
+        actionLabel.PlayAnim("Label", 1);
         ChangeZ(rejectButton, 1);
         ChangeZ(acceptButton, 1);
         actionLabelFlag = true;
@@ -497,7 +497,7 @@ public class NewsItemController : MonoBehaviour
     {
         ChangeZ(actionLabel.transform , -1);
         if(!actionLabel.gameObject.active) actionLabel.gameObject.active = true;
-        ((AutoSpriteBase)actionLabel).PlayAnim("Label", 2);
+        actionLabel.PlayAnim("Label", 2);
         ChangeZ(okButton, 1);
         actionLabelFlag = true;
         GameModels.user.RemoveNotification(update);
