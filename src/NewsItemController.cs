@@ -236,8 +236,7 @@ public class NewsItemController : MonoBehaviour
         yield return www;
         if (www.error != null) yield break;
 
-        Texture2D tex = null;
-        tex = new Texture2D(50, 50);
+        Texture2D tex = new Texture2D(50, 50);
         tex.LoadImage(www.bytes);
 
         GameObject go = GameObjectUtil.InstantiateSpriteFromTexture(tex, new Vector3(0, 0, -3), target, "GUI");
