@@ -90,16 +90,15 @@ public class NewsListController : BaseList
 			UpdateModel.BaseUpdate baseUpdate = notifications[notificationIndex];
 			UpdateModel.Type type = baseUpdate.type;
 			Hashtable raw = baseUpdate.raw;
-			Hashtable hashtable = null;
-			string value = null;
+			Hashtable user = null;
+			string offerId = null;
 			this.itemData = null;
 			int cash;
 			cash = default(int);
 			LogUtil.LogA("type", type);
-			UpdateModel.Type type2 = type;
-			if (type2 != UpdateModel.Type.GAS_ADDED)
+			if (type != UpdateModel.Type.GAS_ADDED)
 			{
-				switch (type2)
+				switch (type)
 				{
 				case UpdateModel.Type.ARRIVE:
 					break;
@@ -108,28 +107,28 @@ public class NewsListController : BaseList
 				case UpdateModel.Type.OWN_CHEER:
 					break;
 				default:
-					switch (type2)
+					switch (type)
 					{
 					case UpdateModel.Type.RELAY_OFFER:
 					{
 						LogUtil.LogA("RELAY_OFFER", string.Empty);
 						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-						object obj3 = raw["offer_id"];
-						if (!(obj3 is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj3 = RuntimeServices.Coerce(obj3, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)obj3;
-						object obj4 = raw["user"];
-						if (!(obj4 is Hashtable))
+						offerId = (string)offerIdValue;
+						object userValue = raw["user"];
+						if (!(userValue is Hashtable))
 						{
-							obj4 = RuntimeServices.Coerce(obj4, typeof(Hashtable));
+							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)obj4;
+						user = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
-							{ "id", value },
+							{ "id", offerId },
 							{ "type", type },
 							{ "giftBackActiveFlag", false },
 							{ "iconIndex", 5 },
@@ -137,9 +136,9 @@ public class NewsListController : BaseList
 								"title",
 								RuntimeServices.op_Addition("[#333333]", WordManager.W76[GameModels.user.Language()])
 							},
-							{ "userId", hashtable["id"] },
-							{ "name", hashtable["name"] },
-							{ "image", hashtable["image"] },
+							{ "userId", user["id"] },
+							{ "name", user["name"] },
+							{ "image", user["image"] },
 							{ "rejectButtonActiveFlag", false }
 						};
 						this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -150,21 +149,21 @@ public class NewsListController : BaseList
 						LogUtil.LogA("RELAY_ACCEPTED", string.Empty);
 						this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 						this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-						object obj5 = raw["offer_id"];
-						if (!(obj5 is string))
+						object offerIdValue = raw["offer_id"];
+						if (!(offerIdValue is string))
 						{
-							obj5 = RuntimeServices.Coerce(obj5, typeof(string));
+							offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 						}
-						value = (string)obj5;
-						object obj6 = raw["user"];
-						if (!(obj6 is Hashtable))
+						offerId = (string)offerIdValue;
+						object userValue = raw["user"];
+						if (!(userValue is Hashtable))
 						{
-							obj6 = RuntimeServices.Coerce(obj6, typeof(Hashtable));
+							userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 						}
-						hashtable = (Hashtable)obj6;
+						user = (Hashtable)userValue;
 						this.itemData = new Hashtable
 						{
-							{ "id", value },
+							{ "id", offerId },
 							{ "type", type },
 							{ "giftBackActiveFlag", false },
 							{ "iconIndex", 8 },
@@ -172,38 +171,38 @@ public class NewsListController : BaseList
 								"title",
 								RuntimeServices.op_Addition("[#333333]", WordManager.W77[GameModels.user.Language()])
 							},
-							{ "userId", hashtable["id"] },
-							{ "name", hashtable["name"] },
-							{ "image", hashtable["image"] },
+							{ "userId", user["id"] },
+							{ "name", user["name"] },
+							{ "image", user["image"] },
 							{ "rejectButtonActiveFlag", false }
 						};
 						this.newsItemController.ItemSet(itemData, baseUpdate);
 						break;
 					}
 					default:
-						if (type2 == UpdateModel.Type.CASH_ABOUT_TO_EXPIRE)
+						if (type == UpdateModel.Type.CASH_ABOUT_TO_EXPIRE)
 						{
 							break;
 						}
-						if (type2 == UpdateModel.Type.GIFT_OFFER)
+						if (type == UpdateModel.Type.GIFT_OFFER)
 						{
 							LogUtil.LogA("GIFT_OFFER", string.Empty);
-							object obj7 = raw["offer_id"];
-							if (!(obj7 is string))
+							object offerIdValue = raw["offer_id"];
+							if (!(offerIdValue is string))
 							{
-								obj7 = RuntimeServices.Coerce(obj7, typeof(string));
+								offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 							}
-							value = (string)obj7;
-							object obj8 = raw["user"];
-							if (!(obj8 is Hashtable))
+							offerId = (string)offerIdValue;
+							object userValue = raw["user"];
+							if (!(userValue is Hashtable))
 							{
-								obj8 = RuntimeServices.Coerce(obj8, typeof(Hashtable));
+								userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 							}
-							hashtable = (Hashtable)obj8;
+							user = (Hashtable)userValue;
 							// A gift notice whose offer is no longer in the inbox gets no row; it
 							// is dropped from the user's notifications and the visible count
 							// shrinks by one.
-							if (!this.giftDict.ContainsKey(value))
+							if (!this.giftDict.ContainsKey(offerId))
 							{
 								GameModels.user.RemoveNotification(baseUpdate);
 								this.notifyCount = checked(this.notifyCount - 1);
@@ -212,7 +211,7 @@ public class NewsListController : BaseList
 								// scroll checks add it back to compare against the original list
 								// positions.
 								this.bugDelta = checked(this.bugDelta + 1);
-								LogUtil.LogA("GIFT_OFFER Missing key", value);
+								LogUtil.LogA("GIFT_OFFER Missing key", offerId);
 								NewsController.Instance().countText.Text = this.notifyCount.ToString();
 								// Skipping to the next notification also skips the controller
 								// wiring below, which would otherwise act on the previous row's
@@ -221,44 +220,44 @@ public class NewsListController : BaseList
 							}
 							else
 							{
-								Hashtable hashtable2 = this.giftDict[value];
-								object obj9 = hashtable2["user"];
-								if (!(obj9 is Hashtable))
+								Hashtable gift = this.giftDict[offerId];
+								object giftUserValue = gift["user"];
+								if (!(giftUserValue is Hashtable))
 								{
-									obj9 = RuntimeServices.Coerce(obj9, typeof(Hashtable));
+									giftUserValue = RuntimeServices.Coerce(giftUserValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj9;
+								user = (Hashtable)giftUserValue;
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", value));
-								UnityEngine.Debug.Log(hashtable2["type"]);
-								UnityEngine.Debug.Log(hashtable2["decoration_id"]);
-								UnityEngine.Debug.Log(hashtable2["id"]);
-								UnityEngine.Debug.Log(hashtable2["gift_id"]);
-								UnityEngine.Debug.Log(hashtable2["offered_at"]);
-								UnityEngine.Debug.Log(hashtable2["name"]);
-								UnityEngine.Debug.Log(hashtable["id"]);
-								UnityEngine.Debug.Log(hashtable["name"]);
-								UnityEngine.Debug.Log(hashtable["image"]);
-								object giftType = hashtable2["type"];
+								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", offerId));
+								UnityEngine.Debug.Log(gift["type"]);
+								UnityEngine.Debug.Log(gift["decoration_id"]);
+								UnityEngine.Debug.Log(gift["id"]);
+								UnityEngine.Debug.Log(gift["gift_id"]);
+								UnityEngine.Debug.Log(gift["offered_at"]);
+								UnityEngine.Debug.Log(gift["name"]);
+								UnityEngine.Debug.Log(user["id"]);
+								UnityEngine.Debug.Log(user["name"]);
+								UnityEngine.Debug.Log(user["image"]);
+								object giftType = gift["type"];
 								if (RuntimeServices.EqualityOperator(giftType, "decoration"))
 								{
 									LogUtil.LogA("decoration", string.Empty);
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", -1 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true },
-										{ "decoration_id", hashtable2["decoration_id"] }
+										{ "decoration_id", gift["decoration_id"] }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
@@ -269,7 +268,7 @@ public class NewsListController : BaseList
 									// amount in arrGas; if no entry matches it stays 1. Example:
 									// amount equal to the third entry gives icon 3.
 									int gasIconIndex = 1;
-									int giftGas = RuntimeServices.UnboxInt32(hashtable2["gas"]);
+									int giftGas = RuntimeServices.UnboxInt32(gift["gas"]);
 									for (int i = 0; i < arrGas.Count; i = checked(i + 1))
 									{
 										object gasItemValue = arrGas[i];
@@ -286,17 +285,17 @@ public class NewsListController : BaseList
 									}
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", gasIconIndex },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -306,17 +305,17 @@ public class NewsListController : BaseList
 									LogUtil.LogA("help_ticket", string.Empty);
 									this.itemData = new Hashtable
 									{
-										{ "id", value },
+										{ "id", offerId },
 										{ "type", type },
 										{ "giftBackActiveFlag", true },
 										{ "iconIndex", 0 },
 										{
 											"title",
-											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), hashtable2["name"])
+											RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[#e12f2f]", "GIFT "), "[#333333]"), gift["name"])
 										},
-										{ "userId", hashtable["id"] },
-										{ "name", hashtable["name"] },
-										{ "image", hashtable["image"] },
+										{ "userId", user["id"] },
+										{ "name", user["name"] },
+										{ "image", user["image"] },
 										{ "rejectButtonActiveFlag", true }
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
@@ -325,7 +324,7 @@ public class NewsListController : BaseList
 						}
 						else
 						{
-							if (type2 == UpdateModel.Type.GIFT_REFUNDED)
+							if (type == UpdateModel.Type.GIFT_REFUNDED)
 							{
 								// Refunded coins are credited to the user right here and the
 								// notice is removed, so it never shows as a row.
@@ -339,26 +338,26 @@ public class NewsListController : BaseList
 								NewsController.Instance().countText.Text = this.notifyCount.ToString();
 								continue;
 							}
-							if (type2 == UpdateModel.Type.PARTNER_OFFER)
+							if (type == UpdateModel.Type.PARTNER_OFFER)
 							{
 								LogUtil.LogA("PARTNER_OFFER", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								object obj12 = raw["offer_id"];
-								if (!(obj12 is string))
+								object offerIdValue = raw["offer_id"];
+								if (!(offerIdValue is string))
 								{
-									obj12 = RuntimeServices.Coerce(obj12, typeof(string));
+									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)obj12;
-								object obj13 = raw["user"];
-								if (!(obj13 is Hashtable))
+								offerId = (string)offerIdValue;
+								object userValue = raw["user"];
+								if (!(userValue is Hashtable))
 								{
-									obj13 = RuntimeServices.Coerce(obj13, typeof(Hashtable));
+									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj13;
+								user = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
-									{ "id", value },
+									{ "id", offerId },
 									{ "type", type },
 									{ "giftBackActiveFlag", false },
 									{ "iconIndex", 4 },
@@ -366,33 +365,33 @@ public class NewsListController : BaseList
 										"title",
 										RuntimeServices.op_Addition("[#333333]", WordManager.W80[GameModels.user.Language()])
 									},
-									{ "userId", hashtable["id"] },
-									{ "name", hashtable["name"] },
-									{ "image", hashtable["image"] },
+									{ "userId", user["id"] },
+									{ "name", user["name"] },
+									{ "image", user["image"] },
 									{ "rejectButtonActiveFlag", true }
 								};
 								this.newsItemController.ItemSet(itemData, baseUpdate);
 							}
-							else if (type2 == UpdateModel.Type.PARTNER_ACCEPTED)
+							else if (type == UpdateModel.Type.PARTNER_ACCEPTED)
 							{
 								LogUtil.LogA("PARTNER_ACCEPTED", string.Empty);
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								object obj14 = raw["offer_id"];
-								if (!(obj14 is string))
+								object offerIdValue = raw["offer_id"];
+								if (!(offerIdValue is string))
 								{
-									obj14 = RuntimeServices.Coerce(obj14, typeof(string));
+									offerIdValue = RuntimeServices.Coerce(offerIdValue, typeof(string));
 								}
-								value = (string)obj14;
-								object obj15 = raw["user"];
-								if (!(obj15 is Hashtable))
+								offerId = (string)offerIdValue;
+								object userValue = raw["user"];
+								if (!(userValue is Hashtable))
 								{
-									obj15 = RuntimeServices.Coerce(obj15, typeof(Hashtable));
+									userValue = RuntimeServices.Coerce(userValue, typeof(Hashtable));
 								}
-								hashtable = (Hashtable)obj15;
+								user = (Hashtable)userValue;
 								this.itemData = new Hashtable
 								{
-									{ "id", value },
+									{ "id", offerId },
 									{ "type", type },
 									{ "giftBackActiveFlag", false },
 									{ "iconIndex", 7 },
@@ -400,20 +399,20 @@ public class NewsListController : BaseList
 										"title",
 										RuntimeServices.op_Addition("[#333333]", WordManager.W81[GameModels.user.Language()])
 									},
-									{ "userId", hashtable["id"] },
-									{ "name", hashtable["name"] },
-									{ "image", hashtable["image"] },
+									{ "userId", user["id"] },
+									{ "name", user["name"] },
+									{ "image", user["image"] },
 									{ "rejectButtonActiveFlag", false }
 								};
 								this.newsItemController.ItemSet(itemData, baseUpdate);
 							}
 							else
 							{
-								if (type2 == UpdateModel.Type.TITLE)
+								if (type == UpdateModel.Type.TITLE)
 								{
 									break;
 								}
-								if (type2 == UpdateModel.Type.NATIVE_PURCHASE_COMPLETED)
+								if (type == UpdateModel.Type.NATIVE_PURCHASE_COMPLETED)
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
@@ -436,7 +435,7 @@ public class NewsListController : BaseList
 									};
 									this.newsItemController.ItemSet(itemData, baseUpdate);
 								}
-								else if (type2 == UpdateModel.Type.NATIVE_CASH_ADDED)
+								else if (type == UpdateModel.Type.NATIVE_CASH_ADDED)
 								{
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
@@ -599,15 +598,15 @@ public class NewsListController : BaseList
 					// the inbox entry. It is added only if its show mode is NEWS.
 					if (!offerIds.Contains(giftId))
 					{
-						Hashtable hashtable2 = new Hashtable();
-						hashtable2.Add("type", "gift_offer");
-						hashtable2.Add("offer_id", keyValuePair.Value["id"]);
-						hashtable2.Add("user", keyValuePair.Value["user"]);
-						hashtable2.Add("time", keyValuePair.Value["offered_at"]);
-						UpdateModel.BaseUpdate baseUpdate2 = UpdateModel.Create(hashtable2);
-						if (baseUpdate2.showMode == UpdateModel.ShowMode.NEWS)
+						Hashtable noticeData = new Hashtable();
+						noticeData.Add("type", "gift_offer");
+						noticeData.Add("offer_id", keyValuePair.Value["id"]);
+						noticeData.Add("user", keyValuePair.Value["user"]);
+						noticeData.Add("time", keyValuePair.Value["offered_at"]);
+						UpdateModel.BaseUpdate notice = UpdateModel.Create(noticeData);
+						if (notice.showMode == UpdateModel.ShowMode.NEWS)
 						{
-							GameModels.user.AddNotification(baseUpdate2);
+							GameModels.user.AddNotification(notice);
 							LogUtil.LogA("news came", string.Empty);
 						}
 						else
