@@ -8,13 +8,13 @@ using Boo.Lang;
 public class LoginSceneController : MonoBehaviour
 {
 	[NonSerialized]
-	public LoginSceneController.State @state;
+	public LoginSceneController.State state;
 	[NonSerialized]
-	public bool @autoLogin;
+	public bool autoLogin;
 	[NonSerialized]
-	public GameObject @loginButton;
+	public GameObject loginButton;
 	[NonSerialized]
-	public GameObject @signupButton;
+	public GameObject signupButton;
 
 	public static new string CONNECT_FAILED = "We have failed in connecting to the server. Please try again.";
 	
@@ -27,16 +27,16 @@ public class LoginSceneController : MonoBehaviour
 	/// Screen stage drawn by OnGUI: 0 loading, 1 connected and waiting for login, 2 data loaded and
 	/// ready to start.
 	/// </summary>
-	private int @isReady = 0;
+	private int isReady = 0;
 	/// <summary>
 	/// Static so other code can ask, through IsInitializing, whether a server init is in progress,
 	/// without a reference to this object.
 	/// </summary>
-	private static bool @isInitializing = false;
+	private static bool isInitializing = false;
 	
 	public static new bool IsInitializing ()
 	{
-		return @isInitializing;
+		return isInitializing;
 	}
 
 	public virtual void Start ()
@@ -48,7 +48,7 @@ public class LoginSceneController : MonoBehaviour
 		EventDispatcher.addEventListener ("connectFailed", this, "onConnectFailed");
 		// Auto-login hides the buttons and connects at once; otherwise the user starts the
 		// connection with the "Server INIT" button.
-		if (@autoLogin) {
+		if (autoLogin) {
 			ActiveButtons (false);
 			LoginSceneController.isInitializing = true;
 			GameServer.init ();
@@ -112,8 +112,8 @@ public class LoginSceneController : MonoBehaviour
 
 	public virtual void ActiveButtons (bool b)
 	{
-		this.@loginButton.active = b;
-		this.@signupButton.active = b;
+		this.loginButton.active = b;
+		this.signupButton.active = b;
 	}
 
 	public virtual void OnGUIGameStart ()
@@ -279,13 +279,13 @@ public class LoginSceneController : MonoBehaviour
 	
 	public virtual void AlertOk (Hashtable alert)
 	{
-		var @alertdata = alert ["data"] as Hashtable;
+		var alertdata = alert ["data"] as Hashtable;
 		
 		// The update alert carries a url and opens the store while staying on this screen; alerts
 		// without one close all alerts and reload the login scene.
-		if (@alertdata.ContainsKey ("url")) {
+		if (alertdata.ContainsKey ("url")) {
 			AlertController.GetInstance ().CloseAlert ();
-			Application.OpenURL (@alertdata["url"] as string);
+			Application.OpenURL (alertdata["url"] as string);
 			return;
 		}
 		AlertController.GetInstance ().CloseAllAlert ();
