@@ -230,29 +230,29 @@ public partial class MapUserComponent : MonoBehaviour
         int height = areaData.master_area.height;
         if (i > 0
         && !(bool)blackArray.GetValue(i - 1, j)
-        && (byte)matrix.GetValue(i - 1, j) >= 6
-        && (byte)matrix.GetValue(i - 1, j) <= 11)
+        && (byte)matrix.GetValue(i - 1, j) >= (byte)AreaModel.MatrixType.ROAD
+        && (byte)matrix.GetValue(i - 1, j) <= (byte)AreaModel.MatrixType.AIRPORT)
         {
             v[0] = (byte)matrix.GetValue(i - 1, j);
         }
         if (j > 0
         && !(bool)blackArray.GetValue(i, j - 1)
-        && (byte)matrix.GetValue(i, j - 1) >= 6
-        && (byte)matrix.GetValue(i, j - 1) <= 11)
+        && (byte)matrix.GetValue(i, j - 1) >= (byte)AreaModel.MatrixType.ROAD
+        && (byte)matrix.GetValue(i, j - 1) <= (byte)AreaModel.MatrixType.AIRPORT)
         {
             v[1] =  (byte)matrix.GetValue(i, j - 1);
         }
         if (i < width - 1
         && !(bool)blackArray.GetValue(i + 1, j)
-        && (byte)matrix.GetValue(i + 1, j) >= 6
-        && (byte)matrix.GetValue(i + 1, j) <= 11)
+        && (byte)matrix.GetValue(i + 1, j) >= (byte)AreaModel.MatrixType.ROAD
+        && (byte)matrix.GetValue(i + 1, j) <= (byte)AreaModel.MatrixType.AIRPORT)
         {
             v[2] =  (byte)matrix.GetValue(i + 1, j);
         }
         if (j < height - 1
         && !(bool)blackArray.GetValue(i, j + 1)
-        && (byte)matrix.GetValue(i, j + 1) >= 6
-        && (byte)matrix.GetValue(i, j + 1) <= 11)
+        && (byte)matrix.GetValue(i, j + 1) >= (byte)AreaModel.MatrixType.ROAD
+        && (byte)matrix.GetValue(i, j + 1) <= (byte)AreaModel.MatrixType.AIRPORT)
         {
             v[3] =  (byte)matrix.GetValue(i, j + 1);
         }
@@ -275,16 +275,16 @@ public partial class MapUserComponent : MonoBehaviour
                 case 0:
                     // Value 6 is an open tile to keep walking on; any other eligible value ends
                     // the walk there.
-                    if (v[sel] != 6) finishAtCity = true;
+                    if (v[sel] != (int)AreaModel.MatrixType.ROAD) finishAtCity = true;
                     return new Vector2(i - 1, j);
                 case 1:
-                    if (v[sel] != 6) finishAtCity = true;
+                    if (v[sel] != (int)AreaModel.MatrixType.ROAD) finishAtCity = true;
                     return new Vector2(i, j - 1);
                 case 2:
-                    if (v[sel] != 6) finishAtCity = true;
+                    if (v[sel] != (int)AreaModel.MatrixType.ROAD) finishAtCity = true;
                     return new Vector2(i + 1, j);
                 case 3:
-                    if (v[sel] != 6) finishAtCity = true;
+                    if (v[sel] != (int)AreaModel.MatrixType.ROAD) finishAtCity = true;
                     return new Vector2(i, j + 1);
             }
         }
