@@ -94,25 +94,25 @@ public class PartnerModel : ServerModel
         // callback.
         // A failed request hands over the raw response instead of a Partner; then no map is made.
         CallGet(partner.id, new CallableAction<object>((res) => {
-            Partner obj = res as Partner;
-            if (obj == null) return;
-            _partnerUser.UserId(obj.id);
-            _partnerUser.Name(obj.name);
-            _partnerUser.Image(obj.image);
-            _partnerUser.Level(obj.level);
-            _partnerUser.Credit(obj.credit);
+            Partner profile = res as Partner;
+            if (profile == null) return;
+            _partnerUser.UserId(profile.id);
+            _partnerUser.Name(profile.name);
+            _partnerUser.Image(profile.image);
+            _partnerUser.Level(profile.level);
+            _partnerUser.Credit(profile.credit);
             // The cheer count is stored on the player's own user, not the partner user, as the
             // daily maximum minus what the partner has left. Example: maximum 5 and 2 remaining
             // gives 3.
-            GameModels.user.CheerCount(Globals.MaxCheerEachDay - obj.remaining_cheer_count);
-            _partnerUser.OpenedAreas(obj.opened_areas);
+            GameModels.user.CheerCount(Globals.MaxCheerEachDay - profile.remaining_cheer_count);
+            _partnerUser.OpenedAreas(profile.opened_areas);
 
             Debug.LogWarning("CheerCount:" + GameModels.user.CheerCount());
 
             // Published only after every field is filled, so readers of partner_user never see a
             // half-built user.
             GameModels.partner_user = _partnerUser;
-            GameModels.shipping.CallPartnerList(obj.id, new CallableAction<Hashtable>((_data) => {
+            GameModels.shipping.CallPartnerList(profile.id, new CallableAction<Hashtable>((_data) => {
                 int areaId = GetShippingAreaID(GameModels.partner_user.Shippings());
                 AreaDataModel.SetAreaID(areaId);
 
@@ -133,20 +133,20 @@ public class PartnerModel : ServerModel
         UserDataModel _partnerUser = new UserDataModel();
 
         CallGet(partnerId, new CallableAction<object>((res) => {
-            Partner obj = res as Partner;
-            if (obj == null) return;
-            _partnerUser.UserId(obj.id);
-            _partnerUser.Name(obj.name);
-            _partnerUser.Image(obj.image);
-            _partnerUser.Level(obj.level);
-            _partnerUser.Credit(obj.credit);
-            GameModels.user.CheerCount(Globals.MaxCheerEachDay - obj.remaining_cheer_count);
-            _partnerUser.OpenedAreas(obj.opened_areas);
+            Partner partner = res as Partner;
+            if (partner == null) return;
+            _partnerUser.UserId(partner.id);
+            _partnerUser.Name(partner.name);
+            _partnerUser.Image(partner.image);
+            _partnerUser.Level(partner.level);
+            _partnerUser.Credit(partner.credit);
+            GameModels.user.CheerCount(Globals.MaxCheerEachDay - partner.remaining_cheer_count);
+            _partnerUser.OpenedAreas(partner.opened_areas);
 
             Debug.LogWarning("CheerCount:" + GameModels.user.CheerCount());
 
             GameModels.partner_user = _partnerUser;
-            GameModels.shipping.CallPartnerList(obj.id, new CallableAction<Hashtable>((_data) => {
+            GameModels.shipping.CallPartnerList(partner.id, new CallableAction<Hashtable>((_data) => {
                 int areaId = GetShippingAreaID(GameModels.partner_user.Shippings());
                 AreaDataModel.SetAreaID(areaId);
 
