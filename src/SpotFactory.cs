@@ -96,40 +96,39 @@ public class SpotFactory : ScriptableObject
     static string GetCity(SpotModel.CityType cityType, int level)
     {
         string cityPath = "Cities/";
-        SpotModel.CityType type = cityType;
-        if (type == SpotModel.CityType.FARMING)
+        if (cityType == SpotModel.CityType.FARMING)
         {
             cityPath = cityPath + "Farming/farming_lv" + level;
         }
-        else if (type == SpotModel.CityType.EDUCATIONAL)
+        else if (cityType == SpotModel.CityType.EDUCATIONAL)
         {
             cityPath = cityPath + "Educational/educational_lv" + level;
         }
-        else if (type == SpotModel.CityType.BUSINESS)
+        else if (cityType == SpotModel.CityType.BUSINESS)
         {
             cityPath = cityPath + "Business/business_lv" + level;
         }
-        else if (type == SpotModel.CityType.FISH)
+        else if (cityType == SpotModel.CityType.FISH)
         {
             cityPath = cityPath + "Fish/fish_lv" + level;
         }
-        else if (type == SpotModel.CityType.WOOD)
+        else if (cityType == SpotModel.CityType.WOOD)
         {
             cityPath = cityPath + "Wood/wood_lv" + level;
         }
-        else if (type == SpotModel.CityType.HOUSING)
+        else if (cityType == SpotModel.CityType.HOUSING)
         {
             cityPath = cityPath + "Housing/housing_lv" + level;
         }
-        else if (type == SpotModel.CityType.PLANT)
+        else if (cityType == SpotModel.CityType.PLANT)
         {
             cityPath = cityPath + "Plant/plant_lv" + level;
         }
-        else if (type == SpotModel.CityType.SUPPLIES)
+        else if (cityType == SpotModel.CityType.SUPPLIES)
         {
             cityPath = cityPath + "Supplies/supplies_lv" + level;
         }
-        else if (type == SpotModel.CityType.LEISURE)
+        else if (cityType == SpotModel.CityType.LEISURE)
         {
             cityPath = cityPath + "Leisure/leisure_lv" + level;
         }
