@@ -50,8 +50,8 @@ public class OpenFeint : MonoBehaviour
 		{
 		    using (var activity = actClass.GetStatic<AndroidJavaObject>("currentActivity"))
 		    {
-				string[] o = new string[] {OpenFeint.DISPLAY_NAME, OpenFeint.PRODUCT_KEY, OpenFeint.PRODUCT_SECRET, OpenFeint.APP_ID};
-				activity.Call("openFeintInit", o);
+				string[] args = new string[] {OpenFeint.DISPLAY_NAME, OpenFeint.PRODUCT_KEY, OpenFeint.PRODUCT_SECRET, OpenFeint.APP_ID};
+				activity.Call("openFeintInit", args);
 			}
 		}
 	}
@@ -83,8 +83,8 @@ public class OpenFeint : MonoBehaviour
 		{
 		    using (var activity = actClass.GetStatic<AndroidJavaObject>("currentActivity"))
 		    {
-				string[] o = new string[] {id};
-				activity.Call("openFeintShowLeaderboard", o);
+				string[] args = new string[] {id};
+				activity.Call("openFeintShowLeaderboard", args);
 			}
 		}
 	}
@@ -135,8 +135,8 @@ public class OpenFeint : MonoBehaviour
 		{
 		    using (var activity = actClass.GetStatic<AndroidJavaObject>("currentActivity"))
 		    {
-				object[] o = new object[] {id, percentComplete};
-				activity.Call("openFeintReportAchievement", o);
+				object[] args = new object[] {id, percentComplete};
+				activity.Call("openFeintReportAchievement", args);
     		}
 		}
 	}
@@ -149,8 +149,8 @@ public class OpenFeint : MonoBehaviour
 		{
 		    using (var activity = actClass.GetStatic<AndroidJavaObject>("currentActivity"))
 		    {
-				object[] o = new object[] {id, score};
-				activity.Call("openFeintReportScore", o);
+				object[] args = new object[] {id, score};
+				activity.Call("openFeintReportScore", args);
     		}
 		}
 	}
@@ -192,7 +192,7 @@ public class OpenFeint : MonoBehaviour
 		var data = new Hashtable();
 		data.Add("player_id", playerId);
 		OpenFeint.playerId = playerId;
-		var callback = new GameServer.MyDelegateMethod(delegate(Hashtable data2) {
+		var callback = new GameServer.MyDelegateMethod(delegate(Hashtable response) {
 			
 		});
 		GameServer.CallApi("openfeint/login", data, callback);
