@@ -78,8 +78,8 @@ public class CargoListWIPController : BaseList
                     // Rows are created in cargoes_task order after all sums are known, so each
                     // cargo id yields at most one row.
                     this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
-                    Transform item = this.item.transform.Find("DetailCargoItemController");
-                    detailCargoItemController = (DetailCargoItemController)item.GetComponent("DetailCargoItemController");
+                    Transform controllerChild = this.item.transform.Find("DetailCargoItemController");
+                    detailCargoItemController = (DetailCargoItemController)controllerChild.GetComponent("DetailCargoItemController");
                     detailCargoItemController.ItemSet(rows[i]);
                 }
 

@@ -38,8 +38,8 @@ public class CheerListWIPController : BaseList
             foreach (ShippingCheer cheer in cheers)
             {
                 this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
-                Transform item = this.item.transform.Find("DetailCheerItemController");
-                detailCheerItemController = (DetailCheerItemController)item.GetComponent("DetailCheerItemController");
+                Transform controllerChild = this.item.transform.Find("DetailCheerItemController");
+                detailCheerItemController = (DetailCheerItemController)controllerChild.GetComponent("DetailCheerItemController");
                 detailCheerItemController.ItemSet(cheer);
             }
 

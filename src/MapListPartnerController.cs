@@ -30,8 +30,8 @@ public class MapListPartnerController : BaseList
         foreach (HelpablePartner partner in partners)
         {
             this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
-            Transform item = this.item.transform.Find("MapListPartnerItemController");
-            mapListPartnerItemController = (MapListPartnerItemController)item.GetComponent("MapListPartnerItemController");
+            Transform controllerChild = this.item.transform.Find("MapListPartnerItemController");
+            mapListPartnerItemController = (MapListPartnerItemController)controllerChild.GetComponent("MapListPartnerItemController");
             mapListPartnerItemController.ItemSet(partner);
             yield return new WaitForEndOfFrame();
         }

@@ -32,14 +32,14 @@ public class MapListResultsController : BaseList
             if (thisType == typeof(Shipping)) {
                 var shipping = data[i] as Shipping;
                 this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
-                Transform item = this.item.transform.Find("MapListQuestItemController");
-                mapListQuestItemController = (MapListQuestItemController)item.GetComponent("MapListQuestItemController");
+                Transform controllerChild = this.item.transform.Find("MapListQuestItemController");
+                mapListQuestItemController = (MapListQuestItemController)controllerChild.GetComponent("MapListQuestItemController");
                 mapListQuestItemController.ItemSet(shipping, MapListQuestItemController.ListType.Results);
             } else if (thisType == typeof(Claimable)) {
                 var model = data[i] as Claimable;
                 this.item = (UIListItemContainer)this.list.CreateItem(this.relayListItem);
-                Transform item = this.item.transform.Find("MapListPartnerQuestItemController");
-                mapListPartnerQuestItemController = (MapListPartnerQuestItemController)item.GetComponent("MapListPartnerQuestItemController");
+                Transform controllerChild = this.item.transform.Find("MapListPartnerQuestItemController");
+                mapListPartnerQuestItemController = (MapListPartnerQuestItemController)controllerChild.GetComponent("MapListPartnerQuestItemController");
                 mapListPartnerQuestItemController.ItemSet(model, MapListPartnerQuestItemController.ListType.Results);
             }
         }

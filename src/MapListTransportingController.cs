@@ -22,8 +22,8 @@ public class MapListTransportingController : BaseList
             Shipping shipping = (Shipping)data[i];
             this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
 
-            Transform item = this.item.transform.Find("MapListQuestItemController");
-            mapListQuestItemController = (MapListQuestItemController)item.GetComponent("MapListQuestItemController");
+            Transform controllerChild = this.item.transform.Find("MapListQuestItemController");
+            mapListQuestItemController = (MapListQuestItemController)controllerChild.GetComponent("MapListQuestItemController");
             mapListQuestItemController.ItemSet(shipping, MapListQuestItemController.ListType.Transporting);
         }
 

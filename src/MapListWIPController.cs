@@ -39,8 +39,8 @@ public class MapListWIPController : BaseList
             {
                 RelayModel.Claimable model = claimableOffers[thisId];
                 this.item = (UIListItemContainer)this.list.CreateItem(this.relayListItem);
-                Transform item = this.item.transform.Find("MapListPartnerQuestItemController");
-                mapListPartnerQuestItemController = (MapListPartnerQuestItemController)item.GetComponent("MapListPartnerQuestItemController");
+                Transform controllerChild = this.item.transform.Find("MapListPartnerQuestItemController");
+                mapListPartnerQuestItemController = (MapListPartnerQuestItemController)controllerChild.GetComponent("MapListPartnerQuestItemController");
                 mapListPartnerQuestItemController.ItemSet(model, MapListPartnerQuestItemController.ListType.WIP);
             }
         }
@@ -56,8 +56,8 @@ public class MapListWIPController : BaseList
             {
                 Shipping shipping = shippings[thisId];
                 this.item = (UIListItemContainer)this.list.CreateItem(this.listItem);
-                Transform item = this.item.transform.Find("MapListQuestItemController");
-                mapListQuestItemController = (MapListQuestItemController)item.GetComponent("MapListQuestItemController");
+                Transform controllerChild = this.item.transform.Find("MapListQuestItemController");
+                mapListQuestItemController = (MapListQuestItemController)controllerChild.GetComponent("MapListQuestItemController");
                 mapListQuestItemController.ItemSet(shipping, MapListQuestItemController.ListType.WIP);
             }
         }
