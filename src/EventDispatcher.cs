@@ -53,14 +53,14 @@ public static class EventDispatcher
 	{
 		MethodInfo method = FindMethod(target.GetType(), methodName, arg);
 		if (method == null) {
-			UnityEngine.Debug.LogError("EventDispatcher: " + target.GetType().Name + " has no method " + methodName + " for this event");
+			Debug.LogError("EventDispatcher: " + target.GetType().Name + " has no method " + methodName + " for this event");
 			return;
 		}
 		object result;
 		try {
 			result = method.Invoke(target, method.GetParameters().Length == 1 ? new object[] { arg } : new object[0]);
 		} catch (TargetInvocationException e) {
-			UnityEngine.Debug.LogError(e.InnerException ?? e);
+			Debug.LogError(e.InnerException ?? e);
 			return;
 		}
 		MonoBehaviour behaviour = target as MonoBehaviour;

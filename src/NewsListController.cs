@@ -229,16 +229,16 @@ public class NewsListController : BaseList
 								user = (Hashtable)giftUserValue;
 								this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 								this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
-								UnityEngine.Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", offerId));
-								UnityEngine.Debug.Log(gift["type"]);
-								UnityEngine.Debug.Log(gift["decoration_id"]);
-								UnityEngine.Debug.Log(gift["id"]);
-								UnityEngine.Debug.Log(gift["gift_id"]);
-								UnityEngine.Debug.Log(gift["offered_at"]);
-								UnityEngine.Debug.Log(gift["name"]);
-								UnityEngine.Debug.Log(user["id"]);
-								UnityEngine.Debug.Log(user["name"]);
-								UnityEngine.Debug.Log(user["image"]);
+								Debug.Log(RuntimeServices.op_Addition("ギフト offer_id : ", offerId));
+								Debug.Log(gift["type"]);
+								Debug.Log(gift["decoration_id"]);
+								Debug.Log(gift["id"]);
+								Debug.Log(gift["gift_id"]);
+								Debug.Log(gift["offered_at"]);
+								Debug.Log(gift["name"]);
+								Debug.Log(user["id"]);
+								Debug.Log(user["name"]);
+								Debug.Log(user["image"]);
 								object giftType = gift["type"];
 								if (RuntimeServices.EqualityOperator(giftType, "decoration"))
 								{
@@ -417,8 +417,8 @@ public class NewsListController : BaseList
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
 									cash = RuntimeServices.UnboxInt32(raw["cash"]);
-									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(cash);
+									Debug.Log(type);
+									Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -440,8 +440,8 @@ public class NewsListController : BaseList
 									this.item = (UIListItemContainer)this.list.CreateItem(listItem, index);
 									this.newsItemController = (NewsItemController)this.item.transform.Find("NewsItemController").GetComponent("NewsItemController");
 									cash = RuntimeServices.UnboxInt32(raw["cash"]);
-									UnityEngine.Debug.Log(type);
-									UnityEngine.Debug.Log(cash);
+									Debug.Log(type);
+									Debug.Log(cash);
 									this.itemData = new Hashtable
 									{
 										{ "id", string.Empty },
@@ -611,7 +611,7 @@ public class NewsListController : BaseList
 						}
 						else
 						{
-							UnityEngine.Debug.Log("bugs");
+							Debug.Log("bugs");
 						}
 					}
 				}
