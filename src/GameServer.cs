@@ -456,24 +456,26 @@ public class GameServer : MonoBehaviour {
 				}
 				System.GC.SuppressFinalize(this);
 			}
-			lock (results) foreach(KeyValuePair<string, Timer> entry in sendTimers) {
-				string captureId = entry.Key;
-				if(!results.ContainsKey(captureId)) {
-					Hashtable result = new Hashtable();
-					result.Add("status", "error");
-					result.Add("message", "Request timed out");
-					result.Add("error", "RequestTimeout");
-					results.Add(captureId, result);
-				} else {
-					Debug.LogWarning("already processed: " + captureId);
+			lock (results) {
+				foreach(KeyValuePair<string, Timer> entry in sendTimers) {
+					string captureId = entry.Key;
+					if(!results.ContainsKey(captureId)) {
+						Hashtable result = new Hashtable();
+						result.Add("status", "error");
+						result.Add("message", "Request timed out");
+						result.Add("error", "RequestTimeout");
+						results.Add(captureId, result);
+					} else {
+						Debug.LogWarning("already processed: " + captureId);
+					}
+					Timer timer = entry.Value;
+					if(timer != null) {
+						timer.Dispose();
+						timer = null;
+					}
 				}
-				Timer timer = entry.Value;
-				if(timer != null) {
-					timer.Dispose();
-					timer = null;
-				}
+				sendTimers.Clear();
 			}
-			lock (results) sendTimers.Clear();
 		}
 
 		private void ThreadProc(object state) {
@@ -572,15 +574,17 @@ public class GameServer : MonoBehaviour {
 			if(API_TIMEOUT >= 0) {
 				Timer timer = null;
 				timer = new Timer((state) => {
-					lock (results) sendTimers.Remove(idStr);
-					lock (results) if(!results.ContainsKey(idStr)) {
-						Hashtable result = new Hashtable();
-						result.Add("status", "error");
-						result.Add("message", "Request timed out");
-						result.Add("error", "RequestTimeout");
-						results.Add(idStr, result);
-					} else {
-						Debug.LogWarning("already processed: " + idStr);
+					lock (results) {
+						sendTimers.Remove(idStr);
+						if(!results.ContainsKey(idStr)) {
+							Hashtable result = new Hashtable();
+							result.Add("status", "error");
+							result.Add("message", "Request timed out");
+							result.Add("error", "RequestTimeout");
+							results.Add(idStr, result);
+						} else {
+							Debug.LogWarning("already processed: " + idStr);
+						}
 					}
 					if(sslStream != null) {
 						GameServer.wakeEvent("disconnect", callbacks.Count);
